@@ -1,0 +1,31 @@
+using System.Web;
+using Meta.Web;
+
+namespace Meta.UC
+{
+    /// <summary>
+    /// Base class that gives the Access helpers a shared Context, used as a keyed store for loaded
+    /// objects.
+    /// </summary>
+    public class Access
+    {
+        #region Private Members
+        private static MContext _context = null;
+        #endregion Private Members
+
+        #region Protected Methods
+        protected static MContext Context
+        {
+            get
+            {
+                if (_context == null)
+                {
+                    _context = MContext.Current;
+                }
+                return _context;
+            }
+        }
+        #endregion Protected Methods
+
+    }
+}

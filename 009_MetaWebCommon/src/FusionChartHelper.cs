@@ -1,0 +1,16 @@
+using Meta.Drawing.Utility;
+
+namespace Meta.Web.Common
+{
+	/// <summary>
+	/// Summary description for FusionChartHelper.
+	/// </summary>
+	public class FusionChartHelper
+	{
+		public FusionChartHelper()
+		{
+
+		}
+		
+	}
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Web.UI.WebControls;
+using Meta.Web.Controls;
+using System.Web.UI;
+
+
+namespace Meta.Web.Common
+{
+    public class MetaIntCheckBox : CheckBox, IValue
+    {
+        #region IValue 成员
+
+        public System.Web.UI.Control GetControl()
+        {
+            return this;
+        }
+        public object Value
+        {
+            get
+            {
+                return this.Checked ? 1 : 0;
+            }
+            set
+            {
+                object v = value;
+                if (value is Enum)
+                {
+                    v = Convert.ChangeType(v, typeof(int));
+                }
+                this.Checked = ((int)v == 1 ? 1 : 0) == 1 ? true : false;
+            }
+        }
+        #endregion
+    }
+}

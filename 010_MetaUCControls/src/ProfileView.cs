@@ -1,0 +1,60 @@
+using System;
+using Meta.Web;
+using Meta.Web.Controls;
+using Meta.Web.Security;
+using Meta.Web.Common;
+using System.Web.UI;
+
+using System.Web.UI.WebControls;
+using Meta.Web.Configuration;
+
+namespace Meta.UC.Controls
+{
+    public class ProfileView : Meta.Web.Controls.ObjectViewControl
+    {
+        public ProfileView()
+        {
+            this.FileUrl = "skins/ucenter/profileview.ascx";
+        }
+
+        public override void RenderBeginTag(System.Web.UI.HtmlTextWriter writer)
+        {
+        }
+        public override void RenderEndTag(System.Web.UI.HtmlTextWriter writer)
+        {
+        }
+        protected override object CreateObject()
+        {
+            MContext c = MContext.Current;
+
+            int userId = c.GetIntFromQueryString("userid");
+
+            if (userId == -1)
+            {
+                userId = MContext.Current.User.UserId;
+            }
+
+
+            return ProfileAccess.GetProfile(userId);
+        }
+
+        protected override void AttachChildControls()
+        {
+            base.AttachChildControls();
+
+            HyperLink hLink = this.FindControl("homepage") as HyperLink;
+            if(hLink!=null){
+                hLink.NavigateUrl = hLink.Text;
+            }
+
+            MetaLiteral litBirthdate = this.FindControl("Birthdate") as MetaLiteral;
+            try
+            {
+                litBirthdate.Text = DateTime.Parse(litBirthdate.Text).ToString("MM月dd日");
+            }
+            catch
+            { 
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Meta.UC.Controls
+{
+    public class UCenterPermissions
+    {
+        public UCenterPermissions()
+        {
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Web;
+
+using Meta.Web.Common;
+using Meta.Web.Security;
+using Meta.Web.Controls;
+using Meta.Web;
+using Meta.Web.Configuration;
+
+using System.Security.Permissions;
+
+namespace Meta.UC.Controls
+{
+    public class UserFriends : BaseTemplateControl
+    {
+        private GroupDropDownList group;
+        private FriendList friendList;
+
+        public UserFriends()
+        {
+            FileUrl = "skins/ucenter/friends.ascx";
+        }
+
+        protected override void AttachChildControls()
+        {
+            group = FindControl("group") as GroupDropDownList;
+            friendList = FindControl("friendList") as FriendList;
+            group.AutoPostBack = true;
+            group.SelectedIndexChanged += new EventHandler(group_SelectedIndexChanged);
+        }
+
+        void group_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            friendList.GroupID = group.SelectedId;
+            friendList.DataBind();
+        }
+    }
+}

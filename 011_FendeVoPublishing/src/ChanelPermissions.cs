@@ -1,0 +1,43 @@
+using System.Text;
+using Meta.Web.Controls;
+using Meta.Web.Security;
+using Meta.Web.Common;
+using FendeVo.News;
+using Meta.Web;
+using System.Web.UI;
+using System.Data;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using Meta.Web.Configuration;
+using Meta.UC;
+
+namespace FendeVo.Publishing
+{
+    public class ChanelPermissions : BaseTemplateControl
+    {
+        public ChanelPermissions()
+        {
+            FileUrl = "skins/ChanelPermissions.ascx";
+        }
+        protected override void AttachChildControls()
+        {
+            Validator.Check(PermissionAccess.Admin, UC.Validator.MemberAdmin);
+            int roleID = MContext.Current.GetIntFromQueryString("roleid");
+            Role role = Roles.GetRole(roleID);
+            if (role == null)
+            {
+                return;
+            }
+
+            SiteMap.AddNode(MContext.GetString("title_manageroles"),Urls.GetUrl("rolelist"));
+           
+            SiteMap.AddNode(role.RoleName, Urls.FormatUrl("roleeditor", roleID));
+            SiteMap.AddNode(MContext.GetString("title_rolepermissions"));
+            this.DataBind();
+
+
+        }
+
+ 
+    }
+}

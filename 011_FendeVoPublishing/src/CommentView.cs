@@ -1,0 +1,30 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Meta.Web;
+using Meta.Web.Common;
+using Meta.Web.Controls;
+
+namespace FendeVo.Publishing {
+    public class CommentView:MetaDataView
+    {
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+
+            int id = MContext.Current.GetIntFromQueryString("id");
+
+            if( id<0)
+            {
+                return;
+            }
+
+            Comment comment = Comments.GetComment(id);
+            DataSource = comment;
+            SiteMap.AddNode(comment.Subject);
+            DataBind();
+        }
+    }
+}

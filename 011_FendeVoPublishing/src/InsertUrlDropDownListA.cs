@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Web.UI.WebControls;
+using Meta.Web;
+using Meta.Portal.Channels;
+
+namespace FendeVo.Publishing
+{
+    public class InsertUrlDropDownListA : InsertDropDownList
+    {
+        public InsertUrlDropDownListA()
+        {
+            List<Channel> list = ChannelManager.GetChannels();
+            foreach (Channel item in list)
+            {
+                Items.Add(GetBar(item));
+            }
+            Items.Add(new ListItem("当前", "[@:?]"));
+        }
+
+        private ListItem GetBar(Channel c)
+        {
+            // For example, channel 12 gives the value "[@u:12]".
+            ListItem item = new ListItem(c.ChannelName, "[@u:" + c.ChannelId.ToString() + "]");
+            return item;
+        }
+
+    }
+}

@@ -1,0 +1,56 @@
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using Meta.Web.Common;
+using Meta.Web.Controls;
+using Meta.Web.Scripting;
+using Meta.Web.Configuration;
+
+namespace Meta.Web.Guestbook
+{
+	public class GuestbookEditor:Meta.Web.Controls.ObjectEditorControl
+	{
+		private bool editMode;
+
+		protected override object CreateObject()
+		{			
+			editMode = false;
+			Guestbook book = null;
+			int id = MContext.Current.GetIntFromQueryString("id");
+            if (id > -1)
+            {
+                editMode = true;
+                book = GuestbookAccess.GetGuestbook(id);
+                if (book == null)
+                {
+                    Messages.RedirectErrorPage(new MetaException(ExceptionType.ItemNotExists));
+                }
+            }
+            else
+            {
+                book = new Guestbook();
+                book.IPAddress = MContext.Current.IPAddress;
+                book.UserId = MContext.Current.User.UserId;
+            }
+
+            return book;
+		}
+
+		
+		protected override void Update(object data)
+		{
+			GuestbookAccess.Access((Guestbook)DataSource,
+				editMode ? ObjectAction.Update : ObjectAction.Append );
+            string url = "~/u/myguests.aspx";
+            if (!MContext.Current.IsAuthenticated)
+            {
+                url = "~/";
+            }
+
+            Messages.RedirectMessagePage("提交成功", "感谢您的参与,管理员审核后,回复并显示您提交的信息", 
+                "javascript:window.parent.location.href=\"" + ResolveUrl(url) + "\";");
+		}
+	}
+
+}

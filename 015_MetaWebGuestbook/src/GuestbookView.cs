@@ -1,0 +1,30 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using Meta.Web.Common;
+using Meta.Web.Controls;
+using Meta.Web.Scripting;
+
+namespace Meta.Web.Guestbook
+{		
+	public class GuestbookView:Meta.Web.Controls.MetaDataView
+	{	
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			if(!Page.IsPostBack)
+			{ 
+				int id = MContext.Current.GetIntFromQueryString("id");				
+				if(id > -1)
+				{
+					Guestbook data = GuestbookAccess.GetGuestbook(id,true);
+					this.DataSource = data;					
+					DataBind();
+				}
+			}
+		}
+	}
+
+}

@@ -1,0 +1,126 @@
+namespace FendeVo.Controls
+{
+    using Meta.Portal.Channels;
+    using Meta.Web;
+    using System.Collections.Generic;
+    using System.Web;
+    using System.Web.UI;
+    using System.Web.UI.WebControls;
+
+    public class ChannelSpanMenu : WebControl
+    {
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            List<Channel> channels = null;
+            if (this.FromQuery)
+            {
+                int id = Utils.ToInt(this.Page.Request.QueryString[this.QueryKey]);
+                Channel channel = ChannelManager.GetChannel(id);
+                if (channel == null)
+                {
+                    return;
+                }
+                while ((channel != null) && ((channel.ParentId != -1) && (channel.ParentId != this.ParentID)))
+                {
+                    channel = ChannelManager.GetChannel(channel.ParentId);
+                }
+                channels = channel.Childs;
+            }
+            else
+            {
+                channels = ChannelManager.GetChannels(this.ParentID);
+            }
+            this.RenderList(writer, channels, 0);
+        }
+
+        private void RenderList(HtmlTextWriter writer, List<Channel> list, int s)
+        {
+            foreach (Channel channel in list)
+            {
+                try
+                {
+                    writer.Write("<span class='" + base.CssClass + s.ToString() + "'><a href='" + string.Format(this.NavigateUrlFormatString, channel.ChannelId) + "'>" + channel.ChannelName + "</a></span>");
+                    if (channel.Childs.Count > 0)
+                    {
+                        this.RenderList(writer, channel.Childs, s + 1);
+                    }
+                }
+                catch
+                {
+                }
+            }
+        }
+
+        public bool FromQuery
+        {
+            get
+            {
+                object obj2 = this.ViewState["FromQuery"];
+                return ((obj2 == null) || ((bool) obj2));
+            }
+            set
+            {
+                this.ViewState["FromQuery"] = value;
+            }
+        }
+
+        public string NavigateUrlFormatString
+        {
+            get
+            {
+                object obj2 = this.ViewState["NavigateUrlFormatString"];
+                if (obj2 != null)
+                {
+                    return (string) obj2;
+                }
+                return (this.Page.Request.Url.AbsolutePath + "?c={0}");
+            }
+            set
+            {
+                this.ViewState["NavigateUrlFormatString"] = value;
+            }
+        }
+
+        public int ParentID
+        {
+            get
+            {
+                object obj2 = this.ViewState["ParentID"];
+                if (obj2 != null)
+                {
+                    return (int) obj2;
+                }
+                return -1;
+            }
+            set
+            {
+                this.ViewState["ParentID"] = value;
+            }
+        }
+
+        public string QueryKey
+        {
+            get
+            {
+                object obj2 = this.ViewState["QueryKey"];
+                if (obj2 != null)
+                {
+                    return (string) obj2;
+                }
+                return "c";
+            }
+            set
+            {
+                this.ViewState["QueryKey"] = value;
+            }
+        }
+
+        protected override HtmlTextWriterTag TagKey
+        {
+            get
+            {
+                return HtmlTextWriterTag.Div;
+            }
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Web.UI.WebControls;
+using Meta.Web.Controls;
+using Meta.Web.Configuration;
+
+namespace FendeVo.Controls
+{
+	/// <summary>
+	/// Summary description for LanguageDropDownList.
+	/// </summary>
+	public class LanguageDropDownList:DropDownList,IValue 
+	{
+		public LanguageDropDownList()
+		{}
+
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			if(!Page.IsPostBack)
+			{
+				System.Collections.Specialized.NameValueCollection languages = LanguageManager.GetSupportedLanguages();
+		
+				foreach( string key in languages.Keys)
+				{
+					this.Items.Add(new ListItem( languages[key],key) );
+				}
+
+				if(this.SelectedValueNone) 
+				{
+					this.Items.Insert(0,new ListItem("System","") );
+				}
+			}
+		}
+
+		#region IValue 成员
+
+		public object Value
+		{
+			get
+			{
+				return this.SelectedValue;
+			}
+			set
+			{
+				this.SelectedValue = value.ToString();
+			}
+		}
+		#endregion
+
+		#region IValue 成员
+
+		public System.Web.UI.Control GetControl()
+		{
+			return this;
+		}
+
+		#endregion
+
+		public bool SelectedValueNone
+		{
+			get
+			{
+				object v = ViewState["SelectedValueNone"];
+				return v!=null && (bool)v;
+			}
+			set{
+				ViewState["SelectedValueNone"]=value;
+			}
+		}
+	}
+}

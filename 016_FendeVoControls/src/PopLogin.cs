@@ -1,0 +1,63 @@
+namespace FendeVo.Controls
+{
+    using Meta.Web;
+    using Meta.Web.Controls;
+    using Meta.Web.Security;
+    using System.Web.Security;
+    using System.Web.UI;
+    using System.Web.UI.WebControls;
+
+    public class PopLogin : BaseTemplateControl
+    {
+        private ImageButton btLogin;
+        private ImageButton btReg;
+        private TextBox txtPassword;
+        private TextBox txtUser;
+
+        protected override void AttachChildControls()
+        {
+            this.txtUser = (TextBox) this.FindControl("txtUser");
+            this.txtPassword = (TextBox) this.FindControl("txtPassword");
+            this.btLogin = (ImageButton) this.FindControl("btLogin");
+            this.btReg = (ImageButton) this.FindControl("btReg");
+            this.btLogin.Click += new ImageClickEventHandler(this.btLogin_Click);
+            this.btReg.Click += new ImageClickEventHandler(this.btReg_Click);
+        }
+
+        private void btLogin_Click(object sender, ImageClickEventArgs e)
+        {
+            string str = "";
+            if (!Users.ValidateUser(this.txtUser.Text, this.txtPassword.Text))
+            {
+                str = "会员名或密码错误!";
+            }
+            else
+            {
+                MContext current = MContext.Current;
+                current.User = Users.GetUser(this.txtUser.Text);
+                current.UserName = this.txtUser.Text;
+                if (current.User.State != 1)
+                {
+                    str = "会员未通过审核，请与管理员联系!";
+                }
+                else
+                {
+                    FormsAuthentication.SetAuthCookie(this.txtUser.Text, false);
+                }
+            }
+            if (str.Length > 0)
+            {
+                Messages.ShowDialog(str);
+            }
+            else
+            {
+                base.Page.Response.Write("<script>iframe:parent.window.location.href='" + base.Page.Request["ret"] + "';</script>");
+            }
+        }
+
+        private void btReg_Click(object sender, ImageClickEventArgs e)
+        {
+            base.Page.Response.Write("<script>iframe:parent.window.location.href='/u/register.aspx';</script>");
+        }
+    }
+}

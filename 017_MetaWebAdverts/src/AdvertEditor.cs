@@ -1,0 +1,81 @@
+using System.Data;
+using System.IO;
+using Meta.Web;
+using Meta.Web.Security;
+using Meta.Web.Configuration;
+using Meta.Web.Common;
+using Meta.Web.Data;
+using Meta.Web.Controls;
+
+
+namespace Meta.Web.Adverts
+{
+    /// <summary>
+    /// Create/edit form for one advert. An advertId query value above -1 means edit.
+    /// </summary>
+    public class AdvertEditor : ObjectEditorControl
+    {
+        public AdvertEditor()
+        {
+            FileUrl = "skins/modules/adverteditor.ascx";
+            RedirectUrl = Urls.GetUrl("advertlist");
+        }
+
+        public bool PermissionValidate
+        {
+            get
+            {
+                object obj = ViewState["PermissionValidate"];
+                return (obj == null) ? false : (bool)obj;
+            }
+            set { ViewState["PermissionValidate"] = value; }
+        }
+
+        bool editMode = false;
+
+        protected override object CreateObject()
+        {
+            // Checked only when PermissionValidate is set, and that is off unless assigned.
+            if (PermissionValidate)
+                Permissions.AccessCheck(Advert.PermissionID, PermissionAccess.Creator);
+            // Update reads this flag, so CreateObject must run first in the same request.
+            // Otherwise the flag stays false and saves are treated as creates.
+            editMode = false;
+
+            Advert advert = null;
+            int advertId = MContext.Current.GetIntFromQueryString("advertId");
+
+            if (advertId > -1)
+            {
+                editMode = true;
+                advert = AdvertAccess.GetAdvert(advertId);
+                if (advert == null)
+                {
+                    // An unknown id sends the user to the error page.
+                    Messages.RedirectErrorPage(new MetaException(ExceptionType.ObjectNotFound).Message);
+                }
+            }
+            else
+            {
+                advert = new Advert();
+                advert.AdType = AdvertType.ImageOrFlash;
+            }
+
+            SiteMap.AddNode(ResourceManager.GetString("title_manageads"), Urls.GetUrl("manageads"));
+            SiteMap.AddNode(ResourceManager.GetString("title_adeditor"));
+
+            return advert;
+        }
+
+        protected override void Update(object data)
+        {
+            // Editing needs the Editor right; creating needs Approve.
+            if (editMode)
+                Permissions.AccessCheck(Advert.PermissionID, PermissionAccess.Editor);
+            else
+                Permissions.AccessCheck(Advert.PermissionID, PermissionAccess.Approve);
+
+            AdvertAccess.Access((Advert)data, editMode ? ObjectAction.Edit : ObjectAction.Create);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Meta
+{
+	/// <summary>
+	/// The delegate form of IPlugCallback.Callback, with the same argument.
+	/// </summary>
+	public delegate void PlugCallback(PlugContext data);
+}

@@ -1,0 +1,13 @@
+namespace Meta
+{
+	/// <summary>
+	/// Values run 0 to 3 in declaration order, so reordering changes stored numbers.
+	/// </summary>
+	public enum ThumbnailStyle
+	{
+		Proportion, 
+		Fill, 
+		Exscind, 
+		FillBackground
+	}
+}

@@ -1,0 +1,4 @@
+using System.Web;
+
+namespace Meta.Contents {
+}

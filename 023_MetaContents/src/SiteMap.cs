@@ -1,0 +1,11 @@
+using System.Web;
+
+namespace Meta.Contents
+{
+    /// <summary>
+    /// Currently has no members.
+    /// </summary>
+    public class Sitemap
+    {
+    }
+}

@@ -1,0 +1,965 @@
+namespace Meta.Contents.Tags
+{
+    using Meta;
+    using Meta.Generating;
+    using Meta.Generating.Tags;
+    using Meta.Passport;
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.Specialized;
+    using System.Drawing.Drawing2D;
+    using System.IO;
+    using System.Reflection;
+    using System.Text;
+    using System.Text.RegularExpressions;
+    using System.Web;
+
+    public class ToRev : MetahodTag
+    {
+        private static string imgsrc = @"<img(?<Attributes1>[\s\S]*?)src=(?<hhh>['""""]?)(?<url>[^\[^>]*?[gif|jpg|jpeg|bmp|bmp])\2(?<Attributes2>[\s\S]*?)>";
+
+        public ToRev()
+        {
+        }
+
+        public ToRev(string expression) : base(expression)
+        {
+        }
+
+        public ToRev(string att, string par) : base(att, par)
+        {
+        }
+
+        private void SetEmUrl(ref string data)
+        {
+            if (!string.IsNullOrEmpty(data))
+            {
+                data = Regex.Replace(data, imgsrc, new MatchEvaluator(this.Evuluator), RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+            }
+        }
+
+        private string Evuluator(Match match)
+        {
+            try
+            {
+                string str = match.Groups["url"].Value;
+                if (!string.IsNullOrEmpty(str))
+                {
+                    return ("[em:" + Path.GetFileNameWithoutExtension(str) + "]");
+                }
+                return "";
+            }
+            catch
+            {
+                return "";
+            }
+        }
+
+        public override string GetCallbackResult(HttpRequest request)
+        {
+            string name = HttpUtility.UrlDecode(request["u"]);
+            User currentUser = Users.CurrentUser;
+            if (!string.IsNullOrEmpty(name))
+            {
+                string pwd = request["p"];
+                if (!Users.ValidateUser(name, pwd))
+                {
+                    return "lormetia_msg:用户名或密码不正确！";
+                }
+                currentUser = Users.GetUser(name);
+                Authentication.SetAuthCookie(currentUser, 0);
+            }
+            try
+            {
+                Content content = Accessor.GetContent(request["t"], new Guid(request["id"]));
+                if (!content.Allowreply)
+                {
+                    return "lormetia_msg:该内容被编辑设为不允许评论!";
+                }
+                int id = (content.ChannelId > Channels.ContentChannelFactor) ? (content.ChannelId - Channels.ContentChannelFactor) : content.ChannelId;
+                if (!Permissions.Validate(id, 5))
+                {
+                    return "lormetia_msg:你没有权限评论此内容!";
+                }
+                Comment obj2 = new Comment
+                {
+                    ContentId = content.ContentId
+                };
+                string data = request["b"];
+                this.SetEmUrl(ref data);
+                obj2.Content = HttpUtility.HtmlEncode(HttpUtility.UrlDecode(data));
+                obj2.UserId = currentUser.UserId;
+                obj2.ContentType = content.ContentType;
+                obj2.Dateline = DateTime.Now;
+                obj2.UserIP = MContext.GetUserIP();
+                obj2.State = SiteConfig.GetConfig().CommentApprove ? 0 : 1;
+                obj2.Subject = content.Subject;
+                obj2.ParentId = TypeParse.ToInt(request["pid"]);
+                obj2.RefId = TypeParse.ToInt(request["rid"]);
+                obj2.GroupId = TypeParse.ToInt(request["group"]);
+                obj2.EmoticonId = TypeParse.ToInt(request["em"]);
+                obj2.Poll = request["poll"];
+                obj2.CommentType = TypeParse.ToInt(request["type"], 0);
+                obj2.UserName = currentUser.NickName;
+                string str = request["field"];
+                if (!string.IsNullOrEmpty(str))
+                {
+                    str = HttpUtility.HtmlEncode(HttpUtility.UrlDecode(str));
+                    obj2.Fields = str;
+                }
+                string str2 = request["call"];
+                Comments.Access(obj2, Meta.Data.ActionType.Insert);
+                return ("lormetia_fun:" + str2 + ";");
+            }
+            catch (Exception exception)
+            {
+                return ("lormetia_msg:" + exception.Message);
+            }
+        }
+
+        protected override void Write(StringBuilder sb)
+        {
+            string str = base.Attributes["user"];
+            string str2 = base.Attributes["pass"];
+            string str3 = base.Attributes["box"];
+            string str4 = base.Attributes["call"];
+            string str5 = base.Attributes["em"];
+            string str6 = base.Attributes["pl"];
+            string str7 = base.Attributes["group"];
+            string str8 = base.Attributes["field"];
+            string str9 = base.Attributes["prt"];
+            string str10 = base.Attributes["ref"];
+            int num = base.Attributes.GetInt("type", 0);
+            if (base.Attributes.GetBool("rg"))
+            {
+                ((NameValueCollection) this.Template.ViewState)["__contentid"] = "";
+                ((NameValueCollection) this.Template.ViewState)["__contenttype"] = "";
+                this.Template.Script.RegisterBodyOnLoad("__setqvalue", "document.getElementById('__contentid').value=___GetQuery('id');\r\n                                document.getElementById('__contenttype').value=___GetQuery('t');");
+            }
+            if (string.IsNullOrEmpty(str4))
+            {
+                str4 = "getclist(1)";
+            }
+            sb.Append("data='&b='+escape(document.getElementById('" + str3 + "').innerHTML)+'&t='+document.getElementById('__contenttype').value+'&id='+document.getElementById('__contentid').value");
+            if (!string.IsNullOrEmpty(str5))
+            {
+                sb.Append("+'&em='+document.getElementById('" + str5 + "').value");
+            }
+            if (!string.IsNullOrEmpty(str6))
+            {
+                sb.Append("+'&poll='+document.getElementById('" + str6 + "').value");
+            }
+            if (!string.IsNullOrEmpty(str8))
+            {
+                sb.Append("+'&field='+document.getElementById('" + str8 + "').value");
+            }
+            if (!string.IsNullOrEmpty(str9))
+            {
+                sb.Append("+'&pid='+document.getElementById('" + str9 + "').value");
+            }
+            if (!string.IsNullOrEmpty(str10))
+            {
+                sb.Append("+'&rid='+document.getElementById('" + str10 + "').value");
+            }
+            if (!string.IsNullOrEmpty(str7))
+            {
+                sb.Append("+'&group='+document.getElementById('" + str7 + "').value");
+            }
+            sb.Append(";\n");
+            if (!string.IsNullOrEmpty(str))
+            {
+                sb.Append("data+='&u='+escape(document.getElementById('" + str + "').value)+'&p='+escape(document.getElementById('" + str2 + "').value);\n");
+            }
+            sb.Append("data+='&call=" + str4 + "';");
+            sb.Append("data+='&type=" + num + "';");
+        }
+    }
+
+    public class Win : Tag
+    {
+        public Win() : base("")
+        {
+        }
+
+        public Win(string expression) : base(expression)
+        {
+        }
+
+        public Win(string att, string par) : base(att, par)
+        {
+        }
+
+        public override string RenderContents()
+        {
+            string str;
+            string applicationPath;
+            GeneratConfig config = GeneratConfig.GetConfig();
+            if (config.AbsolutePath)
+            {
+                applicationPath = config.SiteUrl + "/";
+            }
+            else
+            {
+                applicationPath = MContext.ApplicationPath + "/";
+            }
+            string str2 = base.Attributes["win"];
+            string str3 = base.Attributes["min"];
+            string str4 = base.Attributes["clo"];
+            string str5 = base.Attributes["con"];
+            string str6 = (applicationPath == "/" ? "" : applicationPath) + ResourceLoader.GetWebResourceUrl(base.GetType(), "Meta.Contents.Tags.Resources.popad.js");
+            return ((str = _innerText + "<script  src='" + str6 + "' type='text/javascript'></script>") + "<script type='text/javascript'>popAD.init('" + str2 + "','" + str3 + "','" + str4 + "','" + str5 + "');</script>");
+        }
+    }
+
+    public class SList : DynamicDataList
+    {
+        private string format;
+
+        public SList() : base("")
+        {
+        }
+
+        public SList(string expression) : base(expression)
+        {
+        }
+
+        public SList(string att, string par) : base(att, par)
+        {
+            this.format = par;
+        }
+
+        protected override Script CreateFunction()
+        {
+            return new Script(this.ID + "_list", new string[0]);
+        }
+
+        protected override object CreateObject(DynamicQuery query, ref string errMsg)
+        {
+            string str = query.Get("id");
+            string code = query.CurrentRequest["t"];
+            int num = TypeParse.ToInt(query.Get("m"), 5);
+            List<Content> list = new List<Content>();
+            PluginItem t = ContentConfig.GetConfig().Get(code);
+            if (str.Length > 0)
+            {
+                string[] strArray2 = str.Split(new char[] { ',' });
+                foreach (string str3 in strArray2)
+                {
+                    Content item = Accessor.GetContent(code, TypeParse.ToInt(str3));
+                    if (item != null)
+                    {
+                        if (t.AllowExtend)
+                        {
+                            item.LoadExtendData();
+                        }
+                        list.Add(item);
+                    }
+                }
+            }
+            if (list.Count < num)
+            {
+                while (list.Count < num)
+                {
+                    list.Add(new Prototype());
+                }
+            }
+            return list;
+        }
+
+        protected override string GetClientElement()
+        {
+            return base.Attributes["client"];
+        }
+
+        protected override string GetPostPage()
+        {
+            return string.Concat(new object[] { base.GetPostPage(), "?t=", base.Attributes["type"], "&m=", base.Attributes["max"], "&'+location.search+'" });
+        }
+
+        protected override void SetAttributes()
+        {
+            this.format = Contexts.Replace(this.format, this.Template);
+            base.PostData.Add("format", this.format);
+            this.Template.Script.RegisterBodyOnLoad("loaddata_" + this.ID, this.ID + "_list()");
+        }
+    }
+
+    public class Eview : DataView
+    {
+        public Eview(string expression) : base(expression)
+        {
+        }
+
+        public Eview(string att, string par) : base(att, par)
+        {
+        }
+
+        protected override object GetProvider()
+        {
+            string name = base.Attributes["code"];
+            int alt = base.Attributes.GetInt("id");
+            if (alt < 0)
+            {
+                Meta.Data.Entity entity = Meta.Data.EntityConfig.GetConfig().FindNode(name);
+                if (entity == null)
+                {
+                    return null;
+                }
+                alt = this.Template.Attributes.GetInt(entity.ID);
+            }
+            if (alt < 0)
+            {
+                return null;
+            }
+            return Meta.Data.DataHelper.Get(name, alt);
+        }
+    }
+
+    public class Crels : DataView
+    {
+        public Crels(string expression) : base(expression)
+        {
+        }
+
+        public Crels(string att, string par) : base(att, par)
+        {
+        }
+
+        protected override object GetProvider()
+        {
+            int id = base.Attributes.GetInt("sty", 0);
+            int num2 = base.Attributes.GetInt("pagesize");
+            if (num2 < 1)
+            {
+                num2 = 10;
+            }
+            bool flag = base.Attributes.GetBool("pagin");
+            int a = base.Attributes.GetInt("pagecount");
+            int pageIndex = base.Attributes.GetInt("pageindex");
+            if (pageIndex < 1)
+            {
+                pageIndex = 1;
+            }
+            if (flag)
+            {
+                pageIndex = this.Template.PageIndex;
+            }
+            string[] strArray = base.Attributes["cids"].Split(new char[] { ',' });
+            List<int> values = new List<int>();
+            foreach (string str in strArray)
+            {
+                int item = TypeParse.ToInt(str);
+                if (item > -1)
+                {
+                    values.Add(item);
+                }
+            }
+            int cid = base.Attributes.GetInt("cid");
+            if (cid < 0)
+            {
+                cid = this.Template.Attributes.GetInt("channelid");
+            }
+            if (cid < 0)
+            {
+                return new string[0];
+            }
+            Meta.Data.ObjectSet set = Accessor.GetContents(base.Attributes["type"], cid, values.ToArray(), id, pageIndex, num2);
+            this.Template.Attributes["total"] = set.TotalCount.ToString();
+            if (flag)
+            {
+                int num5 = set.TotalCount / num2;
+                if ((set.TotalCount % num2) > 0)
+                {
+                    num5++;
+                }
+                if ((a > 1) && (a > num5))
+                {
+                    a = num5;
+                }
+                this.Template.Attributes["pageall"] = num5.ToString();
+                if ((a > 1) && (a > this.Template.PageIndex))
+                {
+                    this.Template.HasMorePages = true;
+                }
+                this.Template.Attributes["pagecount"] = a.ToString();
+                if (this.Template.PageIndex > 100)
+                {
+                    this.Template.HasMorePages = false;
+                }
+            }
+            return set;
+        }
+    }
+
+    public class Sps : DataList
+    {
+        public Sps(string expression) : base(expression)
+        {
+        }
+
+        public Sps(string att, string par) : base(att, par)
+        {
+        }
+
+        protected override object GetProvider()
+        {
+            int sid = base.Attributes.GetInt("sid");
+            int num2 = base.Attributes.GetInt("pagesize");
+            if (sid < 0)
+            {
+                sid = this.Template.Attributes.GetInt("specialId");
+            }
+            if (sid > 0)
+            {
+                return Specials.GetSpecials(sid, 1, num2).List;
+            }
+            int channelId = base.Attributes.GetInt("cid", -2);
+            if (channelId == -2)
+            {
+                channelId = this.Template.Attributes.GetInt("Channelid");
+            }
+            Meta.Data.ObjectSet set = Specials.GetSpecials(channelId, DisplayStyle.Special, 1, num2);
+            return set.List;
+        }
+    }
+
+    public class Time : ScriptTag
+    {
+        public Time() : base("")
+        {
+        }
+
+        public Time(string expression) : base(expression)
+        {
+        }
+
+        public Time(string att, string par) : base(att, par)
+        {
+        }
+
+        public override string GetCallbackResult(HttpRequest request)
+        {
+            string str = request.QueryString["s"];
+            string str2 = request.QueryString["e"];
+            string str3 = request.QueryString["a"];
+            string str4 = request.QueryString["f"];
+            if (!string.IsNullOrEmpty(str4))
+            {
+                str2 = str4;
+            }
+            else
+            {
+                str2 = "'" + str2 + "'";
+            }
+            return string.Concat(new object[] { "Timer.track('", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"), "','", str, "',", str2, ",'", str3, "')" });
+        }
+
+        public override string RenderContents()
+        {
+            string applicationPath;
+            GeneratConfig config = GeneratConfig.GetConfig();
+            if (config.AbsolutePath)
+            {
+                applicationPath = config.SiteUrl + "/";
+            }
+            else
+            {
+                applicationPath = MContext.ApplicationPath + "/";
+            }
+            string url = (applicationPath == "/" ? "" : applicationPath) + ResourceLoader.GetWebResourceUrl(base.GetType(), "Meta.Contents.Tags.Resources.date.js");
+            this.Template.Head.AddScript(url);
+            string s = base.Attributes["date"];
+            string e = base.Attributes["box"];
+            string a = base.Attributes["args"];
+            string f = base.Attributes["fun"];
+            base.PostData.Add("s", s);
+            base.PostData.Add("e", e);
+            base.PostData.Add("a", a);
+            base.PostData.Add("f", f);
+            return base.RenderContents();
+        }
+    }
+
+    public class Score : MetahodTag
+    {
+        public Score() : base("")
+        {
+        }
+
+        public Score(string expression) : base(expression)
+        {
+        }
+
+        public Score(string att, string par) : base(att, par)
+        {
+        }
+
+        public override string GetCallbackResult(HttpRequest request)
+        {
+            try
+            {
+                Guid guidFromQueryString = MContext.GetGuidFromQueryString("g");
+                int intFromQueryString = MContext.GetIntFromQueryString("i");
+                string queryString = MContext.GetQueryString("s");
+                if (guidFromQueryString != Guid.Empty)
+                {
+                    ScoreRule rule = ScoreRuleSet.GetConfig().Get(guidFromQueryString);
+                    if (rule != null)
+                    {
+                        UserScoreset.SetScore(Users.CurrentUser.UserId, rule, ScoreAction.Get, rule.Get(intFromQueryString).Value, queryString);
+                    }
+                }
+                return null;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        protected override string GetPostPage()
+        {
+            return (base.GetPostPage() + "&g='+g+'&s='+s+'&i='+ i+'");
+        }
+
+        protected override string Metahod()
+        {
+            return (base.Attributes["fun"] + "(g,i,s)");
+        }
+    }
+
+    public class AttPost : FormTag
+    {
+        public AttPost() : base("")
+        {
+        }
+
+        public AttPost(string expression) : base(expression)
+        {
+        }
+
+        public AttPost(string att, string par) : base(att, par)
+        {
+        }
+
+        public override string GetCallbackResult(HttpRequest request)
+        {
+            string str = request["channelid"];
+            int channelID = TypeParse.ToInt(request["cid"]);
+            if (!string.IsNullOrEmpty(str))
+            {
+                string[] strArray = str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                if (strArray.Length > 0)
+                {
+                    channelID = TypeParse.ToInt(strArray[strArray.Length - 1]);
+                }
+            }
+            Meta.Contents.Channel channel = Channels.GetChannel(channelID);
+            if ((channel == null) || (channel.Childs.Count > 0))
+            {
+                return this.GetBack("栏目不正确！");
+            }
+            int id = channel.ChannelId;
+            if (id > Channels.ContentChannelFactor)
+            {
+                id -= Channels.ContentChannelFactor;
+            }
+            if (!Permissions.Validate(id, 3))
+            {
+                return this.GetBack("你所在的用户组没有权限发表内容！");
+            }
+            PluginItem item = ContentConfig.GetConfig().Get(channel.ContentType);
+            Attach content = item.CreateInstance() as Attach;
+            if (channel.Approval < 0)
+            {
+                content.State = Meta.Data.ApproveState.Rejected;
+            }
+            else if (channel.Approval == 0)
+            {
+                content.State = Meta.Data.ApproveState.Approved;
+            }
+            content.ContentId = Guid.NewGuid();
+            content.ChannelId = channelID;
+            content.OwnerId = new Guid(request["oid"]);
+            string code = request["t"];
+            if (!string.IsNullOrEmpty(code))
+            {
+                content.TypeId = ContentConfig.GetConfig().Get(code).ID;
+            }
+            try
+            {
+                foreach (PropertyInfo info2 in content.GetType().GetProperties())
+                {
+                    if (info2.CanWrite && (info2.Name.ToLower() != "channelid"))
+                    {
+                        string s = request[info2.Name];
+                        if (s != null)
+                        {
+                            if (info2.PropertyType == typeof(bool))
+                            {
+                                if (s.ToLower() == "on")
+                                {
+                                    s = "True";
+                                }
+                                else if (s.ToLower() == "off")
+                                {
+                                    s = "False";
+                                }
+                            }
+                            object obj2 = Convert.ChangeType(s, info2.PropertyType);
+                            if (obj2 != null)
+                            {
+                                info2.SetValue(content, obj2, null);
+                            }
+                        }
+                    }
+                }
+                int num2 = Accessor.Access(content, Meta.Data.ActionType.Insert);
+                List<Meta.Data.ExtendField> fields = Meta.Data.DataExtend.GetFields(channel.ChannelId);
+                if (fields.Count > 0)
+                {
+                    Meta.Data.ExtendRow row = new Meta.Data.ExtendRow();
+                    row.DataType = channel.ChannelId;
+                    row.OwnerId = num2;
+                    foreach (Meta.Data.ExtendField field3 in fields)
+                    {
+                        string str4 = request[field3.ExtendName];
+                        if (str4 == null)
+                        {
+                            str4 = request[field3.FieldName];
+                        }
+                        if (str4 != null)
+                        {
+                            if (str4.ToLower() == "on")
+                            {
+                                str4 = "True";
+                            }
+                            else if (str4.ToLower() == "off")
+                            {
+                                str4 = "False";
+                            }
+                            row[field3.FieldName] = str4;
+                        }
+                    }
+                    Meta.Data.DataExtend.ExtendRowAction(row, Meta.Data.ActionType.Insert);
+                }
+            }
+            catch (Exception exception)
+            {
+                return this.GetBack(exception.Message);
+            }
+            return ("<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('提交成功，感谢你的参与！');</script>");
+        }
+
+        protected override string GetPostPage()
+        {
+            return string.Concat(new object[] { base.GetPostPage(), "?cid=", base.Attributes.GetInt("cid"), "&gid=", base.Attributes["oid"], "&t=", base.Attributes["type"] });
+        }
+
+        private string GetResult(string s)
+        {
+            return ("<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('" + s + "');</script>");
+        }
+
+        private string GetBack(string s)
+        {
+            return ("<script>window.history.go(-1);alert('" + s + "');</script>");
+        }
+    }
+
+    public class DView : DynamicDataView
+    {
+        private string format;
+        protected int pageCount;
+        protected int pageIndex;
+        protected string pageUrlFormat;
+
+        public DView() : base("")
+        {
+        }
+
+        public DView(string expression) : base(expression)
+        {
+        }
+
+        public DView(string att, string par) : base(att, par)
+        {
+            this.format = par;
+        }
+
+        protected override Script CreateFunction()
+        {
+            return new Script(this.ID + "_view", new string[] { "p" });
+        }
+
+        protected override object CreateObject(DynamicQuery query, ref string errMsg)
+        {
+            try
+            {
+                this.pageIndex = TypeParse.ToInt(query.CurrentRequest["p"], 1);
+                this.pageUrlFormat = "javascript:" + query["fun"];
+                string code = query.Get("t");
+                string s = query.Get("id");
+                if (TypeParse.IsNumeric(code))
+                {
+                    code = ContentConfig.GetCode(TypeParse.ToInt(code));
+                }
+                Guid empty = Guid.Empty;
+                try
+                {
+                    empty = new Guid(s);
+                }
+                catch
+                {
+                    empty = Guid.Empty;
+                }
+                if (empty == Guid.Empty)
+                {
+                    Meta.Data.ObjectSet comments = Comments.GetComments(Guid.Empty, 1, 1);
+                    if (comments.List.Count > 0)
+                    {
+                        Comment comment = comments.List[0] as Comment;
+                        empty = comment.ContentId;
+                        code = comment.ContentType;
+                    }
+                    else
+                    {
+                        return new Prototype();
+                    }
+                }
+                Content content = Accessor.GetContent(code, empty);
+                if (content == null)
+                {
+                    return new Prototype();
+                }
+                if (content.AllowExtend)
+                {
+                    content.LoadExtendData();
+                }
+                content.PageIndex = this.pageIndex;
+                this.pageCount = content.PageCount;
+                return content;
+            }
+            catch
+            {
+                return new Prototype();
+            }
+        }
+
+        protected override string Export(DynamicQuery query)
+        {
+            DPager pager;
+            string str = base.Export(query);
+            string s = query["pager"];
+            if (!string.IsNullOrEmpty(s))
+            {
+                pager = new DPager("", s)
+                {
+                    PageUrlFormat = this.pageUrlFormat
+                };
+                pager.TotalCount = this.pageCount;
+                pager.PageIndex = this.pageIndex;
+                pager.PageCount = this.pageCount;
+                str = str + pager.RenderContents();
+            }
+            return str;
+        }
+
+        protected override string GetClientElement()
+        {
+            return base.Attributes["client"];
+        }
+
+        protected override string GetPostPage()
+        {
+            string str = "";
+            string str2 = "";
+            Content currentData = this.Template.CurrentData as Content;
+            if ((currentData == null) || (currentData.ContentId == Guid.Empty))
+            {
+                if (string.IsNullOrEmpty(str))
+                {
+                    str = "'+___GetQuery('t')+'";
+                }
+                if (string.IsNullOrEmpty(str2))
+                {
+                    str2 = "'+___GetQuery('id')+'";
+                }
+            }
+            else
+            {
+                str = currentData.ContentType;
+                str2 = currentData.ContentId.ToString();
+            }
+            return string.Concat(new object[] { base.GetPostPage(), "?p='+p+'&t=", str, "&id=", str2 });
+        }
+
+        protected override void SetAttributes()
+        {
+            string str = base.Attributes["Pager"];
+            this.format = Contexts.Replace(this.format, this.Template);
+            str = Contexts.Replace(str, this.Template);
+            base.PostData.Add("format", this.format);
+            base.PostData.Add("pager", str);
+            base.PostData.Add("fun", this.ID + "_view({0})");
+            this.Template.Script.RegisterBodyOnLoad("loadview_" + this.ID, this.ID + "_view(1)");
+        }
+    }
+
+    public class Post : FormTag
+    {
+        public Post() : base("")
+        {
+        }
+
+        public Post(string expression) : base(expression)
+        {
+        }
+
+        public Post(string att, string par) : base(att, par)
+        {
+        }
+
+        public override string GetCallbackResult(HttpRequest request)
+        {
+            string str = request["channelid"];
+            int channelID = TypeParse.ToInt(request["cid"]);
+            if (!string.IsNullOrEmpty(str))
+            {
+                string[] strArray = str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                if (strArray.Length > 0)
+                {
+                    channelID = TypeParse.ToInt(strArray[strArray.Length - 1]);
+                }
+            }
+            Meta.Contents.Channel channel = Channels.GetChannel(channelID);
+            if ((channel == null) || (channel.Childs.Count > 0))
+            {
+                return this.GetBack("栏目不正确！");
+            }
+            int id = channel.ChannelId;
+            if (id > Channels.ContentChannelFactor)
+            {
+                id -= Channels.ContentChannelFactor;
+            }
+            if (!Permissions.Validate(id, 3))
+            {
+                return this.GetBack("你所在的用户组没有权限发表内容！");
+            }
+            PluginItem item = ContentConfig.GetConfig().Get(channel.ContentType);
+            Content content = item.CreateInstance() as Content;
+            if (channel.Approval < 0)
+            {
+                content.State = Meta.Data.ApproveState.Rejected;
+            }
+            else if (channel.Approval == 0)
+            {
+                content.State = Meta.Data.ApproveState.Approved;
+            }
+            content.ContentId = Guid.NewGuid();
+            content.ChannelId = channelID;
+            try
+            {
+                foreach (PropertyInfo info2 in content.GetType().GetProperties())
+                {
+                    if (info2.CanWrite && (info2.Name.ToLower() != "channelid"))
+                    {
+                        string s = request[info2.Name];
+                        if (s != null)
+                        {
+                            if (info2.PropertyType == typeof(bool))
+                            {
+                                if (s.ToLower() == "on")
+                                {
+                                    s = "True";
+                                }
+                                else if (s.ToLower() == "off")
+                                {
+                                    s = "False";
+                                }
+                            }
+                            object obj2 = Convert.ChangeType(s, info2.PropertyType);
+                            if (obj2 != null)
+                            {
+                                info2.SetValue(content, obj2, null);
+                            }
+                        }
+                    }
+                }
+                int num2 = Accessor.Access(content, Meta.Data.ActionType.Insert);
+                List<Meta.Data.ExtendField> fields = Meta.Data.DataExtend.GetFields(channel.ChannelId);
+                if (fields.Count > 0)
+                {
+                    Meta.Data.ExtendRow row = new Meta.Data.ExtendRow();
+                    row.DataType = channel.ChannelId;
+                    row.OwnerId = num2;
+                    foreach (Meta.Data.ExtendField field3 in fields)
+                    {
+                        string str4 = request[field3.ExtendName];
+                        if (str4 == null)
+                        {
+                            str4 = request[field3.FieldName];
+                        }
+                        if (str4 != null)
+                        {
+                            if (str4.ToLower() == "on")
+                            {
+                                str4 = "True";
+                            }
+                            else if (str4.ToLower() == "off")
+                            {
+                                str4 = "False";
+                            }
+                            row[field3.FieldName] = str4;
+                        }
+                    }
+                    Meta.Data.DataExtend.ExtendRowAction(row, Meta.Data.ActionType.Insert);
+                }
+            }
+            catch (Exception exception)
+            {
+                return this.GetBack(exception.Message);
+            }
+            return ("<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('提交成功，感谢你的参与！');</script>");
+        }
+
+        protected override string GetPostPage()
+        {
+            return (base.GetPostPage() + "?cid=" + base.Attributes.GetInt("cid"));
+        }
+
+        private string GetResult(string s)
+        {
+            return ("<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('" + s + "');</script>");
+        }
+
+        private string GetBack(string s)
+        {
+            return ("<script>window.history.go(-1);alert('" + s + "');</script>");
+        }
+    }
+
+    public class Config : Meta.Generating.Tags.DataView
+    {
+
+        public Config(string expression) : base(expression)
+        {
+        }
+
+        public Config(string att, string par) : base(att, par)
+        {
+        }
+
+        protected override object GetProvider()
+        {
+            string str = base.Attributes["file"];
+            string typeName = base.Attributes["type"];
+            Type t = Type.GetType(typeName);
+            if (t != null)
+            {
+                return ConfigManager.GetConfig(str + ".config", t);
+            }
+            return null;
+        }
+    }
+}

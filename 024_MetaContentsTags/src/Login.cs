@@ -1,0 +1,93 @@
+namespace Meta.Contents.Tags
+{
+    using System;
+
+    using Meta;
+    using Meta.Generating.Tags;
+    using Meta.Passport;
+    using System.Web;
+    using System.Web.UI;
+
+    public class Login : FormTag
+    {
+        public Login() : base("")
+        {
+
+        }
+
+        public Login(string expression) : base(expression)
+        {
+
+        }
+
+        public Login(string att ,string par) : base(att, par)
+        {
+
+        }
+
+        public override string GetCallbackResult(HttpRequest request)
+        {
+            try
+            {
+                string username = request["username"];
+                string password = request["password"];
+                int expire = TypeParse.ToInt(request["expires"], 0x278d00);
+                string text2 = "";
+                if (Users.ValidateUser(username, password))
+                {
+                    User user = Users.GetUser(username);
+                    if (user.State == 1)
+                    {
+                        UrlParams params2 = new UrlParams(HttpContext.Current.Request.UrlReferrer.Query);
+                        string str2 = params2["ret"];
+                        if (str2 == null)
+                        {
+                            str2 = HttpContext.Current.Request.UrlReferrer.ToString();
+                        }
+                        else
+                        {
+                            str2 = GetReturnUrl(str2, HttpContext.Current.Request.UrlReferrer, HttpContext.Current.Request.Url);
+                        }
+                        Meta.Passport.Authentication.SetAuthCookie(Users.GetUser(username), expire);
+                        return ("<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(str2) + "';</script>");
+                    }
+                    if (user.State == 2)
+                    {
+                        text2 = "账户未通过审核或被禁用！";
+                    }
+                    else
+                    {
+                        text2 = "等待管理员审核！";
+                    }
+                }
+                else
+                {
+                    text2 = "登录失败：用户名或密码错误!";
+                }
+                string str3 = HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString());
+                return (string.Concat(new object[] { "<script>window.location.href='", str3, " ';alert('", text2, "');</script>" }));
+            }
+            catch (Exception exception)
+            {
+                return ("<script>alert('运行错误：" + HttpUtility.JavaScriptStringEncode(exception.Message) + "!');window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';</script>");
+            }
+        }
+
+        private static string GetReturnUrl(string ret, Uri referrer, Uri current)
+        {
+            if (ret.Length == 0)
+            {
+                return ret;
+            }
+            Uri target;
+            if (Uri.TryCreate(referrer, ret, out target)
+                && (target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps)
+                && string.Equals(target.Host, current.Host, StringComparison.OrdinalIgnoreCase))
+            {
+                return target.AbsoluteUri;
+            }
+            return referrer.ToString();
+        }
+
+    }
+}

@@ -1,0 +1,15 @@
+using System.Data.SqlClient;
+using Meta.Data.Query;
+
+namespace Meta.Data
+{
+    /// <summary>
+    /// 操作函数
+    /// </summary>
+    public enum Operate
+    {
+        Create,
+        Update,
+        Delete,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Meta.Data.Query
+{
+    /// <summary>
+    /// How a query condition is joined to the next one.
+    /// </summary>
+    public enum LogicalOperator
+    {
+        And, // And
+        Or // Or
+    }
+}

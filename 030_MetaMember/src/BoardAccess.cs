@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using Meta.Data;
+
+namespace Meta.Member
+{
+    public class BoardAccess
+    {
+        public static void Access(Board b, ActionType a)
+        {
+            MCache.Remove(string.Format("Board-{0}", b.Id));
+            MCache.Remove(string.Format("Boards-{0}",b.OwnerId));
+            DataHelper.Execute(Board.EntityCode, b, a);
+        }
+
+        public static Board GetBoard(int id)
+        {
+            string cacheKey = string.Format("Board-{0}", id);
+            Board member = MCache.Get(cacheKey) as Board;
+            if (member == null)
+            {
+                member = DataHelper.Get(Board.EntityCode, id) as Board;
+                MCache.Insert(cacheKey, member);
+            }
+            return member;
+        }
+
+        public static ObjectSet GetBoardsByOwnerId(int oid, int pageIndex, int pageSize)
+        {
+            string cacheKey = string.Format("Boards-{0}", oid);
+            ObjectSet os = MCache.Get(cacheKey) as ObjectSet;
+            if (os == null)
+            {
+                Query q = new Query(Board.EntityCode);
+                q.PageIndex = pageIndex;
+                q.PageSize = pageSize;
+                q.AddParam("ownerid", oid);
+                q.AddSort(" id desc");
+                os = DataHelper.GetList(q);
+                MCache.Insert(cacheKey, os);
+            }
+            return os;
+        }
+    }
+}
