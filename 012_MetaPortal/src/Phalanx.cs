@@ -1,4 +1,3 @@
-using Meta.Web;
 
 namespace Meta.Portal
 {

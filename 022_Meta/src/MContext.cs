@@ -386,7 +386,7 @@ namespace Meta
 					path = path.Substring(2);
 				else if (path.StartsWith("/"))
 					path = path.Substring(1);
-				return AppDomain.CurrentDomain.BaseDirectory + path.Replace(@"/", @"\");
+				return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path.Replace('/', System.IO.Path.DirectorySeparatorChar));
 			}
 			catch { return path; }
 		}

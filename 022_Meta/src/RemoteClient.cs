@@ -1,4 +1,5 @@
 using System;
+using Meta.Contents.Common;
 using System.Collections.Specialized;
 
 namespace Meta{

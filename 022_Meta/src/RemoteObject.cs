@@ -1,4 +1,5 @@
 using System;
+using Meta.Contents.Common;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 

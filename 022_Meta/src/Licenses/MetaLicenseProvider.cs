@@ -7,6 +7,7 @@ namespace Meta.Licenses
     using System.IO;
     using System.Security.Cryptography;
     using System.Web;
+    using Meta.Portal;
 
     public class MetaLicenseProvider : LicenseProvider
     {

@@ -1,0 +1,142 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Xml;
+using Meta.Tasking;
+using Meta.Watching;
+using Meta.WordSeg;
+using Xunit;
+
+namespace Meta.Tests
+{
+    public class RecordingTask : ITask
+    {
+        public static string Comments;
+        public static Task Executed;
+
+        public void Execute(Task t)
+        {
+            Executed = t;
+        }
+
+        public void Deserialize(string comments)
+        {
+            Comments = comments;
+        }
+    }
+
+    public class CoreTests
+    {
+        [Fact]
+        public void RequestPathIsRewrittenByTheMetaConfigRuleTable()
+        {
+            using (Site site = new Site())
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.Load(site.Config("meta.config"));
+                XmlElement rule = doc.CreateElement("RewriterRule");
+                rule.SetAttribute("LookFor", "~/service/(\\w+)\\.html");
+                rule.SetAttribute("SendTo", "~/api.ashx?server=$1");
+                doc.SelectSingleNode("/meta/Rewriter/Rules").AppendChild(rule);
+                doc.Save(site.Config("meta.config"));
+
+                // The rewritten path is served by api.ashx, which answers -1 to a request with no form;
+                // a path the rule does not match whole is not rewritten.
+                Assert.Equal("-1", site.Get("service/news.html"));
+                Assert.NotEqual("-1", site.Get("service/news.html/x"));
+            }
+        }
+
+        [Fact]
+        public void NamedLinkIsResolvedFromUrlsConfig()
+        {
+            Assert.Equal("~/admin/login.aspx", Urls.GetUrl("AdminLogin"));
+            Assert.Equal("~/content.aspx?id=5&cid=2", Urls.FormatUrl("contentview", 5, 2));
+            Assert.Equal("#", Urls.GetUrl("nosuchlink"));
+        }
+
+        [Fact]
+        public void ConfiguredTaskIsRunByTheScheduler()
+        {
+            string file = MContext.MapPath(AppSettings.ConfigPath + "tasks.config");
+            string original = File.ReadAllText(file);
+            try
+            {
+                TaskConfig config = TaskConfig.GetConfig();
+                config.Items.Add(new TaskNode { Name = "rec", TaskType = typeof(RecordingTask).AssemblyQualifiedName, Enabled = true, Comments = "hello", Interval = 5 });
+                config.Items.Add(new TaskNode { Name = "off", TaskType = typeof(RecordingTask).AssemblyQualifiedName, Enabled = false });
+                ConfigManager.SaveConfig(config);
+
+                TaskRuntime.Instance().Start();
+                Assert.True(TaskRuntime.Instance().Started);
+                Assert.False(TaskRuntime.Instance().CurrentTasks.ContainsKey("off"));
+                Task task = (Task)TaskRuntime.Instance().CurrentTasks["rec"];
+                task.ExecuteTask();
+                Assert.Same(task, RecordingTask.Executed);
+                Assert.Equal("hello", RecordingTask.Comments);
+                Assert.Equal(5, task.Minutes);
+            }
+            finally
+            {
+                TaskRuntime.Instance().Stop();
+                File.WriteAllText(file, original);
+            }
+        }
+
+        [Fact]
+        public void TaskNodeDisablesItselfWhenTheTypeIsNoTask()
+        {
+            TaskNode notask = new TaskNode { Name = "x", TaskType = typeof(CoreTests).AssemblyQualifiedName, Enabled = true };
+            Assert.Null(notask.TaskInstance());
+            Assert.False(notask.Enabled);
+
+            TaskNode missing = new TaskNode { Name = "y", TaskType = "No.Such.Type, Nowhere", Enabled = true };
+            Assert.Null(missing.TaskInstance());
+            Assert.True(missing.Enabled);
+        }
+
+        [Fact]
+        public void ChangedStaticPageIsDetectedByTheWatcherUnlessAnnounced()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "watch-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string page = Path.Combine(dir, "index.html");
+            string other = Path.Combine(dir, "other.html");
+            File.WriteAllText(page, "<p>1</p>");
+            File.WriteAllText(other, "<p>1</p>");
+            FileWatcher watcher = new FileWatcher();
+            ManualResetEvent changed = new ManualResetEvent(false);
+            string changedFile = null;
+            watcher.FileChanged += delegate(object sender, FileSystemEventArgs e)
+            {
+                changedFile = e.FullPath;
+                changed.Set();
+            };
+            try
+            {
+                watcher.AddWatcher("web", dir, "*.html");
+                watcher.Start();
+
+                watcher.ChangeFile(other);
+                File.WriteAllText(other, "<p>announced</p>");
+                Assert.False(changed.WaitOne(3000));
+
+                File.WriteAllText(page, "<p>tampered</p>");
+                Assert.True(changed.WaitOne(10000));
+                Assert.Equal(page, changedFile);
+            }
+            finally
+            {
+                watcher.Stop();
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void ChineseSentenceIsSegmentedIntoDictionaryWords()
+        {
+            string[] words = new Seger().SegText("我们是中国人abc123");
+            Assert.Equal(new[] { "我们", "是", "中国人", "abc", "123", "" }, words);
+        }
+    }
+}
