@@ -8,6 +8,8 @@ namespace Meta
 		Proportion, 
 		Fill, 
 		Exscind, 
-		FillBackground
+		FillBackground,
+		// 调用者使用的同义名称
+		Cut = Exscind, _1 = Fill
 	}
 }

@@ -1,20 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Web;
-using System.Data.SqlClient;
 using System.Web.Caching;
 using Meta.Data;
 using Meta.Security;
-using Meta.ResourceAccess;
-using Meta.Data.Expressions;
-using Meta.Security.Authentication;
 using Meta.Passport;
-using Meta.Resources.Projects;
 using Meta.Diagnostics;
 using System.IO;
 using Meta.Generating;
-using Meta.Security.Sdk;
-using Meta.Configuration;
 
 namespace Meta.Contents
 {

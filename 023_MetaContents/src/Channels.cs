@@ -333,7 +333,7 @@ namespace Meta.Contents {
 				if(parent!=null&&parent.UrlStyle>1)
 					return parent.NavigateUrl;
 			}
-			return Meta.SiteConfig.GetConfig().SiteUrl;
+			return SiteConfig.GetConfig().SiteUrl;
 		}
 
 		public static string GetPathIdString(Channel cn, bool self, string separator) {

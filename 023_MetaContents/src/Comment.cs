@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Text.RegularExpressions;
 using Meta.Data;
 using Meta.Passport;
-using Meta.Caching;
 using Meta.Diagnostics;
 
 namespace Meta.Contents

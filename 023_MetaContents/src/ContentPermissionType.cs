@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Meta.Passport;
+using Operate = Meta.Passport.Operate;
 using Meta.Data;
 
 namespace Meta.Contents

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using Meta.Generating;
 using Meta.Generating.Tags;
-using Meta.Services;
 using Meta.Data;
 
 namespace Meta.Contents

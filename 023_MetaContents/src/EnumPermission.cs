@@ -1,6 +1,5 @@
 using Meta.Contents;
 using Meta.Passport;
-using Meta.Web;
 
 namespace Meta.Contents
 {

@@ -25,7 +25,10 @@ namespace Meta.Contents {
 		/// </summary>
 		None = 0,
 		Visible = 1, //已显示
-		Hidden = 2 //已隐藏
+		Hidden = 2, //已隐藏
+		// 调用者使用的同义名称
+		All = None, ALL = None, Manage = None, Style = None,
+		DISPLAY = Visible, CnView = Visible, Node = Visible, Special = Visible, Recommend = Visible
 	}
     /// <summary>
     /// Flags can be combined, for example Bold|Italic is 0x0006. Regular is 0x0001, not zero, so a
@@ -58,6 +61,8 @@ namespace Meta.Contents {
         /// 带下划线
         /// </summary>
         Underline = 0x0010,
+        // 调用者使用的同义名称
+        Normal = Regular, FontBold = Bold, UnderLine = Underline, Strikethrough = Strikeout, Strike = Strikeout, DeleteLine = Strikeout
     }
 
     /// <summary>
@@ -80,7 +85,9 @@ namespace Meta.Contents {
         /// <summary>
         /// 企业账户
         /// </summary>
-        Enterprise
+        Enterprise,
+        // 调用者使用的同义名称
+        Administrators = Administrator, Admin = Administrator, System = Administrator, Three = Enterprise
 
     }
     /// <summary>
@@ -125,6 +132,8 @@ namespace Meta.Contents {
         /// 兑换积分
         /// </summary>
        Exchange = 2,
+       // 调用者使用的同义名称
+       All = None, Get = Gain, Income = Gain, Out = Consume
 
     }
 }

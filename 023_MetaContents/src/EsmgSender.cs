@@ -76,6 +76,7 @@ namespace Meta.Contents
                         }
                     }
                 }
+                Emsg.Sended(msg);
             }
         }
         #endregion

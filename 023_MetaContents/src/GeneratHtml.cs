@@ -170,8 +170,8 @@ namespace Meta.Contents {
         {
             // The watcher is told first so its own file change handler can tell this write apart.
             string path = MContext.MapPath("~/" + pageName);
-            if (Watcher.Watcher.EnableWatching)
-                Watcher.Watcher.Instance().BeiginChangeFile("~/" + pageName);
+            if (Watcher.EnableWatching)
+                Watcher.Instance().BeiginChangeFile("~/" + pageName);
             // File.Create overwrites any existing home page; if writing throws, the stream stays
             // open.
             StreamWriter sw = new StreamWriter(File.Create(path));

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Meta.Resources;
 using Meta.Data;
-using Meta.Data.Expressions;
 using Meta.Security;
-using Meta.Security.Authentication;
-using Meta.Security.Sdk;
 using System.Data.SqlClient;
 using System.Web.Security;
 using System.ComponentModel;

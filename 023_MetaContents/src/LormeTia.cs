@@ -1,8 +1,8 @@
 using Meta.Passport;
-using Meta.ObjectSystem;
 using System.Web;
 using Meta;
 using System.Web.Security;
+using System.Collections.Generic;
 
 namespace Meta.Contents
 {
@@ -59,6 +59,22 @@ namespace Meta.Contents
             {
                 Edit(username, password);
             }
+        }
+
+        /// <summary>
+        /// 按动作 (login | logout | reg | uppw) 通知对方站点的 syn 服务
+        /// </summary>
+        public string Syn(string action, string username, Dictionary<string, string> args)
+        {
+            ApiArgs apiArgs = new ApiArgs();
+            apiArgs.Add("method", action);
+            apiArgs.Add("username", username);
+            foreach (KeyValuePair<string, string> arg in args)
+                apiArgs.Add(arg.Key, arg.Value);
+            CMSConfig config = GetConfig as CMSConfig;
+            RemoteHelper api = new RemoteHelper(config.ApiKey, config.Secret, config.AppUrl + "/api.ashx");
+            api.Invoke("syn", apiArgs);
+            return "";
         }
 
         public void Edit(string username, string password)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Meta.Data;
-using Meta.Data.Expressions;
 
 
 namespace Meta.Contents

@@ -1,13 +1,9 @@
 using System;
 using Meta.Data;
 using Meta.Security;
-using Meta.Security.Authentication;
 using System.Data.SqlClient;
 using System.Web.Caching;
 using System.Web;
-using Meta.Resources;
-using Meta.Data.Expressions;
-using Meta.Security.Sdk;
 using System.Xml.Serialization;
 using Meta.Contents;
 using System.Web.UI;

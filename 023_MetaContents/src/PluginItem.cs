@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Meta.Data;
 using System.Xml.Serialization;
 using Meta.Passport;
+using Operate = Meta.Passport.Operate;
 
 namespace Meta.Contents
 {

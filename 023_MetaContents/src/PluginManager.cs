@@ -3,7 +3,7 @@ using System;
 using System.Xml.Serialization;
 
 using Meta.Passport;
-using Meta.Web;
+using Operate = Meta.Passport.Operate;
 using Meta.Platform.ComponentModel;
 using Meta.Data;
 

@@ -58,7 +58,7 @@ namespace Meta.Contents {
 			get {
 				// With AspxPage on, a plugin-type link is built from the loaded content's Id, e.g.
 				// "/view-3-120.aspx"; otherwise the stored pageUrl is used.
-				if(Meta.SiteConfig.GetConfig().AspxPage) {
+				if(SiteConfig.GetConfig().AspxPage) {
 					if(ContentData!=null) {
 						PluginItem pi=ContentConfig.GetConfig().Get(ContentType);
 						if(pi!=null)

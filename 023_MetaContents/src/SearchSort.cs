@@ -22,6 +22,8 @@ namespace Meta.Contents {
 		/// <summary>
 		/// 按排序值输出
 		/// </summary>
-		Index = 4
+		Index = 4,
+		// 调用者使用的同义名称
+		ByTimeAsc = DateAsc, ByTimeDesc = DateDesc, ByID = Index
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using Meta.Data;
-using Meta.Web;
 using Meta.Tasking;
 using Meta.Diagnostics;
 

@@ -127,12 +127,12 @@ namespace Meta.Contents
             }
 
             //以下为需要快速加载的数据
-            var olns = Passport.UsersTracking.UsersOnline();
+            var olns = Meta.Passport.UsersTracking.UsersOnline();
             st.Onlines = olns.Count;
             st.Registed = 0;
             foreach (var key in olns.Keys)
             {
-                var on = olns[key] as Passport.UserOnline;
+                var on = olns[key] as Meta.Passport.UserOnline;
                 // Entries that are not UserOnline are counted as anonymous, since Anonymity is the
                 // remainder.
                 if (on != null && on.Registed) st.Registed++;

@@ -1,6 +1,5 @@
 using Meta;
 using Meta.Passport;
-using Meta.ObjectSystem;
 
 namespace Meta.Contents
 {
@@ -48,7 +47,7 @@ namespace Meta.Contents
 
         public string SharedSecret(string apikey)
         {
-            Meta.Passport.Passport passport = Meta.Passport.PassportConfig.GetConfig().Get(apikey);
+            Passport passport = PassportConfig.GetConfig().Get(apikey);
             if (passport != null)
             {
                 LORMETIA lormetia = passport.GetAssembly as LORMETIA;

@@ -1,5 +1,4 @@
 using System;
-using Meta.ObjectSystem;
 using Meta;
 using System.Text.RegularExpressions;
 

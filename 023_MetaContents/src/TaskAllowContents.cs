@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Meta;
-using Meta.Web;
 using Meta.Generating;
 using Meta.Tasking;
 namespace Meta.Contents

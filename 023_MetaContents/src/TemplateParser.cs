@@ -11,8 +11,6 @@ using Meta.Formatting;
 namespace Meta.Contents
 {
     using Meta.Generating;
-    using Meta.Web;
-    using Meta.Services;
 
     /// <summary>
     /// 模板解析

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Meta.Passport;
-using Meta.Resources;
+using Operate = Meta.Passport.Operate;
 using Meta.Data;
 using Meta.Contents;
 using System.Web;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using System.Web;
-using Meta.Caching;
 using Meta.Data;
 using Meta.Generating;
 using Meta.Diagnostics;

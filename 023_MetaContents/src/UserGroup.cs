@@ -1,5 +1,4 @@
 using System;
-using Meta.Caching;
 using Meta.Data;
 using Meta.Passport;
 

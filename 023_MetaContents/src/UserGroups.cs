@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Meta.Caching;
 using Meta.Data;
 using Meta.Passport;
 

@@ -1,7 +1,6 @@
 using System;
 
 using Meta.Passport;
-using Meta.Services;
 using Meta.Data;
 
 namespace Meta.Contents

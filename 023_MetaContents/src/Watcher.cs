@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using Meta.Diagnostics;
 using Meta.Generating;
 using Meta.Watching;
-using Meta.Threading;
 using Meta.Platform;
 using System.Collections.Generic;
 

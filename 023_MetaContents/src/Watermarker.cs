@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using Meta.Configuration;
 using System.Drawing.Imaging;
-using Meta.Common;
-using Meta.Drawing;
-using Meta.Resources;
-using Meta.Compression;
 namespace Meta.Contents
 {
     /// <summary>

@@ -13,3 +13,8 @@ using System;
 [assembly: WebResource("meta.js", "text/javascript")]
 [assembly: WebResource("Meta.Controls.NameValueControl.js", "text/javascript")]
 [assembly: WebResource("Resource.Control.bmp", "image/bmp")]
+[assembly: WebResource("Meta.Controls.Resources.load.js", "text/javascript")]
+[assembly: WebResource("Meta.Controls.Resources.mask.js", "text/javascript")]
+[assembly: WebResource("Meta.Controls.Resources.menulayer.js", "text/javascript")]
+[assembly: WebResource("Meta.Controls.Resources.calendar.js", "text/javascript")]
+[assembly: WebResource("Meta.Controls.Resources.validator2.js", "text/javascript")]

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Web.UI.WebControls;
-using Meta.Resource;
 using System.Web.UI;
 using System.Drawing;
 using System.Security.Permissions;

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Reflection;
 using System.Web.UI.WebControls;
-using Meta.Resource;
 using System.ComponentModel;
 using System.Web.UI.Design;
 using System.Web.UI;

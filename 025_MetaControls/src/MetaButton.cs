@@ -1,7 +1,6 @@
 using System;
 using System.Web.UI.WebControls;
 using System.Web.UI;
-using Meta.Resource;
 using System.Security.Permissions;
 
 namespace Meta.Controls

@@ -4,7 +4,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 using Meta;
-using Meta.Backup;
 
 namespace Meta.Controls
 {

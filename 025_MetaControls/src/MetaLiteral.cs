@@ -1,4 +1,3 @@
-using Meta.Resource;
 using System.Security.Permissions;
 using System.Web.UI;
 using System.Web.UI.WebControls;

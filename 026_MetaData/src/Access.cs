@@ -2,13 +2,16 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Text.RegularExpressions;
+using Meta.Data.Access;
+using Meta.Data.Member;
+using Meta.Diagnostics;
 
 namespace Meta.Data
 {
     /// <summary>
     /// 与表相关的数据库存取类
     /// </summary>
-    internal class Access : Base
+    public partial class SqlHelper : Base
     {
         private string GetInsertSql()
         {
@@ -603,7 +606,7 @@ namespace Meta.Data
         /// 插入相应的对象
         /// </summary>
         /// <param name="paramval">对象属性的列表数组</param>
-        public int Insert(object[] paramval)
+        public int Insert(params object[] paramval)
         {
             string sqlCommand = GetInsertSql(paramval.Length);
             try
@@ -618,7 +621,7 @@ namespace Meta.Data
                     foreach (Field valpar in _fields)
                     {
                         SqlParameter param = new SqlParameter("@" + valpar.Name, valpar.DbType, valpar.PRECISION, valpar.Name);
-                        if (valpar.IsPK && valpar.IsIdentity)
+                        if (valpar.IsIdentity)
                         {
                             param.Direction = ParameterDirection.Output;
                             pc.Add(param);
@@ -743,7 +746,7 @@ namespace Meta.Data
         /// <param name="setFields">要更新的字段列表（逗号分开）</param>
         /// <param name="fieldValues">字段对应的值</param>
         /// <returns>影响行数</returns>
-        public int Update(string whereString, string setFields, object[] fieldValues)
+        public int Update(string whereString, string setFields, params object[] fieldValues)
         {
             if (string.IsNullOrEmpty(setFields))
                 throw new Exception("The fields must not be empty");
@@ -829,7 +832,7 @@ namespace Meta.Data
         /// </summary>
         /// <param name="conn">数据库连接</param>
         /// <param name="tableName">表名称</param>
-        public Access(SqlConnection conn, string tableName)
+        public SqlHelper(SqlConnection conn, string tableName)
             : base(conn)
         {
             try
@@ -842,7 +845,7 @@ namespace Meta.Data
                 _tables = new TableCollection();
 
                 SqlConnection tempConn = new SqlConnection(conn.ConnectionString);
-                using (FieldManager fm = new FieldManager(tempConn))
+                using (Fields fm = new Fields(tempConn))
                 {
                     _fields = fm.GetFields(_tableName);
                 }
@@ -859,7 +862,7 @@ namespace Meta.Data
         /// 构造函数
         /// </summary>
         /// <param name="tableName">表名称</param>
-        public Access(string tableName)
+        public SqlHelper(string tableName)
         {
             try
             {
@@ -869,7 +872,7 @@ namespace Meta.Data
 
                 _tables = new TableCollection();
 
-                using (FieldManager fm = new FieldManager())
+                using (Fields fm = new Fields())
                 {
                     _fields = fm.GetFields(_tableName);
                 }

@@ -134,6 +134,14 @@ namespace Meta.Data
         }
 
         /// <summary>
+        /// 新建操作, 返回新记录的ID
+        /// </summary>
+        public static int Access(object o)
+        {
+            return Access(o, ActionType.Create);
+        }
+
+        /// <summary>
         /// 创建、更新和删除操作
         /// </summary>
         /// <memo>

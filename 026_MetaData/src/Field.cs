@@ -44,6 +44,10 @@ namespace Meta.Data
 			internal set{_isPk = value;}
 		}
 
+		public bool IsPK { get { return _isPk; } }
+
+		public int PRECISION { get { return _size; } }
+
 		public int Size
 		{
 			get{return _size;}

@@ -22,7 +22,23 @@ namespace Meta.Data
 		/// <summary>
 		/// 删除
 		/// </summary>
-		Delete
+		Delete,
+		// 调用者使用的同义名称
+		Insert = Create, Add = Create, New = Create, Append = Create,
+		Modify = Update, Edit = Update, Alter = Update,
+		Remove = Delete, Erase = Delete,
+		/// <summary>
+		/// 审核
+		/// </summary>
+		Check = 3,
+		/// <summary>
+		/// 读取 (权限操作项)
+		/// </summary>
+		Read = 4,
+		/// <summary>
+		/// 执行命令 (如投票)
+		/// </summary>
+		CommandExecute = 5
 	}
 
 	/// <summary>
@@ -60,7 +76,8 @@ namespace Meta.Data
 		/// <summary>
 		/// or
 		/// </summary>
-		Or
+		Or,
+		AND = And, OR = Or
 	}
   
    /// <summary> 
@@ -92,7 +109,8 @@ namespace Meta.Data
       /// <summary>
       /// Sort by the defined SortOrder
       /// </summary>
-      SortOrder      = 16      
+      SortOrder      = 16,
+      Desc = CreatedDateDesc
    }
 
 	/// <summary>
@@ -115,7 +133,8 @@ namespace Meta.Data
         /// <summary>
         /// 随机读取方式2
         /// </summary>
-		RandBy=3
+		RandBy=3,
+		Asc = Ascending, Desc = Descending, DESC = Descending
    }
 
 
@@ -143,7 +162,22 @@ namespace Meta.Data
             /// <summary>
             /// 禁止
             /// </summary>
-         Deny=3
+         Deny=3,
+         /// <summary>
+         /// 查询时不限审核状态
+         /// </summary>
+         All=-2,
+         /// <summary>
+         /// 标记为删除
+         /// </summary>
+         Deleted=4,
+         // 调用者使用的同义名称
+         WaitingSubmit = Draft,
+         Submitted = Wait, WaitForApprove = Wait, WaitingApprove = Wait, Stayed = Wait, NotApproved = Wait,
+         UnApprove = Wait, AppflowApproving = Wait, Including = Wait,
+         Approved = Allow, Yes = Allow, Passed = Allow, Publish = Allow, Approval = Allow, Verified = Allow,
+         Normal = Allow, RetApproving = Allow,
+         Denied = Deny, Rejected = Deny, RetrialFailed = Deny
      }
 
 	/// <summary>

@@ -1,5 +1,5 @@
 using System.Data.SqlClient;
-using Meta.Data.Query;
+using Meta.Data.Queries;
 
 namespace Meta.Data
 {

@@ -102,6 +102,14 @@ namespace Meta.Data
         }
 
         /// <summary>
+        /// 增加一个and查询条件，比较方式自定义(如 in, like, >=)
+        /// </summary>
+        public void AddParam(string field, string value, string compare)
+        {
+            AddParam(field, value, compare, LogicalOperator.And);
+        }
+
+        /// <summary>
         /// 增加一个查询条件，自定义方式
         /// </summary>
         /// <param name="field"></param>

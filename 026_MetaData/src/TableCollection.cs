@@ -2,7 +2,7 @@ using System.Collections.Specialized;
 
 namespace Meta.Data
 {
-	internal class TableCollection : NameObjectCollectionBase
+	public class TableCollection : NameObjectCollectionBase
 	{
 		// Creates an empty TableCollection.
 		public TableCollection() {
@@ -17,6 +17,16 @@ namespace Meta.Data
 			if(this[name]!=null)
 				BaseRemove(name);
 			BaseAdd((string) name.Clone(), conditions); 
+		}
+
+		public void Add(string name, string condition)
+		{
+			Add(name, string.IsNullOrEmpty(condition) ? new string[0] : new string[] { condition });
+		}
+
+		public void Remove(string name)
+		{
+			BaseRemove(name);
 		}
 
 		// Gets or sets the array of string associated with the specified key.

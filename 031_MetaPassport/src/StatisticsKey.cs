@@ -10,6 +10,10 @@ namespace Meta.Passport
         Register,
 
         Login,
+
+        TotalUser = Register,
+
+        Onlines = Online,
     }
 
 }

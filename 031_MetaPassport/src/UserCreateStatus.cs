@@ -19,6 +19,10 @@ namespace Meta.Passport
         InvalidUserName,
         Success,
         UserRejected,
+        Created = Success,
+        IS = Success,
+        DuplicataNickName = DuplicateNickName,
+        DuplicateName = DuplicateNickName,
     }
 
  

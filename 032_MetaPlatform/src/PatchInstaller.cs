@@ -10,7 +10,6 @@ using Meta.Platform.CodeAnalysis;
 
 namespace Meta.Platform
 {
-    public delegate void UpdateProgressChangedEventHandler(int progressPercentage, string message);
 
     public class PatchInstaller
     {
@@ -52,9 +51,9 @@ namespace Meta.Platform
                 {
                     Directory.CreateDirectory(baseDir);
                 }
-                zipFile = baseDir + @"\" + patch.Code + ".zip";
-                fileDir = baseDir + @"\" + patch.Code;
-                upfiles = Load(typeof(UpdateFiles), fileDir + @"\update.xml") as UpdateFiles;
+                zipFile = baseDir + "/" + patch.Code + ".zip";
+                fileDir = baseDir + "/" + patch.Code;
+                upfiles = Load(typeof(UpdateFiles), fileDir + "/update.xml") as UpdateFiles;
             }
             catch
             {
@@ -77,7 +76,7 @@ namespace Meta.Platform
                     {
                         Directory.CreateDirectory(destDir);
                     }
-                    File.Copy(fileDir + @"\" + file.FileName, filePath, true);
+                    File.Copy(fileDir + "/" + file.FileName, filePath, true);
                     if (Path.GetExtension(filePath).ToLower() == ".zip")//是zip文件时自动解压
                     {
                         ZipHelper.UnCompress(filePath, Path.GetDirectoryName(filePath));
@@ -102,7 +101,7 @@ namespace Meta.Platform
                 if (!string.IsNullOrEmpty(upfiles.SqlFile))
                 {
                     OnUpdateProgressChanged(-1, "升级数据库...");
-                    SqlScript sqlScript = new SqlScript(fileDir + @"\" + upfiles.SqlFile);
+                    SqlScript sqlScript = new SqlScript(fileDir + "/" + upfiles.SqlFile);
                     sqlScript.Execute();
                 }
             }
@@ -118,7 +117,7 @@ namespace Meta.Platform
                 if (!string.IsNullOrEmpty(upfiles.CodeFile))
                 {
                     OnUpdateProgressChanged(-1, "执行脚本...");
-                    CodeScript codeScript = new CodeScript(fileDir + @"\" + upfiles.CodeFile);
+                    CodeScript codeScript = new CodeScript(fileDir + "/" + upfiles.CodeFile);
                     codeScript.Execute();
                 }
             }

@@ -24,7 +24,7 @@ namespace Meta.Platform
         }
         private static void CompressZip(string srcPath, ZipOutputStream ostr, string staticFile)
         {
-            ICSharpCode.SharpZipLib.Checksums.Crc32 crc32 = new ICSharpCode.SharpZipLib.Checksums.Crc32();
+            ICSharpCode.SharpZipLib.Checksum.Crc32 crc32 = new ICSharpCode.SharpZipLib.Checksum.Crc32();
             string[] filenames = Directory.GetFileSystemEntries(srcPath);
             foreach (string file in filenames)
             {
@@ -72,7 +72,7 @@ namespace Meta.Platform
                 while ((theEntry = s.GetNextEntry()) != null)
                 {
                     //只解压位于工作目录内的条目
-                    if (!IsInsideDirectory(fileDir, fileDir + "\\" + theEntry.Name))
+                    if (!IsInsideDirectory(fileDir, fileDir + "/" + theEntry.Name))
                     {
                         continue;
                     }
@@ -86,9 +86,9 @@ namespace Meta.Platform
                     if (fileDirectory!=" ")
                     {
                         //创建子目录
-                        if (!Directory.Exists(fileDir + "\\" + fileDirectory))
+                        if (!Directory.Exists(fileDir + "/" + fileDirectory))
                         {                           
-                            PathS = fileDir + "\\" + fileDirectory;
+                            PathS = fileDir + "/" + fileDirectory;
                             Directory.CreateDirectory(PathS);
                         }
                     }
@@ -101,16 +101,16 @@ namespace Meta.Platform
                     else if (fileDirectory != " " && fileName != "" && fileDirectory.IndexOf("\\") > 0)
                     {
                         // 多级目录先建子目录 => bb, 后建子目录=> cc
-                        PathS = fileDir + "\\" + fileDirectory;                        
+                        PathS = fileDir + "/" + fileDirectory;                        
                     }
                     //将数据写进子文件
                     if (fileDirectory == PathP)
                     {
-                        PathS = fileDir+"\\" + PathP ;
+                        PathS = fileDir+"/" + PathP ;
                     }
                     if (fileName != String.Empty)
                     {
-                        FileStream fw = File.Create((PathS) + "\\" + fileName);
+                        FileStream fw = File.Create((PathS) + "/" + fileName);
                         int size = 2048;
                         byte[] data = new byte[2048];
                         while (true)
@@ -139,7 +139,7 @@ namespace Meta.Platform
 
         private static bool IsInsideDirectory(string baseDir, string target)
         {
-            string root = Path.GetFullPath(baseDir + "\\");
+            string root = Path.GetFullPath(baseDir + "/");
             if (!root.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
                 root += Path.DirectorySeparatorChar;

@@ -146,8 +146,7 @@ namespace Meta.Formatting
                     ilg.Emit(OpCodes.Ldarg_0);
                     ilg.Emit(OpCodes.Ldfld, elementBuilder);
                     ilg.Emit(OpCodes.Ldstr, key);
-                    // A nonvirtual call reaches the indexer getter declared on the interface.
-                    ilg.EmitCall(OpCodes.Call, info.GetGetMethod(), null);
+                    ilg.EmitCall(OpCodes.Callvirt, info.GetGetMethod(), null);
                     ilg.Emit(OpCodes.Ret);
                     propertyBuilder.SetGetMethod(methodBuilder);
                 }

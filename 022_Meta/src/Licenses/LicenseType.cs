@@ -11,6 +11,7 @@ namespace Meta.Licenses
 		Free = -1,
 		Standard = 0,
 		Business = 1,
-		Enterprise = 2
+		Enterprise = 2,
+		Registered = 3
 	}
 }

@@ -7,8 +7,10 @@ namespace Meta.Data.Access
 	/// <summary>
 	/// 所有access类的基类,初始化数据连接的一些参数
 	/// </summary>
-	internal class Base: IDisposable
+	public class Base: IDisposable
 	{
+		private static int count;
+		protected readonly int thisIndex = System.Threading.Interlocked.Increment(ref count);
 		protected SqlDataAdapter dataAdapter;
 		protected SqlConnection dataConnection;
 		

@@ -47,6 +47,11 @@ namespace Meta.Data.Access
 			dataAdapter.TableMappings.Add("Table",__FieldTable);
 		}
 
+		public Fields(SqlConnection conn) : base(conn)
+		{
+			dataAdapter.TableMappings.Add("Table",__FieldTable);
+		}
+
 		private SqlCommand GetSelectCommand()
 		{
 			// The command is built once and reused, with only the parameter value changing between

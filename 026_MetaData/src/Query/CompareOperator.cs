@@ -1,4 +1,4 @@
-namespace Meta.Data.Query
+namespace Meta.Data.Queries
 {
     /// <summary>
     /// Comparison used between a field and its value in a query condition.

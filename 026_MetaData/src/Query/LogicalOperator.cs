@@ -1,4 +1,4 @@
-namespace Meta.Data.Query
+namespace Meta.Data.Queries
 {
     /// <summary>
     /// How a query condition is joined to the next one.

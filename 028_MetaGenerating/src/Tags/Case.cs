@@ -1,6 +1,5 @@
 using System;
 using Meta.Formatting;
-using Meta.Generating.Queries;
 
 namespace Meta.Generating.Tags
 {

@@ -1,5 +1,4 @@
 using Meta;
-using Meta.Generating.Queries;
 
 namespace Meta.Generating.Tags
 {

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Collections.Specialized;
 using Meta.Formatting;
-using Meta.Generating.Queries;
 
 namespace Meta.Generating.Tags
 {

@@ -98,7 +98,7 @@ namespace Meta.Generating.Tags
         }
 
 
-        public override string ToHtmlText()
+        public override string RenderContents()
         {
             try
             {

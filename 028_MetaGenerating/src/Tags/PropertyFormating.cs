@@ -96,16 +96,16 @@ namespace Meta.Generating.Tags
             Tag tag = null;
             // Lists render through DataList, single objects through DataView, each with the inner
             // text as its format.
-            if (Meta.TypeInfo.IsList(o))
+            if (Meta.Generating.TypeInfo.IsList(o))
             {
                 DataList list = new DataList("", fmt);
-                list.DataSource = o;
+                list.CurrentData = o;
                 tag = list;
             }
             else
             {
                 DataView view = new DataView("", fmt);
-                view.DataSource = o;
+                view.CurrentData = o;
                 tag = view;
             }
             // Each nesting level adds "@" to the owner's prefix so nested keys stay distinct.

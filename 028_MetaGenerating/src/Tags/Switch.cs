@@ -1,7 +1,6 @@
 using System;
 using Meta.Formatting;
 using System.Text.RegularExpressions;
-using Meta.Generating.Queries;
 
 namespace Meta.Generating.Tags
 {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Xml;
 using Meta.Generating.Tags;
 using System.Web;
-using Meta.IO;
 using System.Web.Caching;
 
 namespace Meta.Generating.Tags

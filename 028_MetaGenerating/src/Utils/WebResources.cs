@@ -1,0 +1,3 @@
+using System.Web.UI;
+
+[assembly: WebResource("Meta.Generating.Utils.meta.js", "text/javascript")]
