@@ -10,10 +10,8 @@ using Meta.Formatting;
 using Meta.Generating;
 using Meta.Generating.Tags;
 using Meta.Passport;
-using Meta.Plugins;
 using Meta.Tasking;
 using Meta.Security;
-using Meta.Sys;
 
 
 namespace Meta.Contents.Tags

@@ -9,7 +9,6 @@ using Meta.Data;
 using Meta.Generating;
 using Meta.Generating.Tags;
 using Meta.Formatting;
-using Meta.Plugins;
 using Meta.Passport;
 using Meta.Tasking;
 using Meta.Security;

@@ -12,11 +12,9 @@ using Meta.Data;
 using Meta.Generating;
 using Meta.Generating.Tags;
 using Meta.Formatting;
-using Meta.Plugins;
 using Meta.Passport;
 using Meta.Tasking;
 using Meta.Security;
-using Meta.Sys;
 
 
 namespace Meta.Contents.Tags
