@@ -59,7 +59,7 @@ namespace Meta.Tests
             DataHelper.Access("note", new Note { Title = "second", Dateline = when, State = ApproveState.Approved }, ActionType.Insert);
 
             Note note = (Note)DataHelper.Get("note", id);
-            Assert.Equal(new object[] { "first", when, ApproveState.Allow }, new object[] { note.Title, note.Dateline, note.State });
+            Assert.Equal(new object[] { "first", when, ApproveState.Approved }, new object[] { note.Title, note.Dateline, note.State });
 
             note.Title = "changed";
             DataHelper.Execute("note", note, ActionType.Edit);
@@ -74,6 +74,14 @@ namespace Meta.Tests
 
             DataHelper.Access("note", note, ActionType.Remove);
             Assert.Null(DataHelper.Get("note", id));
+        }
+
+        [Fact]
+        public void ConditionTextIsSplitIntoQueryItems()
+        {
+            Query query = new Query("note");
+            query.AppedQuery("id>=5 and state<>2 or title=x");
+            Assert.Equal("id>=5 and state<>2 or title = x", query.GetQueryString());
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System; 
 using System.IO.Compression;
-using System.Data;
 using System.Web;
 using System.Web.UI;
 

@@ -4,6 +4,7 @@ using System.Text;
 using System.Collections.Specialized;
 using System.Web;
 using Meta.Data;
+using Meta.Generating;
 using Meta.Generating.Tags;
 using System.Text.RegularExpressions;
 
@@ -438,7 +439,7 @@ namespace Meta.Contents.Tags {
             return Attributes["type"];
         }
         private bool HasAllow(int channelId, int op) {
-            if (Passport.Permissions.Validate(channelId, op)) {
+            if (Meta.Passport.Permissions.Validate(channelId, op)) {
                 return true;
             }
             List<Channel> list = Channels.GetChannels(channelId, DisplayStyle.ALL);
@@ -591,8 +592,8 @@ namespace Meta.Contents.Tags {
                 if (userId > -1) {
                     uid = userId;
                 }
-                if (uid < 0 && Passport.Authentication.IsAuthenticated) {
-                    uid = Passport.Users.CurrentUser.UserId;
+                if (uid < 0 && Meta.Passport.Authentication.IsAuthenticated) {
+                    uid = Meta.Passport.Users.CurrentUser.UserId;
                 }
             }
 
@@ -653,7 +654,7 @@ namespace Meta.Contents.Tags {
             List<Channel> list = Channels.GetChannels(c.ChannelId, v == 1 ? DisplayStyle.ALL : DisplayStyle.DISPLAY);
             int pageIndex = Attributes.GetInt("pageindex", 1);
             int pageSize = Attributes.GetInt("pagesize");
-            string add = Attributes["add"];
+            string add = Attributes.GetString("add");
             string[] addss = add.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
             if (pageIndex > 0 && pageSize > 0) {//分页
                 int start = (pageIndex - 1) * pageSize - 1;

@@ -137,7 +137,7 @@ namespace Meta.Contents.Tags
                 userId = TypeParse.ToInt(query.Get("u"), 0);
                 if (userId == 0)
                 {
-                    userId = Passport.Users.CurrentUser.UserId;
+                    userId = Meta.Passport.Users.CurrentUser.UserId;
                 }
             }
             string contenttype = query.Get("t");//文章类型: notice,poll,upload,link,infomation,prototype,Topic

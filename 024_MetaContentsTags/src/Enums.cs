@@ -22,7 +22,7 @@ namespace Meta.Contents.Tags
             string ids = this.Attributes["ids"];
             if (string.IsNullOrEmpty(ids))
             {
-                ids = this.Template.Attributes["sortid"];
+                ids = this.Template.Attributes.GetString("sortid");
             }
             List<EnumItem> enumList = new List<EnumItem>();
             string[] idsStr = ids.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);

@@ -45,7 +45,7 @@ namespace Meta.Contents.Tags
                 string str = match.Groups["url"].Value;
                 if (!string.IsNullOrEmpty(str))
                 {
-                    return ("[em:" + Path.GetFileNameWithoutExtension(str) + "]");
+                    return ("[em:" + System.IO.Path.GetFileNameWithoutExtension(str) + "]");
                 }
                 return "";
             }
@@ -344,7 +344,7 @@ namespace Meta.Contents.Tags
             {
                 pageIndex = this.Template.PageIndex;
             }
-            string[] strArray = base.Attributes["cids"].Split(new char[] { ',' });
+            string[] strArray = base.Attributes.GetString("cids").Split(new char[] { ',' });
             List<int> values = new List<int>();
             foreach (string str in strArray)
             {
@@ -451,7 +451,7 @@ namespace Meta.Contents.Tags
             {
                 str2 = "'" + str2 + "'";
             }
-            return string.Concat(new object[] { "Timer.track('", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"), "','", str, "',", str2, ",'", str3, "')" });
+            return string.Concat(new object[] { "Timer.track('", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "','", str, "',", str2, ",'", str3, "')" });
         }
 
         public override string RenderContents()

@@ -49,7 +49,7 @@ namespace Meta.Contents.Tags
             }
             if (tp != null)
             {
-                string addTag = this.Attributes["add"];
+                string addTag = this.Attributes.GetString("add");
                 string[] tags = addTag.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                 if (!string.IsNullOrEmpty(addTag))
                 {

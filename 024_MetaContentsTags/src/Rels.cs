@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Meta.Data;
 using Meta.Generating.Tags;
 namespace Meta.Contents.Tags
 {
@@ -32,7 +33,7 @@ namespace Meta.Contents.Tags
             {
                 pageIndex = this.Template.PageIndex;
             }
-            string cids = this.Attributes["cids"];
+            string cids = this.Attributes.GetString("cids");
             string[] cid1 = cids.Split(',');
             List<int> list = new List<int>();
             foreach (string c in cid1)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Meta.Data;
 using Meta.Generating.Tags;
 
 namespace Meta.Contents.Tags

@@ -39,7 +39,7 @@ namespace Meta.Contents.Tags
 
         protected override string GetPostPage()
         {
-            int pageSize = Utils.ToInt(Attributes["pagesize"], 50);
+            int pageSize = TypeParse.ToInt(Attributes["pagesize"], 50);
             string type = Attributes["type"];
             string cids = Attributes["cids"];
             return base.GetPostPage()
@@ -54,8 +54,8 @@ namespace Meta.Contents.Tags
         protected override object CreateObject(DynamicQuery query, ref string errMsg)
         {
             SearchQuery sq = SearchIndexs.GetSearchQueryFromQueryString(query.CurrentRequest.QueryString);
-            int requestedPage = Utils.ToInt(query.CurrentRequest["p"], 1);
-            int requestedSize = Utils.ToInt(query.CurrentRequest["s"], 50);
+            int requestedPage = TypeParse.ToInt(query.CurrentRequest["p"], 1);
+            int requestedSize = TypeParse.ToInt(query.CurrentRequest["s"], 50);
             sq.PageIndex = requestedPage < 1 ? 1 : requestedPage;
             sq.PageSize = requestedSize < 1 ? 50 : requestedSize;
             pageIndex = sq.PageIndex;

@@ -24,7 +24,7 @@ namespace Meta.Contents.Tags
 
             int channelId = string.IsNullOrEmpty(cid) ? ((Meta.Generating.Tags.Parser)Template).Attributes.GetInt("channelId") : TypeParse.ToInt(cid);
             int sid = Attributes.GetInt("sid");
-            string[] sort = Attributes["so"].Split(',');
+            string[] sort = Attributes.GetString("so").Split(',');
             string type = Attributes["type"];
             string by = Attributes["by"];
             if (string.IsNullOrEmpty(by))

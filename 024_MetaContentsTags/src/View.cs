@@ -156,7 +156,7 @@ namespace Meta.Contents.Tags
                 if (TypeParse.ToInt(request["vp"]) != 0 && !StringHelper.InArray(used.ToLower(), cc, true) && !used.ToLower().StartsWith("pv_"))
                 {
                     //验证用户权限,
-                    if (!Passport.Permissions.Validate(content.ChannelId, Passport.PermissionType.Visit))
+                    if (!Meta.Passport.Permissions.Validate(content.ChannelId, Meta.Passport.PermissionType.Visit))
                     {
                         string pf = request["pf"];
                         if (!string.IsNullOrEmpty(pf))

@@ -632,6 +632,8 @@ namespace Meta.Data
                         {
                             pc.Add(param);
                             object value = paramval[j];
+                            if (value is DateTime && (DateTime)value == DateTime.MinValue)
+                                value = DBNull.Value;
                             if (value == null)
                             {
                                 if (valpar.DbType == SqlDbType.BigInt || valpar.DbType == SqlDbType.Bit || valpar.DbType == SqlDbType.Decimal || valpar.DbType == SqlDbType.Float || valpar.DbType == SqlDbType.Int || valpar.DbType == SqlDbType.Money || valpar.DbType == SqlDbType.Real || valpar.DbType == SqlDbType.SmallInt || valpar.DbType == SqlDbType.SmallMoney || valpar.DbType == SqlDbType.TinyInt)

@@ -72,7 +72,7 @@ namespace Meta.Data
         /// <param name="qstring"></param>
         public void AppedQuery(string qstring)
         {
-            string qs = qstring.Replace(">=", " >= ").Replace("<=", " <= ").Replace("<>", " <> ").Replace("=", " = ").Replace(">", " > ").Replace("<", " < ");
+            string qs = Regex.Replace(qstring, "(>=|<=|<>|=|>|<)", " $1 ");
             Match m = expRegex.Match(qs);
             while (m.Success)
             {

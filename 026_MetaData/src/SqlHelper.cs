@@ -30,6 +30,14 @@ namespace Meta.Data
         }
 
         /// <summary>
+        /// 内容类型(contents.config 中的 ID)对应的表名
+        /// </summary>
+        public static string GetTableNameByCode(int typeId)
+        {
+            return GetTableNameByCode(Meta.Contents.ContentConfig.GetCode(typeId));
+        }
+
+        /// <summary>
         /// 实体配置中代码对应的数据类型
         /// </summary>
         public static Type GetType(string code)

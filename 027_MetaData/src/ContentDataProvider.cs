@@ -6,6 +6,7 @@ using System.Collections;
 
 using Meta;
 using Meta.Contents;
+using SqlColumnInfo = Meta.Data.Field;
 
 namespace Meta.Data
 {
@@ -1330,13 +1331,13 @@ namespace Meta.Data
             }
         }
 
-        public override Special GetSpecial(int specialId)
+        public override Meta.Contents.Special GetSpecial(int specialId)
         {
             using (SqlHelper helper = new SqlHelper(DataHelper.Tableprefix + "specials"))
             {
                 using (SqlDataReader reader = helper.GetDataReader("specialId=" + specialId))
                 {
-                    return (Special)ODConvert.FillObject(reader, typeof(Special), true);
+                    return (Meta.Contents.Special)ODConvert.FillObject(reader, typeof(Meta.Contents.Special), true);
                 }
             }
         }
@@ -1360,7 +1361,7 @@ namespace Meta.Data
                 using (SqlDataReader reader = helper.GetDataReader(pageSize, pageIndex, new SqlQuery(string.Join(" and ", filter.ToArray())), out total, " specialid desc"))
                 {
                     set.TotalCount = total;
-                    ODConvert.FillCollection(reader, typeof(Special), set.List);
+                    ODConvert.FillCollection(reader, typeof(Meta.Contents.Special), set.List);
                 }
                 return set;
             }
@@ -1377,7 +1378,7 @@ namespace Meta.Data
                 using (SqlDataReader reader = helper.GetDataReader(pageSize, pageIndex, new SqlQuery("parentId=" + parentId), out total, order))
                 {
                     set.TotalCount = total;
-                    ODConvert.FillCollection(reader, typeof(Special), set.List);
+                    ODConvert.FillCollection(reader, typeof(Meta.Contents.Special), set.List);
                 }
                 return set;
             }
@@ -1460,7 +1461,7 @@ namespace Meta.Data
                 foreach (int key in words.Keys)
                 {
                     Word word = words[key] as Word;
-                    helper.Insert(word.Name,content.ContentId, content.Subject, content.Description,content.Author,
+                    helper.Insert(word.Name,content.ContentId, content.Subject, content.Description,new ObjectAgent(content)["author"],
                         content.Dateline, content.ChannelId,chan.ContentType,content.PageUrl,
                         word.Weight,0);
                 }
@@ -1750,7 +1751,7 @@ namespace Meta.Data
             page.PageId = SqlHelper.ObjectAccess(page, DataHelper.Tableprefix + "sidepages", action);
         }
 
-        public override void SpecialAltering(Special sp, ActionType action)
+        public override void SpecialAltering(Meta.Contents.Special sp, ActionType action)
         {
             if (action == ActionType.Delete)
             {
@@ -1859,7 +1860,7 @@ namespace Meta.Data
             {
                 ObjectSet child = GetSpecials(specialId, 1, 100);
                 List<string> filter = new List<string>();
-                foreach (Special item in child.List)
+                foreach (Meta.Contents.Special item in child.List)
                 {
                     filter.Add(item.SpecialId.ToString());
                 }
