@@ -1,6 +1,9 @@
 using System;
 using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using Meta.Contents;
 using Meta.Data;
 using Meta.Passport;
@@ -9,8 +12,8 @@ using Xunit;
 namespace Meta.Tests
 {
     /// <summary>
-    /// The stand-in database with the tables the SQL Server providers (027, assembly Meta.Data.SqlServer) use,
-    /// created as the install scripts would (prefix meta_ from meta.config).
+    /// The stand-in database with the tables the SQL Server providers (027, assembly Meta.Data.SqlServer) use, made by
+    /// running the install script as the wizard's Step7 does: GB2312 text split on GO lines, {prefix} replaced.
     /// </summary>
     public class ProvidersFixture : IDisposable
     {
@@ -18,23 +21,24 @@ namespace Meta.Tests
 
         public ProvidersFixture()
         {
-            using (SqlConnection conn = new SqlConnection(server.ConnectionString))
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../web/install/sqlscripts/base.sql");
+            try
             {
-                conn.Open();
-                new SqlCommand(@"create table meta_users (userid int identity(1,1) primary key, username nvarchar(50), nickname nvarchar(50),
-                        password nvarchar(50), email nvarchar(100), passwordquestion nvarchar(100), passwordanswer nvarchar(100),
-                        creationdate datetime, creationip nvarchar(50), lastlogindate datetime, lastloginip nvarchar(50),
-                        groupid int, usertype int, state int)
-                    create table meta_roles (roleid int identity(1,1) primary key, rolename nvarchar(50), description nvarchar(200))
-                    create table meta_usersinroles (userid int, roleid int, primary key (userid, roleid))
-                    create table meta_permissions (id int, roleid int, allowstring nvarchar(500), primary key (id, roleid))
-                    create table meta_Statistics (createddate datetime primary key, TotalOnlines int, TotalUsers int, TotaContents int, LastRegister varchar(50))
-                    create table meta_channels (channelid int identity(1,1) primary key, parentid int, channelcode nvarchar(50), channelname nvarchar(50),
-                        comment nvarchar(200), channeltemplate nvarchar(100), channelpage nvarchar(100), onlyindex bit, imageurl nvarchar(200),
-                        display int, contenttype int, sortorder int, description nvarchar(500), keywords nvarchar(200), navigateurl nvarchar(200),
-                        approval int, pageid int, extendid int, remtype nvarchar(50), sorttype nvarchar(50), extension nvarchar(20),
-                        contentpath nvarchar(200), contenttemplate nvarchar(100))
-                    create table meta_channelparams (paramid int identity(1,1) primary key, channelid int, paramcode nvarchar(50), paramvalue nvarchar(500))", conn).ExecuteNonQuery();
+                string script = File.ReadAllText(file, Encoding.GetEncoding("gb2312"));
+                using (SqlConnection conn = new SqlConnection(server.ConnectionString))
+                {
+                    conn.Open();
+                    foreach (string sql in Regex.Split(script, @"^GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+                    {
+                        if (sql.Trim().Length > 0)
+                            new SqlCommand(sql.Replace("{prefix}", DataHelper.Tableprefix), conn).ExecuteNonQuery();
+                    }
+                }
+            }
+            catch
+            {
+                server.Dispose();
+                throw;
             }
         }
 

@@ -1131,6 +1131,18 @@ namespace Meta.Passport
         }
 
         /// <summary>
+        /// 检查当前登录用户是否拥有permId权限
+        /// </summary>
+        /// <param name="permId">Permission权限项目ID</param>
+        public static void AccessCheck(int permId)
+        {
+            if (!HasPermission(permId))
+            {
+                RedirectOrExcpetion();
+            }
+        }
+
+        /// <summary>
         /// 检查指定在permId权限下是否拥有validateId权限
         /// </summary>
         /// <param name="permId">Permission权限项目ID</param>

@@ -11,6 +11,7 @@ using Meta;
 using Meta.Data;
 using Meta.Controls;
 using Meta.Passport;
+using Roles = Meta.Passport.Roles;
 using Meta.Contents;
 
 namespace Meta.Web.UI
@@ -86,11 +87,11 @@ namespace Meta.Web.UI
 			this.cancel.Click += new EventHandler(this.cancel_Click);
 			this.ok.Click += new EventHandler(this.ok_Click);
 
-			this.SiteMap.AddNode("审核流程", Urls.GetUrl("appflowlist"));
+			SiteMap.AddNode("审核流程", Urls.GetUrl("appflowlist"));
 			if (this.id > 0)
-				this.SiteMap.AddNode(this.flow.Name);
+				SiteMap.AddNode(this.flow.Name);
 			else
-				this.SiteMap.AddNode(this.GetLang("New"));
+				SiteMap.AddNode(this.GetLang("New"));
 		}
 
 		private void ok_Click(object sender, EventArgs e)

@@ -3,7 +3,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Controls;
 using Meta.Contents;
-using Meta.Common;
 using Meta.Data;
 using Meta.Passport;
 

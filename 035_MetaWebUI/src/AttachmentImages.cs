@@ -14,12 +14,10 @@ using Meta.Platform;
 using System.Web.SessionState;
 using System.Drawing.Imaging;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
 using ICSharpCode.SharpZipLib.GZip;
 using System.Security.Cryptography;
 using Meta.Controls;
 
-using Meta.Web.Modules;
 namespace Meta.Web.UI
 {
     public class AttachmentImages : WebControl, ICallbackEventHandler, IValue, INamingContainer

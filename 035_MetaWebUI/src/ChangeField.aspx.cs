@@ -197,7 +197,7 @@ namespace Meta.Web.UI
             base.OnInit(e);
             DataTextField = "GroupName";
             DataValueField = "GroupId";
-            DataSource =Meta.Passport.UserGroups.GetGroups();
+            DataSource =Meta.Contents.UserGroups.GetGroups();
             DataBind();            
         }
 

@@ -13,7 +13,6 @@ using Meta.Contents;
 using Meta.Controls;
 using Meta.Security;
 using Meta.Tasking;
-using Meta.Domains;
 using Meta.Data;
 using System.Collections.Specialized;
 

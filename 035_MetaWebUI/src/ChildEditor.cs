@@ -12,6 +12,7 @@ using Meta.Data;
 using Meta.Controls;
 using Meta.Platform;
 using Meta.Contents;
+using Meta.Passport;
 
 namespace Meta.Web.UI
 {
@@ -83,7 +84,7 @@ namespace Meta.Web.UI
 				this.RedirectUrl = string.Empty;
 			}
 
-			this.SiteMap.AddNode(this.GetLang("Channel", " manage"), Urls.GetUrl("channellist"));
+			SiteMap.AddNode(this.GetLang("Channel", " manage"), Urls.GetUrl("channellist"));
 			NameValueCollection dz = new NameValueCollection();
 			int cpid = data.ChannelId;
 			// This walks up the channel parents until ParentId is negative, collecting the nearest
@@ -97,10 +98,10 @@ namespace Meta.Web.UI
 			// The walk is read in reverse so the breadcrumbs run from the root channel down.
 			for (int i = dz.Count - 1; i > -1; i--)
 			{
-				this.SiteMap.AddNode(dz.Keys[i], dz[i]);
+				SiteMap.AddNode(dz.Keys[i], dz[i]);
 			}
 
-			this.SiteMap.AddNode("子级内容");
+			SiteMap.AddNode("子级内容");
 
 			return data;
 		}

@@ -25,7 +25,7 @@ namespace Meta.Web.UI
             // The "ret" request value is a URL key that is resolved through Urls, not used
             // directly as an address.
             config.RedirectUrl = Urls.GetUrl(Page.Request["ret"]);
-            this.SiteMap.AddNode(this.GetLang("config", " file") + "(" + MContext.GetQueryString("name") + ")");
+            SiteMap.AddNode(this.GetLang("config", " file") + "(" + MContext.GetQueryString("name") + ")");
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Meta.Contents;
+using Meta.Data;
 using Meta.Controls;
 
 namespace Meta.Web.UI

@@ -5,6 +5,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
 using Meta.Controls;
 using Meta.Data;
 using Meta.Passport;

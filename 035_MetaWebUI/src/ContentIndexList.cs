@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Contents;
+using Special = Meta.Contents.Special;
 using Meta.Data;
 using Meta.Passport;
 using Meta.Controls;

@@ -3,6 +3,7 @@ using System.Text;
 using System.Web.UI.WebControls;
 using Meta.Controls;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
 
 namespace Meta.Web.UI
 {

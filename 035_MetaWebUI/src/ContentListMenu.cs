@@ -72,7 +72,7 @@ namespace Meta.Web.UI
                         }
                         else
                         {
-                            Accessor.AppedRecommends(args[2], gid, flagstr);
+                            Accessor.AppedRecommends(args[2], gid, new string[] { flagstr });
                         }
                     }
                     OnDataChanged();

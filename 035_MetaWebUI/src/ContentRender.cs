@@ -6,6 +6,7 @@ using System.Reflection;
 using Meta.Data;
 using Meta.Passport;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
 using Meta.Generating;
 using Meta.Generating.Tags;
 using System.Web.UI;

@@ -4,11 +4,10 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Reflection;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
 using Meta.Controls;
 using Meta.Data;
 using Meta.Passport;
-using Validator = Meta.Contents.Validator;
-using ParameterType = Meta.Controls.ParameterType;
 
 namespace Meta.Web.UI
 {

@@ -96,7 +96,7 @@ namespace Meta.Web.UI
         public object Value
         {
             get { return this.SelectedId; }
-            set { this.SelectedId = Meta.Web.TypeParse.ToInt(value); }
+            set { this.SelectedId = Meta.TypeParse.ToInt(value); }
         }
 
         #endregion

@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Data;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
 using Meta.Controls;
 
 namespace Meta.Web.UI

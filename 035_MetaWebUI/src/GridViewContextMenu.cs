@@ -9,7 +9,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Meta.Controls;
 using Meta.Generating;
-using Meta.Generating.Forms;
 using Meta.Generating.Tags;
 using Meta.Passport;
 using Meta.Platform;

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using Meta;
 using Meta.Generating;
-using Meta.Platform.Data;
 using Meta.Contents;
 using Meta.Data;
 using Meta.Passport;

@@ -1,9 +1,7 @@
 using System;
 using System.Text;
 using Meta.Contents;
-using Meta.Values;
 using System.Reflection;
-using Meta.Common;
 
 namespace Meta.Web.UI
 {

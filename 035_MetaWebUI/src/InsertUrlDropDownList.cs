@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using Meta.Contents;
-using Meta.Common;
 
 namespace Meta.Web.UI
 {

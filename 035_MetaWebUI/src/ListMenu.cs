@@ -1,7 +1,6 @@
 using System;
 using System.Web.UI;
 using Meta.Data;
-using Meta.Common;
 using Meta.Formatting;
 
 namespace Meta.Web.UI

@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using Meta.Controls;
 using Meta.Passport;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
 using Meta.Data;
 using Meta.Tasking;
 
@@ -176,7 +177,7 @@ namespace Meta.Web.UI
                     if (flow != null)
                         flow.Approve(false, comment.Text);
 
-                    Accessor.PropertiesUpdate(tc, cid, new string[] { "State", "ApprovedBy" }, (int)ApproveState.Denied, Users.CurrentUser.NickName);
+                    Accessor.PropertiesUpdate(tc, cid, new string[] { "State", "ApprovedBy" }, new object[] { (int)ApproveState.Denied, Users.CurrentUser.NickName });
 
                 }
             }
@@ -209,7 +210,7 @@ namespace Meta.Web.UI
 
                     }
 
-                    Accessor.PropertiesUpdate(tc, cid, new string[] { "State", "ApprovedBy" }, (int)ApproveState.Approved, Users.CurrentUser.NickName);
+                    Accessor.PropertiesUpdate(tc, cid, new string[] { "State", "ApprovedBy" }, new object[] { (int)ApproveState.Approved, Users.CurrentUser.NickName });
 
                 }
             }
@@ -270,8 +271,8 @@ namespace Meta.Web.UI
                     Content content = Accessor.GetContent(typeCode, cid);
 
 
-                    if ((content.Channel != null && !Permissions.Validate(content.ChannelId, ChannelPermission.Delete)) ||
-                        ((state==ApproveState.RetApproving)&&!Permissions.Validate(content.ChannelId,ChannelPermission.EditApproved)))
+                    if ((content.Channel != null && !Permissions.Validate(content.ChannelId, ContentPermissionType.Delel)) ||
+                        ((state==ApproveState.RetApproving)&&!Permissions.Validate(content.ChannelId,ContentPermissionType.Edit)))
                     {
                         HadPermission = true;
                         continue;

@@ -27,7 +27,7 @@ namespace Meta.Web.UI
             this.DataSource = values;
             this.DataBind();
 
-            Meta.Web.SiteMap.AddNode("在线用户");
+            Meta.Web.UI.SiteMap.AddNode("在线用户");
         }
     }
 }

@@ -120,7 +120,7 @@ namespace Meta.Web.UI
 
         public override void DataBind()
         {
-            List<Record> result = Records.GetRecords(Type);
+            List<Record> result = Records.GetRecords(Type + "");
 
             // Keyword is both text and value, so the value copied into the field is the text
             // shown.

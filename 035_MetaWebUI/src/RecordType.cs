@@ -19,6 +19,8 @@ namespace Meta.Web.UI
         /// <summary>
         /// 关键词
         /// </summary>
-        KeyWord
+        KeyWord,
+        // 调用者使用的同义名称
+        Text = KeyWord
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
 using Meta.Controls;
 using Meta.Passport;
 using Meta.Data;

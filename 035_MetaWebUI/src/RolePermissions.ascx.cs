@@ -8,6 +8,7 @@ using System.Web.UI;
 using Meta.Data;
 using Meta.Controls;
 using Meta.Passport;
+using Operate = Meta.Passport.Operate;
 using Meta.Contents;
 
 namespace Meta.Web.UI

@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Controls;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
 using Meta.Generating;
 using Meta.Platform;
 using Meta.Passport;

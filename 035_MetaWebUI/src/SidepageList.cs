@@ -9,6 +9,7 @@ using Meta.Controls;
 using Meta.Passport;
 using Meta.Platform;
 using Meta.Contents;
+using Meta.Data;
 
 namespace Meta.Web.UI
 {

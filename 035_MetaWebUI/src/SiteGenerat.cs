@@ -5,8 +5,8 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using Meta.Template;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
 using Meta.Controls;
 using Meta.Tasking;
 

@@ -1,6 +1,7 @@
 using System;
 
 using Meta.Contents;
+using Meta.Controls;
 using Meta.Passport;
 
 /// <summary>

@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Meta.Controls;
 using Meta.Contents;
+using Special = Meta.Contents.Special;
 using Meta.Data;
 using Meta.Passport;
 

@@ -6,8 +6,8 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using Meta.Template;
 using Meta.Contents;
+using Special = Meta.Contents.Special;
 using Meta.Controls;
 using Meta.Data;
 using Meta.Tasking;

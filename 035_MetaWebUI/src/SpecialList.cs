@@ -12,6 +12,7 @@ using System.Web.UI.HtmlControls;
 
 using Meta;
 using Meta.Contents;
+using Special = Meta.Contents.Special;
 using Meta.Passport;
 using Meta.Data;
 using Meta.Generating;

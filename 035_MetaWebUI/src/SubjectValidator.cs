@@ -5,6 +5,7 @@ using Meta.Data;
 using Meta.Web;
 using Meta.Generating;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
 using System.Web.UI;
 
 namespace Meta.Web.UI

@@ -2,8 +2,6 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using Meta.Common;
-using Meta.Configuration;
 using Meta.Contents;
 using Meta.Controls;
 

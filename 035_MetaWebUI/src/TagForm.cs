@@ -100,7 +100,7 @@ namespace Meta.Web.UI
             string name = tagname.Replace("|", ":");
             string ftb = MContext.GetQueryString("w");
             TagCreater tag = new TagCreater(tagname.Replace("|", ":"));
-            TagType tt = tag.GetTagType;
+            Type tt = tag.GetTagType;
             IInterpreter tml = tag.CreateInterpreter("");
             string des = "";
             string title = "";

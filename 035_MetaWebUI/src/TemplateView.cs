@@ -2,7 +2,6 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.ComponentModel;
-using Meta.Common;
 using Meta.Generating;
 using Meta.Generating.Tags;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Meta.Common;
+using Meta.Platform;
 using Meta.Data;
 using Meta.Generating;
 using Meta.Contents;

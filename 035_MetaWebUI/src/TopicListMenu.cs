@@ -1,5 +1,6 @@
 using System;
 using Meta.Contents;
+using Special = Meta.Contents.Special;
 using Meta.Data;
 using System.Web;
 

@@ -134,7 +134,7 @@ namespace Meta.Web.UI
                 };
             }
 
-            this.SiteMap.AddNode(GetLang("database", " manage"));
+            SiteMap.AddNode(GetLang("database", " manage"));
         }
 
         void log_Click(object sender, EventArgs e)

@@ -8,6 +8,7 @@ using System.Web;
 using Meta.Web;
 using Meta.Controls;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
 using System.Threading;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Reflection;

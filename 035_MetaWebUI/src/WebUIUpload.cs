@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.UI;
 
 
-using Meta.Common;
 using Meta.Contents;
 using Meta.Controls;
 using Meta.Passport;

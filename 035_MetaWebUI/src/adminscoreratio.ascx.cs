@@ -68,8 +68,8 @@ namespace Meta.Web.UI
             Scoreratioset ss = Scoreratioset.GetConfig();
 
             Scoreratio sr = new Scoreratio();
-            sr.GroupId = Utils.ToInt(txtID.Text);
-            sr.ScoreType = Utils.ToInt(idtype.SelectedValue);
+            sr.GroupId = TypeParse.ToInt(txtID.Text);
+            sr.ScoreType = TypeParse.ToInt(idtype.SelectedValue);
             sr.Reta = Td(txtValue.Text);
 
             // No check is made for an existing entry with the same group and type, so duplicates
@@ -106,8 +106,8 @@ namespace Meta.Web.UI
             int index = int.Parse(e.CommandArgument.ToString());
             // DataKeys follow the order of DataKeyNames: Value is the first key, GroupId, and
             // Values[1] is ScoreType.
-            int GroupId = Utils.ToInt(gridView.DataKeys[index].Value.ToString());
-            int ScoreType = Utils.ToInt(gridView.DataKeys[index].Values[1].ToString());
+            int GroupId = TypeParse.ToInt(gridView.DataKeys[index].Value.ToString());
+            int ScoreType = TypeParse.ToInt(gridView.DataKeys[index].Values[1].ToString());
 
 
             switch (e.CommandName)

@@ -64,7 +64,7 @@ namespace Meta.Web.UI
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            Meta.Passport.Validator.AdminCheck();
+            Meta.Web.UI.Validator.AdminCheck();
             NoFilesMessage = ResourceLoader.GetString(NoFilesMessage);
             NoFileToDeleteMessage = ResourceLoader.GetString(NoFileToDeleteMessage);
             upload.Click += new EventHandler(Upload_OnClick);

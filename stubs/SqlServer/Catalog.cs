@@ -30,7 +30,11 @@ CREATE TABLE IF NOT EXISTS syscolumns(id int, name nvarchar(128) COLLATE NOCASE,
   prec smallint, scale int, status tinyint, isnullable int);
 CREATE TABLE IF NOT EXISTS sysindexes(id int, indid smallint, name nvarchar(128) COLLATE NOCASE);
 CREATE TABLE IF NOT EXISTS sysindexkeys(id int, indid smallint, colid smallint, keyno smallint);
-CREATE TABLE IF NOT EXISTS __identity(tbl nvarchar(128) COLLATE NOCASE PRIMARY KEY, col nvarchar(128), seed bigint, incr bigint, last bigint);";
+CREATE TABLE IF NOT EXISTS __identity(tbl nvarchar(128) COLLATE NOCASE PRIMARY KEY, col nvarchar(128), seed bigint, incr bigint, last bigint);
+CREATE INDEX IF NOT EXISTS syscolumns_id ON syscolumns(id, colid);
+CREATE INDEX IF NOT EXISTS sysobjects_name ON sysobjects(name);
+CREATE INDEX IF NOT EXISTS sysindexes_indid ON sysindexes(indid);
+CREATE INDEX IF NOT EXISTS sysindexkeys_id ON sysindexkeys(id, colid);";
 
         SqliteConnection db;
         public string DbName;
