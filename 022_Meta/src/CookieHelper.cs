@@ -1,5 +1,6 @@
 using System;
 using System.Web;
+using System.Net;
 
 namespace Meta
 {
@@ -44,6 +45,16 @@ namespace Meta
                 return HttpUtility.UrlDecode(HttpContext.Current.Request.Cookies[strName].Value);
             }
             return "";
+        }
+
+        static readonly CookieContainer container = new CookieContainer();
+
+        /// <summary>
+        /// 本进程保存的 Cookie：按地址的域与路径带出，响应设置的 Cookie 存回其中
+        /// </summary>
+        public static CookieContainer GetCookieContainerByUri(Uri uri)
+        {
+            return container;
         }
     }
 }

@@ -10,6 +10,6 @@ namespace Meta
 		Exscind, 
 		FillBackground,
 		// 调用者使用的同义名称
-		Cut = Exscind, _1 = Fill
+		Cut = Exscind, _1 = Fill, BothScaling = Proportion
 	}
 }

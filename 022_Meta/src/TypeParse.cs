@@ -5,7 +5,7 @@ using System.Text;
 namespace Meta
 {
     /// <summary>
-    /// 类型转换, 无法转换时返回默认值
+    /// 类型转换, 无法转换时返回默认值 (整数默认 -1)
     /// </summary>
     public static class TypeParse
     {
@@ -16,7 +16,7 @@ namespace Meta
 
         public static int ToInt(object value)
         {
-            return ToInt(value, 0);
+            return ToInt(value, -1);
         }
 
         public static int ToInt(object value, int defValue)

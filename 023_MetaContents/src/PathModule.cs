@@ -150,7 +150,7 @@ namespace Meta.Contents
             if (path.StartsWith(appPath))
             {
                 // Only a bare file name directly under the application root maps to a same-named
-                // template. Deeper or unknown paths go to the site root.
+                // template. Deeper or unknown paths go to the home page, ~/index.aspx.
                 if (path.Substring(appPath.Length).IndexOf("/") == -1)
                 {
                     string temp = Meta.Generating.TemplateHelper.GetTemplatePath;
@@ -162,12 +162,12 @@ namespace Meta.Contents
                     }
                     else
                     { 
-                        context.RewritePath("~/");
+                        context.RewritePath("~/index.aspx");
                     }
                 }
                 else
                 {
-                    context.RewritePath("~/");
+                    context.RewritePath("~/index.aspx");
                 }
             }
             #endregion

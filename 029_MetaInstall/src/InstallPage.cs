@@ -50,7 +50,10 @@ namespace Meta.Install
         {
             HttpCookie cookie = HttpContext.Current.Request.Cookies[name];
             if (cookie == null)
+            {
                 cookie = new HttpCookie(name);
+                HttpContext.Current.Request.Cookies.Add(cookie);
+            }
             cookie.Value = HttpUtility.UrlEncode(value.ToString());
             HttpContext.Current.Response.AppendCookie(cookie);
         }

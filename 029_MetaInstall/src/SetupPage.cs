@@ -254,9 +254,9 @@ namespace Meta.Install
                     ContentConfig cfg = ContentConfig.GetConfig();
                     foreach (PluginItem item in cfg.Items)
                     {
-                        if (Utils.InArray(item.Code, strTables, false))
+                        if (StringHelper.InArray(item.Code, strTables, false))
                         {
-                            item.Enable = true;
+                            item.Enabled = true;
                         }
                     }
                     ConfigManager.SaveConfig(cfg);
@@ -355,7 +355,7 @@ namespace Meta.Install
                 if (modified)
                 {
                     XmlTextWriter writer = new XmlTextWriter(configPath, System.Text.Encoding.UTF8);
-                    writer.Formatting = Formatting.Indented;
+                    writer.Formatting = System.Xml.Formatting.Indented;
                     try
                     {
                         xmldoc.Save(writer);
@@ -387,7 +387,7 @@ namespace Meta.Install
                 Users.CreateUser(username, username, password, email, "??", "!!", 1, 1, out status);
 
                 Meta.Generating.GeneratConfig cfg = GeneratConfig.GetConfig();
-                cfg.SiteUrl = txtSiteurl.Text;
+                cfg.Hostpath = Request.Url.Scheme + "://" + txtSiteurl.Text.Substring(0, txtSiteurl.Text.Length - MContext.ApplicationPath.Length);
                 ConfigManager.SaveConfig(cfg);
                 MetaConfig.SetValue("appsettings", "culture", languageSelect.SelectedValue);
                 success = true;

@@ -171,15 +171,15 @@ function systemcheckresult(args,context){
             try
             {
                 string configpath = MContext.MapPath(foldername);
-                using (FileStream fs = new FileStream(configpath + @"\test.txt",
+                using (FileStream fs = new FileStream(Path.Combine(configpath, "test.txt"),
                                         FileMode.Create, FileAccess.ReadWrite,
                                         FileShare.ReadWrite))
                 {
                     fs.Close();
                 }
-                if (File.Exists(configpath + @"\test.txt"))
+                if (File.Exists(Path.Combine(configpath, "test.txt")))
                 {
-                    File.Delete(configpath + @"\test.txt");
+                    File.Delete(Path.Combine(configpath, "test.txt"));
                     return true;
                 }
                 return false;

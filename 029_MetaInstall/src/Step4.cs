@@ -191,7 +191,7 @@ namespace Meta.Install
 
                 using (XmlTextWriter xw = new XmlTextWriter(fileName, System.Text.Encoding.UTF8))
                 {
-                    xw.Formatting = Formatting.Indented;
+                    xw.Formatting = System.Xml.Formatting.Indented;
                     xDoc.Save(xw);
                     xw.Close();
                 }

@@ -220,7 +220,7 @@ function progress(args,context){
                     v.Description = "您是如何知道本站的？请选择.";
                     v.Options = "搜索引擎|报纸杂志|宣传手册|朋友介绍";
                     v.EndDate = DateTime.Now.AddYears(1);
-                    v.Mode = VoteMode.Singly;
+                    v.Mode = VoteMode.Radio;
                     v.ChannelId = 2;
                     v.State = Data.ApproveState.Approved;
                     v.ApprovedBy = username;

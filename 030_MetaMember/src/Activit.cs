@@ -1,7 +1,6 @@
 using System;
 using Meta.Passport;
 using Meta.Data;
-using Meta.Members;
 
 namespace Meta.Member
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using Meta.Data;
 using Meta.Passport;
-using Meta.Configuration;
 using Meta.Contents;
 using System.Web;
 

@@ -5,8 +5,6 @@ using Meta;
 using Meta.Controls;
 using Meta.Generating;
 using Meta.Passport;
-using Meta.Services;
-using Meta.Search;
 using Meta.Contents;
 using Meta.Member.Controls;
 
@@ -48,7 +46,7 @@ namespace Meta.Member
 
         void ok_Click(object sender, EventArgs e)
         {
-            Meta.Passport.Friend f;
+            Friend f;
             if (u == null)
                 u = Meta.Passport.Users.GetUser(userName.Text);
             if (u == null || u.IsAnonymousUser)

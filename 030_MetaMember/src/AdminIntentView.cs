@@ -9,7 +9,6 @@ using Meta.Data;
 using Meta.Controls;
 using Meta.Passport;
 using Meta.Generating;
-using Meta.Validation;
 
 namespace Meta.Member
 {

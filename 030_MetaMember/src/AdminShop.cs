@@ -3,7 +3,6 @@ using System.Web.UI.WebControls;
 using Meta.Member;
 using Meta.Passport;
 using Meta.Contents;
-using Meta.Contents.Controls;
 using Meta.Web.UI;
 
 namespace Meta.Member

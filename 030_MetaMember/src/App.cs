@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Meta;
 using Meta.Passport;
+using Meta.Data;
 using Meta.Contents;
 
 namespace Meta.Member

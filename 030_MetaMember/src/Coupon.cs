@@ -11,9 +11,7 @@ using Meta;
 using Meta.Data;
 using Meta.Passport;
 using Meta.Contents;
-using Meta.Details;
 using Meta.Diagnostics;
-using Meta.Web.Details;
 using System.IO;
 
 namespace Meta.Member
@@ -113,7 +111,7 @@ namespace Meta.Member
                 sf.Alignment = StringAlignment.Center;
                 sf.LineAlignment = StringAlignment.Center;
                 Font font = new Font("Arial", 12);
-                SolidBrush brush = new SolidBrush(Color.White);
+                SolidBrush brush = new SolidBrush(System.Drawing.Color.White);
 
                 // For example, an admin content Id of 12 and a coupon Id of 345 give
                 // "NO:000012-00000345".
@@ -140,7 +138,7 @@ namespace Meta.Member
                
                 //标题
                 font = new Font("黑体", 24);
-                brush = new SolidBrush(Color.Black);
+                brush = new SolidBrush(System.Drawing.Color.Black);
                 // Measuring with a 200 width wraps long titles. fhheight then moves down by the
                 // wrapped height plus a 10 pixel gap, so later blocks don't overlap.
                 SizeF sizef = g.MeasureString(this.Subject, font, 200);

@@ -9,6 +9,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Collections.Generic;
 using Meta.Controls;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
 using Meta.Passport;
 using Meta.Data;
 

@@ -5,8 +5,6 @@ using Meta;
 using Meta.Controls;
 using Meta.Generating;
 using Meta.Passport;
-using Meta.Services;
-using Meta.Search;
 using Meta.Contents;
 using Meta.Member.Controls;
 using System.Net.Mail;

@@ -5,6 +5,7 @@ namespace Meta.Member
     using Meta;
     using Meta.Controls;
     using Meta.Contents;
+    using Content = Meta.Contents.Content;
     using Meta.Passport;
     using Meta.Data;
 

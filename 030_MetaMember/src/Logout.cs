@@ -35,7 +35,7 @@ namespace Meta.Member
 
             Meta.Passport.Authentication.SignOut();
 
-            string sc = Syn.SetSyn("logout", "");
+            string sc = Syn.SetSyn("logout", "", new System.Collections.Generic.Dictionary<string, string>());
 
             sc += "<script type='text/javascript'>window.location.href='" + HttpUtility.JavaScriptStringEncode(GetUrl()) + "'</script>";
 

@@ -15,7 +15,7 @@ namespace Meta.Member
         protected string avatar = null;
         protected string profile = null;
         protected string name = null;
-		protected Contents.UserGroupType utype;
+		protected Meta.Contents.UserGroupType utype;
 		private int totalView = 0;
 		private string mob=null;
 
@@ -31,12 +31,12 @@ namespace Meta.Member
 		private TitleStyle titleStyle = TitleStyle.Normal;
 
 		private string poll = null;
-		private Contents.PollVote pollVote = null;
+		private Meta.Contents.PollVote pollVote = null;
 
 		private DateTime lastDate=DateTime.Now;
 		private User registUser=null;
 
-		public virtual Contents.UserGroupType UserType
+		public virtual Meta.Contents.UserGroupType UserType
 		{
 			set{utype= value;}
 			get{return utype;}

@@ -11,7 +11,6 @@ using Meta.Data;
 using Meta.Passport;
 using Meta.Contents;
 using Meta.Controls;
-using Meta.Details;
 using Meta.Diagnostics;
 
 namespace Meta.Member {

@@ -5,10 +5,8 @@ namespace Meta.Member
     using System.Collections.Specialized;
     using System.Web;
     using Meta;
-    using Meta.Services;
     using Meta.Passport;
     using Meta.Contents;
-    using Meta.Configuration;
     using Meta.Formatting;
 
 

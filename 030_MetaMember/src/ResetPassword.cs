@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Meta.Controls;
 using Meta.Contents;
-using Meta.Resource;
 
 namespace Meta.Member
 {

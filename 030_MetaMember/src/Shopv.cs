@@ -1,7 +1,6 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Meta.Resource;
 using Meta.Contents;
 using Meta.Passport;
 using Meta.Controls;

@@ -2,7 +2,6 @@ using System;
 using Meta.Generating.Tags;
 using Meta.Passport;
 using System.Web;
-using Meta.Web.Security;
 using Meta.Controls;
 using Meta.Data;
 

@@ -1,7 +1,6 @@
 using Meta.Data;
 using System.Collections.Generic;
 using Meta.Passport;
-using Meta.Advanced;
 
 namespace Meta.Plugin
 {

@@ -359,7 +359,9 @@ namespace Meta.Plugin
                 filePath = date + "/" + DateTime.Now.ToFileTime().ToString() + System.IO.Path.GetExtension(image);
             }
 
-            PageHelper.CreateThumbnail(image, ThumbnailWidth, ThumbnailHeight, ThumbnailStyle.BothScaling, SiteConfig.GetConfig().UploadfilesPath + "//" + filePath);
+            string thumbnail = MContext.MapPath(SiteConfig.GetConfig().UploadfilesPath + "//" + filePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(thumbnail));
+            PageHelper.CreateThumbnail(MContext.MapPath(image), ThumbnailWidth, ThumbnailHeight, ThumbnailStyle.BothScaling, thumbnail);
             if (titleImageAttachment == null)
             {
                 titleImageAttachment = new Attachment();

@@ -1,12 +1,10 @@
 using System;
-using Meta.Cache;
 using Meta.Data;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Meta.Contents;
 using Meta.Generating;
 using Meta.Generating.Tags;
-using Meta.Utility;
 
 namespace Meta.Plugin
 {

@@ -2,7 +2,6 @@ using System;
 using Meta.Data;
 using Meta.Contents;
 using System.Web;
-using Meta.Web.Design;
 
 namespace Meta.Plugin
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Meta.Generating.Tags;
+using Meta.Data;
 using Meta.Contents;
 using Meta.Generating;
 

@@ -3,8 +3,6 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using Meta.Contents;
-using Meta.Web.Pages;
-using Meta.Web.Design;
 using System.Web;
 namespace Meta.Plugin
 {

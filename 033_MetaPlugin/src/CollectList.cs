@@ -5,12 +5,10 @@ using Meta.Web.UI;
 using Meta.Passport;
 using System.Web.UI.WebControls;
 using Meta.Controls;
-using Meta.Web.UI.Resources;
 using Meta.Web;
 using Meta.Contents;
 using Meta.Data;
 using Meta.Tasking;
-using Meta.Web.UI.Design;
 
 
 

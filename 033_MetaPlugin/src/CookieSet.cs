@@ -1,6 +1,5 @@
 using System;
 using System.Web.UI.WebControls;
-using Meta.Web.UI.Design;
 using Meta.Controls;
 using System.Web.UI;
 

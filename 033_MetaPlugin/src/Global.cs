@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Meta.Contents;
-using Meta.Cache;
 using Meta.Web.UI;
 using Meta.Data;
 using System.Web;

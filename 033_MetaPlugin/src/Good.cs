@@ -128,7 +128,7 @@ namespace Meta.Plugin
                 List<int> _imgs = new List<int>();
                 foreach (string s in _ids)
                 {
-                    int i = Utils.ToInt(s, -1);
+                    int i = TypeParse.ToInt(s, -1);
                     if (i > 0) _imgs.Add(i);
                 }
                 List<Attachment> attachs = Attachments.GetAttachments(_imgs.ToArray());

@@ -2,29 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Meta.Web.Generating.Output;
-using Meta.Web.Generating;
-using Meta.Web.Generating.Plugin;
 using System.Text.RegularExpressions;
-using IO.Meta.Web.Generating;
-using IO;
 using System.Net;
 using System.Collections;
 using Meta;
-using Meta.Web.Providers.Security;
-using Meta.Web.Generating.Collector;
-using Meta.Web.Generating.Database;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.IO;
-using Meta.Web.Providers.Configuration;
 using System.Web;
 using System.Collections.Specialized;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Data;
-using Meta.Web.Generating.Contents;
-using Meta.Web.Generating.Template;
 
 namespace Meta.Plugin
 {
@@ -366,7 +355,7 @@ namespace Meta.Plugin
                 // treated as the path of a cookie file.
                 if (Settings["cookie"].ToLower() == "get")
                 {
-                    request.CookieContainer = RalviLor.CookieHelper.GetCookieContainerByUri(new Uri(url));
+                    request.CookieContainer = CookieHelper.GetCookieContainerByUri(new Uri(url));
                 }
                 else
                 {

@@ -5,7 +5,6 @@ using Meta.Generating.Tags;
 using Meta.Contents;
 using Meta.Data;
 using System.Collections.Generic;
-using Meta.Web.UI.Controls;
 
 namespace Meta.Plugin
 {
@@ -81,7 +80,7 @@ namespace Meta.Plugin
             string filter = "hasimage=1";
             // The title-image condition is SQL Server syntax, so it is added only when dbtype says
             // sqlserver.
-            if (tit && Meta.Configuration.MetaConfig.GetSection("data").Get("dbtype").ToLower() == "sqlserver")
+            if (tit && MetaConfig.GetSection("data").Get("dbtype").ToLower() == "sqlserver")
                 filter += " or convert(int,titleimage)>0";
             ObjectSet objs = Meta.Contents.Accessor.GetContents("art", -1, channelIds,recommends, DateTime.MinValue, DateTime.MinValue, filter, pageIndex, pageSize, so);
             return objs.List;

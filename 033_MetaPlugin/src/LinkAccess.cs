@@ -1,5 +1,4 @@
 using Meta.Data;
-using Meta.Data.Configuration;
 using Meta.Generating.Tags;
 using Meta.Generating;
 using Meta.Passport;

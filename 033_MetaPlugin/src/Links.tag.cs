@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using Meta;
-using Meta.Generating.Xml;
 using Meta.Generating.Tags;
 using Meta.Data;
 using Meta.Web;
 using Meta.Generating;
-using Meta.Collection;
 
 namespace Meta.Plugin
 {

@@ -1,6 +1,5 @@
 using System.Text.RegularExpressions;
 using Meta.Data;
-using Meta.Data.Configuration;
 using Meta.Generating.Tags;
 using Meta.Generating;
 

@@ -8,9 +8,7 @@ using Meta.Web;
 using Meta.Contents;
 using Meta.Data;
 using Meta.Generating;
-using Meta.Templating;
 using Meta.Diagnostics;
-using Meta.Collections;
 using Meta.Passport;
 
 namespace Meta.Plugin

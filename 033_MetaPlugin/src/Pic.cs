@@ -4,6 +4,7 @@ using System.Web;
 using Meta.Contents;
 using Meta.Generating.Tags;
 using System.Web.UI.WebControls;
+using Content = Meta.Contents.Content;
 
 namespace Meta.Plugin
 {

@@ -12,6 +12,9 @@ using Meta.Data;
 using Meta.Generating;
 using Meta.Generating.Tags;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
+using Math = System.Math;
+using Path = System.IO.Path;
 
 namespace Meta.Plugin
 {

@@ -4,7 +4,6 @@ using Meta.Contents;
 using Meta.Data;
 using Meta.Generating;
 using System.Globalization;
-using Meta.Configuration;
 
 namespace Meta.Plugin
 {

@@ -4,7 +4,6 @@ using System.Text;
 using Meta.Generating.Tags;
 using Meta.Generating;
 using Meta.Data;
-using Meta.Data.Configuration;
 using Meta.Contents;
 
 namespace Meta.Plugin

@@ -4,12 +4,13 @@ using System.Data.Common;
 using Meta.Generating;
 using System.Web.UI;
 using Meta.Generating.Tags;
-using Meta.Collection;
 
 namespace Meta.Plugin
 {
     public class Vote : Meta.Contents.Content
     {
+        public static string EntityCode = "vote";
+
         string options = "", results = "";
 
         DateTime enddate = DateTime.Now.AddMonths(1);

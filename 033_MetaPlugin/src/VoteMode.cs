@@ -1,6 +1,5 @@
 using System.Data.Common;
 using Meta.Data;
-using Meta.Data.Dynamic;
 using Meta.Contents;
 
 namespace Meta.Plugin

@@ -29,8 +29,8 @@ namespace Meta.Plugin
             // An unknown id leaves both labels as the template set them.
             if (vote != null)
             {
-                title.Text = vote.Title;
-                des.Text = vote.BeginDate.ToString()+ResourceLoader.GetString("Begin") + "  " + ResourceLoader.GetString("Votes") + ":  " + vote.TotalVote;
+                title.Text = vote.Subject;
+                des.Text = vote.Dateline.ToString()+ResourceLoader.GetString("Begin") + "  " + ResourceLoader.GetString("Votes") + ":  " + vote.TotalVote;
             }
         }
     }

@@ -135,11 +135,9 @@ namespace Meta.Plugin
                 // instead.
                 if(total==0)
                     total=1;
-                // Contents and Results are read by the same index, so Results must hold at least
-                // as many entries as Contents.
-                for (int i = 0; i < vote.Contents.Length; i++)
+                for (int i = 0; i < vote.Option.Length; i++)
                 {
-                    string content = vote.Contents[i];
+                    string content = vote.Option[i];
                     TableRow row = new TableRow();
                     TableCell cell = new TableCell();
                     cell.Text = content;
@@ -150,7 +148,7 @@ namespace Meta.Plugin
                     Image img =new Image();
                     img.ImageUrl=ImageUrl;
                     
-                    decimal t=Convert.ToDecimal(vote.Results[i]);
+                    decimal t=Convert.ToDecimal(vote.Result[i]);
                     // Example: 3 of 8 votes gives p = 37.5.
                     decimal p=t/Convert.ToDecimal(total)*100m;
                     
@@ -172,7 +170,7 @@ namespace Meta.Plugin
                     cell.Controls.Add(img);
                     
                     Literal value = new Literal();
-                    value.Text = vote.Results[i].ToString();
+                    value.Text = vote.Result[i].ToString();
                     cell.Controls.Add(value);
 
                     row.Cells.Add(cell);

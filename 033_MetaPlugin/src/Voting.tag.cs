@@ -3,11 +3,9 @@ using System.Web;
 using Meta.Data;
 using Meta;
 using Meta.Generating;
-using Meta.Generating.Design;
 using Meta.Generating.Tags;
 using Meta.Contents;
 using Meta.Web.UI;
-using Meta.Collection;
 
 namespace Meta.Plugin
 {

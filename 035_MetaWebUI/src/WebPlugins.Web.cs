@@ -40,7 +40,7 @@ namespace Meta.Web.UI
                 bool checkAspxPermission = MetaConfig.GetSection("appsettings").GetBool("aspxcheckpermission");
                 if (checkAspxPermission)
                 {
-                    if (!Validator.Validate(MContext.GetIntFromQueryString("cid"), 0))
+                    if (!Validator.Validate(cid, 0))
                     {
                         System.Web.HttpContext.Current.Response.StatusCode = 403;
                         return;

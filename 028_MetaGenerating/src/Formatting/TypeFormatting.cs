@@ -43,7 +43,9 @@ namespace Meta.Formatting
                 string name = m.Groups["name"].Value;
                 string innerText = m.Groups["inner"].Value;
                 object value;
-                if (GetValue(o, name, out value) && !(value is string) && !(value is ValueType))
+                // A name that only the string indexer answers (with null) is markup, not a member.
+                if (GetValue(o, name, out value) && !(value is string) && !(value is ValueType)
+                    && (value != null || TypeDescriptor.GetProperties(o).Find(name, true) != null))
                 {
                     return value == null ? "" : inner(value, m.Groups["att"].Value.Trim(), innerText);
                 }

@@ -1,6 +1,5 @@
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Meta.Resource;
 using Meta.Contents;
 using Meta.Passport;
 using Meta.Controls;

@@ -84,7 +84,7 @@ namespace Meta.Member.Controls
                 string ext = System.IO.Path.GetExtension(FileName).Substring(1);
                
                   
-                    if (ext.InArray(FileTypes.Split(','), true))
+                    if (StringHelper.InArray(ext, FileTypes.Split(','), true))
                     {
                         if (string.IsNullOrEmpty(fileName)||System.IO.Path.GetFileName(fileName).
                             Equals("avatar.gif", StringComparison.CurrentCultureIgnoreCase))
@@ -95,7 +95,7 @@ namespace Meta.Member.Controls
                         {
                             System.IO.Directory.CreateDirectory(MContext.MapPath(filePath));
                         }
-                        fileUpload.SaveAs(MContext.MapPath(filePath) + @"\" + fileName);
+                        fileUpload.SaveAs(System.IO.Path.Combine(MContext.MapPath(filePath), fileName));
                         mb.Avatar = fileName;
                         ProfileAccess.Access(mb, ActionType.Edit);
                         avatar.ImageUrl = mb.AvatarPath;

@@ -9,7 +9,6 @@ using Meta.Data;
 using Meta.Formatting;
 using Meta.Passport;
 using Meta.Contents;
-using Meta.Contents.Setting;
 
 namespace Meta.Member.Controls
 {

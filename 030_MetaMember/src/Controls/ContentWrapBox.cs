@@ -1,8 +1,8 @@
 using System;
 using System.Web.UI.WebControls;
 using System.Web.UI;
-using Meta.Web.UI.WebControls;
 using Meta.Contents;
+using Content = Meta.Contents.Content;
 using Meta.Controls;
 using Meta.Passport;
 

@@ -5,7 +5,7 @@ namespace Meta.Member.Controls
     using System.Web.UI.WebControls;
     using Meta;
     using Meta.Contents;
-    using Meta.Configuration;
+    using MenuItem = Meta.Member.MenuItem;
     using System.Xml.Serialization;
     using System.Xml.Schema;
 

@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Controls;
 using Meta.Contents;
-using Meta.Resource;
 using Meta.Data;
 using Meta.Member;
 namespace Meta.Member.Controls

@@ -8,8 +8,6 @@ using Meta.Passport;
 using Meta.Generating.Tags;
 using Meta.Controls;
 using Meta.Formatting;
-using Meta.Contents.Setting;
-using Meta.Contents.Chart;
 
 namespace Meta.Member.Controls
 {

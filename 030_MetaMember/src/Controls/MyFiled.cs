@@ -7,7 +7,6 @@ using Meta.Controls;
 using Meta.Web.UI;
 using Meta.Web;
 using Meta.Data;
-using Meta.Text;
 using Meta.Passport;
 
 namespace Meta.Member.Controls

@@ -6,7 +6,6 @@ using Meta.Contents;
 using Meta.Passport;
 using Meta.Generating;
 using Meta.Generating.Tags;
-using Meta.Generating.TemplateFile;
 
 namespace Meta.Member.Tags
 {

@@ -1,7 +1,6 @@
 using System;
 
 using Meta.Generating;
-using Meta.Generating.Resources;
 using Meta.Generating.Tags;
 
 using Meta.Passport;

@@ -100,7 +100,7 @@ namespace Meta.Member.Tags{
 				msg.OwnerId = intOwner;
 				msg.UserId = userid;
 				msg.CreateDate = System.DateTime.Now;
-				msg.IPAddress = Contents.MContext.GetUserIP();
+				msg.IPAddress = MContext.GetUserIP();
 				
 				BoardAccess.Access(msg,ActionType.Add);
 			}catch(Exception e){
@@ -212,7 +212,7 @@ namespace Meta.Member{
 				return;
 			}else{
 				u.Password = password.Text;
-				Contents.Emails.SendEmail("regist",u,u.Email);
+				Meta.Contents.Emails.SendEmail("regist",u,u.Email);
 				
 				//设置用户类型
 				Users.ChangeProperty(u,"usertype",TypeParse.ToInt(usertype.SelectedValue,0));
@@ -327,7 +327,6 @@ namespace Meta.Member.Controls{
 	using System.Web.UI;
 	using System.Web.UI.WebControls;
 	using Meta.Controls;
-	using Meta.Providers;
 	using System.Collections.Generic;
 	
 	public class UserTypeList : DropDownList,Meta.Controls.IValue{

@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using Meta.Passport;
 using System.Text;
 using System.IO;
+using Path = System.IO.Path;
 
 namespace Meta.Member.Tags
 {

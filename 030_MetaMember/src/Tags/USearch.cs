@@ -8,7 +8,6 @@ namespace Meta.Member.Tags
     using Meta.Controls;
     using Meta.Generating;
     using Meta.Generating.Tags;
-    using Meta.Search;
     using Meta.Passport;
 
     public class USearch : DynamicDataList

@@ -1,0 +1,3 @@
+using System.Web.UI;
+
+[assembly: WebResource("Meta.Plugin.Resources.rotator.js", "text/javascript")]

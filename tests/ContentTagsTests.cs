@@ -1,0 +1,134 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Web.Hosting;
+using System.Xml;
+using Meta.Contents;
+using Meta.Data;
+using Meta.Generating;
+using Meta.Generating.Tags;
+using Meta.Passport;
+using Xunit;
+using Path = System.IO.Path;
+
+namespace Meta.Tests
+{
+    /// <summary>
+    /// The content type "art" (article table) while the tests run; its own class is in 033, outside the build.
+    /// </summary>
+    public class Story : Content
+    {
+        public override string ContentType { get { return "art"; } }
+
+        public override bool AllowExtend { get { return false; } }
+    }
+
+    /// <summary>
+    /// Content tags (024) in templates of the tag library registered as "cms", over the stand-in database made by the
+    /// install script; the AJAX tags call back through tag.ashx of a site copy that uses the same database.
+    /// </summary>
+    [Collection("Data")]
+    public class ContentTagsTests : IClassFixture<ProvidersFixture>, IDisposable
+    {
+        private readonly string folder = "~/templets/c" + Guid.NewGuid().ToString("N") + "/";
+        private readonly Channel news, local;
+        private readonly Entity art;
+        private readonly string articleType;
+
+        public ContentTagsTests()
+        {
+            Directory.CreateDirectory(MContext.MapPath(folder));
+            TagConfig.Register(new TagRegister { Assembly = "Meta", NameSpace = "Meta.Contents.Tags", TagPrefix = "cms" });
+            art = EntityConfig.GetConfig().FindNode("art");
+            articleType = art.Assembly;
+            art.Assembly = typeof(Story).AssemblyQualifiedName;
+            news = Channels.ChannelAltering(new Channel { ChannelName = "news", ContentType = 1000 }, ActionType.Add);
+            local = Channels.ChannelAltering(new Channel { ChannelName = "local", ParentId = news.ChannelId, ContentType = 1000 }, ActionType.Add);
+            Channels.ChannelAltering(new Channel { ChannelName = "world", ParentId = news.ChannelId, ContentType = 1000 }, ActionType.Add);
+        }
+
+        public void Dispose()
+        {
+            TagConfig.Remove("cms");
+            art.Assembly = articleType;
+            // The channel cache outlives this database.
+            MCache.Remove("MCACHE_CHANNELS");
+            Directory.Delete(MContext.MapPath(folder), true);
+        }
+
+        private string Render(string text)
+        {
+            File.WriteAllText(MContext.MapPath(folder + "page.htm"), text);
+            Template t = new Template(folder + "page.htm");
+            t.Attributes["channelid"] = local.ChannelId.ToString();
+            return t.Render();
+        }
+
+        private Story Add(string subject)
+        {
+            Story story = new Story { ContentId = Guid.NewGuid(), Subject = subject, ChannelId = local.ChannelId, State = ApproveState.Approved, Dateline = DateTime.Now };
+            story.Id = Accessor.Access(story, ActionType.Add);
+            return story;
+        }
+
+        [Fact]
+        public void ChannelTagsShowTheChildrenTheParentAndThePath()
+        {
+            string html = Render("[<cms:Cns cid=\"" + news.ChannelId + "\">{ChannelName},</cms:Cns>][<cms:Pcn>{ChannelName}</cms:Pcn>][<cms:Map bre=\"/\">{Text}</cms:Map>]");
+            Assert.Contains("[local,world,][news][news/local]", html);
+        }
+
+        [Fact]
+        public void ContentListAndViewShowTheChannelsContents()
+        {
+            Story story = Add("Hello");
+            Add("World");
+            string html = Render("[<cms:Clist type=\"art\" so=\"iddesc\" pagesize=\"5\">{Subject};</cms:Clist>][@total][<cms:View type=\"art\" ID=\"" + story.Id + "\">{Subject}</cms:View>][@subject]");
+            Assert.Contains("[World;Hello;]2[Hello]Hello", html);
+        }
+
+        /// <summary>
+        /// Asks tag.ashx of a copy of the site, on the same database and with "art" as here, from a page.
+        /// </summary>
+        private static string Callback(string query)
+        {
+            using (Site site = new Site())
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.Load(site.Config("entity.config"));
+                ((XmlElement)doc.SelectSingleNode("//Entity[@Code='art']")).SetAttribute("Assembly", typeof(Story).AssemblyQualifiedName);
+                doc.Save(site.Config("entity.config"));
+                doc.Load(Path.Combine(site.Root, "web.config"));
+                XmlElement add = doc.CreateElement("add");
+                add.SetAttribute("name", "metasql");
+                add.SetAttribute("connectionString", ConfigurationManager.ConnectionStrings["metasql"].ConnectionString);
+                doc.SelectSingleNode("//connectionStrings").AppendChild(add);
+                doc.Save(Path.Combine(site.Root, "web.config"));
+                RefererHost host = (RefererHost)ApplicationHost.CreateApplicationHost(typeof(RefererHost), "/", site.Root);
+                return host.Get("tag.ashx", query, "http://localhost/list.html");
+            }
+        }
+
+        [Fact]
+        public void AjaxListIsFilledThroughTagAshx()
+        {
+            Add("Hello");
+            Add("World");
+            string html = Render("<html><body><cms:DList ID=\"l\" type=\"art\" so=\"id\" re=\"-1\" uid=\"-1\" sid=\"-1\" pagesize=\"1\"><ItemFormat>{Subject};</ItemFormat><Pager><Pages>[{PageIndex}]</Pages></Pager></cms:DList></body></html>");
+            Match call = Regex.Match(html, @"var data = '(?<data>[^']*)';\s*var url = '/tag.ashx\?(?<url>.*)';");
+            Assert.Equal("Hello;[<font color='#ff0000'>1</font>][2]", Callback(call.Groups["url"].Value.Replace("'+p+'", "1") + "&" + call.Groups["data"].Value));
+        }
+
+        [Fact]
+        public void VisitorLogsInThroughTheLoginFormTag()
+        {
+            UserCreateStatus status;
+            Users.CreateUser("ann", "Ann", "secret", "ann@example.com", "q", "a", 0, 1, out status);
+            string html = Render("<cms:Login>x</cms:Login>");
+            string query = Regex.Match(html, "action='/tag.ashx\\?(?<q>[^']*)'").Groups["q"].Value + "&username=ann&password=";
+            Assert.Equal("<script>window.location.href='http://localhost/list.html';</script>", Callback(query + "secret"));
+            Assert.Contains("alert('登录失败：用户名或密码错误!')", Callback(query + "wrong"));
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using Meta.Contents;
+using Meta.Data;
+using Meta.Plugin;
+using Xunit;
+
+namespace Meta.Tests
+{
+    /// <summary>
+    /// Plug-in content types (033) stored through the SQL Server provider in the stand-in database.
+    /// </summary>
+    [Collection("Data")]
+    public class PluginTests : IClassFixture<ProvidersFixture>, IDisposable
+    {
+        public void Dispose()
+        {
+            // The channel cache outlives this database.
+            MCache.Remove("MCACHE_CHANNELS");
+        }
+
+        [Fact]
+        public void ArticleIsAddedPagedUpdatedAndDeletedThroughTheSqlServerProvider()
+        {
+            Channel cn = Channels.ChannelAltering(new Channel { ChannelName = "articles", ContentType = 1000 }, ActionType.Add);
+            for (int i = 1; i <= 3; i++)
+            {
+                Accessor.Access(new Article { ContentId = Guid.NewGuid(), Subject = "story " + i, Author = "bob", Body = "<p>text " + i + "</p>", ChannelId = cn.ChannelId, State = ApproveState.Approved, Dateline = new DateTime(2024, 1, i) }, ActionType.Add);
+            }
+
+            // Newest first: the second page of two holds the oldest.
+            ObjectSet page = Accessor.GetContents("art", cn.ChannelId, ApproveState.Approved, 2, 2);
+            Article first = (Article)Assert.Single(page.List);
+            Assert.Equal(new object[] { 3, "story 1", "bob", "<p>text 1</p>" }, new object[] { page.TotalCount, first.Subject, first.Author, first.Body });
+
+            // An approved article whose subject changes is indexed again for search.
+            first.Subject = "renamed story";
+            Accessor.Access(first, ActionType.Update);
+            Assert.Equal("renamed story", Accessor.GetContent("art", first.ContentId).Subject);
+            SearchQuery query = new SearchQuery { QueryText = "renamed", UserNamesToSearch = new[] { "bob" }, PageSize = 10, PageIndex = 1 };
+            Assert.Equal(first.ContentId, ((SearchItem)Assert.Single(SearchIndexs.Search(query).List)).ContentId);
+
+            Accessor.Access(first, ActionType.Delete);
+            Assert.Null(Accessor.GetContent("art", first.ContentId));
+        }
+
+        [Fact]
+        public void ArticleTitleImageIsAThumbnailOfTheChosenBodyImageFittedIntoTheSize()
+        {
+            Directory.CreateDirectory(MContext.MapPath("~/upload/"));
+            using (Bitmap bmp = new Bitmap(300, 200))
+                bmp.Save(MContext.MapPath("~/upload/photo.png"), ImageFormat.Png);
+            Article article = new Article { Body = "<p><img src=\"/upload/photo.png\" /></p>", ThumbnailIndexOfImages = 1, ThumbnailWidth = 60, ThumbnailHeight = 60 };
+
+            Attachment thumbnail = Attachments.GetAttachment(TypeParse.ToInt(article.TitleImage));
+            using (Image image = Image.FromFile(MContext.MapPath("~/upload/" + thumbnail.FilePath)))
+                Assert.Equal(new object[] { "photo.png", 60, 40 }, new object[] { thumbnail.FileName, image.Width, image.Height });
+        }
+
+        [Fact]
+        public void VotingCountsTheTickedOptionsAndEachItemShowsItsShare()
+        {
+            // Results shorter than the options count as 0 for the missing ones.
+            Vote vote = new Vote { Options = "a|b|c", Results = "2|0" };
+            vote.Voting("101");
+            Assert.Equal("3|0|1", vote.Results);
+            Assert.Equal(new[] { 75, 0, 25 }, vote.Items.Select(item => item.Per));
+        }
+    }
+}

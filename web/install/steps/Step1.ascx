@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<h2>欢迎安装</h2>
