@@ -33,7 +33,7 @@ namespace Meta
                 }
                 else
                 {
-                    Add(key, HttpUtility.UrlDecode(col[key]));
+                    Add(key, col[key]);
                 }
             }
         }

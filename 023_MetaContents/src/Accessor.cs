@@ -927,7 +927,7 @@ namespace Meta.Contents
             }
             // The pattern clears every cached content list before the properties are written.
             MCache.RemoveByPattern("MCACHE_CONTENTS.*");
-            MCache.Remove(string.Format("MCACHE_CONTENT-{0}",contentId));
+            MCache.Remove(string.Format("content-{0}",contentId));
             ContentDataProvider.Instance().PropertiesUpdate(contentType, contentId, properties, value);
         }
         /// <summary>

@@ -157,13 +157,13 @@ namespace Meta.Contents
 						{
 							string sub = DateTime.Now.ToString("yyyyMM") ;
 							fpath = sub +"/"+ DateTime.Now.ToFileTime().ToString()+"."+ filetype;
-							if(!Directory.Exists(MContext.MapPath( dir + "\\" + sub )))
-								Directory.CreateDirectory(MContext.MapPath( dir + "\\" + sub ));
+							if(!Directory.Exists(MContext.MapPath( dir + "/" + sub )))
+								Directory.CreateDirectory(MContext.MapPath( dir + "/" + sub ));
 						}
 						if(StringHelper.InArray(filetype , imagetypes , true))
 						{							
 							bool createThumbnail = sconfig.CreateThumbnail && sconfig.ThumbnailHeight > 0 && sconfig.ThumbnailWidth > 0;
-							string upath =  dir+"\\"+fpath;
+							string upath =  MContext.MapPath(dir+"/"+fpath);
 							string f = Path.GetFileName( upath );
 							if(wm && Watermarks.Watermark){								
 								// 带水印
@@ -172,12 +172,12 @@ namespace Meta.Contents
 									PageHelper.CreateThumbnail(img,sconfig.ThumbnailWidth,sconfig.ThumbnailHeight , ThumbnailStyle._1 , upath.Replace( f , "v_" + f) );
 								}
 								Watermarks.DoWatermark(img);
-								img.Save( MContext.MapPath(dir+"\\"+fpath) );
+								img.Save( MContext.MapPath(dir+"/"+fpath) );
 								img.Dispose();
 
 							}
 							else{
-								fileData.SaveAs( MContext.MapPath(dir+"\\"+fpath) );
+								fileData.SaveAs( MContext.MapPath(dir+"/"+fpath) );
 								if(createThumbnail)
 								{		
 									PageHelper.CreateThumbnail(upath,sconfig.ThumbnailWidth,sconfig.ThumbnailHeight , ThumbnailStyle._1 , upath.Replace( f , "v_" + f) );
@@ -190,7 +190,7 @@ namespace Meta.Contents
 							{
 								fpath = fpath + ".config";
 							}
-							fileData.SaveAs( MContext.MapPath(dir+"\\"+fpath ) ) ;
+							fileData.SaveAs( MContext.MapPath(dir+"/"+fpath ) ) ;
 						}
 						
 						if(att == null)

@@ -70,7 +70,7 @@ namespace Meta.Contents
                                 {
                                     s = remainder;
                                 }
-                                ObjectSet os = Accessor.GetContents(ContentConfig.GetCode(cn.ContentType), -1, cn.ChannelId, "", start, end, i + 1, s, new SortOrder());
+                                ObjectSet os = Accessor.GetContents(ContentConfig.GetCode(cn.ContentType), -1, cn.ChannelId, "", start, end, i + 1, 10, new SortOrder());
                                 // The last page always runs inline, so the short-page break below
                                 // can end the loop.
                                 if (AsyncTaskRuntime.Instance().CurrentTasks.Count < workerThreads && i < count - 1)
@@ -79,7 +79,7 @@ namespace Meta.Contents
                                 }
                                 else
                                 {
-                                    foreach (Content item in os.List)
+                                    foreach (Content item in os.List.GetRange(0, Math.Min(s, os.List.Count)))
                                     {
                                         try
                                         {

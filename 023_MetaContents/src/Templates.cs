@@ -192,12 +192,12 @@ namespace Meta.Contents
         }
 
         /// <summary>
-        /// Takes the last segment of a backslash-separated path as the code and returns it through
+        /// Takes the last segment of a folder path as the code and returns it through
         /// code. The comparison ignores case.
         /// </summary>
         private static bool InThemes(string dir, List<EnumItem> list, ref string code)
         {
-            string[] dirs = dir.Split('\\');
+            string[] dirs = dir.Split(Path.DirectorySeparatorChar);
             code = dirs[dirs.Length - 1];
             foreach (EnumItem item in list)
             {
@@ -233,16 +233,12 @@ namespace Meta.Contents
             if (Directory.Exists(s))
             {
                 string[] ds = Directory.GetDirectories(s);
-                // The theme list is loaded once into a static field and then reused for the life
-                // of the process.
-                if (themes == null)
-                {
-                    themes = Dictionarys.GetDDEnums("theme");
-                }
+                // The theme list is read again on each search, so themes added by the last one count.
+                themes = Dictionarys.GetDDEnums("theme");
                 foreach (EnumItem item in themes)
                 {
-                    // The check relies on GetDirectories returning paths of the form root\code.
-                    if (!StringHelper.InArray(s + @"\" + item.Code, ds, true))
+                    // The folder of a theme is root/code.
+                    if (!StringHelper.InArray(Path.Combine(s, item.Code), ds, true))
                     {
                         DataHelper.Execute(item, ActionType.Remove);
                     }

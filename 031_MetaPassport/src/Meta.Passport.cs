@@ -888,7 +888,7 @@ namespace Meta.Passport
         {
             get
             {
-                object o = HttpContext.Current.Session[AdminUserKey];
+                object o = HttpContext.Current.Session == null ? null : HttpContext.Current.Session[AdminUserKey];
                 return o != null && TypeParse.ToInt(o) != -1;
             }
         }
@@ -936,7 +936,7 @@ namespace Meta.Passport
         {
             get
             {
-                User u = HttpContext.Current.Session[AgentUserKey] as User;
+                User u = HttpContext.Current.Session == null ? null : HttpContext.Current.Session[AgentUserKey] as User;
                 if (u != null)
                     return u;
                 return AuthTicket;

@@ -270,10 +270,10 @@ namespace Meta.Contents.Services
 			List<IStatistic> sts = Statistic.GetStatistic();
 			foreach (IStatistic item in sts)
 			{
-				ht.Add(item.Title(), Utils.RemoveHtml(item.HtmlText()));
+				ht.Add(item.Title(), StringHelper.ClearHtml(item.HtmlText()));
 			}
 			IStatistic isc = SiteConfig.GetConfig();
-			ht.Add(isc.Title(),Utils.FilteringHtml(isc.HtmlText()));
+			ht.Add(isc.Title(),StringHelper.ClearHtml(isc.HtmlText()));
 			System.Diagnostics.Process p = System.Diagnostics.Process.GetCurrentProcess();
 			ht.Add("操作系统", Environment.OSVersion.ToString()+"  .NET CLR:"+Environment.Version);			
 			ht.Add("服务软件","");

@@ -182,7 +182,7 @@ namespace Meta.Contents.Services
 			object val;
 			foreach (System.Reflection.PropertyInfo p in ps)
 			{
-				if (p.Name != "Item" && p.CanWrite && p.CanRead)
+				if (p.Name != "Item" && p.GetSetMethod() != null && p.CanRead)
 				{
 					val = p.GetValue(c, null);
 					if (val is Enum)
@@ -199,7 +199,7 @@ namespace Meta.Contents.Services
 		{
 			string code = ContentConfig.GetCode(type);
 			Content c = null;
-			int id = Utils.ToInt(data["id"]);
+			int id = TypeParse.ToInt(data["id"]);
 			if (id > 0)
 			{
 				c = Accessor.GetContent(code,id);
@@ -299,21 +299,21 @@ namespace Meta.Contents.Services
 			{
 				string sdir = DateTime.Now.ToString("yyyyMM");				
 				dir = sdir+ "/" + System.DateTime.Now.ToFileTime() + "." + exp;
-				if (!System.IO.Directory.Exists(MContext.MapPath(path+"\\"+sdir)))
+				if (!System.IO.Directory.Exists(MContext.MapPath(path+"/"+sdir)))
 				{
-					Directory.CreateDirectory(MContext.MapPath(path + "\\" + sdir));
+					Directory.CreateDirectory(MContext.MapPath(path + "/" + sdir));
 				}
 			}
-			if (Utils.InArray(exp, extimgs, true) && Watermarks.Watermark)
+			if (StringHelper.InArray(exp, extimgs, true) && Watermarks.Watermark)
 			{
 				System.Drawing.Image img= Image.FromStream(new System.IO.MemoryStream(stream));				
 				Watermarks.DoWatermark(img);
-				img.Save(MContext.MapPath(path + "\\" + dir));
+				img.Save(MContext.MapPath(path + "/" + dir));
 				img.Dispose();
 			}
 			else
 			{
-				FileStream s = System.IO.File.OpenWrite(MContext.MapPath(path + "\\" + dir));
+				FileStream s = System.IO.File.OpenWrite(MContext.MapPath(path + "/" + dir));
 				s.Write(stream, 0, stream.Length);
 				s.Close();
 			}
@@ -341,25 +341,25 @@ namespace Meta.Contents.Services
 			string exp = Path.GetExtension(filename);
 			string sdir = DateTime.Now.ToString("yyyyMM");
 			string dir = sdir + "/" + System.DateTime.Now.ToFileTime() + "." + exp;
-			if (!System.IO.Directory.Exists(MContext.MapPath(path + "\\" + sdir)))
+			if (!System.IO.Directory.Exists(MContext.MapPath(path + "/" + sdir)))
 			{
-				Directory.CreateDirectory(MContext.MapPath(path + "\\" + sdir));
+				Directory.CreateDirectory(MContext.MapPath(path + "/" + sdir));
 			}	
 
 			if (Watermarks.Watermark)
 			{
 				System.Drawing.Image img = Image.FromStream(new System.IO.MemoryStream(bates));
 				Watermarks.DoWatermark(img);
-				img.Save(MContext.MapPath(path + "\\" + dir));
+				img.Save(MContext.MapPath(path + "/" + dir));
 				img.Dispose();
 			}
 			else
 			{
-				FileStream s = System.IO.File.OpenWrite(MContext.MapPath(path + "\\" + dir));
+				FileStream s = System.IO.File.OpenWrite(MContext.MapPath(path + "/" + dir));
 				s.Write(bates, 0, bates.Length);
 				s.Close();
 			}
-			return path + "\\" + dir;
+			return path + "/" + dir;
 		}
 		/// <summary>
 		/// 更新生成

@@ -35,7 +35,7 @@ namespace Meta.Contents.Services
 		public string Invoke(ApiArgs args)
 		{
 			string key = args.GetString("skey");
-			if (key == Utils.MD5(MetaConfig.GetSection("appsettings").Get("serviceskey")))
+			if (key == StringHelper.MD5(MetaConfig.GetSection("appsettings").Get("serviceskey")))
 			{
 				this.Register();
 				return "1";
@@ -94,7 +94,7 @@ namespace Meta.Contents.Services
 		private static void CompressZip(string srcPath, ICSharpCode.SharpZipLib.Zip.ZipOutputStream ostr, string staticFile)
 		{
 			//创建该文件的实例
-			ICSharpCode.SharpZipLib.Checksums.Crc32 crc = new ICSharpCode.SharpZipLib.Checksums.Crc32();
+			ICSharpCode.SharpZipLib.Checksum.Crc32 crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
 			//得到srcPath的所有文件以及目录
 			string[] filename = System.IO.Directory.GetFileSystemEntries(srcPath);
 			//判断srcPath是文件还是目录
@@ -109,7 +109,7 @@ namespace Meta.Contents.Services
 					System.IO.FileStream fstr = System.IO.File.OpenRead(file);
 					byte[] buffer = new byte[fstr.Length];
 					fstr.Read(buffer, 0, buffer.Length);
-					string tempfile = file.Substring(staticFile.LastIndexOf("\\") + 1);
+					string tempfile = file.Substring(staticFile.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
 					ICSharpCode.SharpZipLib.Zip.ZipEntry entry = new ICSharpCode.SharpZipLib.Zip.ZipEntry(tempfile);
 					entry.DateTime = DateTime.Now;
 					entry.Size = fstr.Length;

@@ -30,7 +30,7 @@ namespace Meta.Contents.Services
         public bool Validate()
         {
             UserToken ut = CallContext.GetData("UserToken") as UserToken;
-            if (ut!=null && ut.ServicesKey ==Meta.Utils.MD5(MetaConfig.GetSection("appsettings").Get("serviceskey")) && !ut.IsNULL && Users.ValidateUser(ut.UserName,ut.Password))
+            if (ut!=null && ut.ServicesKey ==Meta.StringHelper.MD5(MetaConfig.GetSection("appsettings").Get("serviceskey")) && !ut.IsNULL && Users.ValidateUser(ut.UserName,ut.Password))
             {
                 return true;
             }

@@ -171,7 +171,7 @@ CREATE TABLE [{prefix}searchindexs] (
 	[ChannelId] int,
 	[Type] int,
 	[PageUrl] nvarchar(255),
-	[Weight] int,
+	[Weight] float,
 	[Hits] int,
 	CONSTRAINT [PK_{prefix}searchindexs] PRIMARY KEY ([Id])
 )
