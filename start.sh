@@ -14,6 +14,7 @@ SQL_PORT=${SQL_PORT:-14330}
 DATA_DIR=${DATA_DIR:-$root/data}
 dotnet build Meta.csproj -v q -nologo
 dotnet build 027_MetaData/Meta.Data.SqlServer.csproj -v q -nologo
+dotnet build 038_MetaContentsServices/Meta.Contents.Services.csproj -v q -nologo
 dotnet build 030_MetaMember/Meta.Member.csproj -v q -nologo
 dotnet build stubs/SqlServer/SqlServer.csproj -v q -nologo -o "$run/sqlserver"
 

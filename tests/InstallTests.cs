@@ -23,6 +23,7 @@ namespace Meta.Tests
         {
             private readonly Site site;
             private WizardHost host;
+            private DateTime started;
             public readonly Dictionary<string, string> Cookies = new Dictionary<string, string>();
             public string Page;
 
@@ -38,30 +39,29 @@ namespace Meta.Tests
             }
 
             /// <summary>
-            /// Sends a request; a web.config written by the wizard restarts the application, so a new host is made.
+            /// Sends a request. A web.config written by the wizard restarts the application: the next request goes
+            /// to a new host, which reads the new web.config.
             /// </summary>
             private string Send(string form)
             {
                 string config = Path.Combine(site.Root, "web.config");
-                DateTime written = File.GetLastWriteTimeUtc(config);
-                if (host == null)
+                if (host == null || File.GetLastWriteTimeUtc(config) != started)
+                {
+                    started = File.GetLastWriteTimeUtc(config);
                     host = (WizardHost)ApplicationHost.CreateApplicationHost(typeof(WizardHost), "/", site.Root);
-                DateTime t0 = DateTime.UtcNow; string[] reply;
-                try { reply = host.Send("install/default.aspx", form, string.Join("; ", Cookies.Select(c => c.Key + "=" + c.Value))); }
-                catch (Exception e) { File.WriteAllText("/tmp/installer/timing.txt", t0.ToString("HH:mm:ss.fff") + " " + DateTime.UtcNow.ToString("HH:mm:ss.fff") + " " + File.GetLastWriteTimeUtc(config).ToString("HH:mm:ss.fff") + " " + e); throw; }
+                }
+                string[] reply = host.Send("install/default.aspx", form, string.Join("; ", Cookies.Select(c => c.Key + "=" + c.Value)));
                 foreach (string set in reply.Skip(1))
                 {
                     string pair = set.Split(';')[0];
                     Cookies[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
                 }
-                if (File.GetLastWriteTimeUtc(config) != written)
-                    host = null;
                 return reply[0];
             }
 
             public string Get()
             {
-                Page = Send(null); File.WriteAllText("/tmp/installer/page.html", Page); if (Directory.Exists(Path.Combine(site.Root, "logs"))) foreach (string f in Directory.GetFiles(Path.Combine(site.Root, "logs"))) File.Copy(f, "/tmp/installer/" + Path.GetFileName(f), true); return Page;
+                return Page = Send(null);
             }
 
             /// <summary>
@@ -121,7 +121,10 @@ namespace Meta.Tests
 
                 // I3: the connection is tested and written into web.config.
                 browser.Next("db_server", dataSource, "db_name", "meta", "db_login", "sa", "db_password", "sa", "txtPrefix", "meta_");
-                Assert.Contains("connectionString=\"Data Source=" + dataSource + ";Initial Catalog=meta;", File.ReadAllText(Path.Combine(site.Root, "web.config")));
+                string config = Path.Combine(site.Root, "web.config");
+                for (int i = 0; i < 100 && !File.ReadAllText(config).Contains("metasql"); i++)
+                    System.Threading.Thread.Sleep(100);
+                Assert.Contains("connectionString=\"Data Source=" + dataSource + ";Initial Catalog=meta;", File.ReadAllText(config));
                 AssertStep(browser, "5", "数据");
 
                 // I4: the packages chosen (a checked box posts its value).

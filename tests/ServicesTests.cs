@@ -349,7 +349,7 @@ namespace Meta.Tests
         {
             ApiArgs args = new ApiArgs();
             args.Add("skey", skey);
-            ApiArgs.Sign(args, "Meta.Contents.Services.Globals, Meta", "admin", (string)host.Run(null, a => BasePassportDataProvider.Instance.GetUser(-1, "admin").Password));
+            ApiArgs.Sign(args, "Meta.Contents.Services.Globals, Meta.Contents.Services", "admin", (string)host.Run(null, a => BasePassportDataProvider.Instance.GetUser(-1, "admin").Password));
             return host.Api(args.PostData());
         }
 

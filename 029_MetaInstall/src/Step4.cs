@@ -189,12 +189,25 @@ namespace Meta.Install
                 }
 
 
-                using (XmlTextWriter xw = new XmlTextWriter(fileName, System.Text.Encoding.UTF8))
+                // Mono unloads the application as soon as web.config changes, ending the requests running then:
+                // the file is written once this request has been answered.
+                System.Threading.ThreadPool.QueueUserWorkItem(delegate
                 {
-                    xw.Formatting = System.Xml.Formatting.Indented;
-                    xDoc.Save(xw);
-                    xw.Close();
-                }
+                    System.Threading.Thread.Sleep(2000);
+                    try
+                    {
+                        using (XmlTextWriter xw = new XmlTextWriter(fileName, System.Text.Encoding.UTF8))
+                        {
+                            xw.Formatting = System.Xml.Formatting.Indented;
+                            xDoc.Save(xw);
+                            xw.Close();
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Meta.Diagnostics.Log.WriteError(ex.ToString());
+                    }
+                });
                 #endregion
                 return true;
             }

@@ -19,7 +19,7 @@ namespace Meta.Contents.Services
 			object type = types[key];
 			if (type == null)
 			{
-				Type ty = typeof(TypeHelper).Assembly.GetType("Meta.Contents.Services." + key, false, true);
+				Type ty = Type.GetType("Meta.Contents.Services." + key+",Meta.Contents.Services",false,true);
 				if (ty != null)
 				{					
 					type = System.Activator.CreateInstance(ty);

@@ -270,7 +270,7 @@ namespace SqlServerStandIn
         {
             used = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             needDbList = false;
-            var t = s.T;
+            var t = s.T == null ? null : Bind(s.T);
             switch (s.Kind)
             {
                 case "IF":
@@ -556,6 +556,123 @@ namespace SqlServerStandIn
 
         // Backticks: SQLite reads an unknown "name" as a string, never an unknown `name`.
         static string Q(string name) { return "`" + name.Replace("`", "``") + "`"; }
+
+        // T-SQL binds an unqualified name in a JOIN's ON clause to the tables joined so far, and an unqualified
+        // ORDER BY name to the select-list column of that name; SQLite looks at the whole FROM and may call either
+        // ambiguous. Such names get the qualifier that T-SQL binds them to.
+        static readonly string[] JoinWords = { "JOIN", "LEFT", "RIGHT", "INNER", "OUTER", "CROSS", "FULL" };
+        static readonly string[] FromEnds = { "WHERE", "GROUP", "ORDER", "HAVING", "UNION", "EXCEPT", "INTERSECT" };
+
+        List<Tok> Bind(List<Tok> t)
+        {
+            var put = new Dictionary<int, List<Tok>>();
+            var cols = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (t[i].Is("FROM")) BindOn(t, i + 1, put, cols);
+                else if (t[i].Is("SELECT")) BindOrder(t, i + 1, put);
+            }
+            if (put.Count == 0) return t;
+            var r = new List<Tok>();
+            for (int i = 0; i < t.Count; i++)
+            {
+                List<Tok> x;
+                if (put.TryGetValue(i, out x)) r.AddRange(x); else r.Add(t[i]);
+            }
+            return r;
+        }
+
+        static bool IsColumnName(List<Tok> t, int i)
+        {
+            return t[i].IsName && !(t[i].K == TK.Id && Keywords.Contains(t[i].S)) && !(i > 0 && (t[i - 1].IsOp(".") || t[i - 1].Is("AS")))
+                && !(i + 1 < t.Count && (t[i + 1].IsOp(".") || t[i + 1].IsOp("(")));
+        }
+
+        static bool IsJoinWord(List<Tok> t, int i)
+        {
+            return JoinWords.Any(t[i].Is) && !((t[i].Is("LEFT") || t[i].Is("RIGHT")) && i + 1 < t.Count && t[i + 1].IsOp("("));
+        }
+
+        // The FROM clause starting at t[p]: tables [AS alias] separated by commas and joins, each ON naming the tables before it.
+        void BindOn(List<Tok> t, int p, Dictionary<int, List<Tok>> put, Dictionary<string, HashSet<string>> cols)
+        {
+            var tables = new List<string[]>();
+            while (p < t.Count)
+            {
+                string name = null;
+                if (t[p].IsOp("(")) p = Lexer.Match(t, p) + 1;
+                else if (t[p].IsName) name = ObjName(t, ref p);
+                else return;
+                string qual = name;
+                if (p < t.Count && t[p].Is("AS")) p++;
+                if (p < t.Count && t[p].IsName && !(t[p].K == TK.Id && (Keywords.Contains(t[p].S) || t[p].Is("WITH")))) qual = t[p++].S;
+                if (p + 1 < t.Count && t[p].Is("WITH") && t[p + 1].IsOp("(")) p = Lexer.Match(t, p + 1) + 1;
+                tables.Add(new[] { name, qual });
+                if (p < t.Count && t[p].Is("ON"))
+                {
+                    int st = ++p;
+                    for (; p < t.Count; p++)
+                    {
+                        Tok k = t[p];
+                        if (k.IsOp("(")) { p = Lexer.Match(t, p); continue; }
+                        if (k.IsOp(",") || k.IsOp(")") || k.IsOp(";") || FromEnds.Any(k.Is) || IsJoinWord(t, p)) break;
+                    }
+                    if (tables.All(x => x[0] != null && TableColumns(x[0], cols) != null))
+                        for (int i = st; i < p; i++)
+                        {
+                            if (t[i].IsOp("(") && t[i + 1].Is("SELECT")) { i = Lexer.Match(t, i); continue; }
+                            if (!IsColumnName(t, i)) continue;
+                            var has = tables.Where(x => TableColumns(x[0], cols).Contains(t[i].S)).ToList();
+                            if (has.Count == 1) put[i] = new List<Tok> { new Tok(TK.QId, has[0][1]), new Tok(TK.Op, "."), t[i] };
+                        }
+                }
+                if (p < t.Count && t[p].IsOp(",")) p++;
+                else if (p < t.Count && IsJoinWord(t, p)) while (p < t.Count && IsJoinWord(t, p)) p++;
+                else return;
+            }
+        }
+
+        // The select list starting at t[p]: an ORDER BY name that is the output name of one dotted column becomes that column.
+        static void BindOrder(List<Tok> t, int p, Dictionary<int, List<Tok>> put)
+        {
+            while (p < t.Count && (t[p].Is("DISTINCT") || t[p].Is("ALL"))) p++;
+            if (p + 1 < t.Count && t[p].Is("TOP")) p = (t[p + 1].IsOp("(") ? Lexer.Match(t, p + 1) : p + 1) + 1;
+            if (p < t.Count && t[p].Is("PERCENT")) p++;
+            int from = -1, order = -1, e = p;
+            for (; e < t.Count; e++)
+            {
+                if (t[e].IsOp("(")) { e = Lexer.Match(t, e); continue; }
+                if (t[e].IsOp(")") || t[e].IsOp(";")) break;
+                if (t[e].Is("UNION") || t[e].Is("EXCEPT") || t[e].Is("INTERSECT")) return;
+                if (from < 0 && t[e].Is("FROM")) from = e;
+                if (t[e].Is("ORDER") && e + 1 < t.Count && t[e + 1].Is("BY")) order = e + 2;
+            }
+            if (order < 0) return;
+            var items = Lexer.Split(t, p, from < 0 ? e : from);
+            foreach (var o in Lexer.Split(t, order, e))
+            {
+                if (!IsColumnName(t, o[0]) || o[1] - o[0] > 2 || o[1] - o[0] == 2 && !t[o[0] + 1].Is("ASC") && !t[o[0] + 1].Is("DESC")) continue;
+                var named = items.Where(r => t[r[1] - 1].IsName && string.Equals(t[r[1] - 1].S, t[o[0]].S, StringComparison.OrdinalIgnoreCase)).ToList();
+                var texts = named.Select(r => string.Join(".", t.GetRange(r[0], r[1] - r[0]).Select(k => k.S))).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+                if (texts.Count == 1 && named.All(r => r[1] - r[0] >= 3 && Enumerable.Range(r[0], r[1] - r[0]).All(i => (i - r[0]) % 2 == 0 ? t[i].IsName : t[i].IsOp("."))))
+                    put[o[0]] = t.GetRange(named[0][0], named[0][1] - named[0][0]);
+            }
+        }
+
+        // The columns of a table or temp table, from SQLite's own catalog; null when there is no such table.
+        HashSet<string> TableColumns(string table, Dictionary<string, HashSet<string>> cols)
+        {
+            HashSet<string> s;
+            if (cols.TryGetValue(table, out s)) return s;
+            s = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            using (var c = new SqliteCommand("SELECT name FROM pragma_table_info(@t)", db))
+            {
+                c.Parameters.Add(new SqliteParameter("@t", table));
+                using (var rd = c.ExecuteReader())
+                    while (rd.Read()) s.Add(rd.GetString(0));
+            }
+            return cols[table] = s.Count > 0 ? s : null;
+        }
 
         string Tr(List<Tok> t, int a, int b, string limit)
         {

@@ -1,5 +1,6 @@
 <%@ Page Language="C#" Inherits="Meta.Install.InstallPage" %>
 <html>
+<head><meta charset="utf-8" /></head>
 <body>
 <form id="form1" runat="server">
 <asp:PlaceHolder ID="place" runat="server" />
