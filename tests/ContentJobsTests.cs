@@ -18,9 +18,9 @@ using Meta.Contents;
 using Meta.Data;
 using Meta.Generating;
 using Meta.Generating.Tags;
-using Path = System.IO.Path;
 using Meta.Tasking;
 using Xunit;
+using Path = System.IO.Path;
 
 namespace Meta.Tests
 {
@@ -70,8 +70,8 @@ namespace Meta.Tests
                     }
                 }
             }
-            catch (SocketException) { }
-            catch (ObjectDisposedException) { }
+            // Stopped, or the client went away: an exception left on this thread would end the test run.
+            catch (Exception) { }
         }
 
         public void Dispose()
@@ -149,7 +149,7 @@ namespace Meta.Tests
         public string[] Send(string page, string query, string cookie = null, string range = null, string contentType = null, byte[] body = null)
         {
             Request request = new Request(page, query, cookie, range, contentType, body);
-            HttpRuntime.ProcessRequest(request);
+            SiteHost.Serve(request);
             return new[] { request.Status.ToString(), request.Location, Encoding.GetEncoding(28591).GetString(request.Body.ToArray()) };
         }
 
