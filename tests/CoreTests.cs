@@ -121,8 +121,15 @@ namespace Meta.Tests
                 File.WriteAllText(other, "<p>announced</p>");
                 Assert.False(changed.WaitOne(3000));
 
-                File.WriteAllText(page, "<p>tampered</p>");
-                Assert.True(changed.WaitOne(10000));
+                // Every FileWatcher in the process drains one shared queue, so another watcher (the site's, started
+                // by other tests) may take an event: the page is tampered with again until this watcher reports it.
+                bool detected = false;
+                for (int i = 0; i < 6 && !detected; i++)
+                {
+                    File.WriteAllText(page, "<p>tampered " + i + "</p>");
+                    detected = changed.WaitOne(5000);
+                }
+                Assert.True(detected);
                 Assert.Equal(page, changedFile);
             }
             finally
