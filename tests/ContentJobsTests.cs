@@ -149,7 +149,7 @@ namespace Meta.Tests
         public string[] Send(string page, string query, string cookie = null, string range = null, string contentType = null, byte[] body = null)
         {
             Request request = new Request(page, query, cookie, range, contentType, body);
-            SiteHost.Serve(request);
+            HttpRuntime.ProcessRequest(request);
             return new[] { request.Status.ToString(), request.Location, Encoding.GetEncoding(28591).GetString(request.Body.ToArray()) };
         }
 

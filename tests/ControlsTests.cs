@@ -107,7 +107,7 @@ namespace Meta.Tests
         public string Send(string page, string query, string form)
         {
             StringWriter writer = new StringWriter();
-            SiteHost.Serve(new FormRequest(page, query, form, writer));
+            HttpRuntime.ProcessRequest(new FormRequest(page, query, form, writer));
             return writer.ToString();
         }
 

@@ -193,7 +193,7 @@ namespace Meta.Tests
         public string Get(string page, string query, string referer)
         {
             StringWriter writer = new StringWriter();
-            SiteHost.Serve(new Request(page, query, writer, referer));
+            HttpRuntime.ProcessRequest(new Request(page, query, writer, referer));
             return writer.ToString();
         }
 

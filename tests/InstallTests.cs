@@ -274,7 +274,8 @@ namespace Meta.Tests
         {
             StringWriter writer = new StringWriter();
             Request request = new Request(page, form, cookie, writer);
-            SiteHost.Serve(request);
+            HttpRuntime.ProcessRequest(request);
+            typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory").GetMethod("DisableWatchers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             return new[] { writer.ToString() }.Concat(request.SetCookies).ToArray();
         }
 

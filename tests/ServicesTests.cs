@@ -113,7 +113,7 @@ namespace Meta.Tests
         public object[] Send(string page, string type, byte[] body)
         {
             Post post = new Post(page, type, body);
-            SiteHost.Serve(post);
+            HttpRuntime.ProcessRequest(post);
             return new object[] { post.ReplyType, post.Reply.ToArray() };
         }
 

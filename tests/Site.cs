@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Web;
 using System.Web.Hosting;
 
@@ -13,19 +12,6 @@ namespace Meta.Tests
     {
         public readonly string Root;
         private SiteHost host;
-
-        /// <summary>
-        /// Copies left by earlier runs (a day old) are removed here, not when a test ends: removing a copy while its
-        /// application runs makes ASP.NET unload that application's domain, which Mono may not survive.
-        /// </summary>
-        static Site()
-        {
-            foreach (string d in Directory.GetDirectories(Path.GetTempPath(), "metasite-*"))
-            {
-                if (Directory.GetCreationTime(d) > DateTime.Now.AddDays(-1)) continue;
-                try { Directory.Delete(d, true); } catch (Exception) { }
-            }
-        }
 
         public Site()
         {
@@ -60,6 +46,7 @@ namespace Meta.Tests
 
         public void Dispose()
         {
+            try { Directory.Delete(Root, true); } catch (IOException) { }
         }
     }
 
@@ -68,19 +55,8 @@ namespace Meta.Tests
         public string Get(string page, string query)
         {
             StringWriter writer = new StringWriter();
-            Serve(new SimpleWorkerRequest(page, query, writer));
+            HttpRuntime.ProcessRequest(new SimpleWorkerRequest(page, query, writer));
             return writer.ToString();
-        }
-
-        /// <summary>
-        /// Serves one request in this application's domain. Mono may not survive unloading an application's
-        /// domain in the test process, so once the application has started its file watchers are turned off:
-        /// files a test changes in the site copy don't restart it.
-        /// </summary>
-        public static void Serve(HttpWorkerRequest request)
-        {
-            HttpRuntime.ProcessRequest(request);
-            typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory").GetMethod("DisableWatchers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
         }
 
         public override object InitializeLifetimeService()
