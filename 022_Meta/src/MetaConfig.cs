@@ -14,8 +14,6 @@ namespace Meta
     {
         private const string key = "MCACHE_CONFIG_META";
         private static readonly object locker = new object();
-        private static XmlDocument parsedDocument;
-        private static Hashtable parsedSections = new Hashtable();
 
         public static string ConfigFile
         {
@@ -59,22 +57,8 @@ namespace Meta
         /// </summary>
         public static NameValueCollectionConfig GetSection(string name)
         {
-            XmlDocument doc = GetDocument();
-            lock (locker)
-            {
-                // Sections are parsed once per loaded file; a changed file is a new document.
-                if (doc != parsedDocument)
-                {
-                    parsedDocument = doc;
-                    parsedSections = new Hashtable();
-                }
-                if (!parsedSections.ContainsKey(name))
-                {
-                    XmlNode node = doc.DocumentElement.SelectSingleNode(name);
-                    parsedSections[name] = node == null ? null : new NameValueCollectionConfig(node);
-                }
-                return (NameValueCollectionConfig)parsedSections[name];
-            }
+            XmlNode node = GetXmlNode(name);
+            return node == null ? null : new NameValueCollectionConfig(node);
         }
 
         public static NameValueCollectionConfig _AppSettings
