@@ -20,79 +20,9 @@ namespace Meta.Tests
     [Collection("Data")]
     public class InstallTests
     {
-        private class Browser
+        private static string Next(Browser browser, params string[] idValues)
         {
-            private readonly Site site;
-            private WizardHost host;
-            private DateTime started;
-            public readonly Dictionary<string, string> Cookies = new Dictionary<string, string>();
-            public string Page;
-
-            public Browser(Site site)
-            {
-                this.site = site;
-            }
-
-            public string Cookie(string name)
-            {
-                string value;
-                return Cookies.TryGetValue(name, out value) ? HttpUtility.UrlDecode(value) : null;
-            }
-
-            /// <summary>
-            /// Sends a request. A web.config written by the wizard restarts the application: the next request goes
-            /// to a new host, which reads the new web.config.
-            /// </summary>
-            private string Send(string form)
-            {
-                string config = Path.Combine(site.Root, "web.config");
-                if (host == null || File.GetLastWriteTimeUtc(config) != started)
-                {
-                    started = File.GetLastWriteTimeUtc(config);
-                    host = (WizardHost)ApplicationHost.CreateApplicationHost(typeof(WizardHost), "/", site.Root);
-                }
-                string[] reply = host.Send("install/default.aspx", form, string.Join("; ", Cookies.Select(c => c.Key + "=" + c.Value)));
-                foreach (string set in reply.Skip(1))
-                {
-                    string pair = set.Split(';')[0];
-                    Cookies[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
-                }
-                return reply[0];
-            }
-
-            public string Get()
-            {
-                return Page = Send(null);
-            }
-
-            /// <summary>
-            /// Posts the form of the page shown, with the given controls (found by their id) set.
-            /// </summary>
-            public string Post(params string[] idValues)
-            {
-                Dictionary<string, string> form = Regex.Matches(Page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
-                    .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => HttpUtility.HtmlDecode(m.Groups[2].Value));
-                for (int i = 0; i < idValues.Length; i += 2)
-                {
-                    Match name = Regex.Match(Page, "name=\"((?:[^\"]*\\$)?" + Regex.Escape(idValues[i]) + ")\"");
-                    form[name.Success ? name.Groups[1].Value : idValues[i]] = idValues[i + 1];
-                }
-                return Send(string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value))));
-            }
-
-            public string Next(params string[] idValues)
-            {
-                return Page = Post(idValues.Concat(new[] { "btNext", "next" }).ToArray());
-            }
-
-            /// <summary>
-            /// What the step's script does on load: WebForm_DoCallback with each argument in turn.
-            /// </summary>
-            public string[] Callbacks(params string[] args)
-            {
-                string target = Regex.Match(Page, "WebForm_DoCallback\\('([^']+)'").Groups[1].Value;
-                return args.Select(a => Post("__CALLBACKID", target, "__CALLBACKPARAM", a)).ToArray();
-            }
+            return browser.Submit(idValues.Concat(new[] { "btNext", "next" }).ToArray());
         }
 
         /// <summary>
@@ -115,11 +45,11 @@ namespace Meta.Tests
             {
                 Browser browser = new Browser(site);
                 string dataSource = new SqlConnectionStringBuilder(server.ConnectionString).DataSource;
-                Assert.Contains("<h2>欢迎安装</h2>", browser.Get());
-                browser.Next();
+                Assert.Contains("<h2>欢迎安装</h2>", browser.Get("install/default.aspx"));
+                Next(browser);
                 AssertStep(browser, "2", "许可协议");
                 // The licence step's Next is enabled by its "agree" box in the browser.
-                browser.Next();
+                Next(browser);
                 AssertStep(browser, "3", "检测系统环境");
 
                 // I2: the environment checks pass and move the wizard on.
@@ -127,7 +57,7 @@ namespace Meta.Tests
                 AssertStep(browser, "4", "数据库", true);
 
                 // I3: the connection is tested and written into web.config.
-                browser.Next("db_server", dataSource, "db_name", "meta", "db_login", "sa", "db_password", "sa", "txtPrefix", "meta_");
+                Next(browser, "db_server", dataSource, "db_name", "meta", "db_login", "sa", "db_password", "sa", "txtPrefix", "meta_");
                 string config = Path.Combine(site.Root, "web.config");
                 for (int i = 0; i < 100 && !File.ReadAllText(config).Contains("metasql"); i++)
                     System.Threading.Thread.Sleep(100);
@@ -135,11 +65,11 @@ namespace Meta.Tests
                 AssertStep(browser, "5", "数据");
 
                 // I4: the packages chosen (a checked box posts its value).
-                browser.Next("scriptList$0", "base", "scriptList$1", "user");
+                Next(browser, "scriptList$0", "base", "scriptList$1", "user");
                 Assert.Equal("base,user", browser.Cookie("install_script"));
                 AssertStep(browser, "6", "管理员");
 
-                browser.Next("txtUser", "admin", "txtPassword", "secret1!", "txtPasswordconfirm", "secret1!", "txtEmail", "admin@example.com");
+                Next(browser, "txtUser", "admin", "txtPassword", "secret1!", "txtPasswordconfirm", "secret1!", "txtEmail", "admin@example.com");
                 AssertStep(browser, "7", "安装");
                 browser.Callbacks("0", "1", "2", "3");
                 AssertStep(browser, "8", "安装完成", true);
@@ -179,109 +109,11 @@ namespace Meta.Tests
             {
                 Browser browser = new Browser(site);
                 browser.Cookies["__install_step"] = "4";
-                browser.Get();
-                string page = browser.Next("db_server", "127.0.0.1,1", "db_name", "meta", "db_login", "sa", "db_password", "sa");
+                browser.Get("install/default.aspx");
+                string page = Next(browser, "db_server", "127.0.0.1,1", "db_name", "meta", "db_login", "sa", "db_password", "sa");
                 Assert.Contains("<b>数据库连接失败：</b>", page);
                 Assert.Equal("4", browser.Cookie("__install_step"));
             }
-        }
-    }
-
-    public class WizardHost : MarshalByRefObject
-    {
-        private class Request : SimpleWorkerRequest
-        {
-            private readonly byte[] body;
-            private readonly string cookie;
-            private readonly string page;
-            public readonly List<string> SetCookies = new List<string>();
-
-            public Request(string page, string form, string cookie, TextWriter output) : base(page, "", output)
-            {
-                this.page = page;
-                body = form == null ? null : Encoding.UTF8.GetBytes(form);
-                this.cookie = cookie;
-            }
-
-            // The page is in a folder, which SimpleWorkerRequest would take for path info.
-            public override string GetUriPath()
-            {
-                return "/" + page;
-            }
-
-            public override string GetFilePath()
-            {
-                return "/" + page;
-            }
-
-            public override string GetPathInfo()
-            {
-                return "";
-            }
-
-            public override string GetFilePathTranslated()
-            {
-                return Path.Combine(GetAppPathTranslated(), page);
-            }
-
-            public override string GetHttpVerbName()
-            {
-                return body == null ? "GET" : "POST";
-            }
-
-            public override string GetKnownRequestHeader(int index)
-            {
-                if (index == HeaderCookie)
-                    return cookie;
-                if (body != null && index == HeaderContentType)
-                    return "application/x-www-form-urlencoded";
-                if (body != null && index == HeaderContentLength)
-                    return body.Length.ToString();
-                return base.GetKnownRequestHeader(index);
-            }
-
-            public override byte[] GetPreloadedEntityBody()
-            {
-                return body;
-            }
-
-            public override bool IsEntireEntityBodyIsPreloaded()
-            {
-                return true;
-            }
-
-            public override void SendKnownResponseHeader(int index, string value)
-            {
-                if (index == HeaderSetCookie)
-                    SetCookies.Add(value);
-                base.SendKnownResponseHeader(index, value);
-            }
-
-            public override void SendUnknownResponseHeader(string name, string value)
-            {
-                if (name == "Set-Cookie")
-                    SetCookies.Add(value);
-                base.SendUnknownResponseHeader(name, value);
-            }
-        }
-
-        /// <summary>
-        /// Serves one request; returns the body, then the cookies set. Mono may not survive unloading an
-        /// application's domain in the test process: once the application has started, its file watchers are
-        /// turned off, and the caller moves to a new host when web.config changes.
-        /// </summary>
-        public string[] Send(string page, string form, string cookie)
-        {
-            StringWriter writer = new StringWriter();
-            Request request = new Request(page, form, cookie, writer);
-            HttpRuntime.ProcessRequest(request);
-            typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory").GetMethod("DisableWatchers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-            return new[] { writer.ToString() }.Concat(request.SetCookies).ToArray();
-        }
-
-        public override object InitializeLifetimeService()
-        {
-            return null;
         }
     }
 }

@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.Hosting;
+
+namespace Meta.Tests
+{
+    /// <summary>
+    /// A hosted site used like a browser does: GET, postbacks of the page shown with its hidden fields, callbacks
+    /// (__CALLBACKID/__CALLBACKPARAM) and the cookies the site sets.
+    /// </summary>
+    public class Browser
+    {
+        private readonly Site site;
+        private BrowserHost host;
+        private DateTime started;
+        public readonly Dictionary<string, string> Cookies = new Dictionary<string, string>();
+        /// <summary>The page shown (its path and query), its body and where it redirected to (or null).</summary>
+        public string Url, Page, Location;
+
+        public Browser(Site site)
+        {
+            this.site = site;
+        }
+
+        public string Cookie(string name)
+        {
+            string value;
+            return Cookies.TryGetValue(name, out value) ? HttpUtility.UrlDecode(value) : null;
+        }
+
+        /// <summary>
+        /// Sends a request. A web.config written by the site restarts the application: the next request goes
+        /// to a new host, which reads the new web.config.
+        /// </summary>
+        public string Send(string url, string form)
+        {
+            string config = Path.Combine(site.Root, "web.config");
+            if (host == null || File.GetLastWriteTimeUtc(config) != started)
+            {
+                started = File.GetLastWriteTimeUtc(config);
+                host = (BrowserHost)ApplicationHost.CreateApplicationHost(typeof(BrowserHost), "/", site.Root);
+            }
+            string[] reply = host.Send(url.TrimStart('/'), form, string.Join("; ", Cookies.Select(c => c.Key + "=" + c.Value)));
+            Location = reply[1].Length == 0 ? null : reply[1];
+            foreach (string set in reply.Skip(2))
+            {
+                string pair = set.Split(';')[0];
+                Cookies[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
+            }
+            return reply[0];
+        }
+
+        /// <summary>
+        /// Shows a page (or the page shown again).
+        /// </summary>
+        public string Get(string url = null)
+        {
+            Url = url ?? Url;
+            return Page = Send(Url, null);
+        }
+
+        /// <summary>
+        /// Posts the form of the page shown, with the given controls (found by their id) set.
+        /// </summary>
+        public string Post(params string[] idValues)
+        {
+            Dictionary<string, string> form = Regex.Matches(Page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
+                .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => HttpUtility.HtmlDecode(m.Groups[2].Value));
+            for (int i = 0; i < idValues.Length; i += 2)
+            {
+                Match name = Regex.Match(Page, "name=\"((?:[^\"]*\\$)?" + Regex.Escape(idValues[i]) + ")\"");
+                form[name.Success ? name.Groups[1].Value : idValues[i]] = idValues[i + 1];
+            }
+            return Send(Url, string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value))));
+        }
+
+        /// <summary>
+        /// Posts the form and shows the answer.
+        /// </summary>
+        public string Submit(params string[] idValues)
+        {
+            return Page = Post(idValues);
+        }
+
+        /// <summary>
+        /// What a page's script does on load: WebForm_DoCallback with each argument in turn.
+        /// </summary>
+        public string[] Callbacks(params string[] args)
+        {
+            string target = Regex.Match(Page, "WebForm_DoCallback\\('([^']+)'").Groups[1].Value;
+            return args.Select(a => Post("__CALLBACKID", target, "__CALLBACKPARAM", a)).ToArray();
+        }
+    }
+
+    /// <summary>
+    /// A copy of web/ installed through the install wizard on a fresh stand-in database, with the packages base and
+    /// user and the administrator "admin" (password "secret1!"). Browsers made by <see cref="Browser"/> share it.
+    /// </summary>
+    public class InstalledSite : IDisposable
+    {
+        public const string Admin = "admin", AdminPassword = "secret1!";
+        public readonly SqlServerStandIn Server = new SqlServerStandIn();
+        public readonly Site Site = new Site();
+
+        public InstalledSite()
+        {
+            Browser browser = new Browser(Site);
+            browser.Get("install/default.aspx");
+            browser.Submit("btNext", "next");
+            browser.Submit("btNext", "next");
+            browser.Callbacks("1", "2", "3");
+            browser.Get();
+            browser.Submit("db_server", new SqlConnectionStringBuilder(Server.ConnectionString).DataSource, "db_name", "meta", "db_login", "sa", "db_password", "sa", "txtPrefix", "meta_", "btNext", "next");
+            for (int i = 0; i < 100 && !File.ReadAllText(Path.Combine(Site.Root, "web.config")).Contains("metasql"); i++)
+                System.Threading.Thread.Sleep(100);
+            browser.Submit("scriptList$0", "base", "scriptList$1", "user", "btNext", "next");
+            browser.Submit("txtUser", Admin, "txtPassword", AdminPassword, "txtPasswordconfirm", AdminPassword, "txtEmail", "admin@example.com", "btNext", "next");
+            browser.Callbacks("0", "1", "2", "3");
+            browser.Get();
+            if (browser.Cookie("__install_step") != "0")
+                throw new Exception("the install wizard stopped at step " + browser.Cookie("__install_step"));
+        }
+
+        public Browser Browser()
+        {
+            return new Browser(Site);
+        }
+
+        /// <summary>
+        /// One value read from the database.
+        /// </summary>
+        public object Scalar(string sql)
+        {
+            using (SqlConnection conn = new SqlConnection(Server.ConnectionString))
+            {
+                conn.Open();
+                return new SqlCommand(sql, conn).ExecuteScalar();
+            }
+        }
+
+        public void Dispose()
+        {
+            Site.Dispose();
+            Server.Dispose();
+        }
+    }
+
+    public class BrowserHost : MarshalByRefObject
+    {
+        private class Request : SimpleWorkerRequest
+        {
+            private readonly byte[] body;
+            private readonly string cookie;
+            private readonly string page;
+            public readonly List<string> SetCookies = new List<string>();
+            public string Location = "";
+
+            public Request(string page, string query, string form, string cookie, TextWriter output) : base(page, query, output)
+            {
+                this.page = page;
+                body = form == null ? null : Encoding.UTF8.GetBytes(form);
+                this.cookie = cookie;
+            }
+
+            // The page may be in a folder, which SimpleWorkerRequest would take for path info.
+            public override string GetUriPath()
+            {
+                return "/" + page;
+            }
+
+            public override string GetFilePath()
+            {
+                return "/" + page;
+            }
+
+            public override string GetPathInfo()
+            {
+                return "";
+            }
+
+            public override string GetFilePathTranslated()
+            {
+                return Path.Combine(GetAppPathTranslated(), page);
+            }
+
+            public override string GetHttpVerbName()
+            {
+                return body == null ? "GET" : "POST";
+            }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (index == HeaderCookie)
+                    return cookie;
+                if (body != null && index == HeaderContentType)
+                    return "application/x-www-form-urlencoded";
+                if (body != null && index == HeaderContentLength)
+                    return body.Length.ToString();
+                return base.GetKnownRequestHeader(index);
+            }
+
+            public override byte[] GetPreloadedEntityBody()
+            {
+                return body;
+            }
+
+            public override bool IsEntireEntityBodyIsPreloaded()
+            {
+                return true;
+            }
+
+            public override void SendKnownResponseHeader(int index, string value)
+            {
+                if (index == HeaderSetCookie)
+                    SetCookies.Add(value);
+                if (index == HeaderLocation)
+                    Location = value;
+                base.SendKnownResponseHeader(index, value);
+            }
+
+            public override void SendUnknownResponseHeader(string name, string value)
+            {
+                if (name == "Set-Cookie")
+                    SetCookies.Add(value);
+                if (name == "Location")
+                    Location = value;
+                base.SendUnknownResponseHeader(name, value);
+            }
+        }
+
+        /// <summary>
+        /// Serves one request; returns the body, where it redirects to ("" for none), then the cookies set. Mono may
+        /// not survive unloading an application's domain in the test process: once the application has started, its
+        /// file watchers are turned off, and the caller moves to a new host when web.config changes.
+        /// </summary>
+        public string[] Send(string url, string form, string cookie)
+        {
+            StringWriter writer = new StringWriter();
+            int q = url.IndexOf('?');
+            Request request = new Request(q < 0 ? url : url.Substring(0, q), q < 0 ? "" : url.Substring(q + 1), form, cookie, writer);
+            HttpRuntime.ProcessRequest(request);
+            typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory").GetMethod("DisableWatchers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            return new[] { writer.ToString(), request.Location }.Concat(request.SetCookies).ToArray();
+        }
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+    }
+}
