@@ -357,6 +357,12 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void SearchQueryTakesContentTypesByCodeOrId()
+        {
+            Assert.Equal(new[] { 1000, 1005 }, SearchIndexs.GetSearchQueryFromQueryString(new System.Collections.Specialized.NameValueCollection { { "t", "art,1005" } }).ContentsToSearch);
+        }
+
+        [Fact]
         public void QueryWordsAreTheDictionaryWordsAndRunsOfTwoOrMoreCharactersPlusThePhrase()
         {
             Assert.Equal(new[] { "北京", "天气", "abc", "2024", "北京的天气abc2024" }, new SearchQuery { QueryText = "北京的天气abc2024", SegWord = true }.QueryWords);
@@ -369,7 +375,6 @@ namespace Meta.Tests
         {
             Channel cn = Channels.ChannelAltering(new Channel { ChannelName = "tagged", ContentType = 1000 }, ActionType.Add);
             Indexed(cn, "体育新闻", "");
-            TagConfig.Register(new TagRegister { Assembly = "Meta", NameSpace = "Meta.Contents.Tags", TagPrefix = "cms" });
             string folder = "~/templets/s" + Guid.NewGuid().ToString("N") + "/";
             Directory.CreateDirectory(MContext.MapPath(folder));
             try
@@ -386,7 +391,6 @@ namespace Meta.Tests
             }
             finally
             {
-                TagConfig.Remove("cms");
                 Directory.Delete(MContext.MapPath(folder), true);
             }
         }

@@ -39,7 +39,6 @@ namespace Meta.Tests
         public ContentTagsTests()
         {
             Directory.CreateDirectory(MContext.MapPath(folder));
-            TagConfig.Register(new TagRegister { Assembly = "Meta", NameSpace = "Meta.Contents.Tags", TagPrefix = "cms" });
             art = EntityConfig.GetConfig().FindNode("art");
             articleType = art.Assembly;
             art.Assembly = typeof(Story).AssemblyQualifiedName;
@@ -50,7 +49,6 @@ namespace Meta.Tests
 
         public void Dispose()
         {
-            TagConfig.Remove("cms");
             art.Assembly = articleType;
             // The channel cache outlives this database.
             MCache.Remove("MCACHE_CHANNELS");
@@ -113,6 +111,8 @@ namespace Meta.Tests
         [Fact]
         public void AjaxListIsFilledThroughTagAshx()
         {
+            // Without a Pager the list still writes its call.
+            Assert.Contains("showlistn(1)", Render("<html><body><cms:DList ID=\"n\" type=\"art\">{Subject}</cms:DList></body></html>"));
             Add("Hello");
             Add("World");
             string html = Render("<html><body><cms:DList ID=\"l\" type=\"art\" so=\"id\" re=\"-1\" uid=\"-1\" sid=\"-1\" pagesize=\"1\"><ItemFormat>{Subject};</ItemFormat><Pager><Pages>[{PageIndex}]</Pages></Pager></cms:DList></body></html>");
@@ -129,6 +129,84 @@ namespace Meta.Tests
             string query = Regex.Match(html, "action='/tag.ashx\\?(?<q>[^']*)'").Groups["q"].Value + "&username=ann&password=";
             Assert.Equal("<script>window.location.href='http://localhost/list.html';</script>", Callback(query + "secret"));
             Assert.Contains("alert('登录失败：用户名或密码错误!')", Callback(query + "wrong"));
+        }
+    }
+
+    /// <summary>
+    /// The starter site that the install wizard makes: the pages it generates from the starter templates, and the
+    /// script tags asked through tag.ashx as those pages ask it.
+    /// </summary>
+    [Collection("Data")]
+    public class StarterSiteTests : IClassFixture<InstalledSite>
+    {
+        private readonly InstalledSite site;
+
+        public StarterSiteTests(InstalledSite site)
+        {
+            this.site = site;
+        }
+
+        /// <summary>
+        /// A page that the wizard's site build writes, once it is there.
+        /// </summary>
+        internal static string Page(InstalledSite site, string url)
+        {
+            string file = Path.Combine(site.Site.Root, url.TrimStart('/'));
+            for (int i = 0; i < 300 && !File.Exists(file); i++)
+                System.Threading.Thread.Sleep(100);
+            return File.ReadAllText(file);
+        }
+
+        [Fact]
+        public void HomeChannelsAndContentsArePagesThatExist()
+        {
+            Assert.Contains("<a href=\"/news/\">新闻</a><a href=\"/vote/\">投票</a>", Page(site, "index.html").Replace("<li>", "").Replace("</li>", ""));
+            Assert.Contains("您是如何知道本站的？", Page(site, "vote/index.html"));
+            string article = Regex.Match(Page(site, "news/index.html"), "<li><a href=\"(/news/[^\"]+)\">欢迎使用UECMS</a></li>").Groups[1].Value;
+            Assert.Equal(article, site.Scalar("select PageUrl from meta_article"));
+            // The comment form posts the article's type.
+            Assert.Contains("action='/tag.ashx?type=art&id=1&key=", Page(site, article));
+        }
+
+        [Fact]
+        public void ScriptListsAnswerThroughTagAshx()
+        {
+            Page(site, "index.html");
+            object id = site.Scalar("select ContentId from meta_article");
+            site.Scalar("insert into meta_comments (ContentId, ParentId, State, UserName, Content, ContentType) values ('" + id + "', 0, 1, 'ann', 'hi', 'art')");
+            RefererHost host = (RefererHost)ApplicationHost.CreateApplicationHost(typeof(RefererHost), "/", site.Site.Root);
+            Func<Type, string, string> tag = (type, query) => host.Get("tag.ashx", "tag=js&key=" + DynamicCreater.DESEncode(type.AssemblyQualifiedName) + "&" + query, "http://localhost/news/index.html");
+            Assert.Equal("<li><a href=\\\"" + site.Scalar("select PageUrl from meta_article") + "\\\">欢迎使用UECMS</a></li>", tag(typeof(Meta.Contents.Tags.JList), "formatKey=list&p=1&s=20&t=art&c=1&r=-1&uid=-2&sid=-1"));
+            Assert.Equal("<li>ann: hi</li>", tag(typeof(Meta.Contents.Tags.JRev), "formatKey=rev&c=10&id=" + id));
+        }
+    }
+
+    /// <summary>
+    /// An installed site with the page watcher on (meta.config Watching/enableWatching).
+    /// </summary>
+    [Collection("Data")]
+    public class WatchedSiteTests : IClassFixture<InstalledSite>
+    {
+        private readonly InstalledSite site;
+
+        public WatchedSiteTests(InstalledSite site)
+        {
+            this.site = site;
+        }
+
+        [Fact]
+        public void WatcherRestoresAChannelPageAndLeavesTemplatesAlone()
+        {
+            StarterSiteTests.Page(site, "index.html");
+            string config = site.Site.Config("meta.config"), page = Path.Combine(site.Site.Root, "news", "index.html"), template = Path.Combine(site.Site.Root, "templets", "default", "index.html");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("\"enableWatching\" value=\"0\"", "\"enableWatching\" value=\"1\""));
+            site.Browser().Get("index.aspx");
+            File.AppendAllText(page, "tampered");
+            File.AppendAllText(template, "<!-- edited -->");
+            System.Threading.Thread.Sleep(8000);
+            Assert.Contains("<h1>新闻</h1>", File.ReadAllText(page));
+            Assert.DoesNotContain("tampered", File.ReadAllText(page));
+            Assert.EndsWith("<!-- edited -->", File.ReadAllText(template));
         }
     }
 }

@@ -149,6 +149,15 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void TagCallbackIsCachedUnderTheKeyItIsAskedBy()
+        {
+            string key = DynamicCreater.DESEncode(typeof(ScriptInclude).AssemblyQualifiedName);
+            HttpContext context = new HttpContext(new RefererHost.Request("/", MContext.MapPath("~/"), "tag.ashx", "tag=js&key=" + key, new StringWriter(), "http://localhost/"));
+            DynamicCreater.Generat(context.Request);
+            Assert.IsType<ScriptInclude>(MCache.Get(HttpUtility.UrlDecode(key)));
+        }
+
+        [Fact]
         public void SwitchRendersTheMatchingCaseOrItsDefault()
         {
             string text = "<meta:Switch value=\"{0}\"><meta:Case value=\"a\">A</meta:Case><meta:Case value=\"b\">B</meta:Case><default>D</default></meta:Switch>";
@@ -159,8 +168,8 @@ namespace Meta.Tests
         [Fact]
         public void UnknownTagsStayAndHiddenTagsVanish()
         {
-            string html = Render("<meta:NoSuchTag a=\"1\"/><x:Other>o</x:Other>[<META:for end=\"3\">{Key}</META:for>]<meta:Include src=\"nosuch.htm\" Visible=\"false\"/>");
-            Assert.Contains("\n<meta:NoSuchTag a=\"1\"/><x:Other>o</x:Other>[012]<!--", html);
+            string html = Render("<meta:NoSuchTag a=\"1\"/><x:Other>o</x:Other>[<META:for end=\"3\">{Key}</META:for>][<meta:For start=\"1\" end=\"4\">{Key}</meta:For>]<meta:Include src=\"nosuch.htm\" Visible=\"false\"/>");
+            Assert.Contains("\n<meta:NoSuchTag a=\"1\"/><x:Other>o</x:Other>[012][123]<!--", html);
         }
 
         [Fact]
@@ -175,11 +184,16 @@ namespace Meta.Tests
     /// </summary>
     public class RefererHost : MarshalByRefObject
     {
-        private class Request : SimpleWorkerRequest
+        internal class Request : SimpleWorkerRequest
         {
             private readonly string referer;
 
             public Request(string page, string query, TextWriter output, string referer) : base(page, query, output)
+            {
+                this.referer = referer;
+            }
+
+            public Request(string appVirtualDir, string appPhysicalDir, string page, string query, TextWriter output, string referer) : base(appVirtualDir, appPhysicalDir, page, query, output)
             {
                 this.referer = referer;
             }

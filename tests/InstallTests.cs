@@ -92,7 +92,7 @@ namespace Meta.Tests
                 using (SqlConnection conn = new SqlConnection(server.ConnectionString))
                 {
                     conn.Open();
-                    Assert.Equal(2, (int)new SqlCommand("select count(*) from meta_template where themeid = 1", conn).ExecuteScalar());
+                    Assert.Equal(4, (int)new SqlCommand("select count(*) from meta_template where themeid = 1", conn).ExecuteScalar());
                 }
                 string built = Path.Combine(site.Root, "index.html");
                 for (int i = 0; i < 100 && !File.Exists(built); i++)

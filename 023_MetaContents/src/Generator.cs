@@ -40,6 +40,7 @@ namespace Meta.Contents
                     Template t = CreateTemplate(templates[i], ct, cn.Params, null);
                     t.PageIndex = pageIndex;
                     t.Attributes["__pageurl"] = file;
+                    t.Attributes["contenttype"] = ct.ContentType;
                     if (ct.HasMorePages)
                     {
                         t.Attributes["pagecount"] = ct.PageCount.ToString();

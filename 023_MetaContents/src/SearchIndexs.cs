@@ -40,7 +40,7 @@ namespace Meta.Contents
             string[] items = ids.Split(',');
             int[] values = new int[items.Length];
             for (int i = 0; i < items.Length; i++)
-                values[i] = int.Parse(items[i]);
+                values[i] = TypeParse.IsNumeric(items[i]) ? int.Parse(items[i]) : ContentConfig.GetConfig().Get(items[i]).ID;
             return values;
         }
 

@@ -118,7 +118,7 @@ namespace Meta.Contents
         {
             // Any change the system did not announce counts as tampering: new files are deleted,
             // existing ones are regenerated or else quarantined.
-            if (!isSatrt)
+            if (!isSatrt || e.FullPath.StartsWith(MContext.MapPath("~/templets/")))
                 return;
             Log.WriteError(DateTime.Now.ToString() + "网页" + e.FullPath + "被非法更改 - " + e.ChangeType.ToString());
             List<string> log = new List<string>();
@@ -253,7 +253,7 @@ namespace Meta.Contents
             List<Channel> channels = Channels.GetChannels();
             foreach (Channel item in channels)
             {
-                if (item.Url.ToLower() == path.ToLower())
+                if (item.Url.ToLower() == path.ToLower() || item.IndexPage.ToLower() == path.ToLower())
                     return item;
             }
             return null;

@@ -183,7 +183,7 @@ namespace Meta.Data
             {
                 sqlCommand += (Regex.IsMatch(sqlText, @"^order\s+by", RegexOptions.IgnoreCase) ? " " : " where ") + sqlText;
             }
-            if (orderSort != null && orderSort.Length > 0)
+            if (orderSort != null && string.Join("", orderSort).Length > 0)
             {
                 sqlCommand += " order by " + string.Join(",", orderSort);
             }
@@ -211,7 +211,7 @@ namespace Meta.Data
         public SqlDataReader GetDataReader(int pageSize, int pageIndex, SqlQuery query, out int count, params string[] orderSort)
         {
             string newtext = query.SqlString ?? "";
-            if (orderSort != null && orderSort.Length > 0)
+            if (orderSort != null && string.Join("", orderSort).Length > 0)
             {
                 newtext += " order by " + string.Join(",", orderSort);
             }

@@ -282,7 +282,7 @@ function progress(args,context){
                 TaskGeneratSideContents taskSide = new TaskGeneratSideContents (new List<Content> (), true);
                 Meta.Tasking.AsyncTaskRuntime.Instance ().RegistTask (taskSide, "初始化页面");
 
-                TaskIndexGenerator index = new TaskIndexGenerator ();
+                TaskBuildSite index = new TaskBuildSite ();
                 Meta.Tasking.AsyncTaskRuntime.Instance ().RegistTask (index, "更新首页");
                 string filename = this.Page.MapPath ("~/install/test.xml");
                  if (!File.Exists (filename)){

@@ -111,6 +111,7 @@ namespace Meta.Web.UI
                     pageUrl = pageUrl.Replace(".aspx", "-0.aspx");
                 }
                 template.Attributes["__pageurl"] = pageUrl;
+                template.Attributes["contenttype"] = content.ContentType;
 
                 if (content.HasMorePages)
                 {

@@ -115,7 +115,7 @@ namespace Meta.Generating.Tags
             _attributes.AppendInner(_innerText);
 
             int baseindex = this.Attributes.GetInt("baseindex", 0) + 1;
-            int start = this.Attributes.GetInt("start", 0);
+            int start = this is For ? 0 : this.Attributes.GetInt("start", 0);
 
             try
             {

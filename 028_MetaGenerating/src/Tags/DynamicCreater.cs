@@ -45,7 +45,7 @@ namespace Meta.Generating.Tags
 
                 stream = sd.Assembly.CreateInstance(sd.FullName) as IPageStream;
 
-                MCache.Insert(type, stream, 30);
+                MCache.Insert(className, stream, 30);
             }
 
             if (stream == null)
@@ -79,7 +79,7 @@ namespace Meta.Generating.Tags
 
 
                 callback = sd.Assembly.CreateInstance(sd.FullName) as ICallback;
-                MCache.Insert(type, callback, 30);
+                MCache.Insert(tagClass, callback, 30);
 
             }
             if (callback == null)

@@ -69,7 +69,7 @@ namespace Meta.Generating.Tags
             foreach (string key in postData.Keys)
             {
                 if (data.Length > 0) data += "&";
-                data += key + "=" + DynamicCreater.DESEncode(postData[key]);
+                data += key + "=" + DynamicCreater.DESEncode(postData[key] ?? "");
             }
             string client = GetClientElement();
             bool own = string.IsNullOrEmpty(client);
