@@ -47,7 +47,7 @@ namespace Meta.Tests
                 started = File.GetLastWriteTimeUtc(config);
                 host = (BrowserHost)ApplicationHost.CreateApplicationHost(typeof(BrowserHost), "/", site.Root);
             }
-            string[] reply = host.Send(url.TrimStart('/'), form, string.Join("; ", Cookies.Select(c => c.Key + "=" + c.Value)));
+            string[] reply = host.Send(url.TrimStart('/'), form, string.Join("; ", Cookies.Select(c => c.Key + "=" + c.Value)), Url == null ? null : "http://localhost/" + Url.TrimStart('/'));
             Location = reply[1].Length == 0 ? null : reply[1];
             foreach (string set in reply.Skip(2))
             {
@@ -159,6 +159,8 @@ namespace Meta.Tests
             private readonly byte[] body;
             private readonly string cookie;
             private readonly string page;
+            // The page shown in the browser, sent as Referer.
+            public string Referer;
             public readonly List<string> SetCookies = new List<string>();
             public string Location = "";
 
@@ -199,6 +201,8 @@ namespace Meta.Tests
             {
                 if (index == HeaderCookie)
                     return cookie;
+                if (index == HeaderReferer)
+                    return Referer;
                 if (body != null && index == HeaderContentType)
                     return "application/x-www-form-urlencoded";
                 if (body != null && index == HeaderContentLength)
@@ -240,11 +244,11 @@ namespace Meta.Tests
         /// not survive unloading an application's domain in the test process: once the application has started, its
         /// file watchers are turned off, and the caller moves to a new host when web.config changes.
         /// </summary>
-        public string[] Send(string url, string form, string cookie)
+        public string[] Send(string url, string form, string cookie, string referer = null)
         {
             StringWriter writer = new StringWriter();
             int q = url.IndexOf('?');
-            Request request = new Request(q < 0 ? url : url.Substring(0, q), q < 0 ? "" : url.Substring(q + 1), form, cookie, writer);
+            Request request = new Request(q < 0 ? url : url.Substring(0, q), q < 0 ? "" : url.Substring(q + 1), form, cookie, writer) { Referer = referer };
             HttpRuntime.ProcessRequest(request);
             typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory").GetMethod("DisableWatchers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             return new[] { writer.ToString(), request.Location }.Concat(request.SetCookies).ToArray();
