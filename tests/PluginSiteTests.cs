@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Web;
 using Xunit;
 
 namespace Meta.Tests
@@ -35,7 +36,16 @@ namespace Meta.Tests
         private static string Callback(Browser browser, string value)
         {
             Match call = Regex.Match(browser.Page, @"var data = '(?<data>[^']*)';\s*var url = '/tag.ashx\?(?<url>.*)';", RegexOptions.RightToLeft);
-            return browser.Send("tag.ashx?" + Regex.Replace(call.Groups["url"].Value, @"'\+\w+\+'", value) + "&" + call.Groups["data"].Value, null);
+            return browser.Send("tag.ashx?" + Regex.Replace(call.Groups["url"].Value, @"'\+[\w.]+\+'", value) + "&" + call.Groups["data"].Value, null);
+        }
+
+        /// <summary>
+        /// Adds an item to a dictionary of the site (as the admin's dictionary editor does) and gives its id.
+        /// </summary>
+        private int Group(string type, string code)
+        {
+            site.Scalar("insert into meta_EnumItem (Code, ParentId, EnumType) values ('" + code + "', -1, '" + type + "')");
+            return Convert.ToInt32(site.Scalar("select max(Id) from meta_EnumItem"));
         }
 
         [Fact]
@@ -46,6 +56,62 @@ namespace Meta.Tests
             Assert.Equal("1:搜索引擎=0;报纸杂志=100;宣传手册=0;朋友介绍=0;", Callback(browser, "0100"));
             Assert.Equal("lormetia_fun:alert('tip:你已投过票！')", Callback(browser, "0100"));
             Assert.Equal("0|1|0|0", site.Scalar("select results from meta_vote"));
+        }
+    
+        [Fact]
+        public void AdvertsOfAGroupAreShownByTheAdvertTags()
+        {
+            int banner = Group("adgroup", "banner");
+            site.Scalar("insert into meta_ads (Name, GroupId, Content, NavigateUrl, Enable) values ('first', " + banner + ", '<b>Buy</b>', 'http://shop.example/', 1)");
+            site.Scalar("insert into meta_ads (Name, GroupId, Content, NavigateUrl, Enable) values ('second', " + banner + ", 'Sell', '', 1)");
+            site.Scalar("insert into meta_ads (Name, GroupId, Content, NavigateUrl, Enable) values ('off', " + banner + ", 'Off', '', 0)");
+            Browser browser = site.Browser();
+            string page = Template(browser, "vt_show.htm", "[<plugin:SAD gname=\"banner\">{Name}</plugin:SAD>][<plugin:Adg gname=\"banner\" desc=\"false\">{Content};</plugin:Adg>]<plugin:AD gid=\"" + banner + "\"/>");
+            Assert.Contains("[first][<b>Buy</b>;Sell;]", page);
+            string script = Regex.Match(page, "<script  src='/(tag.ashx[^']*)'").Groups[1].Value;
+            Assert.Equal("document.write(\"<a href='http://shop.example/' target='_blank'><b>Buy</b></a>\")", browser.Send(script, null));
+        }
+
+        [Fact]
+        public void VisitorAppliesForALinkAndTheEnabledLinksCountTheirReferrals()
+        {
+            int friends = Group("linkgroup", "friends");
+            site.Scalar("insert into meta_links (Title, Url, GroupId, SortOrder, Traffic, Enable) values ('Partner', 'http://partner.example/', " + friends + ", 0, 0, 1)");
+            Browser browser = site.Browser();
+            string page = Template(browser, "vt_show.htm", "<plugin:AddLink gid=\"" + friends + "\">x</plugin:AddLink>[<plugin:Links gIds=\"" + friends + "\">{Title};</plugin:Links>][<plugin:GroupLinks><ItemFormat>{Title};</ItemFormat></plugin:GroupLinks>]");
+            Assert.Contains("[Partner;][Partner;]", page);
+            string form = HttpUtility.HtmlDecode(Regex.Match(page, "action='/(tag.ashx[^']*)'").Groups[1].Value);
+            Assert.Contains("alert('必须填写网站名称和地址!')", browser.Send(form, "title=Mine"));
+            Assert.Contains("alert('提交成功！')", browser.Send(form, "title=Mine&url=http%3A%2F%2Fmine.example%2F&des=hello"));
+            Assert.Equal("0|-2", site.Scalar("select cast(Enable as int) || '|' || SortOrder from meta_links where Title = 'Mine'"));
+
+            Callback(browser, "http://partner.example/page.html");
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("select Traffic from meta_links where Title = 'Partner'")));
+        }
+
+        [Fact]
+        public void VisitorPostsToTheGuestbookAndTheMessageListsShowItOnceApproved()
+        {
+            int board = Group("msggroup", "board"), closed = Group("msggroup", "closed");
+            // As the admin lets visitors (the anonymous user, id 0, as a Member) post to "board" only.
+            int type = Convert.ToInt32(site.Scalar("select ID from meta_EnumType where Code = 'msggroup'"));
+            site.Scalar("insert into meta_usersinroles (userid, roleid) values (0, 3)");
+            site.Scalar("insert into meta_permissions (id, roleid, allowstring) values (" + (20000 + type) + ", 3, '|" + board + "|')");
+            Browser browser = site.Browser();
+            string page = Template(browser, "vt_show.htm", "<plugin:Msg gid=\"" + closed + "\">x</plugin:Msg><plugin:Msg gid=\"" + board + "\">x</plugin:Msg>");
+            MatchCollection forms = Regex.Matches(page, "action='/(tag.ashx[^']*)'");
+            Assert.Contains("alert('你所在的用户组没有权限发留言!')", browser.Send(forms[0].Groups[1].Value, "name=ann&subject=Hi&content=Hello"));
+            Assert.Contains("alert('提交成功，感谢你的参与！')", browser.Send(forms[1].Groups[1].Value, "name=ann&subject=Hi&content=Hello+there"));
+            int id = Convert.ToInt32(site.Scalar("select Id from meta_messages where GroupId = " + board + " and State = 0"));
+
+            // Approved (as the admin's message list does), it is listed and shown.
+            site.Scalar("update meta_messages set Display = 1, State = 1");
+            page = Template(browser, "vt_show.htm", "[<plugin:MsgList gid=\"" + board + "\" pagesize=\"5\">{Subject}:{Content};</plugin:MsgList>][<plugin:MMsgList pagesize=\"5\"><ItemFormat>{Name};</ItemFormat></plugin:MMsgList>]<plugin:DMsgs ID=\"d\" gid=\"" + board + "\"><ItemFormat>{Content};</ItemFormat><Pager><Pages>[{PageIndex}]</Pages></Pager></plugin:DMsgs>");
+            Assert.Contains("[Hi:Hello there;][ann;]", page);
+            Assert.Equal("Hello there;", Callback(browser, "1"));
+            Template(browser, "vt_show.htm", "<plugin:MsgView ID=\"m\">{Subject}:{Content}</plugin:MsgView>");
+            browser.Url = "guestbook.html?id=" + id;
+            Assert.Equal("Hi:Hello there", Callback(browser, ""));
         }
     }
 }

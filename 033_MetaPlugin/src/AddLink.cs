@@ -24,7 +24,7 @@ namespace Meta.Plugin
             try
             {
                 o.Title = request["title"];
-                o.Url = request["url"];
+                o.Url = request.Form["url"] ?? request.QueryString["url"]; // request["url"] would fall back on the server variable URL
                 o.ImageUrl = request["imageurl"];
                 o.Description = request["des"];
                 o.Traffic = 0;

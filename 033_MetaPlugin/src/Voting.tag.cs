@@ -117,7 +117,8 @@ namespace Meta.Plugin
                 if (vctype != null)
                 {
                     string icr = vctype.Values["item"].ToString();
-                    hasVote = icr.IndexOf("<" + vote.ContentId.ToString() + ">") > -1;
+                    // The poll ids are marked with [ ]: "<" followed by a letter in a cookie fails the request validation of every later request.
+                    hasVote = icr.IndexOf("[" + vote.ContentId.ToString() + "]") > -1;
                 }
 
                 if (String.IsNullOrEmpty(bit))
@@ -143,11 +144,11 @@ namespace Meta.Plugin
 
                 if (vctype == null)
                 {
-                    voteCookie.Values.Add("item", "<" + vote.ContentId.ToString() + ">");
+                    voteCookie.Values.Add("item", "[" + vote.ContentId.ToString() + "]");
                 }
                 else
                 {
-                    voteCookie.Values.Add("item", vctype.Values["item"] + "<" + vote.ContentId.ToString() + ">");
+                    voteCookie.Values.Add("item", vctype.Values["item"] + "[" + vote.ContentId.ToString() + "]");
                 }
 
                 HttpContext.Current.Response.AppendCookie(voteCookie);
