@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using Meta.Contents;
 using Meta.Data;
@@ -30,11 +31,13 @@ namespace Meta.Tests
         }
 
         /// <summary>
-        /// The entities of entity.config as the file has them (tests may add their own to the loaded one).
+        /// The entities of entity.config as the file has them (tests may add their own to the loaded one); with a
+        /// table (all but the backlog's and the dashboard's plug-in types), or all.
         /// </summary>
-        private static Entity[] FileEntities()
+        private static Entity[] FileEntities(bool tables = false)
         {
-            return ((EntityConfig)SerializationHelper.Load(typeof(EntityConfig), MContext.MapPath("~/configs/entity.config"))).Items.ToArray();
+            return ((EntityConfig)SerializationHelper.Load(typeof(EntityConfig), MContext.MapPath("~/configs/entity.config"))).Items
+                .Where(e => !tables || !typeof(IApproves).IsAssignableFrom(Type.GetType(e.Assembly)) && !typeof(IStatistic).IsAssignableFrom(Type.GetType(e.Assembly))).ToArray();
         }
 
         [Fact]
@@ -58,7 +61,7 @@ namespace Meta.Tests
                         }
                     }
                     Assert.Equal(new[] { 1, 1, 0 }, new[] { TableCount(DataHelper.Tableprefix + "channels"), TableCount(DataHelper.Tableprefix + "userProfile"), TableCount(DataHelper.Tableprefix + "good") });
-                    foreach (Entity entity in FileEntities())
+                    foreach (Entity entity in FileEntities(true))
                     {
                         Assert.True(TableCount(SqlHelper.GetTableNameByCode(entity.Code)) == 1, entity.Code);
                     }

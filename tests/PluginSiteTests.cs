@@ -101,7 +101,7 @@ namespace Meta.Tests
             string page = Template(browser, "vt_show.htm", "<plugin:Msg gid=\"" + closed + "\">x</plugin:Msg><plugin:Msg gid=\"" + board + "\">x</plugin:Msg>");
             MatchCollection forms = Regex.Matches(page, "action='/(tag.ashx[^']*)'");
             Assert.Contains("alert('你所在的用户组没有权限发留言!')", browser.Send(forms[0].Groups[1].Value, "name=ann&subject=Hi&content=Hello"));
-            Assert.Contains("alert('提交成功，感谢你的参与！')", browser.Send(forms[1].Groups[1].Value, "name=ann&subject=Hi&content=Hello+there"));
+            Assert.Contains("alert('提交成功，感谢你的参与！')", browser.Send(forms[1].Groups[1].Value, "name=ann&subject=Hi&content=Hello+there&city=Rome"));
             int id = Convert.ToInt32(site.Scalar("select Id from meta_messages where GroupId = " + board + " and State = 0"));
 
             // Approved (as the admin's message list does), it is listed and shown.
@@ -109,9 +109,9 @@ namespace Meta.Tests
             page = Template(browser, "vt_show.htm", "[<plugin:MsgList gid=\"" + board + "\" pagesize=\"5\">{Subject}:{Content};</plugin:MsgList>][<plugin:MMsgList pagesize=\"5\"><ItemFormat>{Name};</ItemFormat></plugin:MMsgList>]<plugin:DMsgs ID=\"d\" gid=\"" + board + "\"><ItemFormat>{Content};</ItemFormat><Pager><Pages>[{PageIndex}]</Pages></Pager></plugin:DMsgs>");
             Assert.Contains("[Hi:Hello there;][ann;]", page);
             Assert.Equal("Hello there;", Callback(browser, "1"));
-            Template(browser, "vt_show.htm", "<plugin:MsgView ID=\"m\">{Subject}:{Content}</plugin:MsgView>");
+            Template(browser, "vt_show.htm", "<plugin:MsgView ID=\"m\">{Subject}:{Content}{FieldsHtml}</plugin:MsgView>");
             browser.Url = "guestbook.html?id=" + id;
-            Assert.Equal("Hi:Hello there", Callback(browser, ""));
+            Assert.Equal("Hi:Hello there<tr><th>city</th><td>Rome</td></tr>", Callback(browser, ""));
         }
     }
 }

@@ -146,12 +146,14 @@ namespace Meta.Data
         }
 
         /// <summary>
-        /// 对象的同名属性值(忽略大小写), 枚举取其数值; 没有或不是映射字段时为 null
+        /// 对象的同名属性值(忽略大小写), 枚举取其数值; 没有时为 null. The table's columns decide what is
+        /// stored: BaseObject.Fields ([Property(false,false,false)], kept out of editors and lists) is stored
+        /// where the table has a Fields column (messages, collects).
         /// </summary>
         internal static object GetValue(object o, string name)
         {
             PropertyInfo pi = ODConvert.GetProperty(o.GetType(), name);
-            if (pi == null || !pi.CanRead || !PropertyAttribute.GetAttInfo(pi).Field) return null;
+            if (pi == null || !pi.CanRead) return null;
             object value = pi.GetValue(o, null);
             return value is Enum ? Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType())) : value;
         }

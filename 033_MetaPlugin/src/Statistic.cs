@@ -14,6 +14,7 @@ namespace Meta.Plugin
             // Counts are cached per group; a group is queried only once until the cache entry
             // changes.
             Hashtable table = MCache.Get("messagecount") as Hashtable;
+            if (table == null) MCache.Insert("messagecount", table = new Hashtable(), MCache.Minute);
             List<EnumItem> groups = Dictionarys.GetDDEnums("msggroup");
             string result = "";
             EnumType et = Dictionarys.GetDDType("msggroup");
@@ -22,7 +23,6 @@ namespace Meta.Plugin
                 // Only groups the user may see are listed, with the same id rule as MessageList.
                 if (Permissions.Validate(et.ID + 20000, group.Id))
                 {
-                    // This expects the "messagecount" table to already exist in the cache.
                     object count = table[group.Id];
                     if (count == null)
                     {

@@ -789,6 +789,7 @@ CREATE TABLE [{prefix}messages] (
 	[Reply] ntext,
 	[TotalView] int,
 	[State] int,
+	[Fields] ntext,
 	CONSTRAINT [PK_{prefix}messages] PRIMARY KEY ([Id])
 )
 GO
@@ -805,6 +806,7 @@ CREATE TABLE [{prefix}collects] (
 	[ReplaceType] int,
 	[ContentType] int,
 	[Comment] nvarchar(500),
+	[Fields] ntext,
 	CONSTRAINT [PK_{prefix}collects] PRIMARY KEY ([Id])
 )
 GO
