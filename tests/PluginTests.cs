@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text;
 using Meta.Contents;
 using Meta.Data;
 using Meta.Plugin;
@@ -68,6 +70,50 @@ namespace Meta.Tests
             vote.Voting("101");
             Assert.Equal("3|0|1", vote.Results);
             Assert.Equal(new[] { 75, 0, 25 }, vote.Items.Select(item => item.Per));
+        }
+
+        [Fact]
+        public void ImportedCollectRuleRunByTheSchedulersTaskReadsTheListedPagesIntoArticles()
+        {
+            Channel cn = Channels.ChannelAltering(new Channel { ChannelName = "collected", ContentType = 1000 }, ActionType.Add);
+            HttpListener server = new HttpListener();
+            int port = new Random().Next(20000, 30000);
+            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            server.Start();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                while (server.IsListening)
+                {
+                    HttpListenerContext context = server.GetContext();
+                    string path = context.Request.Url.AbsolutePath;
+                    byte[] page = Encoding.UTF8.GetBytes(path == "/list.html" ? "<a href=\"/a1.html\">1</a><a href=\"/a2.html\">2</a>" : "<h1>Story " + path.Substring(2, 1) + "</h1><div>Text</div>");
+                    context.Response.OutputStream.Write(page, 0, page.Length);
+                    context.Response.Close();
+                }
+            });
+            try
+            {
+                // The rule as the admin's import reads it from a file, and exported again.
+                string xml = "<Collect><Name>news</Name><Listing>http://127.0.0.1:" + port + "/list.html</Listing><Pattern>&lt;a href=\"{href}\"&gt;</Pattern>"
+                    + "<ContentPatterns>&lt;h1&gt;{subject}&lt;/h1&gt;&lt;div&gt;{body}&lt;/div&gt;</ContentPatterns><Fields>{[default][]}{[charset][utf-8]}</Fields><ContentType>1000</ContentType></Collect>";
+                CollectItem rule = CollectAccess.GetCollect(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
+                rule.ChannelIds = cn.ChannelId.ToString();
+                CollectAccess.Access(rule, ActionType.Create);
+                rule = (CollectItem)Assert.Single(CollectAccess.GetCollects());
+                Assert.Equal("utf-8", rule["charset"]);
+                Assert.Contains("<Fields>{[default][]}{[charset][utf-8]}</Fields>", Encoding.UTF8.GetString(CollectAccess.Export(rule).ToArray()));
+
+                CollectTask task = new CollectTask();
+                task.Deserialize(rule.Id.ToString());
+                task.Execute(null);
+                Article story = (Article)Assert.Single(Accessor.GetContents("art", "Story 2"));
+                Assert.Equal(new object[] { cn.ChannelId, "Text" }, new object[] { story.ChannelId, story.Body });
+                Assert.Single(Accessor.GetContents("art", "Story 1"));
+            }
+            finally
+            {
+                server.Stop();
+            }
         }
     }
 }
