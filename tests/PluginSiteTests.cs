@@ -113,5 +113,14 @@ namespace Meta.Tests
             browser.Url = "guestbook.html?id=" + id;
             Assert.Equal("Hi:Hello there<tr><th>city</th><td>Rome</td></tr>", Callback(browser, ""));
         }
+
+        [Fact]
+        public void VisitorSearchesAChannelsContentByKeyword()
+        {
+            Browser browser = site.Browser();
+            Template(browser, "vt_show.htm", "<plugin:CSearch ID=\"s\" cid=\"1\" pagesize=\"5\"><ItemFormat>{Subject};</ItemFormat><Pager><Pages>[{PageIndex}]</Pages></Pager></plugin:CSearch>");
+            Assert.Equal("欢迎使用UECMS;", Callback(browser, "q=UECMS"));
+            Assert.Equal("", Callback(browser, "q=nothing"));
+        }
     }
 }

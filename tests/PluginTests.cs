@@ -73,6 +73,23 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void ImageTagsShowTheChannelsArticlesThatHaveImages()
+        {
+            Channel cn = Channels.ChannelAltering(new Channel { ChannelName = "photos", ContentType = 1000 }, ActionType.Add);
+            Accessor.Access(new Article { ContentId = Guid.NewGuid(), Subject = "With image", Body = "<img src=\"/upload/a.jpg\" />", ChannelId = cn.ChannelId, State = ApproveState.Approved }, ActionType.Add);
+            Accessor.Access(new Article { ContentId = Guid.NewGuid(), Subject = "Text only", Body = "<p>x</p>", ChannelId = cn.ChannelId, State = ApproveState.Approved }, ActionType.Add);
+            string folder = "~/templets/p" + Guid.NewGuid().ToString("N") + "/";
+            Directory.CreateDirectory(MContext.MapPath(folder));
+            File.WriteAllText(MContext.MapPath(folder + "page.htm"), "[<plugin:ImgArt pagesize=\"5\">{Subject}={ImageUrl};</plugin:ImgArt>]<plugin:Rotator id=\"r\" w=\"80\" h=\"60\" count=\"5\" len=\"20\" />");
+            Generating.Template template = new Generating.Template(folder + "page.htm");
+            template.Attributes["channelid"] = cn.ChannelId.ToString();
+            string html = template.Render();
+            Directory.Delete(MContext.MapPath(folder), true);
+            Assert.Contains("[With image=%2fupload%2fa.jpg;]", html);
+            Assert.Contains("ro.add('With image','/t.ashx?src=%2fupload%2fa.jpg&s=2&w=80&h=60'", html);
+        }
+
+        [Fact]
         public void ImportedCollectRuleRunByTheSchedulersTaskReadsTheListedPagesIntoArticles()
         {
             Channel cn = Channels.ChannelAltering(new Channel { ChannelName = "collected", ContentType = 1000 }, ActionType.Add);
