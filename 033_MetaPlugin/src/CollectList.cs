@@ -26,7 +26,7 @@ namespace Meta.Plugin
         private Button upload;
         public CollectList()
         {
-            FileUrl = UIUtils.ResolveControlUrl("Plugin/collects.ascx");
+            FileUrl = UIUtils.ResolveControlUrl("plugin/collects.ascx");
         }
         /// <summary>
         /// If the entity configuration is missing, the user is redirected. The permission check

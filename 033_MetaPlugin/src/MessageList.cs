@@ -25,7 +25,7 @@ namespace Meta.Plugin
 
         public MessageList()
         {
-            FileUrl = UIUtils.ResolveControlUrl("Plugin/msgs.ascx");
+            FileUrl = UIUtils.ResolveControlUrl("plugin/msgs.ascx");
         }
 
         protected override void AttachChildControls()

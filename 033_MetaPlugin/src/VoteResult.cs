@@ -17,7 +17,7 @@ namespace Meta.Plugin
 
         public VoteResult()
         {
-            base.FileUrl = UIUtils.ResolveControlUrl("Plugin/voteresult.ascx");
+            base.FileUrl = UIUtils.ResolveControlUrl("plugin/voteresult.ascx");
         }
 
         protected override void AttachChildControls()
