@@ -203,7 +203,8 @@ namespace Meta.Tests
             site.Browser().Get("index.aspx");
             File.AppendAllText(page, "tampered");
             File.AppendAllText(template, "<!-- edited -->");
-            System.Threading.Thread.Sleep(8000);
+            for (int i = 0; i < 60 && File.ReadAllText(page).Contains("tampered"); i++)
+                System.Threading.Thread.Sleep(500);
             Assert.Contains("<h1>新闻</h1>", File.ReadAllText(page));
             Assert.DoesNotContain("tampered", File.ReadAllText(page));
             Assert.EndsWith("<!-- edited -->", File.ReadAllText(template));
