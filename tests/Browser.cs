@@ -52,7 +52,12 @@ namespace Meta.Tests
             foreach (string set in reply.Skip(2))
             {
                 string pair = set.Split(';')[0];
-                Cookies[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
+                string name = pair.Substring(0, pair.IndexOf('=')), value = pair.Substring(pair.IndexOf('=') + 1);
+                // An emptied cookie (e.g. the login's after logging out) is dropped, as a browser drops it once expired.
+                if (value.Length == 0)
+                    Cookies.Remove(name);
+                else
+                    Cookies[name] = value;
             }
             return reply[0];
         }
@@ -131,6 +136,20 @@ namespace Meta.Tests
         public Browser Browser()
         {
             return new Browser(Site);
+        }
+
+        /// <summary>
+        /// A browser logged in at the admin login (urls.config adminlogin), the captcha typed as a person reads its
+        /// image: a page added to the copy shows the code that ac.ashx keeps in the session.
+        /// </summary>
+        public Browser AdminBrowser(string user = Admin, string password = AdminPassword)
+        {
+            File.WriteAllText(Path.Combine(Site.Root, "authcode.aspx"), "<%@ Page Language=\"C#\" %><%= Session[\"authcode\"] %>");
+            Browser browser = Browser();
+            browser.Get("admin/login.aspx");
+            browser.Send("ac.ashx", null);
+            browser.Submit("username", user, "password", password, "authcode", browser.Send("authcode.aspx", null), "blogin", "登录");
+            return browser;
         }
 
         /// <summary>

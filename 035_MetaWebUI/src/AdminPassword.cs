@@ -19,7 +19,7 @@ namespace Meta.Web.UI
     {
       base.OnLoad(e);
       Validator.AdminCheck();
-      Int32 uid = MContext.GetIntFromQueryString("uid");
+      Int32 uid = MContext.GetIntFromQueryString("uid", Users.CurrentUser.UserId);
       changeUser = Users.GetUser(uid);
       if (changeUser == null)
       {
