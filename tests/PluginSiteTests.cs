@@ -23,10 +23,10 @@ namespace Meta.Tests
         /// <summary>
         /// Writes a template of the default theme and shows it as a template page.
         /// </summary>
-        private string Template(Browser browser, string name, string text)
+        private string Template(Browser browser, string name, string text, string page = "view-1005-1.aspx")
         {
             File.WriteAllText(Path.Combine(site.Site.Root, "templets", "default", name), text);
-            return browser.Get("view-1005-1.aspx");
+            return browser.Get(page);
         }
 
         /// <summary>
@@ -51,9 +51,13 @@ namespace Meta.Tests
         [Fact]
         public void VisitorVotesOnceInTheInstalledPollAndSeesTheResults()
         {
+            // The vote channel's content template as the installer ships it (other tests write their own).
             Browser browser = site.Browser();
-            Assert.Contains("<h1>您是如何知道本站的？</h1>", Template(browser, "vt_show.htm", "<h1>{Subject}</h1><plugin:Vvote ID=\"v\">{TotalVote}:<Items>{Title}={Per};</Items></plugin:Vvote>"));
-            Assert.Equal("1:搜索引擎=0;报纸杂志=100;宣传手册=0;朋友介绍=0;", Callback(browser, "0100"));
+            string page = Template(browser, "vt_show.htm", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../web/templets/default/vt_show.htm")));
+            Assert.Contains("<h1>您是如何知道本站的？</h1>", page);
+            Assert.Contains("onclick=\"votev('opt')\"", page);
+            Assert.Contains("<input type=\"checkbox\" name=\"opt\" />报纸杂志 0%", Callback(browser, ""));
+            Assert.EndsWith("报纸杂志 100%</label></p><p><label><input type=\"checkbox\" name=\"opt\" />宣传手册 0%</label></p><p><label><input type=\"checkbox\" name=\"opt\" />朋友介绍 0%</label></p><p>1</p>", Callback(browser, "0100"));
             Assert.Equal("lormetia_fun:alert('tip:你已投过票！')", Callback(browser, "0100"));
             Assert.Equal("0|1|0|0", site.Scalar("select results from meta_vote"));
         }
@@ -112,6 +116,29 @@ namespace Meta.Tests
             Template(browser, "vt_show.htm", "<plugin:MsgView ID=\"m\">{Subject}:{Content}{FieldsHtml}</plugin:MsgView>");
             browser.Url = "guestbook.html?id=" + id;
             Assert.Equal("Hi:Hello there<tr><th>city</th><td>Rome</td></tr>", Callback(browser, ""));
+        }
+
+        [Fact]
+        public void ImageTagsShowTheNewsChannelsImagesAndAttachmentsOnAPicturesPageAndThroughTagAshx()
+        {
+            // The welcome article (news, channel 1) with an image in its body and an attachment; a picture and a
+            // classified of the channel.
+            site.Scalar("insert into meta_attachments (FileName, FilePath, Description) values ('a.jpg', '/upload/a.jpg', 'Cover')");
+            object att = site.Scalar("select max(Id) from meta_attachments");
+            site.Scalar("update meta_article set Body = '<img src=\"/upload/a.jpg\" />', HasImage = 1, Attachfiles = '" + att + "' where Id = 1");
+            site.Scalar("insert into meta_picture (ContentId, Subject, ChannelId, State, Images) values (newid(), 'Album', 1, 2, '" + att + "')");
+            site.Scalar("insert into meta_classified (ContentId, Subject, ChannelId, State, Body) values (newid(), 'Bike', 1, 2, '<img src=\"/upload/b.jpg\" />')");
+            Browser browser = site.Browser();
+            string page = Template(browser, "art_show.htm", "[<plugin:Pic>{Subject}:<ImagePage>{Title}={ImageUrl};</ImagePage></plugin:Pic>][<plugin:AttArt cids=\"1\" pagesize=\"5\">{Subject};</plugin:AttArt>]"
+                + "<plugin:AttImgs id=\"a\" cid=\"1\" /><plugin:ClsRotator id=\"c\" cids=\"1\" /><plugin:Carousel id=\"k\" cids=\"1\" /><plugin:DRotator id=\"d\" cids=\"1\" />"
+                + "<plugin:DImgArt ID=\"i\" cids=\"1\" pagesize=\"5\"><ItemFormat>{Subject}={ImageUrl};</ItemFormat></plugin:DImgArt>", "view-1001-" + site.Scalar("select max(Id) from meta_picture") + ".aspx");
+            Assert.Contains("[Album:Cover=/upload/a.jpg;][欢迎使用UECMS;]", page);
+            Assert.Contains("ro.add('Cover','/t.ashx?src=/upload/a.jpg&s=2&w=240&h=160','');", page);
+            Assert.Contains("imgc1.src='/t.ashx?src=%2fupload%2fb.jpg&s=2&w=240&h=160';imgc1.title='Bike';", page);
+            string rotated = "ro.add('欢迎使用UECMS','/t.ashx?src=%2fupload%2fa.jpg&s=2&w=240&h=160','/news/";
+            Assert.Contains(rotated, page);
+            Assert.Contains(rotated, browser.Send(Regex.Match(page, "<script  src='/(tag.ashx[^']*)'").Groups[1].Value, null));
+            Assert.Equal("欢迎使用UECMS=%2fupload%2fa.jpg;", Callback(browser, "1"));
         }
 
         [Fact]

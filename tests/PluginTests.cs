@@ -50,6 +50,41 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void AContentOfEachPluginTypeIsSavedAndItsPageAndChannelListAreWrittenFromTemplates()
+        {
+            string folder = "p" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Directory.CreateDirectory(MContext.MapPath("~/templets/" + folder));
+            File.WriteAllText(MContext.MapPath("~/templets/" + folder + "/show.htm"), "<h1>{Subject}</h1>{ChannelName}");
+            try
+            {
+                foreach (PluginItem item in ContentConfig.GetConfig().Items.Where(i => i.Enabled))
+                {
+                    // As the admin's content editor publishes one: a new content of the channel's type, approved.
+                    string list = "~/templets/" + folder + "/" + item.Code + ".htm";
+                    File.WriteAllText(MContext.MapPath(list), "<cms:Clist type=\"" + item.Code + "\">{Subject};</cms:Clist>");
+                    Channel cn = Channels.ChannelAltering(new Channel { ChannelName = item.Name, ChannelCode = folder + item.Code, ContentType = item.ID, ChannelTemplate = list, ContentTemplate = "~/templets/" + folder + "/show.htm" }, ActionType.Add);
+                    Content content = (Content)Activator.CreateInstance(SqlHelper.GetType(item.Code));
+                    content.ContentId = Guid.NewGuid();
+                    content.Subject = item.Code + " one";
+                    content.ChannelId = cn.ChannelId;
+                    content.State = ApproveState.Approved;
+                    content.Dateline = DateTime.Now;
+                    Accessor.Access(content, ActionType.Add);
+                    GeneratHtml.GeneratContent(Accessor.GetContent(item.Code, content.ContentId), cn);
+                    GeneratHtml.GeneratChannelPage(Channels.GetChannel(cn.ChannelId));
+
+                    Assert.Contains("<h1>" + item.Code + " one</h1>" + item.Name, File.ReadAllText(MContext.MapPath("~" + Accessor.GetContent(item.Code, content.ContentId).PageUrl)));
+                    Assert.Contains(item.Code + " one;", File.ReadAllText(MContext.MapPath("~/" + folder + item.Code + "/index.html")));
+                }
+            }
+            finally
+            {
+                foreach (string dir in Directory.GetDirectories(MContext.MapPath("~/"), folder + "*").Concat(new[] { MContext.MapPath("~/templets/" + folder) }))
+                    Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void ArticleTitleImageIsAThumbnailOfTheChosenBodyImageFittedIntoTheSize()
         {
             Directory.CreateDirectory(MContext.MapPath("~/upload/"));

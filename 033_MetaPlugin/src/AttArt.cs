@@ -66,7 +66,7 @@ namespace Meta.Plugin
                 }
 
                 // Only articles that have a non-empty atts value are listed.
-                string attributeQuery = "atts<>''";
+                string attributeQuery = "attachfiles<>''";
 
 
 
