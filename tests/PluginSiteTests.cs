@@ -126,18 +126,21 @@ namespace Meta.Tests
             site.Scalar("insert into meta_attachments (FileName, FilePath, Description) values ('a.jpg', '/upload/a.jpg', 'Cover')");
             object att = site.Scalar("select max(Id) from meta_attachments");
             site.Scalar("update meta_article set Body = '<img src=\"/upload/a.jpg\" />', HasImage = 1, Attachfiles = '" + att + "' where Id = 1");
-            site.Scalar("insert into meta_picture (ContentId, Subject, ChannelId, State, Images) values (newid(), 'Album', 1, 2, '" + att + "')");
+            site.Scalar("insert into meta_picture (ContentId, Subject, ChannelId, State, TotalView, Images) values (newid(), 'Album', 1, 2, 0, '" + att + "')");
             site.Scalar("insert into meta_classified (ContentId, Subject, ChannelId, State, Body) values (newid(), 'Bike', 1, 2, '<img src=\"/upload/b.jpg\" />')");
             Browser browser = site.Browser();
-            string page = Template(browser, "art_show.htm", "[<plugin:Pic>{Subject}:<ImagePage>{Title}={ImageUrl};</ImagePage></plugin:Pic>][<plugin:AttArt cids=\"1\" pagesize=\"5\">{Subject};</plugin:AttArt>]"
+            string page = Template(browser, "art_show.htm", "[<plugin:Pic>{Subject}{TotalView,tag='js'}:<ImagePage>{Title}={ImageUrl};</ImagePage></plugin:Pic>][<plugin:AttArt cids=\"1\" pagesize=\"5\">{Subject};</plugin:AttArt>]"
                 + "<plugin:AttImgs id=\"a\" cid=\"1\" /><plugin:ClsRotator id=\"c\" cids=\"1\" /><plugin:Carousel id=\"k\" cids=\"1\" /><plugin:DRotator id=\"d\" cids=\"1\" />"
                 + "<plugin:DImgArt ID=\"i\" cids=\"1\" pagesize=\"5\"><ItemFormat>{Subject}={ImageUrl};</ItemFormat></plugin:DImgArt>", "view-1001-" + site.Scalar("select max(Id) from meta_picture") + ".aspx");
-            Assert.Contains("[Album:Cover=/upload/a.jpg;][欢迎使用UECMS;]", page);
+            // The picture's view count is read (and counted) through tag.ashx.
+            Assert.Contains(":Cover=/upload/a.jpg;][欢迎使用UECMS;]", page);
+            Assert.Equal("document.write(\"0\")", browser.Send(Regex.Match(page, "\\[Album<script  src='/(tag.ashx[^']*)'").Groups[1].Value, null));
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("select TotalView from meta_picture")));
             Assert.Contains("ro.add('Cover','/t.ashx?src=/upload/a.jpg&s=2&w=240&h=160','');", page);
             Assert.Contains("imgc1.src='/t.ashx?src=%2fupload%2fb.jpg&s=2&w=240&h=160';imgc1.title='Bike';", page);
             string rotated = "ro.add('欢迎使用UECMS','/t.ashx?src=%2fupload%2fa.jpg&s=2&w=240&h=160','/news/";
             Assert.Contains(rotated, page);
-            Assert.Contains(rotated, browser.Send(Regex.Match(page, "<script  src='/(tag.ashx[^']*)'").Groups[1].Value, null));
+            Assert.Contains(rotated, browser.Send(Regex.Match(page, "<script  src='/(tag.ashx\\?tag=js[^']*)'").Groups[1].Value, null));
             Assert.Equal("欢迎使用UECMS=%2fupload%2fa.jpg;", Callback(browser, "1"));
         }
 
