@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Net.Configuration;
 using System.Net.Mail;
 using System.Text;
 using Meta.Formatting;
@@ -57,7 +58,13 @@ namespace Meta.Contents
                 if (config.SmtpPort > 0)
                     client.Port = config.SmtpPort;
                 client.Credentials = new NetworkCredential(config.SmtpUserName, config.SmtpPassword);
-                client.DeliveryMethod = SmtpDeliveryMethod.Network;
+                // web.config 的 system.net/mailSettings/smtp 可把邮件投到站点下的拣取目录
+                SmtpSection smtp = System.Configuration.ConfigurationManager.GetSection("system.net/mailSettings/smtp") as SmtpSection;
+                if (smtp != null && smtp.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                {
+                    client.DeliveryMethod = smtp.DeliveryMethod;
+                    client.PickupDirectoryLocation = System.IO.Directory.CreateDirectory(MContext.MapPath(smtp.SpecifiedPickupDirectory.PickupDirectoryLocation)).FullName;
+                }
                 client.Send(mail);
                 return true;
             }

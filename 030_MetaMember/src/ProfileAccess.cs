@@ -63,7 +63,7 @@ namespace Meta.Member
                 member = DataHelper.Get(entity.Code, uid) as Member;
                 if(member==null)
                 {              
-                    member = new Member();
+                    member = entity.CreateInstance() as Member;
                     member.UserId = uid;
                     UserType ut= MCConfig.GetConfig().Get(user.UserType);
                     if (ut.Review)

@@ -44,7 +44,7 @@ namespace Meta.Member.Controls
         GroupDropDownList gdl;
         void OnGdlSelectedIndexChanged(object sender, EventArgs e)
         {
-            string url = MContext.MapPath("~/space-pro-friends.aspx");
+            string url = ResolveUrl("~/space-pro-friends.aspx");
 
             Page.Response.Redirect(url + "?g=" + gdl.SelectedValue);
         }

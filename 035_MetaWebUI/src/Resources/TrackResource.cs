@@ -1,0 +1,3 @@
+using System.Web.UI;
+
+[assembly: WebResource("Meta.Web.UI.Resources.track.js", "text/javascript")]

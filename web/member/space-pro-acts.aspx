@@ -1,0 +1,9 @@
+<%@ Page Language="C#" %>
+<%@ Register TagPrefix="mc" Namespace="Meta.Controls" Assembly="Meta" %>
+<%@ Register TagPrefix="mm" Namespace="Meta.Member.Controls" Assembly="Meta.Member" %>
+<html><head runat="server"><title>member</title></head><body>
+<form runat="server">
+<mm:Menubar ID="menu" runat="server" />
+<mc:Pagination ID="topage" runat="server" />
+<mm:ActListControl ID="acts" runat="server" ItemFormatString="<p>{UserName}: {Body}</p>" />
+</form></body></html>
