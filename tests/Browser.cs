@@ -23,6 +23,8 @@ namespace Meta.Tests
         public readonly Dictionary<string, string> Cookies = new Dictionary<string, string>();
         /// <summary>The page shown (its path and query), its body and where it redirected to (or null).</summary>
         public string Url, Page, Location;
+        /// <summary>The Referer header sent with each request, if set (as from a page whose script calls tag.ashx).</summary>
+        public string Referer;
 
         public Browser(Site site)
         {
@@ -47,12 +49,17 @@ namespace Meta.Tests
                 started = File.GetLastWriteTimeUtc(config);
                 host = (BrowserHost)ApplicationHost.CreateApplicationHost(typeof(BrowserHost), "/", site.Root);
             }
-            string[] reply = host.Send(url.TrimStart('/'), form, string.Join("; ", Cookies.Select(c => c.Key + "=" + c.Value)));
+            string[] reply = host.Send(url.TrimStart('/'), form, string.Join("; ", Cookies.Select(c => c.Key + "=" + c.Value)), Referer);
             Location = reply[1].Length == 0 ? null : reply[1];
             foreach (string set in reply.Skip(2))
             {
                 string pair = set.Split(';')[0];
                 Cookies[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
+                // A cookie set to expire in the past (as on signing out) is dropped, as a browser does.
+                DateTime expires;
+                Match expiry = Regex.Match(set, "expires=([^;]+)", RegexOptions.IgnoreCase);
+                if (expiry.Success && DateTime.TryParse(expiry.Groups[1].Value, out expires) && expires < DateTime.Now)
+                    Cookies.Remove(pair.Substring(0, pair.IndexOf('=')));
             }
             return reply[0];
         }
@@ -159,6 +166,7 @@ namespace Meta.Tests
             private readonly byte[] body;
             private readonly string cookie;
             private readonly string page;
+            public string Referer;
             public readonly List<string> SetCookies = new List<string>();
             public string Location = "";
 
@@ -199,6 +207,8 @@ namespace Meta.Tests
             {
                 if (index == HeaderCookie)
                     return cookie;
+                if (index == HeaderReferer)
+                    return Referer;
                 if (body != null && index == HeaderContentType)
                     return "application/x-www-form-urlencoded";
                 if (body != null && index == HeaderContentLength)
@@ -240,11 +250,12 @@ namespace Meta.Tests
         /// not survive unloading an application's domain in the test process: once the application has started, its
         /// file watchers are turned off, and the caller moves to a new host when web.config changes.
         /// </summary>
-        public string[] Send(string url, string form, string cookie)
+        public string[] Send(string url, string form, string cookie, string referer = null)
         {
             StringWriter writer = new StringWriter();
             int q = url.IndexOf('?');
             Request request = new Request(q < 0 ? url : url.Substring(0, q), q < 0 ? "" : url.Substring(q + 1), form, cookie, writer);
+            request.Referer = referer;
             HttpRuntime.ProcessRequest(request);
             typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory").GetMethod("DisableWatchers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             return new[] { writer.ToString(), request.Location }.Concat(request.SetCookies).ToArray();

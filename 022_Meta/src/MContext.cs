@@ -504,7 +504,7 @@ namespace Meta
 				Clr = hr.Browser.ClrVersion == null ? "不支持" : hr.Browser.ClrVersion.ToString();
 				Cookies = hr.Browser.Cookies;
 				IP = GetUserIP();
-				Language = hr.UserLanguages[0];
+				Language = hr.UserLanguages == null ? "" : hr.UserLanguages[0];
 				OS = MContext.GetPlatform(out Spider);
 
 				string accept = hr.ServerVariables["HTTP_ACCEPT"];

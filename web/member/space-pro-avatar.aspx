@@ -4,5 +4,5 @@
 <html><head runat="server"><title>member</title></head><body>
 <form runat="server">
 <mm:Menubar ID="menu" runat="server" />
-<mm:AvatarView ID="avatar" runat="server" FileUrl="controls/avatar.ascx" />
+<mm:AvatarView ID="face" runat="server" FileUrl="controls/avatar.ascx" />
 </form></body></html>

@@ -1,0 +1,211 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Meta.Tests
+{
+    /// <summary>
+    /// The member centre of an installed site (package user), used by members through its pages and template tags.
+    /// </summary>
+    [Collection("Data")]
+    public class MemberSiteTests : IClassFixture<InstalledSite>
+    {
+        private readonly InstalledSite site;
+
+        public MemberSiteTests(InstalledSite site)
+        {
+            this.site = site;
+            // The captcha is an image; this page of the test's site copy reads the code that ac.ashx kept in the session.
+            File.WriteAllText(Path.Combine(site.Site.Root, "authcode.aspx"), "<%@ Page Language=\"C#\" %><%= Session[\"authcode\"] %>");
+        }
+
+        private Browser Register(string name)
+        {
+            Browser b = site.Browser();
+            b.Get("member/register.aspx");
+            b.Submit("usertype", "1", "username", name, "password", "pass1234", "password2", "pass1234", "email", name + "@example.com", "btnreg", "register");
+            return b;
+        }
+
+        private int Id(string name)
+        {
+            return Convert.ToInt32(site.Scalar("select UserId from meta_users where UserName='" + name + "'"));
+        }
+
+        /// <summary>The bodies of the mails to a member, as delivered to the pickup folder that web.config names.</summary>
+        private string[] Mails(string name)
+        {
+            return Directory.GetFiles(Path.Combine(site.Site.Root, "logs/mail")).Select(File.ReadAllText).Where(m => m.Contains("To: " + name + "@"))
+                .Select(m => Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Split(m, "\r?\n\r?\n")[1]))).ToArray();
+        }
+
+        private static string Authcode(Browser b)
+        {
+            b.Send("ac.ashx", null);
+            return b.Send("authcode.aspx", null);
+        }
+
+        private string LogIn(Browser b, string name, string password, string code = null)
+        {
+            b.Get("login.aspx");
+            return b.Submit("username", name, "password", password, "authcode", code ?? Authcode(b), "blogin", "login");
+        }
+
+        /// <summary>
+        /// What the script of a tag on the page shown sends to tag.ashx when its function is called with the given
+        /// (URL-encoded) values, with the page as referrer.
+        /// </summary>
+        private static string TagCall(Browser b, string function, params string[] values)
+        {
+            Match m = Regex.Match(b.Page, "function " + function + "\\(([^)]*)\\)\\{\\s*var data;\\s*data\\+?=(.*?);\\s*var url='/([^']*)'");
+            string[] names = m.Groups[1].Value.Split(',');
+            string data = string.Concat(m.Groups[2].Value.Split('+').Select(p => p.Trim()).Select(p => p.StartsWith("'") ? p.Trim('\'') : values[Array.IndexOf(names, p)]));
+            b.Referer = "http://localhost/" + b.Url;
+            return b.Send(m.Groups[3].Value + data, null);
+        }
+
+        [Fact]
+        public void MembersRegisterLogOutAndLogInAgainWhileTakenNamesAndWrongPasswordsAreRefused()
+        {
+            Browser ann = Register("ann");
+            Assert.Contains("window.location.href='/space-pro-profile.aspx'", ann.Page);
+            Assert.Contains(Mails("ann"), m => m.StartsWith("ann，您好！"));
+            Assert.Contains("has been registered", Register("ann").Page);
+
+            // The member centre: the menus of userapp.config; anonymous visitors are sent to the login page.
+            ann.Get("member/default.aspx");
+            Assert.Contains("href='/space-pro-friends.aspx'>", ann.Page);
+            ann.Get("logout.aspx");
+            ann.Get("member/default.aspx");
+            Assert.Equal("/login.aspx", ann.Location);
+
+            Assert.Contains("Username or password wrong", LogIn(ann, "ann", "wrong"));
+            Assert.Contains("Securitycode error", LogIn(ann, "ann", "pass1234", "0"));
+            Assert.Contains("window.location.href='/member/'", LogIn(ann, "ann", "pass1234"));
+            ann.Get("member/default.aspx");
+            Assert.Null(ann.Location);
+        }
+
+        [Fact]
+        public void AForgottenPasswordIsResetThroughTheMailedLink()
+        {
+            Register("bea");
+            Browser b = site.Browser();
+            b.Get("member/getpassword.aspx");
+            Assert.Contains("输入的邮箱不正确", b.Submit("txtUsername", "bea", "txtEmial", "other@example.com", "btEmail", "send"));
+            b.Submit("txtUsername", "bea", "txtEmial", "bea@example.com", "btEmail", "send");
+            b.Get(Regex.Match(Mails("bea").Single(m => m.Contains("rspw.aspx")), @"member/rspw\.aspx\?verifystr=[\w-]+").Value);
+            Assert.Contains("Set Passowrd Success", b.Submit("txtUser", "bea", "txtNew", "newpass1", "txtRnew", "newpass1", "btOk", "ok"));
+            Assert.Contains("window.location.href=", LogIn(b, "bea", "newpass1"));
+        }
+
+        [Fact]
+        public void AMemberChangesTheEmailBindsAMobileBySmsCodeAndSendsItATextMessage()
+        {
+            Browser cal = Register("cal");
+            cal.Get("member/changeemail.aspx");
+            Assert.Contains("密码不正确", cal.Submit("password", "wrong", "next", "next"));
+            cal.Submit("password", "pass1234", "next", "next");
+            Assert.Contains("设置成功", cal.Submit("temail", "cal2@example.com", "next", "next"));
+            Assert.Equal("cal2@example.com", site.Scalar("select Email from meta_users where UserName='cal'"));
+
+            string sms = Path.Combine(site.Site.Root, "logs/sms.txt");
+            cal.Get("member/binding.aspx");
+            Assert.Contains("输入的手机号码不正确", cal.Submit("mob", "12345", "send", "send"));
+            cal.Submit("mob", "13800000002", "send", "send");
+            string[] text = File.ReadAllLines(sms).Last().Split('\t');
+            Assert.Equal("13800000002", text[1]);
+            Assert.Contains("<span id=\"mym\">13800000002</span>", cal.Submit("code", text[2], "ok", "ok"));
+
+            cal.Get("view-user-" + Id("cal") + "x0.aspx");
+            Assert.Equal("lormetia_fun:sent()", TagCall(cal, "sendsm", "hello"));
+            Assert.EndsWith("13800000002\thello", File.ReadAllLines(sms).Last());
+        }
+
+        [Fact]
+        public void AMemberEditsTheProfileThatTheSpaceAndTheDirectoryShow()
+        {
+            Browser dan = Register("dan");
+            dan.Get("space-pro-profile.aspx");
+            Assert.Contains("设置成功", dan.Submit("Name", "Dan D", "profile", "about dan", "ok", "save"));
+            Assert.Contains("about dan", dan.Get());
+
+            string space = site.Browser().Get("view-user-" + Id("dan") + "x0.aspx");
+            Assert.Contains("<h1>Dan D</h1>", space);
+            Assert.Contains("<p>about dan</p>", space);
+            Assert.Contains("<a href=\"view-user-" + Id("dan") + "x0.aspx\">dan</a>", dan.Get("space-pro-users.aspx"));
+        }
+
+        [Fact]
+        public void MembersBecomeFriendsAndReadTheMessagesSentToThem()
+        {
+            Browser eve = Register("eve"), fin = Register("fin");
+            eve.Get("member/addfriend.aspx?uid=" + Id("fin"));
+            Assert.Contains("hidePopWin", eve.Submit("opt", "optNew", "txtGroup", "pals", "ok", "ok"));
+            Assert.Contains("This user is your friend", eve.Submit("opt", "optOld", "ok", "ok"));
+            eve.Get("space-pro-friends.aspx");
+            Assert.Contains("<p>fin <a href=\"javascript:_delf(" + Id("fin") + ")\">", eve.Page);
+            Assert.Contains(">pals</option>", eve.Page);
+            eve.Get("member/friendgroup.aspx?uid=" + Id("fin"));
+            eve.Submit("opt", "optNew", "txtGroup", "work", "ok", "ok");
+            Assert.Contains("<option selected=\"selected\" value=\"" + site.Scalar("select GroupId from meta_groups where Name='work'") + "\">work</option>", eve.Get("member/friendgroup.aspx?uid=" + Id("fin")));
+
+            eve.Get("member/sendpm.aspx?uid=" + Id("fin"));
+            Assert.Contains("发送成功", eve.Submit("txtTitle", "hi fin", "txtBody", "hello from eve", "ok", "send"));
+            Assert.Contains("用户不存在", eve.Submit("txtUser", "nobody", "txtTitle", "x", "txtBody", "x", "ok", "send"));
+            string id = site.Scalar("select Id from meta_pm where Subject='hi fin'").ToString();
+            Assert.Contains("<p id=\"p" + id + "\">eve: hi fin - hello from eve</p>", fin.Get("space-pro-pm.aspx"));
+            fin.Callbacks(id + "-0-false");
+            Assert.True(Convert.ToBoolean(site.Scalar("select IsRead from meta_pm where Id=" + id)));
+        }
+
+        [Fact]
+        public void VisitorsLeaveMessagesReviewsAndVotesOnASpaceAndItsOwnerReplies()
+        {
+            Browser gil = Register("gil"), hana = Register("hana");
+            string space = "view-user-" + Id("gil") + "x0.aspx?u=" + Id("gil");
+            hana.Get(space);
+            hana.Referer = "http://localhost/" + space;
+            string[] forms = Regex.Matches(hana.Page, "action='/([^']*)'").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+            Assert.Contains("提交成功", hana.Send(forms[0], "content=nice+space"));
+            Assert.Contains("提交成功", hana.Send(forms[1], "userid=" + Id("gil") + "&grade=5&body=good+member"));
+            Assert.Contains("已提交", TagCall(hana, "poll", "1"));
+            Assert.Contains("你已投过票", TagCall(hana, "poll", "1"));
+
+            Assert.Contains("hana: good member", gil.Get("space-pro-acts.aspx"));
+            string board = site.Scalar("select Id from meta_board where Body='nice space'").ToString();
+            Assert.Contains("<p>hana: nice space / ", gil.Get("space-pro-board.aspx"));
+            Assert.Contains("disabled", hana.Get("member/boardreply.aspx?id=" + board));
+            gil.Get("member/boardreply.aspx?id=" + board);
+            gil.Submit("txtBody", "thanks", "btOk", "ok");
+            Assert.Contains("<p>hana: nice space / thanks ", gil.Get("space-pro-board.aspx"));
+        }
+
+        [Fact]
+        public void MembersKeepAndRemoveFavourites()
+        {
+            Browser ida = Register("ida");
+            ida.Get("view-1000-1.aspx");
+            string id = site.Scalar("select ContentId from meta_article where Id=1").ToString();
+            Browser visitor = site.Browser();
+            visitor.Get("view-1000-1.aspx");
+            Assert.Contains("登录用户才能执行此操作", TagCall(visitor, "addfav", id, "art"));
+            Assert.Contains("操作成功", TagCall(ida, "addfav", id, "art"));
+            Assert.Contains("target=\"_blank\">欢迎使用UECMS</a>", ida.Get("space-pro-fav.aspx"));
+            Assert.DoesNotContain("欢迎使用UECMS", ida.Submit("__EVENTTARGET", "gridView", "__EVENTARGUMENT", "op$0"));
+        }
+
+        [Fact]
+        public void MemberPagesReportTheirVisitorsToTheOnlineList()
+        {
+            Browser joe = Register("joe");
+            joe.Get("member/default.aspx");
+            string script = Regex.Matches(joe.Page, "src=\"/(WebResource\\.axd[^\"]*)\"").Cast<Match>().Select(m => joe.Send(m.Groups[1].Value.Replace("&amp;", "&"), null)).Single(s => s.Contains("track.ashx?url="));
+            joe.Send("track.ashx?url=http%3A%2F%2Flocalhost%2Fmember%2F&tit=centre&ref=", null);
+            Assert.NotNull(joe.Cookie("META_ANONYMOUSUSER"));
+        }
+    }
+}
