@@ -137,6 +137,11 @@ namespace Meta.Tests
             Assert.Contains("<h1>Dan D</h1>", space);
             Assert.Contains("<p>about dan</p>", space);
             Assert.Contains("<a href=\"view-user-" + Id("dan") + "x0.aspx\">dan</a>", dan.Get("space-pro-users.aspx"));
+
+            // The member search of the member centre (template member/main.htm): members of type 1 by name.
+            Match search = Regex.Match(dan.Get("member/default.aspx"), "var data = '([^']*)';\\s*var url = '/tag.ashx\\?p='\\+p\\+'(&s=\\d+&)'\\+document.getElementById\\('mq'\\).value\\+'(&key=[^']*)'");
+            dan.Referer = "http://localhost/member/default.aspx";
+            Assert.Equal("<p><a href=\"/space/" + Id("dan") + "/\">Dan D</a></p>", dan.Send("tag.ashx?p=1" + search.Groups[2].Value + "t=1&q=Dan" + search.Groups[3].Value + "&" + search.Groups[1].Value, null));
         }
 
         [Fact]

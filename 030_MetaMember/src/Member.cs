@@ -330,7 +330,7 @@ namespace Meta.Member
 				UserType ut = MCConfig.GetConfig().Get(RegistUser.UserType);
 				if(ut.Pages.Count>0)
 				{
-					return ut.RootPath+UserId.ToString()+"/";
+					return Urls.ResolveUrl(ut.RootPath+UserId.ToString()+"/");
 				}
 				return Urls.ResolveUrl("~/space/?u="+UserId);
 			}
