@@ -7,6 +7,6 @@
 <mm:Logo ID="logo" runat="server" />
 <mm:Navigate ID="nav" runat="server" ItemFormatString="<a href=&quot;{NavigateUrl}&quot;>{Name}</a> " />
 <mm:AppMenu ID="apps" runat="server" />
-<mm:WrapBox ID="notices" runat="server" Title="notices"><mm:NoticeList ID="noticelist" runat="server" ParentId="notices" ItemFormatString="<p>{Title}</p>" /></mm:WrapBox>
+<mm:WrapBox ID="notices" runat="server" Title="notices"><mm:NoticeList ID="noticelist" runat="server" ParentId="notices" ItemFormatString="<p><a href=&quot;notice.aspx?id={Id}&quot;>{Subject}</a></p>" /></mm:WrapBox>
 <mm:Include ID="inc" runat="server" Template="member/main.htm" />
 </form></body></html>
