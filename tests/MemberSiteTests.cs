@@ -78,6 +78,8 @@ namespace Meta.Tests
             // The member centre: the menus of userapp.config; anonymous visitors are sent to the login page.
             ann.Get("member/default.aspx");
             Assert.Contains("href='/space-pro-friends.aspx'>", ann.Page);
+            ann.Post("__EVENTTARGET", "menu", "__EVENTARGUMENT", "0");
+            Assert.Equal("/member/default.aspx", ann.Location);
             ann.Get("logout.aspx");
             ann.Get("member/default.aspx");
             Assert.Equal("/login.aspx", ann.Location);
