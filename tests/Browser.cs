@@ -25,6 +25,8 @@ namespace Meta.Tests
         public string Url, Page, Location;
         /// <summary>The Referer header sent with each request, if set (as from a page whose script calls tag.ashx).</summary>
         public string Referer;
+        /// <summary>The content type of a form posted in another form than urlencoded (its characters are sent as bytes).</summary>
+        private string ContentType;
 
         public Browser(Site site)
         {
@@ -49,7 +51,7 @@ namespace Meta.Tests
                 started = File.GetLastWriteTimeUtc(config);
                 host = (BrowserHost)ApplicationHost.CreateApplicationHost(typeof(BrowserHost), "/", site.Root);
             }
-            string[] reply = host.Send(url.TrimStart('/'), form, string.Join("; ", Cookies.Select(c => c.Key + "=" + c.Value)), Referer);
+            string[] reply = host.Send(url.TrimStart('/'), form, string.Join("; ", Cookies.Select(c => c.Key + "=" + c.Value)), Referer, ContentType);
             Location = reply[1].Length == 0 ? null : reply[1];
             foreach (string set in reply.Skip(2))
             {
@@ -78,6 +80,28 @@ namespace Meta.Tests
         /// </summary>
         public string Post(params string[] idValues)
         {
+            return Send(Url, string.Join("&", Fields(idValues).Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value))));
+        }
+
+        /// <summary>
+        /// Posts the form of the page shown as multipart/form-data with a file in the file input of the given id, and
+        /// shows the answer.
+        /// </summary>
+        public string Upload(string fileId, string fileName, byte[] file, params string[] idValues)
+        {
+            string boundary = "----" + Guid.NewGuid().ToString("N"), head = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"";
+            StringBuilder form = new StringBuilder();
+            foreach (KeyValuePair<string, string> f in Fields(idValues))
+                form.Append(head + f.Key + "\"\r\n\r\n" + f.Value + "\r\n");
+            form.Append(head + Regex.Match(Page, "name=\"((?:[^\"]*\\$)?" + Regex.Escape(fileId) + ")\"").Groups[1].Value + "\"; filename=\"" + fileName
+                + "\"\r\nContent-Type: application/octet-stream\r\n\r\n" + Encoding.GetEncoding(28591).GetString(file) + "\r\n--" + boundary + "--\r\n");
+            ContentType = "multipart/form-data; boundary=" + boundary;
+            try { return Page = Send(Url, form.ToString()); }
+            finally { ContentType = null; }
+        }
+
+        private Dictionary<string, string> Fields(string[] idValues)
+        {
             Dictionary<string, string> form = Regex.Matches(Page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
                 .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => HttpUtility.HtmlDecode(m.Groups[2].Value));
             for (int i = 0; i < idValues.Length; i += 2)
@@ -85,7 +109,7 @@ namespace Meta.Tests
                 Match name = Regex.Match(Page, "name=\"((?:[^\"]*\\$)?" + Regex.Escape(idValues[i]) + ")\"");
                 form[name.Success ? name.Groups[1].Value : idValues[i]] = idValues[i + 1];
             }
-            return Send(Url, string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value))));
+            return form;
         }
 
         /// <summary>
@@ -163,10 +187,11 @@ namespace Meta.Tests
     {
         private class Request : SimpleWorkerRequest
         {
-            private readonly byte[] body;
+            private byte[] body;
+            public byte[] Body { set { body = value; } }
             private readonly string cookie;
             private readonly string page;
-            public string Referer;
+            public string Referer, ContentType;
             public readonly List<string> SetCookies = new List<string>();
             public string Location = "";
 
@@ -210,7 +235,7 @@ namespace Meta.Tests
                 if (index == HeaderReferer)
                     return Referer;
                 if (body != null && index == HeaderContentType)
-                    return "application/x-www-form-urlencoded";
+                    return ContentType ?? "application/x-www-form-urlencoded";
                 if (body != null && index == HeaderContentLength)
                     return body.Length.ToString();
                 return base.GetKnownRequestHeader(index);
@@ -250,12 +275,14 @@ namespace Meta.Tests
         /// not survive unloading an application's domain in the test process: once the application has started, its
         /// file watchers are turned off, and the caller moves to a new host when web.config changes.
         /// </summary>
-        public string[] Send(string url, string form, string cookie, string referer = null)
+        public string[] Send(string url, string form, string cookie, string referer = null, string contentType = null)
         {
             StringWriter writer = new StringWriter();
             int q = url.IndexOf('?');
             Request request = new Request(q < 0 ? url : url.Substring(0, q), q < 0 ? "" : url.Substring(q + 1), form, cookie, writer);
             request.Referer = referer;
+            request.ContentType = contentType;
+            if (contentType != null) request.Body = Encoding.GetEncoding(28591).GetBytes(form);
             HttpRuntime.ProcessRequest(request);
             typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory").GetMethod("DisableWatchers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             return new[] { writer.ToString(), request.Location }.Concat(request.SetCookies).ToArray();

@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -128,12 +130,26 @@ namespace Meta.Tests
         }
 
         [Fact]
-        public void AMemberEditsTheProfileThatTheSpaceAndTheDirectoryShow()
+        public void AMemberEditsTheProfileAndAvatarThatTheSpaceAndTheDirectoryShow()
         {
             Browser dan = Register("dan");
             dan.Get("space-pro-profile.aspx");
             Assert.Contains("设置成功", dan.Submit("Name", "Dan D", "profile", "about dan", "ok", "save"));
             Assert.Contains("about dan", dan.Get());
+
+            // The avatar: an image uploaded, then cropped to the area dragged on it.
+            byte[] png;
+            using (Bitmap image = new Bitmap(60, 40))
+            using (MemoryStream stream = new MemoryStream())
+            {
+                image.Save(stream, ImageFormat.Png);
+                png = stream.ToArray();
+            }
+            dan.Get("space-pro-avatar.aspx");
+            Assert.Contains("src=\"/member/faces/" + Id("dan") + ".png\"", dan.Upload("fileUpload", "me.png", png, "upload", "upload"));
+            dan.Submit("avatar", "10,5,20,30");
+            using (Bitmap face = new Bitmap(Path.Combine(site.Site.Root, "member/faces/" + Id("dan") + ".png")))
+                Assert.Equal(new Size(20, 30), face.Size);
 
             string space = site.Browser().Get("view-user-" + Id("dan") + "x0.aspx");
             Assert.Contains("<h1>Dan D</h1>", space);
