@@ -91,6 +91,16 @@ namespace Meta.Tests
             Assert.Contains("window.location.href='/member/'", LogIn(ann, "ann", "pass1234"));
             ann.Get("member/default.aspx");
             Assert.Null(ann.Location);
+
+            // The login box of a space page (mb:Login) posts to tag.ashx.
+            Browser visitor = site.Browser();
+            visitor.Get("view-user-" + Id("ann") + "x0.aspx");
+            visitor.Referer = "http://localhost/" + visitor.Url;
+            string login = Regex.Match(visitor.Page, "action='/(tag.ashx[^']*)'").Groups[1].Value;
+            Assert.Contains("登录失败", visitor.Send(login, "username=ann&password=wrong"));
+            Assert.Null(visitor.Cookie(".MONOAUTH"));
+            visitor.Send(login, "username=ann&password=pass1234");
+            Assert.NotNull(visitor.Cookie(".MONOAUTH"));
         }
 
         [Fact]
@@ -192,7 +202,7 @@ namespace Meta.Tests
             string space = "view-user-" + Id("gil") + "x0.aspx?u=" + Id("gil");
             hana.Get(space);
             hana.Referer = "http://localhost/" + space;
-            string[] forms = Regex.Matches(hana.Page, "action='/([^']*)'").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+            string[] forms = Regex.Matches(hana.Page, "action='/([^']*)'").Cast<Match>().Select(m => m.Groups[1].Value).Skip(1).ToArray();
             Assert.Contains("提交成功", hana.Send(forms[0], "content=nice+space"));
             Assert.Contains("提交成功", hana.Send(forms[1], "userid=" + Id("gil") + "&grade=5&body=good+member"));
             Assert.Contains("已提交", TagCall(hana, "poll", "1"));
