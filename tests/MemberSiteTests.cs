@@ -191,8 +191,14 @@ namespace Meta.Tests
             Assert.Contains("用户不存在", eve.Submit("txtUser", "nobody", "txtTitle", "x", "txtBody", "x", "ok", "send"));
             string id = site.Scalar("select Id from meta_pm where Subject='hi fin'").ToString();
             Assert.Contains("<p id=\"p" + id + "\">eve: hi fin - hello from eve</p>", fin.Get("space-pro-pm.aspx"));
+            // The centre's unread count (mb:Pm in member/main.htm), before and after the message is read.
+            string unread = Regex.Match(fin.Get("member/default.aspx"), "src='/(tag.ashx\\?tag=js[^']*)'").Groups[1].Value;
+            fin.Referer = "http://localhost/member/default.aspx";
+            Assert.Equal("document.write('1 new messages');", fin.Send(unread, null));
+            fin.Get("space-pro-pm.aspx");
             fin.Callbacks(id + "-0-false");
             Assert.True(Convert.ToBoolean(site.Scalar("select IsRead from meta_pm where Id=" + id)));
+            Assert.Equal("document.write('');", fin.Send(unread, null));
         }
 
         [Fact]
