@@ -76,6 +76,9 @@ namespace Meta.Tests
             Assert.Contains("window.location.href='/space-pro-profile.aspx'", ann.Page);
             Assert.Contains(Mails("ann"), m => m.StartsWith("ann，您好！"));
             Assert.Contains("has been registered", Register("ann").Page);
+            Browser form = site.Browser();
+            form.Get("member/register.aspx");
+            Assert.Equal(new[] { "0|1", "0|" }, form.Callbacks("ann", "nobody"));
 
             // The member centre: the menus of userapp.config; anonymous visitors are sent to the login page.
             ann.Get("member/default.aspx");

@@ -5,7 +5,7 @@
 <form runat="server">
 <asp:Literal ID="wrongshow" runat="server" />
 <mm:UserTypeList ID="usertype" runat="server" />
-<asp:TextBox ID="username" runat="server" />
+<mm:UserTextBox ID="username" runat="server" />
 <mc:FieldValidator ID="fvuser" runat="server" ControlToValidate="username" />
 <asp:TextBox ID="password" runat="server" TextMode="Password" />
 <mc:FieldValidator ID="fvpass" runat="server" ControlToValidate="password" />
