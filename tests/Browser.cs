@@ -23,6 +23,10 @@ namespace Meta.Tests
         public readonly Dictionary<string, string> Cookies = new Dictionary<string, string>();
         /// <summary>The page shown (its path and query), its body and where it redirected to (or null).</summary>
         public string Url, Page, Location;
+        /// <summary>The Referer header sent with each request, if set; else the page shown (but for showing a page).</summary>
+        public string Referer;
+        /// <summary>The content type of a form posted in another form than urlencoded (its characters are sent as bytes).</summary>
+        private string ContentType;
 
         public Browser(Site site)
         {
@@ -47,14 +51,17 @@ namespace Meta.Tests
                 started = File.GetLastWriteTimeUtc(config);
                 host = (BrowserHost)ApplicationHost.CreateApplicationHost(typeof(BrowserHost), "/", site.Root);
             }
-            string[] reply = host.Send(url.TrimStart('/'), form, string.Join("; ", Cookies.Select(c => c.Key + "=" + c.Value)), Url == null ? null : "http://localhost/" + Url.TrimStart('/'));
+            string[] reply = host.Send(url.TrimStart('/'), form, string.Join("; ", Cookies.Select(c => c.Key + "=" + c.Value)),
+                Referer ?? (Url == null || form == null && url == Url ? null : "http://localhost/" + Url.TrimStart('/')), ContentType);
             Location = reply[1].Length == 0 ? null : reply[1];
             foreach (string set in reply.Skip(2))
             {
                 string pair = set.Split(';')[0];
                 string name = pair.Substring(0, pair.IndexOf('=')), value = pair.Substring(pair.IndexOf('=') + 1);
-                // An emptied cookie (e.g. the login's after logging out) is dropped, as a browser drops it once expired.
-                if (value.Length == 0)
+                // An emptied cookie, or one set to expire in the past (as on signing out), is dropped, as a browser does.
+                DateTime expires;
+                Match expiry = Regex.Match(set, "expires=([^;]+)", RegexOptions.IgnoreCase);
+                if (value.Length == 0 || expiry.Success && DateTime.TryParse(expiry.Groups[1].Value, out expires) && expires < DateTime.Now)
                     Cookies.Remove(name);
                 else
                     Cookies[name] = value;
@@ -76,6 +83,28 @@ namespace Meta.Tests
         /// </summary>
         public string Post(params string[] idValues)
         {
+            return Send(Url, string.Join("&", Fields(idValues).Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value))));
+        }
+
+        /// <summary>
+        /// Posts the form of the page shown as multipart/form-data with a file in the file input of the given id, and
+        /// shows the answer.
+        /// </summary>
+        public string Upload(string fileId, string fileName, byte[] file, params string[] idValues)
+        {
+            string boundary = "----" + Guid.NewGuid().ToString("N"), head = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"";
+            StringBuilder form = new StringBuilder();
+            foreach (KeyValuePair<string, string> f in Fields(idValues))
+                form.Append(head + f.Key + "\"\r\n\r\n" + f.Value + "\r\n");
+            form.Append(head + Regex.Match(Page, "name=\"((?:[^\"]*\\$)?" + Regex.Escape(fileId) + ")\"").Groups[1].Value + "\"; filename=\"" + fileName
+                + "\"\r\nContent-Type: application/octet-stream\r\n\r\n" + Encoding.GetEncoding(28591).GetString(file) + "\r\n--" + boundary + "--\r\n");
+            ContentType = "multipart/form-data; boundary=" + boundary;
+            try { return Page = Send(Url, form.ToString()); }
+            finally { ContentType = null; }
+        }
+
+        private Dictionary<string, string> Fields(string[] idValues)
+        {
             Dictionary<string, string> form = Regex.Matches(Page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
                 .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => HttpUtility.HtmlDecode(m.Groups[2].Value));
             for (int i = 0; i < idValues.Length; i += 2)
@@ -83,7 +112,7 @@ namespace Meta.Tests
                 Match name = Regex.Match(Page, "name=\"((?:[^\"]*\\$)?" + Regex.Escape(idValues[i]) + ")\"");
                 form[name.Success ? name.Groups[1].Value : idValues[i]] = idValues[i + 1];
             }
-            return Send(Url, string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value))));
+            return form;
         }
 
         /// <summary>
@@ -175,11 +204,11 @@ namespace Meta.Tests
     {
         private class Request : SimpleWorkerRequest
         {
-            private readonly byte[] body;
+            private byte[] body;
+            public byte[] Body { set { body = value; } }
             private readonly string cookie;
             private readonly string page;
-            // The page shown in the browser, sent as Referer.
-            public string Referer;
+            public string Referer, ContentType;
             public readonly List<string> SetCookies = new List<string>();
             public string Location = "";
 
@@ -223,7 +252,7 @@ namespace Meta.Tests
                 if (index == HeaderReferer)
                     return Referer;
                 if (body != null && index == HeaderContentType)
-                    return "application/x-www-form-urlencoded";
+                    return ContentType ?? "application/x-www-form-urlencoded";
                 if (body != null && index == HeaderContentLength)
                     return body.Length.ToString();
                 return base.GetKnownRequestHeader(index);
@@ -263,11 +292,14 @@ namespace Meta.Tests
         /// not survive unloading an application's domain in the test process: once the application has started, its
         /// file watchers are turned off, and the caller moves to a new host when web.config changes.
         /// </summary>
-        public string[] Send(string url, string form, string cookie, string referer = null)
+        public string[] Send(string url, string form, string cookie, string referer = null, string contentType = null)
         {
             StringWriter writer = new StringWriter();
             int q = url.IndexOf('?');
-            Request request = new Request(q < 0 ? url : url.Substring(0, q), q < 0 ? "" : url.Substring(q + 1), form, cookie, writer) { Referer = referer };
+            Request request = new Request(q < 0 ? url : url.Substring(0, q), q < 0 ? "" : url.Substring(q + 1), form, cookie, writer);
+            request.Referer = referer;
+            request.ContentType = contentType;
+            if (contentType != null) request.Body = Encoding.GetEncoding(28591).GetBytes(form);
             HttpRuntime.ProcessRequest(request);
             typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory").GetMethod("DisableWatchers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             return new[] { writer.ToString(), request.Location }.Concat(request.SetCookies).ToArray();
