@@ -14,15 +14,10 @@ namespace Meta.Plugin
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            // Items are added only on first load; on postback they come back from view state, and
-            // adding them again would double the list.
-            if (!Page.IsPostBack)
-            {
-                Items.Add(new System.Web.UI.WebControls.ListItem("不使用", "0"));
-                Items.Add(new System.Web.UI.WebControls.ListItem("单向替换", "1"));
-                Items.Add(new System.Web.UI.WebControls.ListItem("双向替换", "2"));
-                Items[0].Selected = true;
-            }
+            // Items are added only on first load, unless an editor set Value before; on postback
+            // they come back from view state, and adding them again would double the list.
+            if (!Page.IsPostBack && Items.Count == 0)
+                Value = null;
         }
 
         public void SetParam(object o)
@@ -40,6 +35,12 @@ namespace Meta.Plugin
             }
             set
             {
+                if (Items.Count == 0)
+                {
+                    Items.Add(new System.Web.UI.WebControls.ListItem("不使用", "0"));
+                    Items.Add(new System.Web.UI.WebControls.ListItem("单向替换", "1"));
+                    Items.Add(new System.Web.UI.WebControls.ListItem("双向替换", "2"));
+                }
                 // Null resets to "0", the no-replacement choice.
                 if (value != null)
                     SelectedValue = value.ToString();
