@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -42,8 +41,8 @@ namespace Meta.Tests
             int banner = Group("adgroup", "banner");
             Browser browser = site.AdminBrowser();
             Assert.Contains(">banner</option>", browser.Get("admin/editor.aspx?t=ad"));
-            browser.Submit("Name", "spring", "GroupId", banner.ToString(), "Content", "Sale", "NavigateUrl", "http://shop.example/", "Enable", "on", "ok", "确定");
-            Assert.Equal("spring|" + banner + "|1", site.Scalar("select Name || '|' || GroupId || '|' || cast(Enable as int) from meta_ads"));
+            browser.Submit("Name", "spring", "GroupId", banner.ToString(), "Content", "<b>Sale</b>", "NavigateUrl", "http://shop.example/", "Enable", "on", "ok", "确定");
+            Assert.Equal("spring|" + banner + "|1|<b>Sale</b>", site.Scalar("select Name || '|' || GroupId || '|' || cast(Enable as int) || '|' || Content from meta_ads"));
             Assert.Contains("value=\"http://shop.example/\"", browser.Get("admin/editor.aspx?t=ad&id=" + site.Scalar("select Id from meta_ads")));
         }
 
