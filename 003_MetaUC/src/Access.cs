@@ -1,5 +1,6 @@
 using System.Web;
 using Meta.Web;
+using Meta;
 
 namespace Meta.UC
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Meta.Web.Common;
 using Meta.Web;
+using Meta;
 
 namespace Meta.UC
 {

@@ -4,6 +4,7 @@ using System.Net;
 using System.Text;
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 
 namespace Meta.UC

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 
 namespace Meta.UC

@@ -1,6 +1,7 @@
 using System;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.UC
 {

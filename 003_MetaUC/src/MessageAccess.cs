@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.UC
 {

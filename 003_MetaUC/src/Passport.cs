@@ -2,6 +2,7 @@ using System;
 using System.Xml.Serialization;
 using System.Reflection;
 using Meta.Web;
+using Meta;
 
 namespace Meta.UC
 {

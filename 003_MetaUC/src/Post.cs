@@ -1,9 +1,11 @@
 using System;
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.UC
 {

@@ -1,8 +1,10 @@
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.UC
 {

@@ -1,7 +1,9 @@
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.UC
 {

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.UC
 {

@@ -2,7 +2,9 @@ using System;
 using System.Web;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web;
 
 namespace Meta.UC

@@ -1,7 +1,9 @@
 using System;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Configuration;
 using System.Reflection;
 

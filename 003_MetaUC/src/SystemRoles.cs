@@ -1,7 +1,9 @@
 using System;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.UC
 {

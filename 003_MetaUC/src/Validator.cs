@@ -1,5 +1,7 @@
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.UC
 {

@@ -1,6 +1,7 @@
 using System;
 using Meta.Web;
-using Meta.Web.Diagnostics;
+using Meta;
+using Meta.Diagnostics;
 using Meta.Portal.Channels;
 using System.Collections.Generic;
 using Meta.Web.Common;

@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
-using Meta.Web.Diagnostics;
+using Meta.Passport;
+using Meta.Diagnostics;
 using FendeVo;
 using FendeVo.Configuration;
-using Meta.Web.Auditing;
 using Meta.Web.Common;
 using Meta.Portal.Channels;
 

@@ -1,4 +1,5 @@
 using Meta.Web;
+using Meta;
 using Meta.Portal.Channels;
 using FendeVo.Configuration;
 

@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
-using Meta.Web.Diagnostics;
+using Meta.Diagnostics;
 using Meta.Portal;
 using Meta.Portal.Channels;
-using Meta.Web.Data;
 using Meta.Web.Common;
-using Meta.Web.Serialization;
-using Meta.Web.Caching;
-using Meta.Web.Language;
 
 namespace FendeVo
 {

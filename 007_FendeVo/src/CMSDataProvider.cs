@@ -3,13 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web;
 using Meta.Web.Common;
 using FendeVo;
 using Meta.Data;
-using Meta.Drawing;
 using Meta.Portal.Channels;
-using Meta.Security;
 
 namespace FendeVo
 {

@@ -1,12 +1,11 @@
 using System;
 using System.Xml;
 using Meta.Web;
-using Meta.Web.Caching;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
-using Meta.Web.Language;
 using Meta.Web.Security;
-using Meta.Web.Serialization;
+using Meta.Passport;
 using Meta.Portal;
 using System.Web;
 using System.Xml.Serialization;

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Portal;
 using Meta.Web.Configuration;
-using Meta.Web.Data;
 
 namespace FendeVo
 {

@@ -2,13 +2,12 @@ using System;
 using System.IO;
 using Meta.Data;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 using Meta.Portal.Channels;
-using Meta.Security;
-using Meta.Drawing;
-using Meta.Collections;
 using FendeVo.Configuration;
 using System.Security.Cryptography;
 

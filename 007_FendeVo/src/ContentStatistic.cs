@@ -2,7 +2,9 @@
 using System.Text;
 using FendeVo.Configuration;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 #endregion
 

@@ -12,12 +12,12 @@ using System.Web.Caching;
 using System.Collections.Generic;
 using System.Net;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Portal.Channels;
-using Meta.Portal.Columns;
 using FendeVo.Configuration;
-using Meta.Web.Collection;
 using Meta.Web.Common;
 #endregion
 

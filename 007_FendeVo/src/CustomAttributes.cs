@@ -4,10 +4,9 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 
 using Meta.Web;
+using Meta;
 
-using Meta.Web.Util;
 
-using Meta.Portal.Configuration;
 using Meta.Web.Common;
 using Meta.Portal.Channels;
 

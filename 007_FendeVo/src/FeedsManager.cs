@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using Meta.Portal.Channels;
 using FendeVo.Configuration;

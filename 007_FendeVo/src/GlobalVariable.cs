@@ -1,10 +1,10 @@
 using System;
 using Meta.Portal;
 using System.Web;
-using Meta.Portal.Configuration;
 using System.Collections.Specialized;
 
 using Meta.Web;
+using Meta;
 using Meta.Portal.Channels;
 using Meta.Web.Configuration;
 using Meta.Web.Common;

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Web.Caching;
 using FendeVo.Configuration;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 #endregion
 

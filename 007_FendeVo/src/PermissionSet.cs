@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 #endregion
 
 namespace FendeVo

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using Meta.Web;
+using Meta;
 
 namespace FendeVo
 {

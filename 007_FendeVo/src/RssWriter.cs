@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using Meta.Portal.Channels;
 using System.Xml;
-using Meta.Web.Diagnostics;
+using Meta.Diagnostics;
 using Meta.Web;
+using Meta;
 using System.IO;
 using System.Xml.Serialization;
 using Meta.Web.Common;
-using Meta.Web.Util;
 
 namespace FendeVo
 {

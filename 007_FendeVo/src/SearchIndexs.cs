@@ -3,9 +3,10 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
-using Meta.Web.Regular;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.WordSeg;
 
 namespace FendeVo

@@ -9,7 +9,9 @@ using System.Web.Caching;
 using FendeVo.Configuration;
 using Meta.Portal.Channels;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 
 namespace FendeVo

@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlTypes;
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Common;
 using Meta.Portal;

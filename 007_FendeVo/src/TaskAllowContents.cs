@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Portal.Channels;
 #endregion
 

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Portal.Channels;
 using FendeVo.Configuration;
 using FendeVo;
-using Meta.Web.Diagnostics;
+using Meta.Diagnostics;
 
 namespace FendeVo
 {

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Portal.Channels;
 using FendeVo.Configuration;
-using Meta.Web.Diagnostics;
+using Meta.Diagnostics;
 using FendeVo;
 
 namespace FendeVo

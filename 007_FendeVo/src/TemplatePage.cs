@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.IO;
 using Meta.Web;
-using Meta.Web.Data;
+using Meta;
 using Meta.Web.Common;
 
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Meta.Web;
-using Meta.Web.Data;
+using Meta;
 using Meta.Web.Common;
 
 

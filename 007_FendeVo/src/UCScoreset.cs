@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using FendeVo.Configuration;
 using Meta.UC;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 #endregion
 

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Portal.Channels;
 using Meta.Web.Common;
 

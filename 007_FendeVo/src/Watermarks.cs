@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using Meta.Drawing.Watermark;
+using Meta.Contents;
 
 namespace FendeVo
 {
@@ -36,7 +36,7 @@ namespace FendeVo
                 pattern = new ImagePattern();
                 ImagePattern ip = (ImagePattern)pattern;
 
-                ip.Image=Image.FromFile(Web.MContext.Current.MapPath("~/watermarks/" + setting.WatermarkPic));
+                ip.Image=Image.FromFile(Meta.MContext.Current.MapPath("~/watermarks/" + setting.WatermarkPic));
 
             }
 

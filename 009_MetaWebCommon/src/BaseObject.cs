@@ -3,9 +3,6 @@ using System.Web;
 using System.Reflection;
 using System.Collections.Specialized;
 using System.Data;
-using Meta.Web.Services;
-using EntityObject;
-using Meta.Web.FileSystem;
 
 namespace Meta.Web.Common
 {

@@ -4,9 +4,9 @@ using System.Data.Common;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
-using Meta.Text.RegularExpressions;
 using System.Collections.Generic;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Security; 
 
 namespace Meta.Web.Common

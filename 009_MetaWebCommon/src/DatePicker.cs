@@ -2,7 +2,9 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.Web.Common
 {
@@ -11,6 +13,7 @@ namespace Meta.Web.Common
     /// </summary>
     public class DatePicker : WebControl, INamingContainer, IValue
     {
+        public void SetParam(object o) { }
         public bool ShowTime
         {
             get

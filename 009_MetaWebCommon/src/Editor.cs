@@ -1,6 +1,8 @@
 using System;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace Meta.Web.Common
 {
@@ -40,7 +42,7 @@ namespace Meta.Web.Common
             // existing object and needs Modify permission.
             if (id != -1)
             {
-                Security.Permissions.AccessCheck(EntityConfig.GetConfig.FindNode(typeCode).PermissionId, Security.PermissionAccess.Modify);
+                Meta.Passport.Permissions.AccessCheck(EntityConfig.GetConfig.FindNode(typeCode).PermissionId, Security.PermissionAccess.Modify);
 
                 editMode = true;
 
@@ -55,7 +57,7 @@ namespace Meta.Web.Common
             }
             else
             {
-                Security.Permissions.AccessCheck(EntityConfig.GetConfig.FindNode(typeCode).PermissionId, Security.PermissionAccess.Add);
+                Meta.Passport.Permissions.AccessCheck(EntityConfig.GetConfig.FindNode(typeCode).PermissionId, Security.PermissionAccess.Add);
 
                 Type type = entity.GetAssemblyType();
                 obj = type.Assembly.CreateInstance(type.FullName);

@@ -6,8 +6,9 @@ namespace Meta.Web.Common
     /// <summary>
     /// A checkbox list of enumeration items. Value is the selected ids joined with commas.
     /// </summary>
-    public class EnumerationCheckBoxList : System.Web.UI.WebControls.CheckBoxList, Controls.IValue
+    public class EnumerationCheckBoxList : System.Web.UI.WebControls.CheckBoxList, Meta.Controls.IValue
     {
+        public void SetParam(object o) { }
         public string TypeCode
         {
             get

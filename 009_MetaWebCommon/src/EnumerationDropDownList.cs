@@ -4,12 +4,14 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Text;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Collections.Generic;
 
 namespace Meta.Web.Common
 {
 	public class EnumerationDropDownList : DropDownList,IValue
 	{
+	    public void SetParam(object o) { }
 		protected override void OnLoad(EventArgs e)
 		{
 			base.OnLoad(e);

@@ -1,5 +1,6 @@
 using System;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 
@@ -9,6 +10,7 @@ namespace Meta.Web.Common
 {
     public class EnumerationLinkageList : LinkageList,IValue
     {
+        public void SetParam(object o) { }
         protected override void OnLoad(EventArgs e)
         {
             LinkageListDataSource ds = new LinkageListDataSource();

@@ -3,8 +3,9 @@ namespace Meta.Web.Common
     /// <summary>
     /// Shows the text of the enumeration item whose id is assigned to Value.
     /// </summary>
-    public class EnumerationLiteral : System.Web.UI.WebControls.Literal, Controls.IValue
+    public class EnumerationLiteral : System.Web.UI.WebControls.Literal, Meta.Controls.IValue
     {
+        public void SetParam(object o) { }
         public bool LongText
         {
             get

@@ -1,7 +1,7 @@
 using System.Web;
 using System.Collections.Generic;
 using Meta.Web.Security;
-using Meta.Web.Services;
+using Meta.Passport;
 using Meta.Web.Common;
 
 namespace Meta.Web.Common

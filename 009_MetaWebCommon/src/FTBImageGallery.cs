@@ -4,13 +4,14 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Configuration;
+using Meta;
 
-using Meta.Security;
 using Meta.Web.Security;
+using Meta.Passport;
 using System.IO;
 using Meta.Web.Common;
 using System.Drawing;
-using Meta.Drawing.Watermark;
+using Meta.Contents;
 
 namespace Meta.Web.Common
 {
@@ -163,7 +164,7 @@ namespace Meta.Web.Common
                 return;
             }
 
-            Meta.Drawing.Watermark.Pattern pattern = null;
+            Meta.Contents.Pattern pattern = null;
 
             if (watermarktype == 1)
             {
@@ -204,7 +205,7 @@ namespace Meta.Web.Common
                 }
                 // Any exception in this block is swallowed, so the caller still saves the image,
                 // unmarked if drawing failed.
-                Meta.Drawing.Watermark.Watermarker watermarker = new Watermarker();
+                Meta.Contents.Watermarker watermarker = new Watermarker();
                 watermarker.Add(pattern);
                 watermarker.Draw(img);
             }

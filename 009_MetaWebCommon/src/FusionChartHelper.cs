@@ -1,4 +1,3 @@
-using Meta.Drawing.Utility;
 
 namespace Meta.Web.Common
 {

@@ -7,9 +7,10 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
+using Meta;
 using FreeTextBoxControls;
-using FreeTextBoxControls.Support;
 
 
 namespace Meta.Web.Common
@@ -20,6 +21,7 @@ namespace Meta.Web.Common
 	/// </summary>
 	public class HtmlEditor : FreeTextBoxControls.FreeTextBox, IValue
     {
+        public void SetParam(object o) { }
         #region Properties
         private int _rows;
         private int _columns;

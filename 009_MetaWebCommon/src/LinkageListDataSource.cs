@@ -7,7 +7,7 @@ namespace Meta.Web.Common
     /// Supplies lists for linked dropdowns. Each list starts with a "none" item whose id is -1,
     /// except empty child and sibling lists.
     /// </summary>
-    public class LinkageListDataSource : Controls.ILinkageDataSource
+    public class LinkageListDataSource : Meta.Controls.ILinkageDataSource
     {
         private string code;
 

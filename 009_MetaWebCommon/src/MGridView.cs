@@ -2,9 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Web.UI.WebControls;
 using System.Reflection;
-using EntityObject;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Data;
 
 
@@ -182,7 +183,7 @@ namespace Meta.Web.Common
         protected override void OnRowDeleting(GridViewDeleteEventArgs e)
         {
             base.OnRowDeleting(e);
-            string pid = EntityConfig.GetConfig.FindNode(this.Code).PermissionId;
+            int pid = EntityConfig.GetConfig.FindNode(this.Code).PermissionId;
             Permissions.AccessCheck(pid, PermissionAccess.Delete);
             int id = int.Parse(this.DataKeys[e.RowIndex].Value.ToString());
             ObjectManager.CUD(id, this.Code, ObjectAction.Delete);

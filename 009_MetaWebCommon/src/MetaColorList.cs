@@ -1,9 +1,11 @@
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace Meta.Web.Common
 {
     public class MetaColorList : ColorDropDownList, IValue
     {
+        public void SetParam(object o) { }
 
         #region IValue ≥…‘±
         public System.Web.UI.Control GetControl()

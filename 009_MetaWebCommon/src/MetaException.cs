@@ -1,7 +1,7 @@
 using System;
 using System.Resources;
 using System.Text;
-using Meta.Web.Diagnostics;
+using Meta.Diagnostics;
 using System.Web;
 
 namespace Meta.Web.Common

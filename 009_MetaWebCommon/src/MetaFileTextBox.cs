@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Data;
 using System.Drawing.Drawing2D;
 using Meta.Web.Configuration;
+using Meta;
 using System.Web.UI;
 
 namespace Meta.Web.Common
@@ -13,8 +14,9 @@ namespace Meta.Web.Common
     /// A text box that holds a file name. When the name is an image, a preview dialog link is
     /// rendered after the box.
     /// </summary>
-    public class MetaFileTextBox : System.Web.UI.WebControls.TextBox, Controls.IValue
+    public class MetaFileTextBox : System.Web.UI.WebControls.TextBox, Meta.Controls.IValue
     {
+        public void SetParam(object o) { }
         private System.Web.UI.WebControls.PlaceHolder contentArea;
 
         /// <summary>

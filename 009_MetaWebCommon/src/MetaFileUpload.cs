@@ -6,9 +6,12 @@ using System.Text;
 using System.Drawing;
 using System.IO;
 using Meta.Web.Controls;
-using Meta.Drawing.Watermark;
+using Meta.Controls;
+using Meta.Contents;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.Web.Common
 {
@@ -17,6 +20,7 @@ namespace Meta.Web.Common
     /// </summary>
     public class MetaFileUpload : FileUpload, IValue
     {
+        public void SetParam(object o) { }
         #region IValue ≥…‘±
 
 

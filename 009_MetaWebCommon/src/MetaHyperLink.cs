@@ -1,5 +1,6 @@
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI;
 
 
@@ -8,6 +9,7 @@ namespace Meta.Web.Common
 {
     public class MetaHyperLink:HyperLink,IValue
     {
+        public void SetParam(object o) { }
 
         #region IValue 成员
 

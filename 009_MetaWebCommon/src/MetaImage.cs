@@ -2,7 +2,9 @@ using System;
 using System.Web;
 using System.Web.UI;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 namespace Meta.Web.Common
 {
 	/// <summary>
@@ -11,6 +13,7 @@ namespace Meta.Web.Common
 	/// </summary>
 	public class MetaImage : System.Web.UI.WebControls.Image, IValue
 	{
+	    public void SetParam(object o) { }
 		/// <summary>
 		/// Defaults to "/images/" when nothing is stored in ViewState.
 		/// </summary>

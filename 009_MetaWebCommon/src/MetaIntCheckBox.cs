@@ -1,6 +1,7 @@
 using System;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI;
 
 
@@ -8,6 +9,7 @@ namespace Meta.Web.Common
 {
     public class MetaIntCheckBox : CheckBox, IValue
     {
+        public void SetParam(object o) { }
         #region IValue 成员
 
         public System.Web.UI.Control GetControl()

@@ -2,6 +2,7 @@ using System.Web.Compilation;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 
 
@@ -9,6 +10,7 @@ namespace Meta.Web.Common
 {
     public class MetaTextBox : TextBox,IValue
     {
+        public void SetParam(object o) { }
 
         #region IValue 成员
 

@@ -2,6 +2,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using Meta.Web.Configuration;
+using Meta;
 using System.Web.UI.WebControls;
 
 

@@ -1,5 +1,6 @@
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI;
 using System.ComponentModel;
 
@@ -8,6 +9,7 @@ namespace Meta.Web.Common
 {
     public class SexOption : WebControl,INamingContainer,IValue
     {
+        public void SetParam(object o) { }
         RadioButtonList list;
 
         public bool EditMode

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Specialized;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI;
 using System.Text;
-using EntityObject;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
@@ -16,7 +16,7 @@ namespace Meta.Web.Common
         {
             get
             {
-                MContext mc = MContext.Current;
+                Web.CurrentContext mc = MContext.Current;
                 NameValueCollection nodes = mc["MapNodes"] as NameValueCollection;
                 if (nodes == null)
                 {

@@ -2,10 +2,12 @@ using System.Collections.Generic;
 
 namespace Meta.Web.Common
 {
+#if OLDER_COPY // SortOrderType is built from Enumeration.cs
 	public enum SortOrderType
 	{
 		Descending,Ascending
 	}
+#endif
 	/// <summary>
 	/// Summary description for SortOrder.
 	/// </summary>

@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Text;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace Meta.Web.Common
 {
@@ -12,6 +13,7 @@ namespace Meta.Web.Common
     /// </summary>
     public class StateDropDownList : DropDownList, IValue
     {
+        public void SetParam(object o) { }
         #region Page Event
         protected override void OnLoad(EventArgs e)
         {
@@ -25,7 +27,7 @@ namespace Meta.Web.Common
         public override void DataBind()
         {
             ApproveState[] states = null;
-            states = new ApproveState[] { ApproveState.NoSet, ApproveState.Allow, ApproveState.Deny };
+            states = new ApproveState[] { ApproveState.NotSet, ApproveState.Allow, ApproveState.Deny };
 
             string[] names = null;
             names = new string[] { MContext.GetString("state_notset"), MContext.GetString("state_allow"), MContext.GetString("state_deny") };

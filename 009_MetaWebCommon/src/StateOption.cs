@@ -8,8 +8,9 @@ namespace Meta.Web.Common
     /// Three radio buttons in a fixed order: 0 allow, 1 deny, 2 not set. Every property indexes
     /// them by that order.
     /// </summary>
-    public class StateOption : WebControl,INamingContainer,Controls.IValue
+    public class StateOption : WebControl,INamingContainer,Meta.Controls.IValue
     {
+        public void SetParam(object o) { }
         public StateOption()
         {
             // Built in the constructor so that CheckList exists before any property setter runs.

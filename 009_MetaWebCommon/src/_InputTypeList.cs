@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 
@@ -9,6 +10,7 @@ namespace Meta.Web.Common
 {
     public class _InputTypeList : EnumDropDownList, IValue
     {
+        public void SetParam(object o) { }
         protected override Type GetEnumType()
         {
             return typeof(InputType);

@@ -1,6 +1,7 @@
 using Meta.Portal;
 
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Portal.Tags;
 
 

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Text;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using System;
 

@@ -1,4 +1,5 @@
 using System;
+using Attributes = Meta.Generating.Tags.Attributes;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Web;

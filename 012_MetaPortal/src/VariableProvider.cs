@@ -23,11 +23,11 @@ namespace Meta.Portal
 
         private static void CreateDefaultProvider()
         {
-            _defaultInstance = Meta.Web.MCache.Get(ProviderName) as VariableProvider;
+            _defaultInstance = Meta.MCache.Get(ProviderName) as VariableProvider;
             if (_defaultInstance == null)
             {
                 _defaultInstance = Meta.Web.Configuration.ProviderManager.Instance(ProviderName) as VariableProvider;
-                Meta.Web.MCache.Max(ProviderName, _defaultInstance);
+                Meta.MCache.Max(ProviderName, _defaultInstance);
             }
         }
     }

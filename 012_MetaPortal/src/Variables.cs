@@ -1,7 +1,9 @@
 using System;
+using Attributes = Meta.Generating.Tags.Attributes;
 using System.Collections.Generic;
 using Meta.Portal.Channels;
 using Meta.Web;
+using Meta;
 using System.Text.RegularExpressions;
 using System.Collections.Specialized;
 using Meta.Portal.Tags;
@@ -67,8 +69,8 @@ namespace Meta.Portal
 
 					if (v.ToLower() == "u:path")
 					{
-						vaule = Utils.ResolveUrl(MContext.Current.ApplicationPath, PageHelper.GetThemePath());
-						if (PageHelper.AbsoluteUrl)
+						vaule = Utils.ResolveUrl(MContext.Current.ApplicationPath, Channels.PageHelper.GetThemePath());
+						if (Channels.PageHelper.AbsoluteUrl)
 						{
 							vaule =MContext.Current.HostPath+ vaule;
 						}

@@ -9,7 +9,7 @@ namespace Meta
 	/// 运行时上下问环境
 	/// 包括HttpClient个客户端信息
 	/// </summary>
-	public static class MContext
+	public static partial class MContext
 	{
 		private static HttpContext httpContext{
 			get{ return HttpContext.Current ; }

@@ -164,6 +164,14 @@ namespace Meta.Passport
         }
 
         /// <summary>
+        /// 界面语言 (旧版编辑器读取): 当前线程的界面区域
+        /// </summary>
+        public virtual string Language
+        {
+            get { return System.Threading.Thread.CurrentThread.CurrentUICulture.Name; }
+        }
+
+        /// <summary>
         /// UserId
         /// </summary>
         public virtual int UserId
@@ -1118,6 +1126,19 @@ namespace Meta.Passport
 
             PermissionSet ps = ResolvePermission(user, permId);
             return ps.Get(validateId);
+        }
+
+        /// <summary>
+        /// 旧版调用: 操作项为枚举 (Meta.Web.Security.PermissionAccess)
+        /// </summary>
+        public static void AccessCheck(int permId, Enum access)
+        {
+            AccessCheck(permId, Convert.ToInt32(access));
+        }
+
+        public static bool Validate(int permId, Enum access)
+        {
+            return Validate(permId, Convert.ToInt32(access));
         }
 
         /// <summary>

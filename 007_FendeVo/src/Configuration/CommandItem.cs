@@ -1,5 +1,6 @@
 using System;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Common;
 using System.Xml;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 using System.Web.Caching;

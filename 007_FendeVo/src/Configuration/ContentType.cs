@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Xml.Serialization;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 
 namespace FendeVo.Configuration

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 using Meta.Web;
-using Meta.Web.Diagnostics;
-using Meta.Web.Util;
+using Meta;
+using Meta.Diagnostics;
 using Meta.Web.Common;
 
 namespace FendeVo.Configuration

@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 
 namespace FendeVo.Configuration

@@ -10,8 +10,10 @@ using System.Web.UI.WebControls.WebParts;
 using System.Xml.Linq;
 using Meta.Web.Common;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using S = System.IO;
 using System.Xml.Serialization;
 #endregion

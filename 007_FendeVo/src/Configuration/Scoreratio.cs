@@ -1,7 +1,8 @@
 using System;
 using System.Xml.Serialization;
 using Meta.Web;
-using Meta.Web.Diagnostics;
+using Meta;
+using Meta.Diagnostics;
 
 namespace FendeVo.Configuration
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 
 namespace FendeVo.Configuration

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using Meta.Web;
+using Meta;
 using System;
 
 namespace Meta.Portal.Channels

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using Meta.Portal.Configuration;
 using Meta.Portal.DataProvider;
 using System.Web;
 using Meta.Web;
+using Meta;
 
 namespace Meta.Portal.Channels
 {

@@ -1,5 +1,6 @@
 using Meta.Portal.DataProvider;
 using Meta.Web;
+using Meta;
 
 namespace Meta.Portal.Channels
 {

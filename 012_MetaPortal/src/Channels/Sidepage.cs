@@ -1,5 +1,6 @@
 using System;
 using Meta.Web.Configuration;
+using Meta;
 using System.Collections;
 using System.Collections.Specialized;
 

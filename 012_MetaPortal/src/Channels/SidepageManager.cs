@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Meta.Portal.DataProvider;
 using Meta.Web;
+using Meta;
 
 namespace Meta.Portal.Channels
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web;
 using Meta.Portal.Channels;
 

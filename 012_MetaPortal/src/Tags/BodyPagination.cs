@@ -64,7 +64,7 @@ namespace Meta.Portal.Tags
                         #endregion
                     }
                     if (!Meta.Web.Utils.IsAbsoluteUrl(pageUrlFormat) && Meta.Portal.Channels.PageHelper.AbsoluteUrl)
-                        pageUrlFormat = Meta.Web.MContext.Current.HostPath + pageUrlFormat;
+                        pageUrlFormat = Meta.MContext.Current.HostPath + pageUrlFormat;
                 }
                 return pageUrlFormat;
             }

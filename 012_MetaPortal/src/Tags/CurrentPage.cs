@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 
 namespace Meta.Portal.Tags
 {

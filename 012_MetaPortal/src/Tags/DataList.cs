@@ -1,10 +1,13 @@
 using System;
+using Attributes = Meta.Generating.Tags.Attributes;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace Meta.Portal.Tags
 {
@@ -253,7 +256,7 @@ namespace Meta.Portal.Tags
                     // "[@rowindex]" counts from 1, so the first row gets "1".
                     formats = formats.Replace("[@rowindex]", (i + 1).ToString());
 
-                    ss += StringFormatting.Format(rw, formats);
+                    ss += Formatting.TypeFormatting.Format(rw, formats);
 
 
                 }

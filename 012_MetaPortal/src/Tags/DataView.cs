@@ -57,7 +57,7 @@ namespace Meta.Portal.Tags
                 object info = GetProvider();
                 if (info == null) return Format;
                 string html = BeginTag;
-                html += Meta.Web.Controls.StringFormatting.Format(info, Format);
+                html += Meta.Formatting.TypeFormatting.Format(info, Format);
                 html += EndTag;
                 return html;
             }

@@ -1,4 +1,5 @@
 using System;
+using Attributes = Meta.Generating.Tags.Attributes;
 namespace Meta.Portal.Tags
 {
     /// <summary>

@@ -23,7 +23,7 @@ namespace Meta.Portal.Tags
         {
             string src = this.Attributes["src"];
 
-            src = PageHelper.ResolveUrl(src);
+            src = Channels.PageHelper.ResolveUrl(src);
 
             Template t = new Template(src);
             t.TopTemplate = false;

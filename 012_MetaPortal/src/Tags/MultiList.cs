@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using System.Collections;
 using Meta.Portal;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace Meta.Portal.Tags
 {
@@ -166,13 +168,13 @@ namespace Meta.Portal.Tags
 					Object group = os[0];
 					if (!fs)
 					{
-						text += StringFormatting.Format(group, this.SeparatorFormat);
+						text += Formatting.TypeFormatting.Format(group, this.SeparatorFormat);
 					}
 					IList items = GetSource(os[1]);
 					// bt alternates, so the 2nd, 4th and later items use AlternatingItemFormat
 					// when it is set.
 					bool bt = false;
-					text += StringFormatting.Format(group, BeginTag);
+					text += Formatting.TypeFormatting.Format(group, BeginTag);
 					for (int i = 0; i < items.Count; i++)
 					{
 						Object o = items[i];
@@ -190,9 +192,9 @@ namespace Meta.Portal.Tags
 						// [@...] markers in the format are filled from this tag's attributes
 						// before each item is formatted.
 						i1 = Variables.Replace(i1, this.Attributes);
-						text += StringFormatting.Format(o, i1);
+						text += Formatting.TypeFormatting.Format(o, i1);
 					}
-					text += StringFormatting.Format(group, EndTag);
+					text += Formatting.TypeFormatting.Format(group, EndTag);
 					fs = false;
 				}
 				return text;

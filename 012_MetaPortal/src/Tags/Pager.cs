@@ -3,6 +3,7 @@ using System.Web;
 
 namespace Meta.Portal.Tags
 {
+#if OLDER_COPY // PageItem and CurrentPage are built from DataList.cs and CurrentPage.cs
     public class PageItem
     {
         private string index;
@@ -51,6 +52,7 @@ namespace Meta.Portal.Tags
         }
     }
 
+#endif
     public class Pager : Tag
     {
         private string pageUrlFormat;
@@ -136,7 +138,7 @@ namespace Meta.Portal.Tags
                     }
 
                     if (!Meta.Web.Utils.IsAbsoluteUrl(pageUrlFormat) && Meta.Portal.Channels.PageHelper.AbsoluteUrl)
-                        pageUrlFormat = Meta.Web.MContext.Current.HostPath + pageUrlFormat;
+                        pageUrlFormat = Meta.MContext.Current.HostPath + pageUrlFormat;
                 }
                 return pageUrlFormat;
             }
@@ -258,17 +260,17 @@ namespace Meta.Portal.Tags
             string html = "";
             if (PageIndex > 1)
             {
-                html = Meta.Web.Controls.StringFormatting.Format(cur, BeginTag);
+                html = Meta.Formatting.TypeFormatting.Format(cur, BeginTag);
             }
             for (int i = 0; i < cur.Pages.Count; i++)
             {
                 PageItem item = cur.Pages[i];
                 string fs = Pages;
-                html += Meta.Web.Controls.StringFormatting.Format(item, fs);
+                html += Meta.Formatting.TypeFormatting.Format(item, fs);
             }
             if (PageIndex < PageCount)
             {
-                html += Meta.Web.Controls.StringFormatting.Format(cur, EndTag);
+                html += Meta.Formatting.TypeFormatting.Format(cur, EndTag);
             }
             return html;
         }

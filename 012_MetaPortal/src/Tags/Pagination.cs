@@ -2,6 +2,7 @@ using System;
 
 using Meta.Portal.Channels;
 using Meta.Web;
+using Meta;
 
 
 namespace Meta.Portal.Tags
@@ -90,7 +91,7 @@ namespace Meta.Portal.Tags
                     // A relative format gets the host path in front only when
                     // PageHelper.AbsoluteUrl is set.
                     if (!Utils.IsAbsoluteUrl(pageUrlFormat)
-                         && PageHelper.AbsoluteUrl)
+                         && Channels.PageHelper.AbsoluteUrl)
                     {
                         pageUrlFormat = MContext.Current.HostPath + pageUrlFormat;
                     }

@@ -11,10 +11,10 @@ namespace Meta.Portal.Tags
         public override string ToHtmlText()
         {
             string s = this.Attributes["src"];
-            string url = Meta.Web.Utils.ResolveUrl(Web.MContext.Current.ApplicationPath, Channels.PageHelper.ResolveUrl(s));
+            string url = Meta.Web.Utils.ResolveUrl(Meta.MContext.Current.ApplicationPath, Channels.PageHelper.ResolveUrl(s));
             if (Channels.PageHelper.AbsoluteUrl)
             {
-                url = Meta.Web.MContext.Current.HostPath + url;
+                url = Meta.MContext.Current.HostPath + url;
             }
 
             return url;

@@ -1,10 +1,12 @@
 using System;
+using Attributes = Meta.Generating.Tags.Attributes;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 using System.Collections.Specialized;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 
 namespace Meta.Portal.Tags

@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using System.Web.Caching;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using System.Collections;
 
@@ -24,7 +25,7 @@ namespace Meta.Portal.Tags
                 Hashtable tags = MCache.Get(key) as Hashtable;
                 if (tags == null)
                 {
-                    MContext context = MContext.Current;
+                    Web.CurrentContext context = MContext.Current;
                     string path = context.MapPath(AppSettings.ConfigPath + "tags.config");
                     CacheDependency fileDependency = new CacheDependency(path);
 
@@ -83,7 +84,7 @@ namespace Meta.Portal.Tags
         {
             try
             {
-                MContext context = MContext.Current;
+                Web.CurrentContext context = MContext.Current;
                 string path = context.MapPath(AppSettings.ConfigPath + "tags.config");
                 XmlDocument xmlDocument = new XmlDocument();
                 xmlDocument.XmlResolver = null;
@@ -112,7 +113,7 @@ namespace Meta.Portal.Tags
 
         public static void Remove(string tagPrefix)
         {
-            MContext context = MContext.Current;
+            Web.CurrentContext context = MContext.Current;
             string path = context.MapPath(AppSettings.ConfigPath + "tags.config");
             XmlDocument xmlDocument = new XmlDocument();
             xmlDocument.XmlResolver = null;

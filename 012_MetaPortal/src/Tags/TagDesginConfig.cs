@@ -29,9 +29,9 @@ namespace Meta.Portal.Tags
         {
             get
             {
-                string tagconfigfile = HttpContext.Current.Server.MapPath(Meta.Web.Configuration.AppSettings.ConfigPath + "tagdesgin.config");
+                string tagconfigfile = HttpContext.Current.Server.MapPath(Meta.AppSettings.ConfigPath + "tagdesgin.config");
                 string key = "___TagDesginConfig";
-                TagDesginConfig tagdesginconfig = Meta.Web.MCache.Get(key) as TagDesginConfig;
+                TagDesginConfig tagdesginconfig = Meta.MCache.Get(key) as TagDesginConfig;
 
                 if (tagdesginconfig == null)
                 {
@@ -47,7 +47,7 @@ namespace Meta.Portal.Tags
                     XmlNodeReader xmlnodereader = new XmlNodeReader(node);
 
                     tagdesginconfig = xmlserializer.Deserialize(xmlnodereader) as TagDesginConfig;
-                    Meta.Web.MCache.Max(key, tagdesginconfig, cachedependency);
+                    Meta.MCache.Max(key, tagdesginconfig, cachedependency);
                 }
                 return tagdesginconfig;
             }
@@ -76,7 +76,7 @@ namespace Meta.Portal.Tags
 
         public void Save()
         {
-            string configPath = Meta.Web.Configuration.AppSettings.ConfigPath;
+            string configPath = Meta.AppSettings.ConfigPath;
             string tagconfigfile = HttpContext.Current.Server.MapPath(configPath + "/tagdesgin.config");
             this.Save(tagconfigfile);
         }

@@ -56,7 +56,7 @@ namespace Meta.Portal.Tags
         public Assembly GetAssembly()
         {
             if (assem == null)
-                assem = System.Reflection.Assembly.LoadFrom(Meta.Web.MContext.Current.MapPath("~/bin/" + Assembly + ".dll"));
+                assem = System.Reflection.Assembly.LoadFrom(Meta.MContext.Current.MapPath("~/bin/" + Assembly + ".dll"));
             return assem;
         }
     }

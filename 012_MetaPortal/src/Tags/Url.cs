@@ -1,4 +1,3 @@
-using Meta.Portal.Configuration;
 using Meta.Portal.Channels;
 
 namespace Meta.Portal.Tags

@@ -1,7 +1,9 @@
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace CommunityServer.Components
 {

@@ -1,0 +1,70 @@
+using System.Collections.Specialized;
+using System.Web;
+
+namespace Meta
+{
+    public static partial class MContext
+    {
+        public static Web.CurrentContext Current { get { return new Web.CurrentContext(); } }
+
+        public static string GetString(string key) { return ResourceLoader.GetString(key); }
+    }
+}
+
+namespace Meta.Web
+{
+    /// <summary>
+    /// 旧版调用的请求上下文 (MContext.Current.X): 以实例成员转到 Meta.MContext 的静态成员,
+    /// 索引器读写本次请求的 HttpContext.Items
+    /// </summary>
+    public class CurrentContext
+    {
+
+        public object this[string key]
+        {
+            get { return Context.Items[key]; }
+            set { Context.Items[key] = value; }
+        }
+
+        public HttpContext Context { get { return HttpContext.Current; } }
+        public Meta.Passport.User User { get { return Meta.Passport.Users.CurrentUser; } }
+        public NameValueCollection QueryString { get { return Meta.MContext.QueryString; } }
+        public string HostPath { get { return Meta.MContext.HostPath; } }
+        public string HostUrl { get { return Meta.MContext.UrlBase; } }
+        public string ApplicationPath { get { return Meta.MContext.ApplicationPath; } }
+        public string MapPath(string path) { return Meta.MContext.MapPath(path); }
+        public string GetQueryString(string key) { return Meta.MContext.GetQueryString(key); }
+        public int GetIntFromQueryString(string key, int defaultValue) { return Meta.MContext.GetIntFromQueryString(key, defaultValue); }
+        public int GetIntFromQueryString(string key) { return Meta.MContext.GetIntFromQueryString(key); }
+    }
+
+    /// <summary>
+    /// 旧版的转换与路径工具, 转到 TypeParse 与 StringHelper
+    /// </summary>
+    public static class Utils
+    {
+        public static int ToInt(object value) { return TypeParse.ToInt(value); }
+        public static int ToInt(object value, int defValue) { return TypeParse.ToInt(value, defValue); }
+        public static bool IsAbsoluteUrl(string url) { return StringHelper.IsAbsoluteUrl(url); }
+        public static bool FileExist(string path) { return System.IO.File.Exists(path); }
+
+        /// <summary>
+        /// 以 ~/ 开头的地址换成 appPath 下的地址
+        /// </summary>
+        public static string ResolveUrl(string appPath, string url)
+        {
+            if (url == null || !url.StartsWith("~/")) return url;
+            return appPath.TrimEnd('/') + url.Substring(1);
+        }
+    }
+
+    public static class Messages
+    {
+        public static void RedirectErrorPage(string message) { PageHelper.RedirectErrorPage(message); }
+    }
+
+    public static class ResourceManager
+    {
+        public static string GetString(string key) { return ResourceLoader.GetString(key); }
+    }
+}
