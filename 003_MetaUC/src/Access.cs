@@ -11,11 +11,11 @@ namespace Meta.UC
     public class Access
     {
         #region Private Members
-        private static MContext _context = null;
+        private static Web.CurrentContext _context = null;
         #endregion Private Members
 
         #region Protected Methods
-        protected static MContext Context
+        protected static Web.CurrentContext Context
         {
             get
             {

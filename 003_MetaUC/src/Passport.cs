@@ -1,3 +1,4 @@
+using Meta.Contents;
 using System;
 using System.Xml.Serialization;
 using System.Reflection;

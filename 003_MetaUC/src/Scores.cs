@@ -1,3 +1,4 @@
+using Meta.Contents;
 using System;
 using Meta.Web;
 using Meta;
