@@ -17,7 +17,7 @@ namespace Meta.UC
         /// <param name="node">XmlNode</param>
         /// <param name="format">替换规则</param>
         /// <returns></returns>
-        public static MailMessage CreateMail(XmlNode node, Meta.Web.Formatting format)
+        public static MailMessage CreateMail(XmlNode node, Meta.Formatting.TextFormatting format)
         {
             // The node needs subject, body and from children, and a missing one throws. All three
             // pass through format, so the sender address may also hold placeholders.

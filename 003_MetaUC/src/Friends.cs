@@ -1,3 +1,4 @@
+using Meta.Web.Security;
 using System.Collections.Generic;
 using Meta.Web;
 using Meta;

@@ -641,6 +641,21 @@ namespace Meta.Passport
 
         #region Query
 
+        /// <summary>
+        /// 旧版调用: 用户列表与总数 (groupId 为 -1 时为全部用户)
+        /// </summary>
+        public static List<User> GetUsers(int groupId, int pageSize, int pageIndex, ref int totalRecords)
+        {
+            ObjectSet set = GetUsers(groupId, pageSize, pageIndex);
+            totalRecords = set.TotalCount;
+            return set.List.ConvertAll(delegate(object o) { return (User)o; });
+        }
+
+        public static List<User> GetAllUsers(ref int totalRecords)
+        {
+            return GetUsers(-1, int.MaxValue, 1, ref totalRecords);
+        }
+
         public static ObjectSet GetUsers(int groupId, int pageSize, int pageIndex)
         {
             return GetUsers(groupId, -1, null, pageSize, pageIndex);
