@@ -1,3 +1,4 @@
+using Meta.Tasking;
 using System;
 using Meta.Web;
 using Meta;

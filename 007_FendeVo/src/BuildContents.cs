@@ -1,3 +1,4 @@
+using Meta.Tasking;
 using System;
 using System.Collections.Generic;
 using Meta.Web;
@@ -62,7 +63,7 @@ namespace FendeVo
             
         }
 
-        public void Execute(Meta.Web.Task t)
+        public void Execute(Meta.Tasking.Task t)
         {
             // A single try wraps the whole loop, so one failure stops the channels that remain.
             // The error is logged, not rethrown.

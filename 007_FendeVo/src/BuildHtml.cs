@@ -1,3 +1,4 @@
+using Meta.Tasking;
 using Meta.Web;
 using Meta;
 using Meta.Portal.Channels;

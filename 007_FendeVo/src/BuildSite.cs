@@ -1,3 +1,4 @@
+using Meta.Tasking;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -34,7 +35,7 @@ namespace FendeVo
             // stops at that step.
             try
             {
-                List<Channel> channels = Portal.Channels.ChannelManager.GetChannels(-1);
+                List<Channel> channels = Meta.Portal.Channels.ChannelManager.GetChannels(-1);
                 Log.WriteInfo(DateTime.Now.ToString() + "开始生成全站内容");
                 foreach (Channel channel in channels)
                 {

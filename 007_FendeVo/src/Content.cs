@@ -6,6 +6,10 @@ using Meta;
 using Meta.Web.Security;
 using Meta.Passport;
 using Meta.Web.Common;
+using ObjectSet = Meta.Web.Common.ObjectSet;
+using SortOrder = Meta.Web.Common.SortOrder;
+using ApproveState = Meta.Web.Common.ApproveState;
+using BaseObject = Meta.Web.Common.BaseObject;
 using Meta.Web.Configuration;
 using Meta.Portal.Channels;
 using FendeVo.Configuration;
@@ -297,7 +301,7 @@ namespace FendeVo
                 string path = this.PageUrl;
                 // The host path is prefixed only to relative paths and only when
                 // PageHelper.AbsoluteUrl is on.
-                if (!Utils.IsAbsoluteUrl(path) && PageHelper.AbsoluteUrl)
+                if (!Utils.IsAbsoluteUrl(path) && Meta.Portal.Channels.PageHelper.AbsoluteUrl)
                 {
                     path = MContext.Current.HostPath + path;
                 }
@@ -474,7 +478,7 @@ namespace FendeVo
         public bool IsApprove
         {
             // True only for ApproveState.Yes.
-            get { return this.State == Web.Common.ApproveState.Yes; }
+            get { return this.State == Meta.Web.Common.ApproveState.Allow; }
         }
 
         string IContent.PageName

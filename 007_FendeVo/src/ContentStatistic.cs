@@ -31,7 +31,7 @@ namespace FendeVo
                     // For each enabled type, shows the state -1 total, with the state 0 total in
                     // brackets under the submitted label.
                     if (t.Enable)
-                        item = item + t.GetCultureName + ":" + Contents.GetTotal(t.Code, -1) + "(" + Contents.GetTotal(t.Code, 0) + MContext.GetString("state_" + ApproveState.SUBMITED.ToString()) + ")&nbsp;&nbsp;&nbsp;";
+                        item = item + t.GetCultureName + ":" + Contents.GetTotal(t.Code, -1) + "(" + Contents.GetTotal(t.Code, 0) + MContext.GetString("state_" + ApproveState.NotSet.ToString()) + ")&nbsp;&nbsp;&nbsp;";
                 }
                 MCache.Insert(key, item, MCache.Minute * 10);
             }

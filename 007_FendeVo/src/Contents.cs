@@ -36,7 +36,7 @@ namespace FendeVo
         {
             // Sets the owner fields from the current user, defaults Author to the nickname and
             // Source to the site title, and awards post points (type 0) to authenticated users.
-            MContext meta = MContext.Current;
+            Meta.Web.CurrentContext meta = MContext.Current;
             content.UserId = meta.User.UserId;
             content.UserName = meta.User.NickName;
             content.UserIP = meta.IPAddress;
@@ -98,13 +98,13 @@ namespace FendeVo
         {
             // Create and update write tags, author and source into the visitor's cookie, so a
             // request context is required. Tags are split on commas.
-            if (action != ObjectAction.DELETE)
+            if (action != ObjectAction.Delete)
             {
                 // Only creation fills defaults and awards points.
-                if (action == ObjectAction.CREATE)
+                if (action == ObjectAction.Create)
                     InitializeContent(content);//初始化组件
                  if (!string.IsNullOrEmpty(content.Tags))
-                    Records.SetRecord(RecordType.Word, content.Tags.Split(','));
+                    Records.SetRecord(RecordType.KeyWord, content.Tags.Split(','));
 
                 if (!string.IsNullOrEmpty(content.Author))
                     Records.SetRecord(RecordType.Author, content.Author);
@@ -479,7 +479,7 @@ namespace FendeVo
             content.Recommends = recs;
 
             // Saving through Access also refreshes the cookie records and clears the caches.
-            Access(content, ObjectAction.UPDATE);
+            Access(content, ObjectAction.Update);
         }
 
         /// <summary>

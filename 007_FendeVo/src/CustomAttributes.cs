@@ -81,7 +81,7 @@ namespace FendeVo
         {
             // A free data column is picked only on insert. Updates keep the column already stored
             // in the field.
-            if (action == ObjectAction.Insert)
+            if (action == ObjectAction.Create)
             {
                 field.AttributeField = GetDataField(field.SortId);
             }

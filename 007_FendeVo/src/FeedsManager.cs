@@ -26,7 +26,7 @@ namespace FendeVo
             }
             if (coll == null)
                 return null;
-            List<object> ols = Contents.GetContents(coll.Code, channelId,ApproveState.Yes, 1, 20).List;
+            List<object> ols = Contents.GetContents(coll.Code, channelId,ApproveState.Allow, 1, 20).List;
             List<Content> list = new List<Content>();
             foreach (object o in ols)
             {

@@ -77,7 +77,7 @@ namespace FendeVo
          /// </summary>
          public PermissionSet(IPermission perm, int roleId)
          {
-             _role = Roles.GetRole(roleId);
+             _role = Meta.Passport.Roles.GetRole(roleId);
              permObj = perm;
          }
     }

@@ -87,7 +87,7 @@ namespace FendeVo
                 result = new int[vs.Length];
                 for (int i = 0; i < vs.Length; i++)
                 {
-                    result[i] = Web.Utils.ToInt(vs[i], 0);
+                    result[i] = Meta.Web.Utils.ToInt(vs[i], 0);
                 }
             }
             else
@@ -110,7 +110,7 @@ namespace FendeVo
             {
                 for (int i = poll.Length - 1; i > -1; i--)
                 {
-                    if (Web.Utils.ToInt(poll[i].ToString(), 0) == 1)
+                    if (Meta.Web.Utils.ToInt(poll[i].ToString(), 0) == 1)
                     {
                         this[i]++;
                     }

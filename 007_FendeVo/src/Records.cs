@@ -28,7 +28,7 @@ namespace FendeVo
             // Returns an empty list when the cookie or the sub-value is absent; empty entries
             // between commas are skipped.
             List<Record> list = new List<Record>();
-            MContext context = MContext.Current;
+            Meta.Web.CurrentContext context = MContext.Current;
             HttpCookie cookie = context.Context.Request.Cookies[key];
             if (cookie == null) return list;
             
@@ -57,7 +57,7 @@ namespace FendeVo
         /// <param name="records">The records.</param>
         public static void SetRecord(RecordType type, string[] records)
         {
-            MContext context = MContext.Current;
+            Meta.Web.CurrentContext context = MContext.Current;
             HttpCookie cookie = context.Context.Request.Cookies[key];
             // Adding the new cookie to the request lets later reads in the same request find it.
             if (cookie == null)

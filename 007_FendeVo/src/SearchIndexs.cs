@@ -8,6 +8,7 @@ using Meta.Web.Common;
 using Meta.Web.Security;
 using Meta.Passport;
 using Meta.WordSeg;
+using Word = Meta.Contents.Word;
 
 namespace FendeVo
 {
@@ -269,7 +270,7 @@ namespace FendeVo
         {
             // HTML is stripped before segmentation; totalWords counts every segment, including
             // short and ignored ones.
-            string text = Filter.ClearHtml(contentToIndex);
+            string text = StringHelper.ClearHtml(contentToIndex);
             string[] wordsToIndex = new Seger().SegText(text);
             totalWords = wordsToIndex.Length;
             return Index(wordsToIndex, words, wordLocation);
@@ -295,11 +296,11 @@ namespace FendeVo
                     {
                         if (!words.Contains(key))
                         {
-                            words.Add(key, new Word(str, wordLocation));
+                            words.Add(key, new Word(str, (Meta.Contents.WordLocation)wordLocation));
                         }
                         else
                         {
-                            ((Word)words[key]).IncrementOccurence(wordLocation);
+                            ((Word)words[key]).IncrementOccurence((Meta.Contents.WordLocation)wordLocation);
                         }
 
                     }

@@ -4,6 +4,7 @@ using System.Web;
 using Meta.Web;
 using Meta;
 using Meta.Web.Configuration;
+using IConfig = Meta.Web.Configuration.IConfig;
 using Meta.Web.Common;
 using Meta.Portal;
 using System.ComponentModel;
@@ -22,7 +23,7 @@ namespace FendeVo
         public static SiteConfig Instance()
         {
             // GetConfig is an alias for this.
-            return ConfigManager.GetGeneralConfig as SiteConfig;
+            return ConfigManager.GetConfig("general.config", typeof(SiteConfig)) as SiteConfig;
         }
 
         /// <summary>

@@ -148,7 +148,7 @@ namespace FendeVo
             }
             // Online figures come from the tracking list on every call and are written into the
             // cached object itself, so all readers see the latest counts.
-            Hashtable table = UsersTracking.GetOnlineUserList();
+            Hashtable table = UsersTracking.UsersOnline();
             s.Onlines = table.Count;
             s.Registed = 0;
             foreach (object o in table.Keys)

@@ -1,4 +1,5 @@
 #region Using
+using Meta.Tasking;
 using System;
 using System.Collections.Generic;
 using Meta.Web;

@@ -1,3 +1,4 @@
+using Meta.Tasking;
 using System;
 using System.Collections.Generic;
 using Meta.Web;

@@ -138,7 +138,7 @@ namespace FendeVo
                 // after that do not move it.
                 if (filePath == null)
                 {
-                    filePath = Web.Configuration.GeneralConfig.GetValue("templatepath");
+                    filePath = Meta.Web.Configuration.GeneralConfig.GetValue("templatepath");
                     if (string.IsNullOrEmpty(filePath))
                     {
                         filePath = "~/template/";
@@ -200,7 +200,7 @@ namespace FendeVo
         public void ReadFile()
         {
             string fileurl = GetFileUrl;
-            this.Content = Web.Controls.IncludeControl.GetStringFromFile(fileurl, SiteConfig.GetConfig().Charset);
+            this.Content = Meta.Controls.IncludeControl.GetStringFromFile(fileurl, SiteConfig.GetConfig().Charset);
         }
 
         /// <summary>

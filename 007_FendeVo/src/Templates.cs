@@ -87,7 +87,7 @@ namespace FendeVo
         {
             // Same folder rules as TemplatePage.FilePath, but the theme comes from
             // SiteConfig.TemplateTheme.
-            string filepath = Web.Configuration.GeneralConfig.GetValue("templatepath");
+            string filepath = Meta.Web.Configuration.GeneralConfig.GetValue("templatepath");
             if (string.IsNullOrEmpty(filepath))
             {
                 filepath = "~/template/";//默认站点下面一级template目录

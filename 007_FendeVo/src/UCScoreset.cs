@@ -1,4 +1,5 @@
 #region Using
+using ScoreAction = Meta.Contents.ScoreAction;
 using System;
 using System.Web;
 using System.Web.Security;
@@ -132,7 +133,7 @@ namespace FendeVo
                 score.SetExtend(s.ExtendName, v);
 
                 // The user's score is saved once per score item.
-                Meta.UC.Scores.Operate(score, Meta.Web.Common.ObjectAction.UPDATE);
+                Meta.UC.Scores.Operate(score, Meta.Web.Common.ObjectAction.Update);
             }
 
         }
@@ -156,7 +157,7 @@ namespace FendeVo
 
             ScoreRecord record = new ScoreRecord();
             record.UserId = userId;
-            record.ScoreAction = Meta.UC.ScoreAction.Exchange;
+            record.ScoreAction = Meta.Contents.ScoreAction.Exchange;
             record.ScoreValue = ext;
             record.Name = score.Name;
             record.Comment = comment;
@@ -164,7 +165,7 @@ namespace FendeVo
 
             userScore.SetExtend(score.ExtendName, 0 - ext);
 
-            Meta.UC.Scores.Operate(userScore, Meta.Web.Common.ObjectAction.UPDATE);
+            Meta.UC.Scores.Operate(userScore, Meta.Web.Common.ObjectAction.Update);
 
         }
     }

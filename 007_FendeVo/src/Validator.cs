@@ -19,7 +19,7 @@ namespace FendeVo
         static string cookieKey = "Meta_AdminUserName";
         public static void LoginAdminUser(string userName)
         {
-            MContext context = MContext.Current;
+            Meta.Web.CurrentContext context = MContext.Current;
             // No Expires is set, so this is a session cookie. The value is URL-encoded here and
             // decoded in IsLoginAdminUser.
             System.Web.HttpCookie ck = new System.Web.HttpCookie(cookieKey);
@@ -46,11 +46,11 @@ namespace FendeVo
 
         public static bool IsLoginAdminUser()
         {
-            MContext context = MContext.Current;
+            Meta.Web.CurrentContext context = MContext.Current;
 
             if (!context.IsAuthenticated) return false;
 
-            Meta.Web.Security.User user = Users.GetUser(context.UserName);
+            Meta.Passport.User user = Users.GetUser(context.UserName);
 
             if(!InAdminUserGroups(user.GroupId))
             {
@@ -145,7 +145,7 @@ namespace FendeVo
         /// </summary>
         public static void Check(PermissionAccess pacc, int vid)
         {
-            MContext context = MContext.Current;
+            Meta.Web.CurrentContext context = MContext.Current;
             int channelID = vid;
 
 
@@ -202,7 +202,7 @@ namespace FendeVo
             {
                 // On an exception the answer follows the global switch: denied when permission
                 // checking is on, allowed when it is off.
-                if(Permissions.CheckPermissionEnabled)
+                if(Permissions.EnableCheckPermission)
                 {
                     return false;
                 }
@@ -229,7 +229,7 @@ namespace FendeVo
             }
             catch
             {
-                if (Permissions.CheckPermissionEnabled)
+                if (Permissions.EnableCheckPermission)
                 {
                     return false;
                 }

@@ -30,6 +30,18 @@ namespace Meta.Web.Configuration
         public static string Charset { get { return SiteConfig.GetConfig().Charset; } }
         public static string FileUrl { get { return SiteConfig.GetConfig().FilesLink; } }
         public static string SiteTitle { get { return SiteConfig.GetConfig().SiteTitle; } }
+        public static string Theme { get { return GetValue("Theme"); } }
+    }
+
+    /// <summary>
+    /// 主题目录: ~/themes/{theme}, 未设主题时为站点根
+    /// </summary>
+    public static class Themes
+    {
+        public static string GetThemePath(string theme)
+        {
+            return string.IsNullOrEmpty(theme) ? "~" : "~/themes/" + theme;
+        }
     }
 
     /// <summary>
@@ -42,5 +54,17 @@ namespace Meta.Web.Configuration
             Type type = Assemblies.GetAssemblieType(name);
             return type == null ? null : Activator.CreateInstance(type);
         }
+    }
+}
+
+namespace Meta.Web.Configuration
+{
+    /// <summary>
+    /// 旧版的配置接口: Meta.IConfig 加上修改标记
+    /// </summary>
+    public interface IConfig : Meta.IConfig
+    {
+        void Changed(bool changed);
+        bool Changed();
     }
 }

@@ -27,7 +27,17 @@ namespace Meta.Web
         }
 
         public HttpContext Context { get { return HttpContext.Current; } }
-        public Meta.Passport.User User { get { return Meta.Passport.Users.CurrentUser; } }
+        /// <summary>
+        /// 本次请求的用户: 设置后本次请求内读到所设的用户
+        /// </summary>
+        public Meta.Passport.User User
+        {
+            get { return (Context.Items["MContext.User"] as Meta.Passport.User) ?? Meta.Passport.Users.CurrentUser; }
+            set { Context.Items["MContext.User"] = value; }
+        }
+        public string UserName { get { return User.UserName; } }
+        public bool IsAuthenticated { get { return Meta.Passport.Authentication.IsAuthenticated; } }
+        public string IPAddress { get { return Meta.MContext.GetUserIP(); } }
         public NameValueCollection QueryString { get { return Meta.MContext.QueryString; } }
         public string HostPath { get { return Meta.MContext.HostPath; } }
         public string HostUrl { get { return Meta.MContext.UrlBase; } }
@@ -46,6 +56,7 @@ namespace Meta.Web
         public static int ToInt(object value) { return TypeParse.ToInt(value); }
         public static int ToInt(object value, int defValue) { return TypeParse.ToInt(value, defValue); }
         public static bool IsAbsoluteUrl(string url) { return StringHelper.IsAbsoluteUrl(url); }
+        public static string ResolveUrl(string url) { return ResolveUrl(Meta.MContext.ApplicationPath, url); }
         public static bool FileExist(string path) { return System.IO.File.Exists(path); }
 
         /// <summary>
