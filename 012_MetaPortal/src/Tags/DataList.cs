@@ -15,7 +15,7 @@ namespace Meta.Portal.Tags
     /// Calls the method named by "Method" on the provider named by "Provider" through reflection.
     /// Each argument comes from the attribute that has the parameter's name.
     /// </summary>
-    public class ObjectInfo : IObjectProvider
+    public class ObjectInfo : IObjectProvider, Meta.Generating.IObjectProvider
     {
         object _provider;
         Attributes _attributes;

@@ -39,7 +39,7 @@ namespace Meta.Generating.Tags
             {
                 if (provider == null)
                 {
-                    provider = new ObjectInfo(_attributes);
+                    provider = new Meta.Portal.Tags.ObjectInfo(_attributes);
                 }
                 return provider;
             }
