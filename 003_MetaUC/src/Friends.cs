@@ -1,5 +1,7 @@
+using Meta.Web.Security;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 
 namespace Meta.UC

@@ -1,7 +1,9 @@
+using Meta.Contents;
 using System;
 using System.Xml.Serialization;
 using System.Reflection;
 using Meta.Web;
+using Meta;
 
 namespace Meta.UC
 {

@@ -1,7 +1,9 @@
 #region Using
+using Meta.Tasking;
 using System;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Portal.Channels;
 #endregion
 
