@@ -427,6 +427,13 @@ CREATE TEMP TABLE IF NOT EXISTS __tident(tbl nvarchar(128) COLLATE NOCASE PRIMAR
                     Exec2("DELETE FROM syscolumns WHERE id = @p0 AND name = @p1", id, col);
                 }
             }
+            else if (t[p].Is("ALTER"))
+            {
+                // SQLite keeps any value in any column: only the catalog's type and length change
+                string ignored;
+                var c = ParseCol(t, t[p + 1].Is("COLUMN") ? p + 2 : p + 1, t.Count, out ignored);
+                Exec2("UPDATE syscolumns SET xtype = @p2, length = @p3, prec = @p4, scale = @p5 WHERE id = @p0 AND name = @p1", id, c.Name, c.XType, c.Length, c.Prec, c.Scale);
+            }
             else if (!t[p].Is("NOCHECK") && !t[p].Is("CHECK"))
                 throw new SqlErr(156, "The SQL Server stand-in does not support ALTER TABLE ... " + t[p].S + ".");
         }

@@ -4,7 +4,7 @@
 <asp:Button ID="show" runat="server" Text="查看" />
 <asp:CheckBox ID="all" runat="server" Text="全选" />
 <asp:Panel ID="colcheck" runat="server" />
-<asp:DataList ID="list" runat="server">
+<asp:DataList ID="list" runat="server" ClientIDMode="AutoID">
 <ItemTemplate><asp:CheckBox ID="title" runat="server" /><asp:CheckBoxList ID="permset" runat="server" RepeatDirection="Horizontal" /></ItemTemplate>
 </asp:DataList>
 <asp:Button ID="ok" runat="server" Text="保存" />
