@@ -112,7 +112,8 @@ namespace Meta.Web.UI
         {
             string value = url.Trim();
             Uri uri;
-            if (Uri.TryCreate(value, UriKind.Absolute, out uri))
+            // Mono reads a rooted path such as "/admin/x.aspx" as an absolute file URI: that one is a relative URL
+            if (Uri.TryCreate(value, UriKind.Absolute, out uri) && !uri.IsFile)
             {
                 return (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)
                     && string.Equals(uri.Host, Page.Request.Url.Host, StringComparison.OrdinalIgnoreCase);

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" %>
+<%@ Page Language="C#" ValidateRequest="false" %>
 <%@ Register TagPrefix="ui" Namespace="Meta.Web.UI" Assembly="Meta" %>
 <html>
 <head><meta charset="utf-8" /></head>
