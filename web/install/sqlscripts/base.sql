@@ -842,6 +842,7 @@ INSERT INTO [{prefix}EnumType] ([Code], [Name], [HasChild], [Access], [Descripti
 INSERT INTO [{prefix}EnumType] ([Code], [Name], [HasChild], [Access], [Description]) VALUES (N'adgroup', N'广告位置', 0, 0, N'')
 INSERT INTO [{prefix}EnumType] ([Code], [Name], [HasChild], [Access], [Description]) VALUES (N'linkgroup', N'链接分组', 0, 0, N'')
 INSERT INTO [{prefix}EnumType] ([Code], [Name], [HasChild], [Access], [Description]) VALUES (N'msggroup', N'留言分组', 0, 0, N'')
+INSERT INTO [{prefix}EnumType] ([Code], [Name], [HasChild], [Access], [Description]) VALUES (N'property', N'扩展模型', 0, 0, N'')
 GO
 
 INSERT INTO [{prefix}EnumItem] ([Code], [ParentId], [EnumType]) VALUES (N'default', -1, N'theme')

@@ -1,0 +1,171 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Meta.Tests
+{
+    /// <summary>
+    /// The admin console's models and people: dictionary, extension columns and fields, entity lists, users, role
+    /// permissions, themes, template files and system message templates.
+    /// </summary>
+    [Collection("Data")]
+    public class AdminModelTests : IClassFixture<InstalledSite>
+    {
+        private const string ToLogin = "window.top.location.href='/admin/login.aspx'";
+        private readonly InstalledSite site;
+
+        public AdminModelTests(InstalledSite site)
+        {
+            this.site = site;
+        }
+
+        private int Int(string sql)
+        {
+            return Convert.ToInt32(site.Scalar(sql));
+        }
+
+        [Fact]
+        public void DictionaryTypeIsCreatedOnceAndGetsItems()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/typeeditor.aspx");
+            browser.Submit("Code", "size", "Name", "尺寸", "ok", "确定");
+            Assert.Equal("/admin/enumtype.aspx", browser.Location);
+            Assert.Contains("enumlist.aspx?code=size", browser.Get("admin/enumtype.aspx"));
+
+            // A code that is taken is refused.
+            browser.Get("admin/typeeditor.aspx");
+            Assert.Contains("There has been the same code data types", browser.Submit("Code", "size", "Name", "again", "ok", "确定"));
+            Assert.Equal(1, Int("select count(*) from meta_EnumType where Code = 'size'"));
+
+            browser.Get("admin/enumlist.aspx?code=size");
+            Assert.Contains("large", browser.Submit("txtCode", "large", "create", "添加"));
+            Assert.Contains("large", browser.Get("admin/enumdialog.aspx?code=size"));
+            Assert.Equal(1, Int("select count(*) from meta_EnumItem where EnumType = 'size' and Code = 'large'"));
+        }
+
+        [Fact]
+        public void ExtensionColumnIsAddedAndResizedThenAModelFieldTakesIt()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/dbfields.aspx");
+            Assert.Contains(">color<", browser.Submit("txtName", "color", "txtLength", "100", "create", "添加"));
+            browser.Submit("__EVENTTARGET", "fields$skin$gridView", "__EVENTARGUMENT", "Edit$0");
+            string update = Regex.Match(browser.Page, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">ok<").Groups[1].Value;
+            browser.Submit(Regex.Match(browser.Page, "name=\"([^\"]+)\" title=\"长度\"").Groups[1].Value, "300", "__EVENTTARGET", update);
+            Assert.Contains(">600<", browser.Page);
+
+            // The models are the items of the "property" dictionary, kept in its popup.
+            browser.Get("admin/enumdialog.aspx?code=property");
+            browser.Submit("txtCode", "car", "create", "添加");
+            int model = Int("select Id from meta_EnumItem where EnumType = 'property' and Code = 'car'");
+            Assert.Contains("field.aspx?eid=" + model, browser.Get("admin/extendlist.aspx?id=" + model));
+            browser.Get("admin/field.aspx?eid=" + model + "&ret=extendlist.aspx?id=" + model);
+            browser.Submit("ExtendName", "颜色", "InputType", "TextBox", "ok", "确定");
+            Assert.Equal("/admin/extendlist.aspx?id=" + model, browser.Location);
+            Assert.Equal("color", site.Scalar("select FieldName from meta_ExtendField where DataType = " + model));
+            Assert.Contains("颜色", browser.Get("admin/extendlist.aspx?id=" + model));
+        }
+
+        [Fact]
+        public void EntityListAndEditorCreateARole()
+        {
+            Browser browser = site.AdminBrowser();
+            Assert.Contains("editor.aspx?t=ro&amp;id=1", browser.Get("admin/simplelist.aspx?t=ro"));
+            browser.Get("admin/editor.aspx?t=ro&ret=/admin/simplelist.aspx?t=ro");
+            browser.Submit("RoleName", "Auditor", "Description", "checks", "ok", "确定");
+            Assert.Equal("/admin/simplelist.aspx?t=ro", browser.Location);
+            Assert.Contains("Auditor", browser.Get("admin/simplelist.aspx?t=ro"));
+            Assert.Contains("userroles.aspx?id=1&amp;o=1", browser.Get("admin/usergroup.aspx?t=ug"));
+        }
+
+        [Fact]
+        public void CreatedUserLogsInUntilLocked()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/createuser.aspx");
+            browser.Submit("txtID", "bob", "txtPass", "bobpass1", "txtNick", "Bob", "txtEmail", "bob@example.com", "usertype", "0", "ok", "确定");
+            Assert.Equal("/admin/userlist.aspx?gid=1", browser.Location);
+            Assert.DoesNotContain(ToLogin, site.AdminBrowser("bob", "bobpass1").Get("admin/default.aspx"));
+
+            // A user name that is taken is refused.
+            browser.Get("admin/createuser.aspx");
+            browser.Submit("txtID", "bob", "txtPass", "other1", "txtNick", "Bob2", "txtEmail", "bob2@example.com", "usertype", "0", "ok", "确定");
+            Assert.Contains("DuplicateUserName", browser.Page);
+
+            browser.Get("admin/userlist.aspx");
+            browser.Submit(Regex.Match(browser.Page, "name=\"([^\"]+\\$check)\" /></td><td[^>]*><a>bob<").Groups[1].Value, "on", "deny", "锁定");
+            Assert.Contains(ToLogin, site.AdminBrowser("bob", "bobpass1").Get("admin/default.aspx"));
+            Assert.Contains("<a>bob</a>", browser.Get("admin/userlist.aspx?s=2"));
+        }
+
+        [Fact]
+        public void RolePermissionGrantsAUserTheUsersScreen()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/createuser.aspx");
+            browser.Submit("txtID", "carl", "txtPass", "carlpass1", "txtNick", "Carl", "txtEmail", "carl@example.com", "usertype", "0", "ok", "确定");
+            browser.Get("admin/userroles.aspx?id=" + Int("select UserId from meta_users where UserName = 'carl'") + "&o=0");
+            Assert.Contains("hidePopWin", browser.Submit("rolelist$1", "2", "ok", "确定"));
+            Browser carl = site.AdminBrowser("carl", "carlpass1");
+            Assert.Contains("You do not have permission to operate", carl.Get("admin/userlist.aspx"));
+
+            browser.Get("admin/rolepermissions.aspx?sty=1");
+            browser.Submit("rolelist", "2", "show", "查看");
+            Assert.Equal("/admin/rolepermissions.aspx?sty=1&rid=2", browser.Location);
+            string users = Regex.Match(browser.Get(browser.Location), "<table id=\"([^\"]+)\"[^>]* title=\"9004\"").Groups[1].Value;
+            browser.Submit(users.Replace('_', '$') + "$0", "1", "ok", "保存");
+            Assert.Equal("1", site.Scalar("select allowstring from meta_permissions where id = 9004 and roleid = 2"));
+            // Each test browser is an application of its own, with its own cache of permissions: a new login reads them.
+            Assert.Contains("<a>carl</a>", site.AdminBrowser("carl", "carlpass1").Get("admin/userlist.aspx"));
+        }
+
+        [Fact]
+        public void ThemeIsCreatedAndMadeTheDefault()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/themes.aspx");
+            Assert.Contains(">blue<", browser.Submit("code", "blue", "create", "新建"));
+            Assert.True(Directory.Exists(Path.Combine(site.Site.Root, "templets", "blue")));
+            browser.Submit("__EVENTTARGET", "themes$skin$gridView", "__EVENTARGUMENT", "dodef$1");
+            Assert.Contains("~/templets/blue/", File.ReadAllText(site.Site.Config("generat.config")));
+            browser.Submit("__EVENTTARGET", "themes$skin$gridView", "__EVENTARGUMENT", "dodef$0");
+            Assert.Contains("~/templets/default/", File.ReadAllText(site.Site.Config("generat.config")));
+        }
+
+        [Fact]
+        public void EditedTemplateChangesTheGeneratedPage()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/templet.aspx?t=1");
+            browser.Submit("Name", "about", "FileName", "about.htm", "StaticPage", "about.html", "Content", "<p>about one</p>", "ok", "确定");
+            Assert.Equal("/admin/templets.aspx?t=1", browser.Location);
+            string id = site.Scalar("select Id from meta_template where FileName = 'about.htm'").ToString();
+            string page = Path.Combine(site.Site.Root, "about.html");
+            Action build = () =>
+            {
+                browser.Get("admin/templets.aspx?t=1");
+                int row = Regex.Matches(browser.Page.Substring(0, browser.Page.IndexOf("templet.aspx?id=" + id + "\"")), "templet.aspx\\?id=").Count;
+                browser.Submit("__EVENTTARGET", "templets$skin$gridView", "__EVENTARGUMENT", "build$" + row);
+            };
+            build();
+            Assert.Contains("<p>about one</p>", File.ReadAllText(page));
+
+            browser.Get("admin/templet.aspx?id=" + id);
+            browser.Submit("Content", "<p>about two</p>", "ok", "确定");
+            build();
+            Assert.Contains("<p>about two</p>", File.ReadAllText(page));
+        }
+
+        [Fact]
+        public void SystemMessageTemplateIsEdited()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/systemp.aspx");
+            Assert.Contains("成功注册", browser.Submit("temps", "regist", "__EVENTTARGET", "systemp$skin$temps"));
+            browser.Submit("subject", "Welcome to [SiteName]", "enabled", "on", "ok", "确定");
+            Assert.Contains("<Subject>Welcome to [SiteName]</Subject>", File.ReadAllText(site.Site.Config("template.config")));
+        }
+    }
+}
