@@ -64,19 +64,19 @@ namespace Meta.Web.UI
             if (fileUpload.HasFile)
             {
                 string path = MContext.MapPath("~/templets/");
-                string filename = path + "\\" + System.IO.Path.GetFileName(fileUpload.FileName);
+                string filename = System.IO.Path.Combine(path, System.IO.Path.GetFileName(fileUpload.FileName));
                 fileUpload.SaveAs(filename);
                 string theme = System.IO.Path.GetFileNameWithoutExtension(fileUpload.FileName);
 
-                while (System.IO.Directory.Exists(path + "\\" + theme))
+                while (System.IO.Directory.Exists(System.IO.Path.Combine(path, theme)))
                 {
                     theme += "_1";
                 }
 
                 try
                 {
-                    CheckEntries(filename, path + "\\" + theme);
-                    ZipHelper.UnCompress(filename, path + "\\" + theme);
+                    CheckEntries(filename, System.IO.Path.Combine(path, theme));
+                    ZipHelper.UnCompress(filename, System.IO.Path.Combine(path, theme));
                 }
                 finally
                 {
