@@ -77,6 +77,8 @@ namespace Meta.Tests
             browser.Submit("RoleName", "Auditor", "Description", "checks", "ok", "确定");
             Assert.Equal("/admin/simplelist.aspx?t=ro", browser.Location);
             Assert.Contains("Auditor", browser.Get("admin/simplelist.aspx?t=ro"));
+            browser.Submit("__EVENTTARGET", "list$skin$gridView", "__EVENTARGUMENT", "Delete$0");
+            Assert.Equal(0, Int("select count(*) from meta_roles where RoleName = 'Auditor'"));
             Assert.Contains("userroles.aspx?id=1&amp;o=1", browser.Get("admin/usergroup.aspx?t=ug"));
         }
 

@@ -175,7 +175,7 @@ namespace Meta.Web.UI
 
             ButtonField delete = new ButtonField();
             delete.ButtonType = ButtonType.Link;
-            delete.CommandName = "delete";
+            delete.CommandName = "Delete"; // Mono's GridView raises RowDeleting for this name only in this case
             delete.Text = GetLang("Delete");
             delete.ItemStyle.Width = 30;
             delete.ItemStyle.HorizontalAlign = HorizontalAlign.Center;

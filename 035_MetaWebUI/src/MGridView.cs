@@ -222,7 +222,7 @@ namespace Meta.Web.UI
             if (!ShowCheckBoxField) {
                 ButtonField dfield = new ButtonField();
                 dfield.ButtonType = ButtonType.Link;
-                dfield.CommandName = "delete";
+                dfield.CommandName = "Delete"; // Mono's GridView raises RowDeleting for this name only in this case
                 dfield.Text = ResourceLoader.GetString("Delete");
                 dfield.ItemStyle.Width = 30;
                 dfield.ItemStyle.HorizontalAlign = HorizontalAlign.Center;

@@ -250,7 +250,7 @@ namespace Meta.Web.UI
 
             b = new ButtonField();
             b.ButtonType = ButtonType.Link;
-            b.CommandName = "delete";
+            b.CommandName = "Delete"; // Mono's GridView raises RowDeleting for this name only in this case
             b.Text = GetLang("Delete");
             b.ItemStyle.Width = Unit.Pixel(30);
             b.ItemStyle.HorizontalAlign = HorizontalAlign.Center;
