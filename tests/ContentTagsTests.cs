@@ -203,8 +203,13 @@ namespace Meta.Tests
             site.Browser().Get("index.aspx");
             File.AppendAllText(page, "tampered");
             File.AppendAllText(template, "<!-- edited -->");
-            for (int i = 0; i < 60 && File.ReadAllText(page).Contains("tampered"); i++)
-                System.Threading.Thread.Sleep(500);
+            // The watcher starts with the application and may not watch yet: the page is tampered with again.
+            for (int i = 0; i < 12 && File.ReadAllText(page).Contains("tampered"); i++)
+            {
+                System.Threading.Thread.Sleep(5000);
+                if (File.ReadAllText(page).Contains("tampered"))
+                    File.AppendAllText(page, " tampered");
+            }
             Assert.Contains("<h1>新闻</h1>", File.ReadAllText(page));
             Assert.DoesNotContain("tampered", File.ReadAllText(page));
             Assert.EndsWith("<!-- edited -->", File.ReadAllText(template));
