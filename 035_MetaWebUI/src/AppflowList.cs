@@ -98,7 +98,7 @@ namespace Meta.Web.UI
 
             ButtonField delField = new ButtonField();
             delField.ButtonType = ButtonType.Link;
-            delField.CommandName = "delete";
+            delField.CommandName = "Delete";
             delField.Text = GetLang("Delete");
             delField.ItemStyle.Width = 30;
             delField.ItemStyle.HorizontalAlign = HorizontalAlign.Center;

@@ -121,7 +121,7 @@ namespace Meta.Web.UI
       column.ItemStyle.HorizontalAlign = HorizontalAlign.Center;
       gridView.Columns.Add(column);
 
-      ButtonField del = new ButtonField() { ButtonType = ButtonType.Link, CommandName = "delete", Text = this.GetLang("Delete") };
+      ButtonField del = new ButtonField() { ButtonType = ButtonType.Link, CommandName = "Delete", Text = this.GetLang("Delete") };
       del.ItemStyle.Width = new Unit("30");
       del.ItemStyle.HorizontalAlign = HorizontalAlign.Center;
       gridView.Columns.Add(del);

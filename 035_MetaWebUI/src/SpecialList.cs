@@ -213,7 +213,7 @@ namespace Meta.Web.UI
             gridView.Columns.Add(cf);
             cf = new ButtonField();
             cf.ButtonType = ButtonType.Link;
-            cf.CommandName = "delete";
+            cf.CommandName = "Delete";
             cf.Text = GetLang("Delete");
             cf.ItemStyle.Width = 30;
             cf.ItemStyle.HorizontalAlign = HorizontalAlign.Center;
