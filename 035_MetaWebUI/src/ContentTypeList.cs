@@ -17,10 +17,10 @@ namespace Meta.Web.UI
             }
             base.Render(writer);
         }
-        protected override void OnLoad(EventArgs e)
+        // 每次请求在 Init 中填充, 使所在编辑器在 Load 中绑定时已有选中的类型
+        protected override void OnInit(EventArgs e)
         {
-            base.OnLoad(e);
-            if (!this.Page.IsPostBack)
+            base.OnInit(e);
             {
                 List<PluginItem> plugins = ContentConfig.GetConfig().Items;
                 foreach (PluginItem item in plugins)
