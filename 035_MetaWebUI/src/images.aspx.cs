@@ -165,9 +165,9 @@ function uploadimg(e)
         private void up_Click(object sender, global::System.Web.UI.ImageClickEventArgs e)
         {
             string currentPath;
-            if (currentFilesFolder.Value.LastIndexOf("\\") > -1)
+            if (currentFilesFolder.Value.LastIndexOf(Path.DirectorySeparatorChar) > -1)
             {
-                currentPath = currentFilesFolder.Value.Substring(0, currentFilesFolder.Value.LastIndexOf("\\"));
+                currentPath = currentFilesFolder.Value.Substring(0, currentFilesFolder.Value.LastIndexOf(Path.DirectorySeparatorChar));
             }
             else
             {
@@ -229,7 +229,7 @@ function uploadimg(e)
                 {
                     string rootPath = HttpContext.Current.Request.PhysicalApplicationPath;
                     string filePath = selectFile.Value;
-                    string targetPath = rootPath + currentFilesFolder.Value + "\\" + filePath;
+                    string targetPath = rootPath + currentFilesFolder.Value + Path.DirectorySeparatorChar + filePath;
                     if (!IsInApplicationFolder(targetPath, false))
                     {
                         throw new UnauthorizedAccessException();
@@ -379,7 +379,7 @@ function uploadimg(e)
                         Panel p = new Panel();
                         p.CssClass = "fileholder";
                         p.Attributes["unselectable"] = "on";
-                        p.Attributes["onclick"] = "divClick(this,'" + path.Substring(path.LastIndexOf("\\") + 1) + "');";
+                        p.Attributes["onclick"] = "divClick(this,'" + path.Substring(path.LastIndexOf(Path.DirectorySeparatorChar) + 1) + "');";
                         p.Attributes["ondblclick"] = "window.location.href='" + Page.Request.Url.AbsolutePath + "?c=" + Page.Request["c"] + "&cif=" + path.Replace(rootPath, "").Replace("\\", "\\\\") + "';";
                         p.Controls.Add(Folder);
                         Panel cont = new Panel();
@@ -394,7 +394,7 @@ function uploadimg(e)
                         }
                         else
                         {
-                            fromPath = rootPath + currentFilesFolder.Value + "\\";
+                            fromPath = rootPath + currentFilesFolder.Value + Path.DirectorySeparatorChar;
                         }
                         title.Controls.Add(new LiteralControl(path.Replace(fromPath, "")));
                         cont.Controls.Add(title);
@@ -410,7 +410,7 @@ function uploadimg(e)
                     try
                     {
                         fileName = _path.ToString();
-                        fileName = fileName.Substring(fileName.LastIndexOf("\\") + 1);
+                        fileName = fileName.Substring(fileName.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                         filePath = appPath ;
                         filePath += currentFilesFolder.Value;
                         if (!String.IsNullOrEmpty(currentFilesFolder.Value))
