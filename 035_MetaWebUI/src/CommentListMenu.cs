@@ -51,8 +51,7 @@ namespace Meta.Web.UI
           return;
         case 3:
           //删除
-          comment = new Comment();
-          comment.Id = id;
+          comment = Comments.GetComment(id);
           Comments.Access(comment, ActionType.Delete);
           OnDataChanged();
           return;

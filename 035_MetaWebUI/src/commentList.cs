@@ -336,8 +336,7 @@ namespace Meta.Web.UI
                 if (cb != null && cb.Checked)
                 {
                     int id = TypeParse.ToInt(gridView.DataKeys[i].Value);
-                    Comment content = new Comment();
-                    content.Id = id;
+                    Comment content = Comments.GetComment(id);
                     Comments.Access(content, ActionType.Delete);
                 }
             }
