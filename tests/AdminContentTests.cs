@@ -152,7 +152,10 @@ namespace Meta.Tests
 
             // W16: the search lists the vote channel's votes; its welcome vote is related to the article.
             Guid vote = (Guid)site.Scalar("select ContentId from meta_vote");
+            // The editor opens it from the content's form, which it returns to.
+            browser.Referer = "http://localhost/admin/contentedit.aspx?cid=1&gid=" + welcome;
             browser.Get("admin/relate.aspx?gid=" + welcome + "&t=art");
+            browser.Referer = null;
             browser.Submit("typelist", "vote", "word", "", "search", "搜索");
             Assert.Contains("<option value=\"" + vote + "\">", browser.Page);
             browser.Submit("src", vote.ToString(), "btAdd", "&gt;");
