@@ -173,7 +173,7 @@ function get_asyntaskinfo(args,context){
                     GetType(), key,
                     script.Replace("[id]", ClientID)
                     .Replace("[DueTime]", DueTime.ToString())
-                    .Replace("[DoCallback]", Page.ClientScript.GetCallbackEventReference(this, "", "get_asyntaskinfo", null))
+                    .Replace("[DoCallback]", Page.ClientScript.GetCallbackEventReference(this, "''", "get_asyntaskinfo", null))
                     );
             }
         }

@@ -44,7 +44,7 @@ namespace Meta.Member {
     /// <summary>
     /// Event content. Status is derived on every read from the clock and ActState, never stored.
     /// </summary>
-    public class Activity : Content {
+    public class Activity : Content, IVouch {
         private string titleimage;
         private string body;
         private DateTime actdate;
@@ -136,6 +136,40 @@ namespace Meta.Member {
             {
                 return "act";
             }
+        }
+
+        /// <summary>
+        /// 活动的序列号以活动的 ContentId 为所有者
+        /// </summary>
+        public Guid VouchId
+        {
+            get { return ContentId; }
+        }
+
+        /// <summary>
+        /// 生成一个序列号和密码, 有效至活动结束
+        /// </summary>
+        public string CreateVouch()
+        {
+            string key = Guid.NewGuid().ToString("N").Substring(0, 12);
+            VouchCode.Create(ContentId, Subject, key, Guid.NewGuid().ToString("N").Substring(0, 8), 0, 0, Actedate);
+            return key;
+        }
+
+        public void AccessCheck()
+        {
+            Meta.Web.UI.Validator.AdminCheck();
+        }
+
+        /// <summary>
+        /// 序列号和密码放入消息队列, 发给序列号的会员 (没有时发给活动的发布者)
+        /// </summary>
+        public void SendEmsg(VouchCode vc)
+        {
+            User user = Users.GetUser(vc.UserId > 0 ? vc.UserId : UserId);
+            Emsg.Enqq(Subject, "序列号:" + vc.Skey + " 密码:" + vc.Password + " 有效期至:" + vc.Exptime, user == null ? null : user.Email, null, 5);
+            vc.Sended = true;
+            VouchCode.Set(vc);
         }
     }
 }

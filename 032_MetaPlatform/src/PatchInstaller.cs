@@ -83,6 +83,9 @@ namespace Meta.Platform
                         File.Delete(filePath);//删除zip文件
                     }
                 }
+                // 运行中的界面程序集不能覆盖: 补丁把它放成 ~/bin/meta.web.ui.dll.tmp, 由后台任务换上
+                if (File.Exists(MContext.MapPath("~/bin/meta.web.ui.dll.tmp")))
+                    Meta.Tasking.AsyncTaskRuntime.Instance().RegistTask(new Meta.Web.UI.WebUIUpload(), "meta.web.ui.dll");
             }
             catch
             {

@@ -234,7 +234,7 @@ namespace Meta.Web.UI
 
             btn = new ButtonField();
             btn.ButtonType = ButtonType.Link;
-            btn.CommandName = "delete";
+            btn.CommandName = "Delete";
             btn.Text = GetLang("delete");
             btn.ItemStyle.Width = 30;
             btn.ItemStyle.HorizontalAlign = HorizontalAlign.Center;

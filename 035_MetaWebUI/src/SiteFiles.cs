@@ -244,6 +244,7 @@ namespace Meta.Web.UI
         private static string EnsureInSiteRoot(string path)
         {
             char[] separators = { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
+            path = path.Replace('\\', Path.DirectorySeparatorChar);
             string root = Path.GetFullPath(HttpContext.Current.Request.PhysicalApplicationPath).TrimEnd(separators);
             string full = Path.GetFullPath(path).TrimEnd(separators);
             if (!string.Equals(full, root, StringComparison.OrdinalIgnoreCase)
@@ -356,7 +357,7 @@ namespace Meta.Web.UI
 
                         fileHolder.CssClass = "fileholder";
                         fileHolder.Attributes["unselectable"] = "on";
-                        fileHolder.Attributes["onclick"] = "divClick(this,':" + path.Substring(path.LastIndexOf("\\") + 1) + "');";
+                        fileHolder.Attributes["onclick"] = "divClick(this,':" + Path.GetFileName(path) + "');";
                         fileHolder.Attributes["ondblclick"] = "window.location.href='" + Page.Request.Url.AbsolutePath + "?cif=" + path.Replace(rootDir, "").Replace("\\", "\\\\") + "';";
                         //添加子对象
                         fileHolder.Controls.Add(iconImage);
@@ -368,7 +369,7 @@ namespace Meta.Web.UI
 
                         Panel titleHolder = new Panel();
                         titleHolder.CssClass = "titleHolder";
-                        string IdentifyStr = string.IsNullOrEmpty(CurrentFilesFolder.Value) ? rootDir : rootDir + CurrentFilesFolder.Value + "\\";
+                        string IdentifyStr = string.IsNullOrEmpty(CurrentFilesFolder.Value) ? rootDir : rootDir + CurrentFilesFolder.Value + Path.DirectorySeparatorChar;
                         titleHolder.Controls.Add(new LiteralControl(path.Replace(IdentifyStr, "")));
                         filespacer.Controls.Add(titleHolder);
 
@@ -388,7 +389,7 @@ namespace Meta.Web.UI
                 try
                 {
                     theFile = f.ToString();
-                    theFile = theFile.Substring(theFile.LastIndexOf("\\") + 1);
+                    theFile = Path.GetFileName(theFile);
 
                     if (theFile.ToLower() == "web.config")
                     {

@@ -63,12 +63,12 @@ namespace Meta.Web.UI
                 e.Row.Attributes.Add("onmouseover", "this.className='grid_row_mouseover'");
                 e.Row.Attributes.Add("onmouseout", "this.className='grid_row'");
                 AsyncTask task = e.Row.DataItem as AsyncTask;
-                e.Row.Cells[2].Text = task.IsAlive ? "停止" : "运行";
+                e.Row.Cells[2].Text = task.IsAlive ? "运行" : "停止";
 
                 LinkButton delLink = e.Row.Cells[3].Controls[0] as LinkButton;
                 if (delLink != null)
                 {
-                    if (task.IsAlive)
+                    if (!task.IsAlive)
                     {
                         delLink.Enabled = false;
                     }

@@ -451,14 +451,21 @@ CREATE TEMP TABLE IF NOT EXISTS __tident(tbl nvarchar(128) COLLATE NOCASE PRIMAR
             foreach (var f in new[] { file, file + "-wal", file + "-shm" }) if (File.Exists(f)) File.Delete(f);
         }
 
-        // BACKUP DATABASE name TO DISK = 'path': a copy of the SQLite file.
+        // BACKUP DATABASE name TO DISK = 'path' (either may be a variable): a copy of that database's SQLite file.
         void Backup(List<Tok> t)
         {
-            var path = t.FirstOrDefault(x => x.K == TK.Str);
-            if (t.Count < 3 || !t[1].Is("DATABASE") || path == null) throw new SqlErr(102, "Incorrect syntax near 'BACKUP'.");
-            if (!string.Equals(t[2].S, DbName, StringComparison.OrdinalIgnoreCase)) throw new SqlErr(3201, "The stand-in backs up only the current database.");
-            if (File.Exists(path.S)) File.Delete(path.S);
-            Exec2("VACUUM INTO @p0", path.S);
+            Func<Tok, string> value = x => { Param p; return x.K != TK.Var ? x.S : vars.TryGetValue(x.S.Substring(1), out p) ? Convert.ToString(p.Value) : null; };
+            int to = t.FindIndex(x => x.IsOp("="));
+            if (t.Count < 3 || !t[1].Is("DATABASE") || to < 0 || to + 1 >= t.Count) throw new SqlErr(102, "Incorrect syntax near 'BACKUP'.");
+            string name = value(t[2]), path = value(t[to + 1]), file = name == null ? null : DbFile(name);
+            if (file == null || path == null) throw new SqlErr(911, "Database '" + name + "' does not exist. Make sure that the name is entered correctly.");
+            if (File.Exists(path)) File.Delete(path);
+            using (var c = OpenFile(file))
+            using (var cmd = new SqliteCommand("VACUUM INTO @p0", c))
+            {
+                cmd.Parameters.Add(new SqliteParameter("@p0", path));
+                cmd.ExecuteNonQuery();
+            }
         }
     }
 

@@ -1,7 +1,9 @@
 <%@ Page Language="C#" %>
 <%@ Register TagPrefix="ui" Namespace="Meta.Web.UI" Assembly="Meta" %>
 <html>
-<head><meta charset="utf-8" /></head>
+<head><meta charset="utf-8" />
+<script type="text/javascript">function showgenerator() { frames["mainFrame"].location.href = "generator.aspx"; }</script>
+</head>
 <body>
 <form id="form1" runat="server">
 <ui:AdminCheck ID="check" runat="server" />

@@ -1,0 +1,224 @@
+using System;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+namespace Meta.Tests
+{
+    /// <summary>
+    /// The admin console's system screens (web/admin/) on an installed site: generation, settings, plug-in configs,
+    /// login providers, payment, scores, scheduled and background tasks, database tools, site files and vouchers.
+    /// </summary>
+    [Collection("Data")]
+    public class AdminSystemTests : IClassFixture<InstalledSite>
+    {
+        private readonly InstalledSite site;
+
+        public AdminSystemTests(InstalledSite site)
+        {
+            this.site = site;
+        }
+
+        private string Config(string file)
+        {
+            return File.ReadAllText(site.Site.Config(file));
+        }
+
+        private string SitePath(string path)
+        {
+            return Path.Combine(site.Site.Root, path);
+        }
+
+        [Fact]
+        public void GenerationRefusesTheChannelTabWithoutALicenceAndBuildsTheSiteFromItsTab()
+        {
+            // The permission check comes first: a visitor is sent to the admin login.
+            Browser visitor = site.Browser();
+            visitor.Get("admin/generator.aspx");
+            Assert.Equal("/admin/login.aspx", visitor.Location);
+
+            // The channel tab checks the licence (Meta.Keys.Validate) and refuses.
+            Browser browser = site.AdminBrowser();
+            Assert.Contains("systemerror", browser.Get("admin/generator.aspx"));
+            Assert.Contains("LicenseException", File.ReadAllText(Directory.GetFiles(SitePath("logs"), "*.log")[0]));
+
+            // The tabs, the custom generator of meta.config, and the whole site's tab, which queues the builds.
+            string page = browser.Get("admin/generator.aspx?g=3");
+            Assert.Contains("<a href='generator.aspx?g=0'>Channel</a>", page);
+            Assert.Contains("<a href='generator.aspx?g=4'>", page);
+            File.Delete(SitePath("news/index.html"));
+            Assert.Contains("tasks executed", browser.Post("__CALLBACKID", "ctl00", "__CALLBACKPARAM",
+                "&top=false&count=20&stop=false&scount=20&date=false&start=&end=&gcontent=true&gchannel=true&gsp=true&gside=true&gindex=true"));
+            Assert.Contains("个任务在执行", browser.Post("__CALLBACKID", "progress", "__CALLBACKPARAM", ""));
+            for (int i = 0; i < 300 && !File.Exists(SitePath("news/index.html")); i++)
+                Thread.Sleep(100);
+            Assert.True(File.Exists(SitePath("news/index.html")));
+        }
+
+        [Fact]
+        public void SiteAndUploadSettingsAreSavedInGeneralConfigAndChangeTheSite()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/settings.aspx?f=siteinfo");
+            Assert.Contains("设置成功", browser.Submit("SiteTitle", "Harbour news", "HomePage", "index.html", "HomePageTemplate", "index.html", "ok", "确定"));
+            Assert.Contains("<SiteTitle>Harbour news</SiteTitle>", Config("general.config"));
+            Assert.Contains("<title>Harbour news</title>", browser.Get("index.aspx"));
+
+            // A skin name that leaves the skin folder shows the site info instead.
+            Assert.Contains("SiteTitle", browser.Get("admin/settings.aspx?f=../login"));
+
+            // Registration: unticked boxes are saved as false.
+            browser.Get("admin/settings.aspx?f=regset");
+            browser.Submit("UsernameExpression", "[a-z]+", "PasswordExpression", "(.*)", "DefaultRegisteUserGroup", "2", "ok", "确定");
+            Assert.Contains("<AllowRegister>false</AllowRegister>", Config("general.config"));
+
+            // Watermark and uploads; an unreadable font size falls back to 8.
+            browser.Get("admin/watermark.aspx");
+            browser.Submit("wstu", "1", "wpos", "5", "wtext", "harbour", "wsize", "big", "wtran", "7", "filepath", "~/upload/", "filelink", "~/upload/", "filetypes", "jpg,png", "btOk", "确定");
+            string config = Config("general.config");
+            Assert.Contains("<WatermarkType>1</WatermarkType>", config);
+            Assert.Contains("<WatermarkStatus>5</WatermarkStatus>", config);
+            Assert.Contains("<WatermarkText>harbour</WatermarkText>", config);
+            Assert.Contains("<WatermarkFontSize>8</WatermarkFontSize>", config);
+            Assert.Contains("<Filetypes>jpg,png</Filetypes>", config);
+        }
+
+        [Fact]
+        public void LoginProvidersAreAddedSwitchedAndConfigured()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/adminpassport.aspx");
+            browser.Submit("txtName", "partner", "txtmodule", "Meta.Contents.LORMETIA, Meta", "btCreate", "添加");
+            Assert.Contains("Name=\"partner\"", Config("passport.config"));
+            browser.Submit("state", "start");
+            Assert.Matches("<Passports[^>]* Enable=\"true\"", Config("passport.config"));
+            browser.Submit("__EVENTTARGET", "passport$skin$gridView", "__EVENTARGUMENT", "enable$0");
+            Assert.Contains("Name=\"lormetia\" Assembly=\"Meta.Contents.LORMETIA, Meta\" Enable=\"true\"", Config("passport.config"));
+            browser.Submit("__EVENTTARGET", "passport$skin$gridView", "__EVENTARGUMENT", "Delete$1");
+            Assert.DoesNotContain("partner", Config("passport.config"));
+
+            // W32: the provider's own config object, through the list's setting link.
+            Assert.Contains("href=\"configeditor.aspx?name=lormetia&amp;t=pass&amp;ret=adminpassport\"", browser.Page);
+            browser.Get("admin/configeditor.aspx?name=lormetia&t=pass&ret=adminpassport");
+            browser.Submit("ApiKey", "harbour", "AppUrl", "http://127.0.0.1:1/", "Secret", "s3", "ok", "确定");
+            Assert.Contains("<ApiKey>harbour</ApiKey>", Config("lormetia.config"));
+            Assert.Contains("did not find configuration types", browser.Get("admin/configeditor.aspx?name=none&t=pass"));
+        }
+
+        [Fact]
+        public void PaymentInterfacesAreAddedListedAndDeleted()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/payeditor.aspx");
+            browser.Submit("name", "Counter", "type", "Meta.Contents.Testpay, Meta", "imageurl", "", "comment", "pay at the counter", "callapi", "", "ok", "确定");
+            Assert.Equal("/admin/adminpay.aspx", browser.Location);
+            Assert.Contains("ID=\"1\" Name=\"Counter\" Type=\"Meta.Contents.Testpay, Meta\"", Config("payment.config"));
+            string list = browser.Get("admin/adminpay.aspx");
+            Assert.Contains("pay at the counter", list);
+            Assert.Contains("payeditor.aspx?n=1", list);
+            browser.Submit("__EVENTTARGET", "pay$skin$gridView", "__EVENTARGUMENT", "delete$0");
+            Assert.DoesNotContain("Counter", Config("payment.config"));
+        }
+
+        [Fact]
+        public void ScoreTypesRatiosAndRulesAreSaved()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/scoreeditor.aspx");
+            browser.Submit("name", "金币", "unit", "枚", "rate", "2", "initial", "10", "exchange", "", "extend", "Extend2", "ok", "确定");
+            Assert.Contains("ExtendName=\"Extend2\" Name=\"金币\" Unit=\"枚\" Rate=\"2\" Initial=\"10\"", Config("scoreset.config"));
+            Assert.Contains("scoreeditor.aspx?n=金币", browser.Get("admin/adminscore.aspx"));
+
+            // An extended score column already taken by another score type is refused.
+            browser.Get("admin/scoreeditor.aspx");
+            Assert.Contains("已被使用", browser.Submit("name", "银币", "unit", "枚", "rate", "1", "initial", "0", "extend", "Extend1", "ok", "确定"));
+            Assert.DoesNotContain("银币", Config("scoreset.config"));
+
+            browser.Get("admin/adminscoreratio.aspx");
+            browser.Submit("idtype", "0", "txtID", "2", "txtValue", "1.5", "create", "添加");
+            Assert.Contains("GroupId=\"2\" ScoreType=\"0\" Reta=\"1.5\"", Config("scoreratioset.config"));
+
+            // The rules list (on the score page) links a rule to its editor.
+            browser.Get("admin/adminscore.aspx");
+            string rule = "scorerule.aspx?id=8d1f6c1e-5b7a-4a57-9d1e-3c2b1a0f0001";
+            Assert.Contains(rule, browser.Page);
+            browser.Get("admin/" + rule);
+            browser.Submit("Name", "内容", "ScoreName", "积分", "Enabled", "on", "v1", "8", "v2", "x", "v3", "1", "ok", "确定");
+            Assert.Contains("<ScoreRuleItem Id=\"1\" Name=\"发表\" Value=\"8\" />", Config("scoreruleset.config"));
+            Assert.Contains("<ScoreRuleItem Id=\"2\" Name=\"评论\" Value=\"0\" />", Config("scoreruleset.config"));
+        }
+
+        [Fact]
+        public void ATaskAddedInTheEditorRunsOnTheScheduler()
+        {
+            site.Scalar("insert into meta_Emsg (Priority, Entime, Subject, Body, Email, Mob, Sent) values (5, '2026-01-01', 'hello', 'body', '', '13800000000', 0)");
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/taskeditor.aspx");
+            browser.Submit("name", "send", "tasktype", "Meta.Contents.EsmgSender, Meta", "threadType", "0", "enabled", "on", "interval", "x", "hour", "30", "minute", "5", "txtparams", "", "ok", "确定");
+            Assert.Equal("/admin/admintasks.aspx", browser.Location);
+            Assert.Contains("<TaskNode Interval=\"760\" Hour=\"0\" Minute=\"5\" Timing=\"false\" Name=\"send\" TaskType=\"Meta.Contents.EsmgSender, Meta\" ThreadType=\"Single\" Enabled=\"true\"", Config("tasks.config"));
+
+            string list = browser.Get("admin/admintasks.aspx");
+            Assert.Contains("taskeditor.aspx?n=send", list);
+            Assert.Contains("Task service started", browser.Submit("start", "启动"));
+            Assert.EndsWith(", 1", browser.Post("__CALLBACKID", "tasks", "__CALLBACKPARAM", "#####").Trim());
+
+            // Run now: the scheduler's task sends the queued message (the text goes to the SMS stand-in).
+            Assert.Contains("cell#", browser.Post("__CALLBACKID", "tasks", "__CALLBACKPARAM", "send:1:cell"));
+            Assert.Equal(true, site.Scalar("select Sent from meta_Emsg where Subject='hello'"));
+            Assert.Contains("13800000000\tbody", File.ReadAllText(SitePath("logs/sms.txt")));
+            browser.Submit("stop", "停止");
+        }
+
+        [Fact]
+        public void DatabaseIsBackedUpAndSqlRun()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/admindb.aspx");
+            Assert.Contains("数据库备份成功", browser.Submit("path", "~/upload/test.bak", "backup", "备份"));
+            Assert.True(new FileInfo(SitePath("upload/test.bak")).Length > 0);
+
+            browser.Get("admin/admindb.aspx");
+            Assert.Contains("执行成功", browser.Submit("path", "", "sqltext", "update meta_article set Subject='renamed' where Id=1", "sql", "执行"));
+            Assert.Equal("renamed", site.Scalar("select Subject from meta_article where Id=1"));
+            // A failing statement is logged (the screen reports every statement as run).
+            browser.Submit("path", "", "sqltext", "update nosuchtable set a=1", "sql", "执行");
+            Assert.Contains("nosuchtable", File.ReadAllText(Directory.GetFiles(SitePath("logs"), "*.log")[0]));
+        }
+
+        [Fact]
+        public void SiteFoldersAreCreatedListedAndDeletedInsideTheSiteOnly()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/sitefiles.aspx?cif=upload");
+            browser.Post("__CALLBACKID", "files", "__CALLBACKPARAM", "photos");
+            Assert.True(Directory.Exists(SitePath("upload/photos")));
+            Assert.Contains("divClick(this,&#39;:photos&#39;)", browser.Get());
+
+            // A folder outside the site is refused.
+            browser.Post("__CALLBACKID", "files", "__CALLBACKPARAM", "../../escaped");
+            Assert.False(Directory.Exists(Path.Combine(site.Site.Root, "../escaped")));
+
+            browser.Submit("SelectFile", ":photos", "Delete", "删除");
+            Assert.False(Directory.Exists(SitePath("upload/photos")));
+        }
+
+        [Fact]
+        public void VoucherCodesAreIssuedForAnActivityAndSent()
+        {
+            Guid activity = Guid.NewGuid();
+            site.Scalar("insert into meta_activity (ContentId, UserId, Subject, Actedate, State, ChannelId) values ('" + activity + "', 1, 'Open day', '2100-01-01', 1, -1)");
+            int id = Convert.ToInt32(site.Scalar("select Id from meta_activity where Subject='Open day'"));
+            Browser browser = site.AdminBrowser();
+            Assert.Contains("活动不存在", browser.Get("admin/vouchlist.aspx?t=act&id=" + (id + 100)));
+
+            browser.Get("admin/vouchlist.aspx?t=act&id=" + id);
+            string page = browser.Submit("create", "生成");
+            string key = site.Scalar("select Skey from meta_VouchCode where OwnerId='" + activity + "'").ToString();
+            Assert.Contains(key, page);
+            browser.Submit("send", "全部通知");
+            Assert.Equal(true, site.Scalar("select Sended from meta_VouchCode where Skey='" + key + "'"));
+            Assert.Contains(key, site.Scalar("select Body from meta_Emsg where Subject='Open day' and Email='admin@example.com'").ToString());
+        }
+    }
+}

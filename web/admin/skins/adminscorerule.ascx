@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<asp:GridView ID="gridView" runat="server" />

@@ -1,0 +1,3 @@
+<%@ Control Language="C#" %>
+<asp:Label ID="info" runat="server" />
+<asp:GridView ID="gridView" runat="server" />
