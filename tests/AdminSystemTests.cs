@@ -48,11 +48,31 @@ namespace Meta.Tests
             Assert.Contains("<a href='generator.aspx?g=4'>", page);
             File.Delete(SitePath("news/index.html"));
             Assert.Contains("tasks executed", browser.Post("__CALLBACKID", "ctl00", "__CALLBACKPARAM",
-                "&top=false&count=20&stop=false&scount=20&date=false&start=&end=&gcontent=true&gchannel=true&gsp=true&gside=true&gindex=true"));
+                "&top=false&date=false&gcontent=false&gchannel=true&gsp=true&gside=true"));
             Assert.Contains("个任务在执行", browser.Post("__CALLBACKID", "progress", "__CALLBACKPARAM", ""));
             for (int i = 0; i < 300 && !File.Exists(SitePath("news/index.html")); i++)
                 Thread.Sleep(100);
             Assert.True(File.Exists(SitePath("news/index.html")));
+            for (int i = 0; i < 300 && !browser.Post("__CALLBACKID", "progress", "__CALLBACKPARAM", "").Contains("有0个任务在执行"); i++)
+                Thread.Sleep(100);
+        }
+
+        [Fact]
+        public void RunningBackgroundJobsAreListedAndStopped()
+        {
+            // Enough contents for their pages to take a while to build.
+            for (int i = 0; i < 9; i++)
+                site.Scalar("insert into meta_article (ContentId, ChannelId, UserId, Subject, State, Dateline, PageSize, Body) select newid(), ChannelId, UserId, Subject, State, Dateline, PageSize, Body from meta_article");
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/generator.aspx?g=3");
+            browser.Post("__CALLBACKID", "ctl00", "__CALLBACKPARAM", "&top=false&date=false&gcontent=true&gchannel=false&gsp=false&gside=false");
+            string jobs = browser.Get("admin/tasks.aspx");
+            Assert.Contains("当前共有1个任务在执行", jobs);
+            Assert.Contains("style=\"width:60px;\">运行</", jobs);
+            browser.Submit("__EVENTTARGET", "tasks$skin$gridView", "__EVENTARGUMENT", "stop$0");
+            for (int i = 0; i < 100 && !browser.Get("admin/tasks.aspx").Contains("当前共有0个任务在执行"); i++)
+                Thread.Sleep(100);
+            Assert.Contains("当前共有0个任务在执行", browser.Page);
         }
 
         [Fact]
