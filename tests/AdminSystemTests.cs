@@ -60,18 +60,16 @@ namespace Meta.Tests
         [Fact]
         public void RunningBackgroundJobsAreListedAndStopped()
         {
-            // Enough contents for their pages to take a while to build.
-            for (int i = 0; i < 9; i++)
-                site.Scalar("insert into meta_article (ContentId, ChannelId, UserId, Subject, State, Dateline, PageSize, Body) select newid(), ChannelId, UserId, Subject, State, Dateline, PageSize, Body from meta_article");
             Browser browser = site.AdminBrowser();
+            // Without a top count the content build pages through up to a million contents: it runs a while.
             browser.Get("admin/generator.aspx?g=3");
             browser.Post("__CALLBACKID", "ctl00", "__CALLBACKPARAM", "&top=false&date=false&gcontent=true&gchannel=false&gsp=false&gside=false");
             string jobs = browser.Get("admin/tasks.aspx");
-            Assert.Contains("当前共有1个任务在执行", jobs);
+            Assert.Contains("<td>Site update contents</td>", jobs);
             Assert.Contains("style=\"width:60px;\">运行</", jobs);
-            browser.Submit("__EVENTTARGET", "tasks$skin$gridView", "__EVENTARGUMENT", "stop$0");
-            for (int i = 0; i < 100 && !browser.Get("admin/tasks.aspx").Contains("当前共有0个任务在执行"); i++)
-                Thread.Sleep(100);
+            // The build hands pages to child jobs too: each is stopped in turn.
+            for (int i = 0; i < 100 && browser.Get("admin/tasks.aspx").Contains("stop$0"); i++)
+                browser.Submit("__EVENTTARGET", "tasks$skin$gridView", "__EVENTARGUMENT", "stop$0");
             Assert.Contains("当前共有0个任务在执行", browser.Page);
         }
 
