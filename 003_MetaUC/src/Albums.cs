@@ -1,6 +1,8 @@
+using Meta.Web.Security;
 using System.Collections.Generic;
 using Meta.Web.Common;
 using Meta.Web;
+using Meta;
 
 namespace Meta.UC
 {

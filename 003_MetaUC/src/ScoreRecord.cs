@@ -1,8 +1,11 @@
+using Meta.Contents;
 using System;
 using System.Web;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web;
 
 namespace Meta.UC

@@ -1,6 +1,8 @@
+using Meta.Tasking;
 using System;
 using Meta.Web;
-using Meta.Web.Diagnostics;
+using Meta;
+using Meta.Diagnostics;
 using Meta.Portal.Channels;
 using System.Collections.Generic;
 using Meta.Web.Common;

@@ -1,11 +1,13 @@
+using Meta.Tasking;
 using System;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
-using Meta.Web.Diagnostics;
+using Meta.Passport;
+using Meta.Diagnostics;
 using FendeVo;
 using FendeVo.Configuration;
-using Meta.Web.Auditing;
 using Meta.Web.Common;
 using Meta.Portal.Channels;
 
@@ -61,7 +63,7 @@ namespace FendeVo
             
         }
 
-        public void Execute(Meta.Web.Task t)
+        public void Execute(Meta.Tasking.Task t)
         {
             // A single try wraps the whole loop, so one failure stops the channels that remain.
             // The error is logged, not rethrown.

@@ -1,4 +1,6 @@
+using Meta.Tasking;
 using Meta.Web;
+using Meta;
 using Meta.Portal.Channels;
 using FendeVo.Configuration;
 

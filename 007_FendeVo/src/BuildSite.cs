@@ -1,17 +1,15 @@
+using Meta.Tasking;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
-using Meta.Web.Diagnostics;
+using Meta.Diagnostics;
 using Meta.Portal;
 using Meta.Portal.Channels;
-using Meta.Web.Data;
 using Meta.Web.Common;
-using Meta.Web.Serialization;
-using Meta.Web.Caching;
-using Meta.Web.Language;
 
 namespace FendeVo
 {
@@ -37,7 +35,7 @@ namespace FendeVo
             // stops at that step.
             try
             {
-                List<Channel> channels = Portal.Channels.ChannelManager.GetChannels(-1);
+                List<Channel> channels = Meta.Portal.Channels.ChannelManager.GetChannels(-1);
                 Log.WriteInfo(DateTime.Now.ToString() + "开始生成全站内容");
                 foreach (Channel channel in channels)
                 {

@@ -3,13 +3,16 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web;
 using Meta.Web.Common;
+using ObjectSet = Meta.Web.Common.ObjectSet;
+using SortOrder = Meta.Web.Common.SortOrder;
+using ApproveState = Meta.Web.Common.ApproveState;
+using BaseObject = Meta.Web.Common.BaseObject;
 using FendeVo;
 using Meta.Data;
-using Meta.Drawing;
 using Meta.Portal.Channels;
-using Meta.Security;
 
 namespace FendeVo
 {

@@ -4,10 +4,9 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 
 using Meta.Web;
+using Meta;
 
-using Meta.Web.Util;
 
-using Meta.Portal.Configuration;
 using Meta.Web.Common;
 using Meta.Portal.Channels;
 
@@ -82,7 +81,7 @@ namespace FendeVo
         {
             // A free data column is picked only on insert. Updates keep the column already stored
             // in the field.
-            if (action == ObjectAction.Insert)
+            if (action == ObjectAction.Create)
             {
                 field.AttributeField = GetDataField(field.SortId);
             }

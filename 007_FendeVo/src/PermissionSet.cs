@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 #endregion
 
 namespace FendeVo
@@ -76,7 +77,7 @@ namespace FendeVo
          /// </summary>
          public PermissionSet(IPermission perm, int roleId)
          {
-             _role = Roles.GetRole(roleId);
+             _role = Meta.Passport.Roles.GetRole(roleId);
              permObj = perm;
          }
     }

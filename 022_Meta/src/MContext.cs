@@ -9,7 +9,7 @@ namespace Meta
 	/// 运行时上下问环境
 	/// 包括HttpClient个客户端信息
 	/// </summary>
-	public static class MContext
+	public static partial class MContext
 	{
 		private static HttpContext httpContext{
 			get{ return HttpContext.Current ; }
@@ -504,7 +504,7 @@ namespace Meta
 				Clr = hr.Browser.ClrVersion == null ? "不支持" : hr.Browser.ClrVersion.ToString();
 				Cookies = hr.Browser.Cookies;
 				IP = GetUserIP();
-				Language = hr.UserLanguages[0];
+				Language = hr.UserLanguages == null ? "" : hr.UserLanguages[0];
 				OS = MContext.GetPlatform(out Spider);
 
 				string accept = hr.ServerVariables["HTTP_ACCEPT"];

@@ -164,6 +164,14 @@ namespace Meta.Passport
         }
 
         /// <summary>
+        /// 界面语言 (旧版编辑器读取): 当前线程的界面区域
+        /// </summary>
+        public virtual string Language
+        {
+            get { return System.Threading.Thread.CurrentThread.CurrentUICulture.Name; }
+        }
+
+        /// <summary>
         /// UserId
         /// </summary>
         public virtual int UserId
@@ -632,6 +640,21 @@ namespace Meta.Passport
         #endregion
 
         #region Query
+
+        /// <summary>
+        /// 旧版调用: 用户列表与总数 (groupId 为 -1 时为全部用户)
+        /// </summary>
+        public static List<User> GetUsers(int groupId, int pageSize, int pageIndex, ref int totalRecords)
+        {
+            ObjectSet set = GetUsers(groupId, pageSize, pageIndex);
+            totalRecords = set.TotalCount;
+            return set.List.ConvertAll(delegate(object o) { return (User)o; });
+        }
+
+        public static List<User> GetAllUsers(ref int totalRecords)
+        {
+            return GetUsers(-1, int.MaxValue, 1, ref totalRecords);
+        }
 
         public static ObjectSet GetUsers(int groupId, int pageSize, int pageIndex)
         {
@@ -1118,6 +1141,19 @@ namespace Meta.Passport
 
             PermissionSet ps = ResolvePermission(user, permId);
             return ps.Get(validateId);
+        }
+
+        /// <summary>
+        /// 旧版调用: 操作项为枚举 (Meta.Web.Security.PermissionAccess)
+        /// </summary>
+        public static void AccessCheck(int permId, Enum access)
+        {
+            AccessCheck(permId, Convert.ToInt32(access));
+        }
+
+        public static bool Validate(int permId, Enum access)
+        {
+            return Validate(permId, Convert.ToInt32(access));
         }
 
         /// <summary>

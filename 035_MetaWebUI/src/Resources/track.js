@@ -1,8 +1,11 @@
-// Reports the page shown to the online-user tracker (track.ashx: Meta.Passport.TrackingHandler), which fills the
-// admin's list of users online.
+// Reports the page shown to the online list (track.ashx, Meta.Passport.TrackingHandler) at the site root, found
+// from the address this script is served from (WebResource.axd).
 (function () {
-    var src = document.currentScript ? document.currentScript.src : '';
-    var root = src.substring(0, src.indexOf('WebResource.axd'));
-    new Image().src = root + 'track.ashx?url=' + encodeURIComponent(location.href)
-        + '&tit=' + encodeURIComponent(document.title) + '&ref=' + encodeURIComponent(document.referrer);
+    var root = '/', s = document.getElementsByTagName('script');
+    for (var i = 0; i < s.length; i++) {
+        var m = /^(.*\/)WebResource\.axd/i.exec(s[i].getAttribute('src') || '');
+        if (m) { root = m[1]; break; }
+    }
+    new Image().src = root + 'track.ashx?url=' + encodeURIComponent(location.href) + '&tit=' + encodeURIComponent(document.title)
+        + '&ref=' + encodeURIComponent(document.referrer) + '&r=' + Math.random();
 })();
