@@ -197,7 +197,7 @@ function get_asyntaskinfo(args,context){
             {
                 info = "<dl><dt>有" + at.CurrentTasks.Count + "个任务在执行</dt>";
 
-                foreach (AsyncTask at2 in at.CurrentTasks.Values)
+                foreach (AsyncTask at2 in new System.Collections.ArrayList(at.CurrentTasks.Values))
                 {   
                     TimeSpan ts = DateTime.Now - at2.StartedTime;
                     string usedtime = "";

@@ -84,7 +84,8 @@ namespace Meta.Web.UI
         protected void GridDataBind()
         {
             InitGridView();
-            gridView.DataSource = AsyncTaskRuntime.Instance().CurrentTasks.Values;
+            // A copy: jobs end and start while the grid binds
+            gridView.DataSource = new System.Collections.ArrayList(AsyncTaskRuntime.Instance().CurrentTasks.Values);
             gridView.DataBind();
         }
 
