@@ -5,6 +5,7 @@ using Meta.Portal;
 using Meta.Portal.Channels;
 using Meta.Portal.Tags;
 using Meta.Web;
+using Meta;
 
 namespace FendeVo.Template
 {

@@ -29,7 +29,7 @@ namespace FendeVo.Template
                 return new List<Channel>();
             }
 
-            List<Channel> list = ChannelManager.GetChannels(channelId, DisplayStyle.Listtable);
+            List<Channel> list = ChannelManager.GetChannels(channelId, DisplayStyle.Visible);
             // A channel without children shows its parent's children instead. Without a parent,
             // the same query runs again.
             if (list.Count == 0)
@@ -42,7 +42,7 @@ namespace FendeVo.Template
                         channelId = c.ParentId;
                     }
                 }
-                list = ChannelManager.GetChannels(channelId, DisplayStyle.Listtable);
+                list = ChannelManager.GetChannels(channelId, DisplayStyle.Visible);
             }
             return list;
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FendeVo.Configuration;
-using FendeVo.Modules;
 using Meta.Portal;
 using Meta.Portal.Channels;
 using Meta.Portal.Tags;
@@ -105,7 +104,7 @@ namespace FendeVo.Template
                     // ascending.
                     if (item.ToLower().EndsWith("desc"))
                     {
-                        so.AddProperty(item.Substring(0, item.Length - 4), SortOrderType.DESC);
+                        so.AddProperty(item.Substring(0, item.Length - 4), SortOrderType.Descending);
                     }
                     else
                     {

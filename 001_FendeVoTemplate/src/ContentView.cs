@@ -1,5 +1,4 @@
 using FendeVo.Configuration;
-using FendeVo.Modules;
 using Meta.Portal;
 using Meta.Portal.Channels;
 using Meta.Portal.Tags;

@@ -1,6 +1,5 @@
 using System;
 using FendeVo.Configuration;
-using FendeVo.Modules;
 using Meta.Portal.Tags;
 using Meta.Web.Common;
 

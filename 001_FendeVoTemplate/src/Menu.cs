@@ -18,7 +18,7 @@ namespace FendeVo.Template
 
         protected override object GetProvider()
         {
-            List<Channel> list = ChannelManager.GetChannels(-1, DisplayStyle.Listtable);
+            List<Channel> list = ChannelManager.GetChannels(-1, DisplayStyle.Visible);
             int pageIndex = Attributes.GetInt("pageindex");
             int pageSize = Attributes.GetInt("pagesize");
             // Without a positive page index and page size, the full channel list is returned

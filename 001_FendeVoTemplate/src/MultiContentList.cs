@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FendeVo.Configuration;
-using FendeVo.Modules;
 using Meta.Portal.Channels;
 using Meta.Portal.Tags;
 using Meta.Web.Common;
@@ -32,7 +31,7 @@ namespace FendeVo.Template
 
             // Takes the child channels under channelId that have the content type from the
             // contenttype attribute.
-            List<Channel> lists = ChannelManager.GetChannels(channelId, ContentConfiguration.Current.Items[Attributes["contenttype"]].ID, DisplayStyle.Listtable);
+            List<Channel> lists = ChannelManager.GetChannels(channelId, ContentConfiguration.Current.Items[Attributes["contenttype"]].ID, DisplayStyle.Visible);
             object[] result = new object[lists.Count];
             int pageindex = Attributes.GetInt("pageindex");
             if (pageindex < 1)
@@ -55,7 +54,7 @@ namespace FendeVo.Template
                 {
                     if (item.ToLower().EndsWith("desc"))
                     {
-                        so.AddProperty(item.Substring(0, item.Length - 4), SortOrderType.DESC);
+                        so.AddProperty(item.Substring(0, item.Length - 4), SortOrderType.Descending);
                     }
                     else
                     {

@@ -19,7 +19,7 @@ namespace FendeVo.Template
             {
                 channelId = Template.Attributes.GetInt("channelid");
             }
-            List<Channel> list = ChannelManager.GetChannels(channelId, DisplayStyle.Listtable);
+            List<Channel> list = ChannelManager.GetChannels(channelId, DisplayStyle.Visible);
             object[] result = new object[list.Count];
             // Each result entry is an object[2]: the channel, then its child channels.
             for (int i = 0; i < list.Count; i++)
@@ -29,7 +29,7 @@ namespace FendeVo.Template
                 // Stores a 1-based position on each channel for the template to read.
                 c["index"] = (i + 1).ToString();
                 tem[0] = c;
-                List<Channel> nest = ChannelManager.GetChannels(c.ChannelId, DisplayStyle.Listtable);
+                List<Channel> nest = ChannelManager.GetChannels(c.ChannelId, DisplayStyle.Visible);
                 tem[1] = nest;
                 result[i] = tem;
             }

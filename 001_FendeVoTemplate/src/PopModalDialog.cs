@@ -1,6 +1,7 @@
 using System;
 using Meta.Portal.Tags;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Portal;
 
 namespace FendeVo.Template

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FendeVo.Configuration;
-using FendeVo.Modules;
 using Meta.Portal.Channels;
 using Meta.Portal.Tags;
 using Meta.Web.Common;
@@ -43,7 +42,7 @@ namespace FendeVo.Template
                     // descending; the rest sort ascending.
                     if (item.ToLower().EndsWith("desc"))
                     {
-                        so.AddProperty(item.Substring(0, item.Length - 4), SortOrderType.DESC);
+                        so.AddProperty(item.Substring(0, item.Length - 4), SortOrderType.Descending);
                     }
                     else
                     {

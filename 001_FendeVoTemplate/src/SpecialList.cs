@@ -23,7 +23,7 @@ namespace FendeVo.Template
             {
                 channelId = Template.Attributes.GetInt("channelId");
             }
-            List<Special> list = SpecialManager.GetSpecials(channelId, DisplayStyle.Listtable);
+            List<Special> list = SpecialManager.GetSpecials(channelId, DisplayStyle.Visible);
             return list;
         }
     }

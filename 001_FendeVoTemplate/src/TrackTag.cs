@@ -1,7 +1,6 @@
 using System;
 using Meta.Portal;
 using Meta.Portal.Tags;
-using FendeVo.Modules;
 using FendeVo.Configuration;
 
 namespace FendeVo.Template

@@ -6,7 +6,9 @@ using Meta.Portal;
 using Meta.Portal.Channels;
 using Meta.Portal.Tags;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web;
+using Meta;
 
 namespace FendeVo.Template
 {
@@ -34,7 +36,7 @@ namespace FendeVo.Template
             }
             int totalCount = 0;
             // Only the first 1000 users of the group (page 1) are ranked.
-            List<User> list = Users.GetUsers(groupid, 1000, 1, out totalCount);
+            List<User> list = Users.GetUsers(groupid, 1000, 1, ref totalCount);
             string sortorder = Attributes["sortorder"];
 
             try

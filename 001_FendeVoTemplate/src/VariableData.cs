@@ -1,14 +1,13 @@
 using System.Collections.Specialized;
-using FendeVo.Modules;
 using Meta.Portal;
 using Meta.Portal.Channels;
 using Meta.Portal.Tags;
-using FendeVo.Security;
 using FendeVo.Configuration;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
-using FendeVo.Interaction;
 
 
 namespace FendeVo.Template

@@ -12,6 +12,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Meta.Data;
 using Meta.Web;
+using Meta;
 using System.Xml;
 using Meta.Web.Configuration;
 using FendeVo.Configuration;

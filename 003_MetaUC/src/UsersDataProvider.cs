@@ -61,6 +61,8 @@ namespace Meta.Web.Security
         public string AvatarFile { get; set; }
         public int District { get; set; }
         public string Address { get; set; }
+        public string RealName { get; set; }
+        public string Mobile { get; set; }
     }
 }
 

@@ -1083,7 +1083,7 @@ namespace FendeVo
         {
             License license;
             // Shows "证书" when LicenseManager.IsValid passes, otherwise "免费".
-            bool isLicensed = LicenseManager.IsValid(typeof(Template), this, out license);
+            bool isLicensed = LicenseManager.IsValid(typeof(Meta.Portal.Template), this, out license);
             return "版本: " + SiteConfig.GetVersion() + " &nbsp;&nbsp;授权: " + (isLicensed ? "证书" : "免费");
         }
 

@@ -1,6 +1,7 @@
 using System.Data.OleDb;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Common;
 

@@ -3,8 +3,9 @@ using System.Web;
 using System.Xml.Serialization;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
-using Meta.Web.Regular;
+using Meta.Controls;
 using Meta.Web.Common;
 
 namespace FendeVo.Articles
@@ -224,7 +225,7 @@ namespace FendeVo.Articles
 			// count produce a thumbnail.
 			if (this.ThumbnailIndexOfImages < 1 || this.ThumbnailIndexOfImages > ImageArray.Length)
 				return;
-			this.titleImage = Thumbnail.CreateThumbnail(ImageArray[this.ThumbnailIndexOfImages - 1], this.ThumbnailWidth, this.ThumbnailHeight, Meta.Web.ThumbnailStyle.MaxWH, SiteConfig.GetConfig().FileUrl, this.titleImage);
+			this.titleImage = Thumbnail.CreateThumbnail(ImageArray[this.ThumbnailIndexOfImages - 1], this.ThumbnailWidth, this.ThumbnailHeight, ThumbnailStyle.Proportion, SiteConfig.GetConfig().FileUrl, this.titleImage);
 		}
 
 		/// <summary>
@@ -242,7 +243,7 @@ namespace FendeVo.Articles
 				// not reflected.
 				if (imageUrl == null)
 				{
-					imageUrls = HtmlImage.MatchImg(this.Body);
+					imageUrls = StringHelper.MatchImg(this.Body);
 					imageUrl = imageUrls.Length > 0 ? imageUrls[0] : "";
 				}
 				return imageUrl;
@@ -260,7 +261,7 @@ namespace FendeVo.Articles
 			get
 			{
 				if (imageUrls == null)
-					imageUrls = HtmlImage.MatchImg(this.Body);
+					imageUrls = StringHelper.MatchImg(this.Body);
 				return imageUrls;
 			}
 		}
@@ -282,7 +283,7 @@ namespace FendeVo.Articles
 		/// </summary>
 		protected override string GetDescription()
 		{
-			string des = Filter.ClearHtml(body);
+			string des = StringHelper.ClearHtml(body);
 			if (des.Length > 200) des = des.Substring(0, 200);
 			int i = des.LastIndexOf("。");
 			if (i < 80)
@@ -338,7 +339,7 @@ namespace FendeVo.Articles
 			int pageLength = this.PageLength;
 			// Whether to page is decided on the text length without HTML, but break positions are
 			// measured on the raw HTML.
-			string tempbody = Filter.ClearHtml(body);
+			string tempbody = StringHelper.ClearHtml(body);
 			if (tempbody.Length < pageLength)
 				return;
 			// Existing automatic and manual markers are removed first. Body calls this on every

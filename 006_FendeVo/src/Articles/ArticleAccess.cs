@@ -1,4 +1,5 @@
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 
 namespace FendeVo.Articles
@@ -57,7 +58,7 @@ namespace FendeVo.Articles
 			ObjectSet os = MCache.Get(key) as ObjectSet;
 			// Results are always sorted by creation date. Sort order is not part of this cache
 			// key.
-			SortOrder sortOrder = new SortOrder(SortOrderFlags.DateCreated);
+			SortOrder sortOrder = new SortOrder(SortOrderFlags.CreatedDate);
 			if (os == null)
 			{
 				os = ArticleDataProvider.Instance().GetArticles(userID, channelId, pageIndex, pageSize, sortOrder);

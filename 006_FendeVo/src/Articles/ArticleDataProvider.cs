@@ -1,6 +1,7 @@
 using System.Web;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 
 namespace FendeVo.Articles

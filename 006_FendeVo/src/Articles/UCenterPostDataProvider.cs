@@ -7,6 +7,7 @@ namespace FendeVo.Articles {
     using Meta.UC;
     using FendeVo.Configuration;
 using Meta.Web;
+using Meta;
 
     /// <summary>
     /// UCenter 发帖数据支持

@@ -4,7 +4,9 @@ using System.Web.UI;
 using System.ComponentModel;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 using FendeVo.Articles;
 
@@ -43,7 +45,7 @@ namespace FendeVo.Controls
 		{
 			try
 			{
-				MContext mc = MContext.Current;
+				Meta.Web.CurrentContext mc = MContext.Current;
 				return mc.GetGuidFromQueryString(key);
 			}
 			catch

@@ -7,7 +7,7 @@ namespace FendeVo.Controls
     using Meta.Portal.Channels;
     using Meta.Web.Common;
     using Meta.Web.Controls;
-    using Meta.Web.WebControls;
+    using Meta.Controls;
 
     /// <summary>
     /// 文章列表控件

@@ -60,7 +60,7 @@ namespace FendeVo.Template
                     // An entry ending in "desc", in any case, sorts descending after its last four
                     // characters are removed.
                     if (item.ToLower().EndsWith("desc"))
-                        sorder.AddProperty(item.Substring(0, item.Length - 4), SortOrderType.Desc);
+                        sorder.AddProperty(item.Substring(0, item.Length - 4), SortOrderType.Descending);
                     else
                         sorder.AddProperty(item);
                 }

@@ -5,11 +5,11 @@ namespace FendeVo.Template {
     using System.Web.UI.WebControls;
 
     using Meta.Portal.Channels;
-    using Meta.Portal.Configuration;
     using Meta.Portal.Tags;
     using FendeVo.Articles;
     using Meta.Web.Common;
     using Meta.Web;
+    using Meta;
 
     /// <summary>
     /// 获取图片轮换新闻

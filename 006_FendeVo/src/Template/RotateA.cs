@@ -4,6 +4,7 @@ using System.Web;
 using Meta.Portal.Tags;
 using FendeVo.Articles;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 
 namespace FendeVo.Template

@@ -10,8 +10,10 @@ using System.Web.UI.HtmlControls;
 
 using FendeVo.Products;
 using Meta.Web.Controls;
+using Meta.Controls;
 using FendeVo;
 using Meta.Web;
+using Meta;
 
 namespace FendeVo.Controls
 {
@@ -21,6 +23,7 @@ namespace FendeVo.Controls
     /// </summary>
     public class BrandDropDownList : DropDownList,IValue
     {
+        public void SetParam(object o) { }
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using FendeVo.Products;
 namespace  FendeVo.Controls
 {

@@ -1,7 +1,8 @@
 namespace FendeVo.Controls {
-    public class BrandLinkageList : Meta.Web.Controls.LinkageList, Meta.Web.Controls.IValue {
+    public class BrandLinkageList : Meta.Controls.LinkageList, Meta.Controls.IValue {
+        public void SetParam(object o) { }
         public BrandLinkageList() {
-            this.DataSource = (Meta.Web.Controls.ILinkageDataSource)new FendeVo.Controls.BrandLinkageDataSource();
+            this.DataSource = (Meta.Controls.ILinkageDataSource)new FendeVo.Controls.BrandLinkageDataSource();
         }
         public System.Web.UI.Control GetControl() {
             return this;

@@ -7,14 +7,17 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Configuration;
 using Meta.Web.Common;
-using Meta.Web.Scripting;
 using Meta.Portal.Channels;
 using FendeVo;
 using FendeVo.Products;
+using CheckedScript = Meta.Web.UI.CheckedScript;
 namespace  FendeVo.Controls
 {
     /// <summary>

@@ -4,11 +4,11 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
 using Meta.Web;
-using Meta.Web.Data;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 using Meta.Portal;
-using Meta.Portal.Data;
 using Meta.Portal.Channels; 
 using FendeVo.Products;
 

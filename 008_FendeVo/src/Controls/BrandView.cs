@@ -2,10 +2,12 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using FendeVo;
 using FendeVo.Products;
 using Meta.Web.Controls;
+using Meta.Controls;
 namespace FendeVo.Controls
 {
     /// <summary>

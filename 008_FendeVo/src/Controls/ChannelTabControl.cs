@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using Meta.Portal.Channels;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI;
 
 namespace FendeVo.Controls
 {
-    public class ChannelTabControl:Meta.Web.Controls.TabControl
+    public class ChannelTabControl:Meta.Controls.TabControl
     {
         protected override void OnLoad(EventArgs e)
         {

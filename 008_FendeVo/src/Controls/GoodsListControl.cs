@@ -2,12 +2,13 @@ using System;
 using System.Web;
 using System.Web.UI;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using FendeVo.Products;
 using Meta.Web.Controls;
-using Meta.Web.Scripting;
-using Meta.Web.Template;  
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 namespace FendeVo.Controls
 {
@@ -27,7 +28,7 @@ namespace FendeVo.Controls
             if (brandList != null)
                 brandList.SelectedIndexChanged +=
                     new EventHandler(brandList_SelectedIndexChanged);
-            MContext mc = MContext.Current;
+            Meta.Web.CurrentContext mc = MContext.Current;
             //商品列表
             cnID = mc.GetIntFromQueryString("c");
             ObjectSet os = null;

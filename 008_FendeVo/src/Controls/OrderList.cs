@@ -4,8 +4,10 @@ using System.Text;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using FendeVo.Products;
 
 namespace FendeVo.Controls
@@ -30,7 +32,7 @@ namespace FendeVo.Controls
 
         protected override void AttachChildControls()
         {
-            Meta.Web.Security.Permissions.AccessCheck(Products.Order.PermissionID, Meta.Web.Security.PermissionAccess.Visible);
+            Meta.Passport.Permissions.AccessCheck(Products.Order.PermissionID, Meta.Web.Security.PermissionAccess.Read);
             gridView = this.FindControl("gridView") as GridView;
             toPage = this.FindControl("toPage") as Pagination;
             stateList = this.FindControl("stateList") as OrderStateDropDownList;
@@ -97,7 +99,7 @@ namespace FendeVo.Controls
 
                 try
                 {
-                    e.Row.Cells[4].Text = Meta.Web.Security.Users.GetUser(int.Parse(e.Row.Cells[4].Text)).UserName;
+                    e.Row.Cells[4].Text = Meta.Passport.Users.GetUser(int.Parse(e.Row.Cells[4].Text)).UserName;
                 }
                 catch { }
             }

@@ -5,17 +5,17 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Meta.Portal;
-using Meta.Portal.Users;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
-using Meta.Web.Data;
+using Meta.Controls;
 
 using Meta.Portal.Channels;
 using FendeVo.Products;
 using Meta.Portal.Tags;
-using Meta.Portal.Settings; 
+using Pagination = Meta.Controls.Pagination;
 
 namespace FendeVo.Controls
 {
@@ -103,7 +103,7 @@ namespace FendeVo.Controls
             DateTime sd = Utils.ToDateTime(Page.Request["sd"], DateTime.MinValue);
             DateTime ed = Utils.ToDateTime(Page.Request["ed"], DateTime.MinValue);
 
-            ObjectSet os = Orders.GetOrders((OrderState)oState, Meta.Web.MContext.Current.User.UserId, sd, ed, toPage.PageIndex, toPage.PageSize);
+            ObjectSet os = Orders.GetOrders((OrderState)oState, Meta.MContext.Current.User.UserId, sd, ed, toPage.PageIndex, toPage.PageSize);
 
             // Set before the empty check so the pager has the total even when it ends up hidden.
             toPage.TotalData = os.TotalCount;

@@ -2,7 +2,7 @@ namespace FendeVo.Controls {
 	/// <summary>
 	/// 订单查看控件
 	/// </summary>
-	public class OrderView : Meta.Web.Controls.BaseTemplateControl {
+	public class OrderView : Meta.Controls.BaseTemplateControl {
 
         #region 变量
 
@@ -38,7 +38,7 @@ namespace FendeVo.Controls {
         /// </summary>
         protected override void AttachChildControls() {
 
-            Meta.Web.Security.Permissions.AccessCheck(FendeVo.Products.Order.PermissionID, Meta.Web.Security.PermissionAccess.Edit);
+            Meta.Passport.Permissions.AccessCheck(FendeVo.Products.Order.PermissionID, Meta.Web.Security.PermissionAccess.Modify);
 
             btback = this.FindControl("btback") as System.Web.UI.WebControls.Button;
             btNext = this.FindControl("btNext") as System.Web.UI.WebControls.Button;
@@ -84,7 +84,7 @@ namespace FendeVo.Controls {
             System.Web.UI.WebControls.Label Comment = this.FindControl("Comment") as System.Web.UI.WebControls.Label;
             System.Web.UI.WebControls.Label deliveryCode = this.FindControl("deliveryCode") as System.Web.UI.WebControls.Label;
 
-            int orderId = Meta.Web.MContext.Current.GetIntFromQueryString("orderId");
+            int orderId = Meta.MContext.Current.GetIntFromQueryString("orderId");
             this.o = FendeVo.Products.Orders.GetOrder(orderId);
             if (o == null) {
                 Meta.Web.Messages.RedirectErrorPage("查找的订单不存在!");
@@ -134,8 +134,8 @@ namespace FendeVo.Controls {
             }
 
             // 获取会员信息
-            Meta.Web.Security.User user = Meta.Web.Security.Users.GetUser(this.o.UserId);
-            Meta.UC.Profile profile = Meta.UC.ProfileAccess.GetProfile(this.o.UserId);
+            Meta.Passport.User user = Meta.Passport.Users.GetUser(this.o.UserId);
+            Meta.Web.Security.Profile profile = Meta.UC.ProfileAccess.GetProfile(this.o.UserId);
             try {
                 if (user == null) {
                     username.Text = "未知";
@@ -148,7 +148,7 @@ namespace FendeVo.Controls {
                     }
                 }
                 createdate.Text = o.CreateDate.ToString("d");
-                state.Text = Meta.Web.MContext.GetString(o.State.ToString());
+                state.Text = Meta.MContext.GetString(o.State.ToString());
                 paytype.Text = Meta.Web.Common.Enumerations.IDToText(o.PaymentType);
                 paydate.Text = (o.Paydate == System.DateTime.Parse("1900-1-1")) ? "未付款" : o.Paydate.ToString("d");
                 deliverytype.Text = Meta.Web.Common.Enumerations.IDToText(o.DeliveryType);
@@ -184,7 +184,7 @@ namespace FendeVo.Controls {
             }
             catch {
             }
-            Meta.Web.Common.SiteMap.AddNode(Meta.Web.ResourceManager.GetString("title_manageorders"), Meta.Web.Configuration.Urls.FormatUrl("manageorders", (int)o.State));
+            Meta.Web.Common.SiteMap.AddNode(Meta.Web.ResourceManager.GetString("title_manageorders"), Meta.Urls.FormatUrl("manageorders", (int)o.State));
             Meta.Web.Common.SiteMap.AddNode("查看定单");
         }
 	    /// <summary>
@@ -193,7 +193,7 @@ namespace FendeVo.Controls {
 	    /// <param name="sender"></param>
 	    /// <param name="e"></param>
 	    void btback_Click(object sender, System.EventArgs e) {
-            this.Page.Response.Redirect(Meta.Web.Configuration.Urls.FormatUrl("manageorders", (int)o.State));
+            this.Page.Response.Redirect(Meta.Urls.FormatUrl("manageorders", (int)o.State));
         }
 
 	    /// <summary>
@@ -203,7 +203,7 @@ namespace FendeVo.Controls {
 	    /// <param name="e"></param>
 		void btGathering_Click( object sender, System.EventArgs e ) {
 			this.o.Paydate = System.DateTime.Now;
-            FendeVo.Products.Orders.Access(o, Meta.Web.Common.ObjectAction.Edit);
+            FendeVo.Products.Orders.Access(o, Meta.Web.Common.ObjectAction.Update);
 			AttachChildControls();
 		}
 
@@ -215,7 +215,7 @@ namespace FendeVo.Controls {
 	    void btConsign_Click(object sender, System.EventArgs e) {
 			this.o.DeliveryDate = System.DateTime.Now;
 			this.o.DeliveryCode = this.txtdeliveryCode.Text;
-            FendeVo.Products.Orders.Access(o, Meta.Web.Common.ObjectAction.Edit);
+            FendeVo.Products.Orders.Access(o, Meta.Web.Common.ObjectAction.Update);
 			AttachChildControls();
 		}
 
@@ -227,8 +227,8 @@ namespace FendeVo.Controls {
 	    void btDel_Click(object sender, System.EventArgs e) {
             this.o.Comments = this.txtComment.Text;
             this.o.State = FendeVo.Products.OrderState.Bad;
-            FendeVo.Products.Orders.Access(o, Meta.Web.Common.ObjectAction.Edit);
-            this.Context.Response.Redirect(Meta.Web.Configuration.Urls.FormatUrl("manageorders", -1));
+            FendeVo.Products.Orders.Access(o, Meta.Web.Common.ObjectAction.Update);
+            this.Context.Response.Redirect(Meta.Urls.FormatUrl("manageorders", -1));
         }
 
 	    /// <summary>
@@ -239,8 +239,8 @@ namespace FendeVo.Controls {
 	    void btOver_Click(object sender, System.EventArgs e) {
             this.o.Comments = this.txtComment.Text;
             this.o.State = FendeVo.Products.OrderState.Termination;
-            FendeVo.Products.Orders.Access(o, Meta.Web.Common.ObjectAction.Edit);
-            this.Context.Response.Redirect(Meta.Web.Configuration.Urls.FormatUrl("manageorders", -1));
+            FendeVo.Products.Orders.Access(o, Meta.Web.Common.ObjectAction.Update);
+            this.Context.Response.Redirect(Meta.Urls.FormatUrl("manageorders", -1));
         }
 
 	    /// <summary>
@@ -258,14 +258,14 @@ namespace FendeVo.Controls {
                 flg = true;
             }
             this.o.Comments = this.txtComment.Text;
-            FendeVo.Products.Orders.Access(this.o, Meta.Web.Common.ObjectAction.Edit);
+            FendeVo.Products.Orders.Access(this.o, Meta.Web.Common.ObjectAction.Update);
 
             if (flg && FendeVo.Products.Orders.StateSuccess(this.o.Number)) {
                 //finish
                 FendeVo.Products.ScoreCache.Finish(this.o.UserId, this.o.Number);
             }
 
-            this.Context.Response.Redirect(Meta.Web.Configuration.Urls.FormatUrl("manageorders", -1));
+            this.Context.Response.Redirect(Meta.Urls.FormatUrl("manageorders", -1));
         }
 	    #endregion
     }

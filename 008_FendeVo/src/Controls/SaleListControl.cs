@@ -3,17 +3,19 @@ using System.Collections.Generic;
 using System.Web.UI;
 using FendeVo.Products;
 using Meta.Web.Configuration;
+using Meta;
 using FendeVo;
 using Meta.UC;
 using Meta.Web;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace FendeVo.Controls{
 	/// <summary>
 	/// 折扣产品列表控件,说明：
 	/// Size -> 数量
 	/// </summary>
-	public class SaleListControl : Meta.Web.Controls.MetaDataList {
+	public class SaleListControl : Meta.Controls.MetaDataList {
         #region 属性
 
         /// <summary>
@@ -57,9 +59,9 @@ namespace FendeVo.Controls{
             int pageindex = 1;
             int pagesize = Size;
 
-            Meta.Web.Controls.Pagination c = null;
+            Meta.Controls.Pagination c = null;
             if (!string.IsNullOrEmpty(this.PageControl)) {
-                c = this.Parent.FindControl(this.PageControl) as Meta.Web.Controls.Pagination;
+                c = this.Parent.FindControl(this.PageControl) as Meta.Controls.Pagination;
                 if (c != null) {
                     pageindex = c.PageIndex;
                     pagesize = c.PageSize;

@@ -2,7 +2,9 @@ using System;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using FendeVo.Configuration;
 using FendeVo.Products;
 
@@ -184,7 +186,7 @@ namespace FendeVo.Controls
                     }
                     #endregion
                     //写交易Transaction;
-                    Orders.Access(order, Meta.Web.Common.ObjectAction.Add);
+                    Orders.Access(order, Meta.Web.Common.ObjectAction.Create);
                 }
                 Meta.UC.Scores.Operate(score, Meta.Web.Common.ObjectAction.Set);
 

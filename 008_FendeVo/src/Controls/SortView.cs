@@ -2,25 +2,26 @@ namespace FendeVo.Controls {
     /// <summary>
     /// 分类浏览器
     /// </summary>
-    public class SortView : System.Web.UI.WebControls.Literal, Meta.Web.Controls.IValue {
+    public class SortView : System.Web.UI.WebControls.Literal, Meta.Controls.IValue {
+        public void SetParam(object o) { }
         /// <summary>
         /// OnLoad
         /// </summary>
         /// <param name="e"></param>
         protected override void OnLoad(System.EventArgs e) {
-            string code = Meta.Web.MContext.Current.QueryString["code"];
-            int channelId = Meta.Web.MContext.Current.GetIntFromQueryString("channelId");
-            string url = this.ResolveUrl(Meta.Web.Configuration.Urls.FormatUrl("contentlist", channelId, code));
-            int sortId = Meta.Web.MContext.Current.GetIntFromQueryString("sortid", -2);
+            string code = Meta.MContext.Current.QueryString["code"];
+            int channelId = Meta.MContext.Current.GetIntFromQueryString("channelId");
+            string url = this.ResolveUrl(Meta.Urls.FormatUrl("contentlist", channelId, code));
+            int sortId = Meta.MContext.Current.GetIntFromQueryString("sortid", -2);
             if (sortId == -1) {
-                Meta.Web.Messages.RedirectErrorPage(Meta.Web.MContext.GetString("msg_uncheckedsort"), url);
+                Meta.Web.Messages.RedirectErrorPage(Meta.MContext.GetString("msg_uncheckedsort"), url);
             }
             else {
                 this.Value = sortId;
             }
             System.Collections.Generic.List<Meta.Web.Common.EnumItem> childs = Meta.Web.Common.Enumerations.GetEnumChilds(sortId);
             if (childs.Count > 0) {
-                Meta.Web.Messages.RedirectErrorPage(Meta.Web.MContext.GetString("msg_uncheckedsort"), url);
+                Meta.Web.Messages.RedirectErrorPage(Meta.MContext.GetString("msg_uncheckedsort"), url);
             }
 
 	        base.OnLoad(e);

@@ -11,7 +11,9 @@ using System.Web.UI.HtmlControls;
 using FendeVo.Products;
 using FendeVo;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 
 namespace FendeVo.Controls
 {

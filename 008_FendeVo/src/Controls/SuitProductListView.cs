@@ -5,10 +5,12 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using FendeVo;
 using FendeVo.Products;
 using Meta.Web.Controls;
+using Meta.Controls;
 namespace FendeVo.Controls
 {
     public class SuitProductListView:MetaDataList

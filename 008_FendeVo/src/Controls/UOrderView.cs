@@ -3,8 +3,10 @@ using System.Text;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using FendeVo.Products;
 
 namespace FendeVo.Controls

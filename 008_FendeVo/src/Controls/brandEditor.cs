@@ -4,11 +4,14 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 using FendeVo.Products;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Configuration;
 using SiteMap = Meta.Web.Common.SiteMap;
 
@@ -31,7 +34,7 @@ namespace FendeVo.Controls
         bool editMode = false;
         protected override object CreateObject()
         {
-            Permissions.AccessCheck(Product.PermissionID, (int)PermissionAccess.Read);
+            Permissions.AccessCheck(Brand.PermissionID, (int)PermissionAccess.Read);
             editMode = false;
             Brand obj = null;
             int brandId = MContext.Current.GetIntFromQueryString("brandId");
@@ -42,7 +45,7 @@ namespace FendeVo.Controls
                 editMode = true;
                 obj = Brands.GetBrand(brandId);
                 if (obj == null) {
-                    Messages.RedirectErrorPage(new MetaException(ExceptionType.DataNoFound).Message);
+                    Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound).Message);
                 }
             }
             else
@@ -53,7 +56,7 @@ namespace FendeVo.Controls
                 {
                     Brand p = Brands.GetBrand(obj.ParentId);
                     if (p == null) {
-                        Messages.RedirectErrorPage(new MetaException(ExceptionType.DataNoFound).Message);
+                        Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound).Message);
                     }
                     // A child brand takes its parent's sort and group. The sort and group lists
                     // are disabled below so the child cannot be given different ones.
@@ -99,14 +102,14 @@ namespace FendeVo.Controls
             // for a create.
             if (editMode)
             {
-                Permissions.AccessCheck(Product.PermissionID, (int)PermissionAccess.Write);
+                Permissions.AccessCheck(Brand.PermissionID, (int)PermissionAccess.Modify);
             }
             else
             {
-                Permissions.AccessCheck(Product.PermissionID, (int)PermissionAccess.Add);
+                Permissions.AccessCheck(Brand.PermissionID, (int)PermissionAccess.Add);
             }
 
-            Brands.Access((Brand)data, editMode ? ObjectAction.Edit : ObjectAction.Create);
+            Brands.Access((Brand)data, editMode ? ObjectAction.Update : ObjectAction.Create);
             // Returns to the brand list filtered on this brand's sort, passed as "c".
             RedirectUrl = Urls.FormatUrl("managebrands", "") + "&c=" + ((Brand)data).SortId;
         }

@@ -3,7 +3,9 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 using FendeVo.Products;
 
@@ -11,6 +13,7 @@ namespace FendeVo.Controls
 {
 	public class OrderStateDropDownList : EnumDropDownList, IValue
 	{
+		public void SetParam(object o) { }
 		public OrderStateDropDownList()
 		{
 		}

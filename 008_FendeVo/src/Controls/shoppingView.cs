@@ -6,7 +6,9 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 using FendeVo.Configuration;
 using FendeVo.Products;
 using Meta.Web.Common;
@@ -113,7 +115,7 @@ namespace FendeVo.Controls
                 Messages.ShowDialog("你还没有登录！");
                 return;
             }
-            Meta.UC.Favorite fv = new UC.Favorite();
+            Meta.UC.Favorite fv = new Meta.UC.Favorite();
             fv.Subject = product.Subject;
             fv.Url = Page.Request.Url.PathAndQuery;
             fv.UserId = MContext.Current.User.UserId;
@@ -136,7 +138,7 @@ namespace FendeVo.Controls
                     Messages.ShowDialog("你还没有登录！");
                     return;
                 }
-                UC.UserScore userScore = UC.Scores.GetScore(MContext.Current.User.UserId);
+                Meta.UC.UserScore userScore = Meta.UC.Scores.GetScore(MContext.Current.User.UserId);
                 int amount = int.Parse(quantity.SelectedValue);
                 string c = score.SelectedValue;
                 // The balance held for the chosen voucher type is reduced by the amount

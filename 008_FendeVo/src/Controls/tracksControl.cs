@@ -5,8 +5,10 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Portal.Channels;
 using Meta.Web;
+using Meta;
 using FendeVo.Products;
 
 namespace FendeVo.Controls

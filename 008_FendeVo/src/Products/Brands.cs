@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 using FendeVo;

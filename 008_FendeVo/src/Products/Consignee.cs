@@ -1,4 +1,5 @@
 using Meta.Web;
+using Meta;
 
 namespace FendeVo.Products
 {

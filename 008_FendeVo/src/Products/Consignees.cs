@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 namespace FendeVo.Products
 {

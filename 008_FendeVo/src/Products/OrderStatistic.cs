@@ -1,9 +1,9 @@
-using Meta.Web.Template;
 using Meta.Web;
+using Meta;
 using FendeVo.Products;
 
 namespace FendeVo.Products{
-	public class OrderStatistic : FendeVo.Products.IStatistic {
+	public class OrderStatistic : FendeVo.IStatistic {
 
 		/// <summary>
 		/// HTML格式统计内容

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using FendeVo;
 

@@ -2,10 +2,10 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Configuration; 
 using Meta.Portal;
-using Meta.Portal.Scheduling;
 using FendeVo;
 using Meta.Portal.Channels;
 

@@ -1,10 +1,6 @@
 using Meta.Portal;
-using Meta.Portal.Entities;
-using Meta.Portal.Users;
-using Meta.Portal.Profile;
 using Meta.Portal.Channels;
 using FendeVo.Configuration;
-using FendeVo.Review;
 
 namespace FendeVo.Products
 {

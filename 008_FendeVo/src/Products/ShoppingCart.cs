@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Web;
 using Meta.Web;
+using Meta;
 using FendeVo.Configuration;
 using Meta.Web.Common;
 namespace FendeVo.Products {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using Meta.Web;
+using Meta;
 using FendeVo;
 namespace FendeVo.Products
 {

@@ -1,4 +1,5 @@
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 using Meta.Portal.Channels;

@@ -3,6 +3,7 @@ using Meta.Web.Common;
 using System.Data.Common;
 using System.Globalization;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using FendeVo.Configuration;
 

@@ -3,6 +3,7 @@ using System.Collections;
 
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 namespace FendeVo.Products
 {

@@ -1,4 +1,5 @@
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using System.Collections.Generic;
 
@@ -69,7 +70,7 @@ namespace FendeVo.Products
         /// <param name="amount">订单金额</param>
         static public void Cache(int userId, string number, decimal amount, decimal discountsSocre)
         {
-            Meta.Web.Security.User user = Meta.Web.Security.Users.GetUser(userId);
+            Meta.Passport.User user = Meta.Passport.Users.GetUser(userId);
             if (user == null) return;
             Configuration.Scoreset ss = Configuration.Scoreset.GetConfig;
             foreach (Configuration.Score s in ss.Items)
@@ -99,24 +100,24 @@ namespace FendeVo.Products
         static public void Finish(int userId, string number)
         {
             List<ScoreCache> list = GetScores(-1,  number);
-            UC.UserScore userscore = UC.Scores.GetScore(userId);
+            Meta.UC.UserScore userscore = Meta.UC.Scores.GetScore(userId);
             foreach (ScoreCache sc in list)
             {
                 // Zero-value rows are skipped. Each other row is applied to the user's extended
                 // score and recorded with the order number as the comment.
                 if (sc.ScoreValue == 0) continue;
                 userscore.SetExtend(sc.ExtendName, sc.ScoreValue);
-                UC.ScoreRecord record = new UC.ScoreRecord();
+                Meta.UC.ScoreRecord record = new Meta.UC.ScoreRecord();
                 record.UserId = userId;
-                record.ScoreAction = UC.ScoreAction.AddProp;
+                record.ScoreAction = Meta.Contents.ScoreAction.Gain;
                 record.ScoreValue = sc.ScoreValue;
                 record.Name = sc.Name;
                 record.Comment = sc.Number;
-                UC.Scores.Record(record);
+                Meta.UC.Scores.Record(record);
             }
             // The user's score is saved once after all rows, and only then are the held rows for
             // the order cleared.
-            UC.Scores.Operate(userscore, ObjectAction.Edit);
+            Meta.UC.Scores.Operate(userscore, ObjectAction.Update);
             ProductManager.Instance().ClearScore(number);
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 
 namespace FendeVo.Products

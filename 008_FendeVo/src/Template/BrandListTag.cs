@@ -1,10 +1,10 @@
 using System.Web.UI;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
-using Meta.Web.Caching;
+using Meta.Passport;
 using Meta.Portal.Tags;
-using Meta.Portal.Templates;
 using FendeVo.Products;
 using Meta.Portal.Channels;
 using Meta.Web.Common;

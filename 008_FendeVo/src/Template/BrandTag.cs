@@ -1,7 +1,9 @@
 using System;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Portal;
 using Meta.Portal.Tags;
 using FendeVo.Products; 

@@ -43,7 +43,7 @@ namespace FendeVo.Template
             // by zero.
             if (pageSize < 1) pageSize = 1;
             int recommend = Attributes.GetInt("recommend");
-            Meta.Web.Common.SortOrder so = new Web.Common.SortOrder();
+            Meta.Web.Common.SortOrder so = new Meta.Web.Common.SortOrder();
             string sort = Attributes["sortorder"];
             if (!String.IsNullOrEmpty(sort))
             {
@@ -55,7 +55,7 @@ namespace FendeVo.Template
                     // direction.
                     if (s.ToLower().EndsWith("desc"))
                     {
-                        so.AddProperty(s.Substring(0, s.Length - 4), Web.Common.SortOrderType.Desc);
+                        so.AddProperty(s.Substring(0, s.Length - 4), Meta.Web.Common.SortOrderType.Descending);
                     }
                     else
                     {
@@ -64,7 +64,7 @@ namespace FendeVo.Template
                 }
             }
 
-            Web.Common.ObjectSet os = ProductManager.GetProducts(channelId, brandId, sortId, recommend, pageIndex, pageSize, so);
+            Meta.Web.Common.ObjectSet os = ProductManager.GetProducts(channelId, brandId, sortId, recommend, pageIndex, pageSize, so);
             Template.Attributes["totalcount"] = os.TotalCount.ToString();
             if (more)
             {

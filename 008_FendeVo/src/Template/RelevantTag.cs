@@ -1,6 +1,7 @@
 using FendeVo.Products;
 using Meta.Portal.Tags;
 using Meta.Web;
+using Meta;
 using FendeVo;
 using Meta.Web.Common;
 using System.Collections.Generic;

@@ -46,6 +46,9 @@ namespace Meta.Web
         public string GetQueryString(string key) { return Meta.MContext.GetQueryString(key); }
         public int GetIntFromQueryString(string key, int defaultValue) { return Meta.MContext.GetIntFromQueryString(key, defaultValue); }
         public int GetIntFromQueryString(string key) { return Meta.MContext.GetIntFromQueryString(key); }
+        public System.Guid GetGuidFromQueryString(string key) { return Meta.MContext.GetGuidFromQueryString(key); }
+        public System.Collections.IDictionary Items { get { return Meta.MContext.Items; } }
+        public void Redirect(string url) { Meta.MContext.Redirect(url); }
     }
 
     /// <summary>
@@ -58,6 +61,10 @@ namespace Meta.Web
         public static bool IsAbsoluteUrl(string url) { return StringHelper.IsAbsoluteUrl(url); }
         public static string ResolveUrl(string url) { return ResolveUrl(Meta.MContext.ApplicationPath, url); }
         public static bool FileExist(string path) { return System.IO.File.Exists(path); }
+        public static System.DateTime ToDateTime(object value, System.DateTime defValue) { return TypeParse.ToDateTime(value, defValue); }
+        public static string GetCookie(string name) { return CookieHelper.GetCookie(name); }
+        public static void WriteCookie(string name, string value, int expires) { CookieHelper.WriteCookie(name, value, expires); }
+        public static string UnicodeSubString(string str, int len, string end) { return StringHelper.UnicodeSubString(str, len, end); }
 
         /// <summary>
         /// 以 ~/ 开头的地址换成 appPath 下的地址
@@ -72,6 +79,9 @@ namespace Meta.Web
     public static class Messages
     {
         public static void RedirectErrorPage(string message) { PageHelper.RedirectErrorPage(message); }
+        public static void RedirectErrorPage(string message, string url) { PageHelper.RedirectErrorPage(message, url); }
+        public static void ShowDialog(string message) { PageHelper.ShowDialog(message, false); }
+        public static void ShowDialog(string message, bool back) { PageHelper.ShowDialog(message, back); }
     }
 
     public static class ResourceManager

@@ -3,8 +3,10 @@ using System.ComponentModel;
 using System.Web.UI;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using FendeVo.Pictures;
 
 namespace FendeVo.Controls
@@ -64,7 +66,7 @@ namespace FendeVo.Controls
             // propagating.
             try
             {
-                MContext mc = MContext.Current;
+                Meta.Web.CurrentContext mc = MContext.Current;
                 return mc.GetGuidFromQueryString(key);
             }
             catch

@@ -4,8 +4,10 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace FendeVo.Controls
 {

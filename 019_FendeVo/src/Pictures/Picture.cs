@@ -2,9 +2,9 @@ using System;
 using System.Web;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
-using Meta.Web.Cache;
-using FendeVo.Security;
+using Meta.Controls;
 
 namespace FendeVo.Pictures
 {

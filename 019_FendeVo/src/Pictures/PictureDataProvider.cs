@@ -1,4 +1,5 @@
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 
 namespace FendeVo.Pictures

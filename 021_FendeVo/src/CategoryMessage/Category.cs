@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Meta.Web.Regular;
 namespace FendeVo.CategoryMessage
 {
     public class Category : Content
@@ -55,7 +54,7 @@ namespace FendeVo.CategoryMessage
         /// </summary>
         public Category()
         {
-            State = Web.Common.ApproveState.Commit;
+            State = Meta.Web.Common.ApproveState.NotSet;
         }
 
         /// <summary>
@@ -109,7 +108,7 @@ namespace FendeVo.CategoryMessage
                 // to Body do not refresh the cached value.
                 if (imageUrl == null)
                 {
-                    string[] imgs = HtmlImage.MatchImg(Body);
+                    string[] imgs = Meta.StringHelper.MatchImg(Body);
                     imageUrl = imgs.Length > 0 ? imgs[0] : "";
                 }
                 return imageUrl;

@@ -1,6 +1,8 @@
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 namespace FendeVo.CategoryMessage
 {   

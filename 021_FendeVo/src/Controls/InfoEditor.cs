@@ -1,15 +1,16 @@
 using System;
 using Meta.Web;
-using Meta.Security;
+using Meta;
 using Meta.Web.Common;
 using FendeVo;
 using FendeVo.Configuration;
 using Meta.Portal.Channels;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace FendeVo.Controls
 {
-    public class InfoEditor : Meta.Web.Controls.ObjectEditorControl
+    public class InfoEditor : Meta.Controls.ObjectEditorControl
     {   
         private bool editMode;    		
         private string typeCode;
@@ -22,11 +23,11 @@ namespace FendeVo.Controls
         {
             editMode = false;
             Content data = null;
-            int channelId = Meta.Web.MContext.Current.GetIntFromQueryString("channelId");
-            typeCode = Meta.Web.MContext.Current.QueryString["t"];
+            int channelId = Meta.MContext.Current.GetIntFromQueryString("channelId");
+            typeCode = Meta.MContext.Current.QueryString["t"];
             if (string.IsNullOrEmpty(typeCode))
                 typeCode = "category";
-            Guid contentId = Meta.Web.MContext.Current.GetGuidFromQueryString("contentid");            
+            Guid contentId = Meta.MContext.Current.GetGuidFromQueryString("contentid");            
 
             if (contentId != Guid.Empty)
             {
@@ -35,7 +36,7 @@ namespace FendeVo.Controls
                 editMode = true;
                 data= Contents.GetContent(typeCode,contentId );
                 if (data == null)
-                    Meta.Web.Messages.RedirectErrorPage( new MetaException(ExceptionType.ArgumentError).Message);
+                    Meta.Web.Messages.RedirectErrorPage( new MetaException(ExceptionType.Data_NotFound).Message);
                 // In edit mode the stored channel replaces the one from the query string.
                 channelId = data.ChannelId;
             }
@@ -72,7 +73,7 @@ namespace FendeVo.Controls
                 Validator.Check(Meta.Web.Security.PermissionAccess.Add, content.ChannelId);
             }
 
-            Contents.Access(content, editMode ? ObjectAction.Modify : ObjectAction.Add);
+            Contents.Access(content, editMode ? ObjectAction.Update : ObjectAction.Create);
 
             Meta.Web.Messages.ShowDialog("发布成功!");
         }
