@@ -38,9 +38,9 @@ namespace FendeVo.Controls
 
             SortOrder order = new SortOrder();
             if (Ordering)
-                order.OrderSortFlags |= SortOrderFlags.OrderingDec;
+                order.OrderSortFlags |= SortOrderFlags.SortOrder;
             if (SortOrderByTotalView)
-                order.OrderSortFlags |= SortOrderFlags.TotalViewDec;
+                order.OrderSortFlags |= SortOrderFlags.TotalViewDesc;
 
 
             ObjectSet contents = Contents.GetContents(this.ContentType, SortId, this.Reccommend, index, size, order); 

@@ -46,7 +46,7 @@ namespace  FendeVo.Controls
         protected override void AttachChildControls()
         {
 
-            Permissions.AccessCheck(Brand.PermissionID, PermissionAccess.Learn);
+            Permissions.AccessCheck(Brand.PermissionID, PermissionAccess.Read);
 
             btDelete = this.FindControl("delete") as Button;
             btCreate = this.FindControl("create") as Button;

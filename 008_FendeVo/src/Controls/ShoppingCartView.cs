@@ -148,7 +148,7 @@ namespace FendeVo.Controls
                         Score set = FendeVo.Configuration.Scoreset.GetConfig.Get(o.Score);
                         Meta.UC.ScoreRecord record=new Meta.UC.ScoreRecord();
                         record.UserId= MContext.Current.User.UserId;
-                        record.ScoreAction=Meta.UC.ScoreAction.Convert;
+                        record.ScoreAction=Meta.Contents.ScoreAction.Exchange;
                         record.Name=set!=null?set.Name:null;
                         record.Comment=order.ProductName;
 
@@ -188,7 +188,7 @@ namespace FendeVo.Controls
                     //写交易Transaction;
                     Orders.Access(order, Meta.Web.Common.ObjectAction.Create);
                 }
-                Meta.UC.Scores.Operate(score, Meta.Web.Common.ObjectAction.Set);
+                Meta.UC.Scores.Operate(score, Meta.Web.Common.ObjectAction.Update);
 
                 //更新购物车信息缓存
                 ScoreCache.Cache(MContext.Current.User.UserId, number, cart.Moneyamount, 0);
@@ -302,7 +302,7 @@ namespace FendeVo.Controls
             gridView.Columns.Add(new BoundField { HeaderText = "颜色/规格", DataField = "params", ItemStyle = { HorizontalAlign = HorizontalAlign.Center } });
             gridView.Columns.Add(new BoundField { HeaderText = "单价", DataField = "Price", ItemStyle = { Width = 80, HorizontalAlign = HorizontalAlign.Center } });
             gridView.Columns.Add(new BoundField { HeaderText = "兑换券", DataField = "score", ItemStyle = { Width = 80, HorizontalAlign = HorizontalAlign.Center } });
-            gridView.Columns.Add(new TemplateField { ItemTemplate = new Meta.Web.Controls.SimpleTemplate(typeof(TextBox), "qq"), ItemStyle = { Width = 30, HorizontalAlign = HorizontalAlign.Center }, HeaderText = "数量" });
+            gridView.Columns.Add(new TemplateField { ItemTemplate = new Meta.Controls.SimpleTemplate(typeof(TextBox), "qq"), ItemStyle = { Width = 30, HorizontalAlign = HorizontalAlign.Center }, HeaderText = "数量" });
             gridView.Columns.Add(new BoundField { HeaderText = "合计", DataField = "Moneyamount", ItemStyle = { Width = 80, HorizontalAlign = HorizontalAlign.Center } });
             gridView.Columns.Add(new ButtonField { ButtonType = ButtonType.Link, CommandName = "setq", Text = "更改数量", ItemStyle = { Width = 50, HorizontalAlign = HorizontalAlign.Center } });
             gridView.Columns.Add(new ButtonField { ButtonType = ButtonType.Link, CommandName = "rem", Text = "删除", ItemStyle = { Width = 50, HorizontalAlign = HorizontalAlign.Center } });

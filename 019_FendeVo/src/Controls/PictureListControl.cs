@@ -37,11 +37,11 @@ namespace FendeVo.Controls
             // The flags are combined, so ordering and hot sorting can apply together.
             if (Ordering)
             {
-                sortOrder.OrderSortFlags |= SortOrderFlags.UsingOrdering;
+                sortOrder.OrderSortFlags |= SortOrderFlags.SortOrder;
             }
             if (SortOrderByTotalView)
             {
-                sortOrder.OrderSortFlags |= SortOrderFlags.Hot;
+                sortOrder.OrderSortFlags |= SortOrderFlags.TotalViewDesc;
             }
 
             ObjectSet objectSet =
