@@ -7,7 +7,7 @@ namespace FendeVo.Controls
     using Meta.Portal.Channels;
     using Meta.Web.Common;
     using Meta.Web.Controls;
-    using Meta.Web.WebControls;
+    using Meta.Controls;
 
     /// <summary>
     /// 文章列表控件
@@ -38,9 +38,9 @@ namespace FendeVo.Controls
 
             SortOrder order = new SortOrder();
             if (Ordering)
-                order.OrderSortFlags |= SortOrderFlags.OrderingDec;
+                order.OrderSortFlags |= SortOrderFlags.SortOrder;
             if (SortOrderByTotalView)
-                order.OrderSortFlags |= SortOrderFlags.TotalViewDec;
+                order.OrderSortFlags |= SortOrderFlags.TotalViewDesc;
 
 
             ObjectSet contents = Contents.GetContents(this.ContentType, SortId, this.Reccommend, index, size, order); 

@@ -4,8 +4,10 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace FendeVo.Controls
 {
@@ -35,11 +37,11 @@ namespace FendeVo.Controls
             // The flags are combined, so ordering and hot sorting can apply together.
             if (Ordering)
             {
-                sortOrder.OrderSortFlags |= SortOrderFlags.UsingOrdering;
+                sortOrder.OrderSortFlags |= SortOrderFlags.SortOrder;
             }
             if (SortOrderByTotalView)
             {
-                sortOrder.OrderSortFlags |= SortOrderFlags.Hot;
+                sortOrder.OrderSortFlags |= SortOrderFlags.TotalViewDesc;
             }
 
             ObjectSet objectSet =
