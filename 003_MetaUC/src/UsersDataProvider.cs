@@ -50,6 +50,18 @@ namespace Meta.Web.Security
         public abstract int ScoreCUD(object score, ObjectAction action);
         public abstract void Record(ScoreRecord record);
         public abstract ObjectSet GetScoreRecords(int userId, Meta.Contents.ScoreAction action, DateTime sdate, DateTime edate, int pageIndex, int pageSize);
+        public abstract System.Collections.Generic.List<Group> GetGroups(int userID, GroupType type);
+        public abstract int GroupAccess(Group group, ObjectAction action);
+        public abstract Journal GetJournal(int friendID);
+        public abstract System.Collections.Generic.List<Journal> GetJournals(int userID);
+        public abstract int JournalAccess(Journal journal, ObjectAction action);
+    }
+
+    /// <summary>
+    /// 会员数据提供者的标记接口 (013 的 SqlUsersDataProvider 实现)
+    /// </summary>
+    public interface IUsersDataProvider
+    {
     }
 
     /// <summary>
@@ -73,6 +85,22 @@ namespace Meta.UC
     {
         public int GroupId { get; set; }
         public string Name { get; set; }
+    }
+
+    /// <summary>
+    /// 日志 (013 的提供者未实现其读写)
+    /// </summary>
+    public class Journal
+    {
+    }
+
+    /// <summary>
+    /// 分组的类别 (cms_groups.grouptype)
+    /// </summary>
+    public enum GroupType
+    {
+        Friend = 0,
+        Album = 1
     }
 
     public static class Groups

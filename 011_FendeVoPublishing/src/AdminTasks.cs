@@ -1,10 +1,14 @@
 using System;
 using System.Data;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Diagnostics;
+using Meta.Diagnostics;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 namespace FendeVo.Publishing

@@ -10,10 +10,13 @@ using System.Web.UI.HtmlControls;
 using System.Xml.Serialization;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Portal.Channels;
 using FendeVo.Controls;
 

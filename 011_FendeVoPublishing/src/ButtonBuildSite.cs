@@ -3,6 +3,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web;
 using Meta.Web;
+using Meta;
 
 namespace FendeVo.Publishing
 {

@@ -1,7 +1,9 @@
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.UI;
 
 namespace FendeVo.Publishing

@@ -1,9 +1,12 @@
 using System.Text;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using FendeVo.News;
 using Meta.Web;
+using Meta;
 using System.Web.UI;
 using System.Data;
 using System.Web.UI.WebControls;

@@ -3,8 +3,10 @@ using System.Text;
 using System.Web.UI.WebControls;
 using Meta.Portal.Channels;
 using Meta.Web;
+using Meta;
 using System.Collections.Specialized;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace FendeVo.Publishing
 {

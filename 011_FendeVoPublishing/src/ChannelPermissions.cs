@@ -1,10 +1,12 @@
 using System;
 using System.Text;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 using System.Web.UI.WebControls;
 using Meta.Portal.Channels;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.UC;
 using Meta.Web.Configuration;

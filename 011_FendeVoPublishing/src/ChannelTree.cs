@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using FendeVo.Configuration;
 using Meta.Portal.Channels;
-using Meta.Web.Caching;
 
 namespace FendeVo.Publishing
 {

@@ -4,11 +4,14 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Portal.Channels;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Scripting;
 using Meta.Web.Security;
+using Meta.Passport;
 
 
 namespace FendeVo.Publishing

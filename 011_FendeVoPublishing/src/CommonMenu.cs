@@ -3,9 +3,9 @@ using System.Data;
 using System.Text;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Utility;
-using Meta.Portal.Configuration;
 using Meta.Web.Common;
 
 namespace FendeVo.Publishing

@@ -1,7 +1,9 @@
 using System;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.UC;
 using Meta.Web;
 namespace FendeVo.Publishing

@@ -1,9 +1,11 @@
 using System;
 using System.Text;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web;
 using Meta.Web.Common;
 using System.Web.UI.HtmlControls;

@@ -7,10 +7,13 @@ using Meta.Portal.Channels;
 using Meta.UC;
 using Meta.UC.UserProfile;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using System.Web.UI.WebControls;
 
 namespace FendeVo.Publishing

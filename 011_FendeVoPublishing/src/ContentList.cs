@@ -7,13 +7,16 @@ namespace FendeVo.Publishing
     using System.Data;
     using FendeVo;
     using Meta.Web.Controls;
+    using Meta.Controls;
     using Meta.Web.Configuration;
+    using Meta;
     using Meta.Web.Common;
     using Meta.Web.Scripting;
     using Meta.Portal.Channels;
     using FendeVo.Controls;
     using Meta.Web;
     using Meta.Web.Security;
+    using Meta.Passport;
 
     public class ContentList : BaseTemplateControl
     {

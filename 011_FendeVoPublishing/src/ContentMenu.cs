@@ -1,6 +1,9 @@
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 using FendeVo.Configuration;
 using Meta.Web.Configuration;
 using Meta.UC;

@@ -2,6 +2,7 @@ using System;
 
 using Meta.Portal;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using System.Collections.Generic;
 using System.Web.UI.WebControls;
@@ -10,6 +11,7 @@ using System.Reflection;
 using Meta.Portal.Security;
 using System.Text;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI;
 using Meta.Portal.Channels;
 using RalviLor;
@@ -17,9 +19,9 @@ using RalviLor.Form;
 using RalviLor.Media;
 using RalviLor.Payment;
 using RalviLor.Scheduling;
-using Meta.Security;
 using Meta.UI.User;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Stat;
 using System.IO.Compression;
 

@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Meta.Web.Common;
 using Meta.Web;
+using Meta;
 using Meta.Portal;
 
 namespace FendeVo.Publishing

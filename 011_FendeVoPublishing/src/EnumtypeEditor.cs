@@ -1,9 +1,12 @@
 using System;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace FendeVo.Publishing
 {

@@ -1,9 +1,12 @@
 using System;
 using System.Data;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI.WebControls;
 namespace FendeVo.Publishing
 {

@@ -2,9 +2,12 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using FendeVo.Configuration;
 
 namespace FendeVo.Publishing

@@ -2,8 +2,9 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
-using Meta.Portal.Configuration;
+using Meta.Passport;
 using Meta.Resource;
 using Meta.Web.UI;
 

@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
 using Meta.Web;
+using Meta;
 using FendeVo.Configuration;
 using Meta.Web.Common;
 using Meta.Web.Configuration;

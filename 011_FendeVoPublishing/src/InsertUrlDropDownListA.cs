@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Portal.Channels;
 
 namespace FendeVo.Publishing

@@ -5,9 +5,12 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 
 namespace FendeVo.Publishing

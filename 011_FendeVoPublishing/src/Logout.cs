@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI;
 
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web;
 using Meta.UC;
 

@@ -3,10 +3,13 @@ using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 
 using Meta.UC;
 

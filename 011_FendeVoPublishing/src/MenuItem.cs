@@ -4,10 +4,12 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using Meta.Web;
+using Meta;
 using Meta.Portal.Channels;
 using Meta.Web.Common;
 using FendeVo;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace FendeVo.Publishing
 {

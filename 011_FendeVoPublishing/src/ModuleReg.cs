@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using System.Web.UI.WebControls;
-using Meta.Web.Data;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 using FendeVo.Configuration;
 
 namespace FendeVo.Publishing

@@ -9,8 +9,10 @@ using System.Web.UI.HtmlControls;
 using System.Reflection;
 using FendeVo.Configuration;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Portal.Channels;
 using Meta.Web.Configuration;
 

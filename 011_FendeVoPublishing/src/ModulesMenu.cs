@@ -2,6 +2,7 @@ using System;
 using System.Web.UI.WebControls;
 using FendeVo.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI;
 
 namespace FendeVo.Publishing

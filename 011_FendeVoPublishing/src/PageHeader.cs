@@ -1,6 +1,8 @@
 using System;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
+using Meta;
 using System.IO;
 
 namespace FendeVo.Publishing

@@ -6,10 +6,13 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace FendeVo.Publishing
 {

@@ -10,13 +10,14 @@ using FendeVo.Data;
 using FendeVo.Security;
 using Meta.Portal.Channels;
 using Meta.Web;
-using Meta.Web.Caching;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
-using Meta.Web.Data;
+using Meta.Controls;
 using Meta.Web.Modularity;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Skins;
 
 namespace FendeVo.Publishing

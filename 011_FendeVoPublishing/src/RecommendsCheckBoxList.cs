@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace FendeVo.Publishing
 {

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 
 namespace FendeVo.Publishing 

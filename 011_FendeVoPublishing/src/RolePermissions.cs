@@ -1,11 +1,14 @@
 using System.Text;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.UC;
 using System.Data;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
 
 namespace FendeVo.Publishing

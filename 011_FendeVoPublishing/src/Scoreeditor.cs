@@ -2,10 +2,13 @@ using System;
 using System.Web.UI.WebControls;
 using FendeVo.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Mapping;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Configuration;
 
 namespace FendeVo.Publishing

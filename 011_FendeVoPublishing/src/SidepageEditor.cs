@@ -1,10 +1,13 @@
 using Meta.Portal;
 using Meta.Portal.Channels;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 
 
 namespace FendeVo.Publishing

@@ -1,9 +1,11 @@
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
-using Meta.Web.Data;
 using Meta.Web.Security;
+using Meta.Passport;
 using System.Text;
 
 namespace FendeVo.Publishing

@@ -1,14 +1,16 @@
 using System;
 using System.Text;
 using Meta.Web;
+using Meta;
 
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
-using Meta.Web.Data;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace FendeVo.Publishing
 {

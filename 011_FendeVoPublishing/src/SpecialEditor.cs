@@ -6,11 +6,14 @@ using System.Web.UI.HtmlControls;
 
 using Meta.Portal;
 using Meta.Web;
+using Meta;
 using Meta.Portal.Channels;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace FendeVo.Publishing
 {

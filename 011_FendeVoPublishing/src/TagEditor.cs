@@ -4,6 +4,7 @@ using FreeTextBoxControls;
 using Meta.Portal;
 using Meta.Portal.Tags;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using System.Reflection;
 

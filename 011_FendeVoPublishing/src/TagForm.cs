@@ -5,13 +5,16 @@ using Meta.Portal.Tags;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System;
 using Meta.Web;
+using Meta;
 using Meta.Portal.Channels;
 using FendeVo.Configuration;
 using FendeVo.Publishing;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 
 namespace FendeVo.Publishing

@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Portal;
 using Meta.Portal.Tags;
 using System.Web.UI.HtmlControls;

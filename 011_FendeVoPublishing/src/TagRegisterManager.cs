@@ -2,11 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI.WebControls;
 using Meta.Portal.Tags;
 using Meta.Web.Common;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace FendeVo.Publishing
 {

@@ -7,11 +7,13 @@ using System.Web.UI.WebControls;
 using Meta.Portal;
 using Meta.Portal.Tags;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 using Meta.Web.UI;
-using Meta.Portal.Configuration;
 
 
 namespace FendeVo.Publishing

@@ -2,10 +2,13 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace FendeVo.Publishing
 {

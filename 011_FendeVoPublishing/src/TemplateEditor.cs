@@ -2,7 +2,9 @@ using System;
 using System.Text;
 using Meta.Web.Common;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.UC;
 using System.Web.UI.WebControls;
 

@@ -2,11 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Meta.Web;
+using Meta;
 using System.IO;
 using System.Web.UI.WebControls;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 using FendeVo;
 namespace FendeVo.Publishing

@@ -3,6 +3,7 @@ using System.Text;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using Meta.Web;
+using Meta;
 using Meta.Portal.Tags;
 using Meta.Portal;
 namespace FendeVo.Publishing

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 
 namespace FendeVo.Publishing

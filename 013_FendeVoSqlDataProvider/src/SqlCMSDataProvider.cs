@@ -9,11 +9,19 @@ using Meta.Data;
 using Meta.Portal.Channels;
 using Meta.Data.CBO;
 using Meta.Web;
-using Meta.Web.Caching;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using FendeVo;
 using FendeVo.Configuration;
+using ObjectSet = Meta.Web.Common.ObjectSet;
+using SortOrder = Meta.Web.Common.SortOrder;
+using ApproveState = Meta.Web.Common.ApproveState;
+using DataProvider = Meta.Data.CBO.DataProvider;
+using EnumItem = Meta.Web.Common.EnumItem;
+using Operate = Meta.Data.Operate;
+using Word = Meta.Contents.Word;
 
 namespace FendeVo.SqlDataProvider
 {
@@ -285,7 +293,7 @@ namespace FendeVo.SqlDataProvider
         {
             using (DataProvider dataProvider = new DataProvider(SqlHelper.GetTableName(contentType)))
             {
-                string where = " state = " + (int)ApproveState.Approved;
+                string where = " state = " + (int)ApproveState.Allow;
                 string tag = "";
                 foreach (string s in tags)
                 {
@@ -314,7 +322,7 @@ namespace FendeVo.SqlDataProvider
         {
             using (DataProvider dataProvider = new DataProvider(SqlHelper.GetTableName(contentType)))
             {
-                string where = " state = " + (int)ApproveState.Approved;
+                string where = " state = " + (int)ApproveState.Allow;
                 string tag = "";
                 foreach (string s in tags)
                 {
@@ -358,7 +366,7 @@ namespace FendeVo.SqlDataProvider
                 {
                     where.Add("channelid in (" + SqlPortalDataProvider.GetChannelChilds(channelId, true) + ")");
                 }
-                where.Add("state=" + (int)ApproveState.Approved);
+                where.Add("state=" + (int)ApproveState.Allow);
 
                 if (!string.IsNullOrEmpty(keyWord))
                 {
@@ -392,7 +400,7 @@ namespace FendeVo.SqlDataProvider
             {
                 List<string> where = new List<string>();
                 
-                where.Add("state=" + (int)ApproveState.Approved);
+                where.Add("state=" + (int)ApproveState.Allow);
                 if (specialId > -1)
                 {
                     where.Add("specialId=" + specialId);
@@ -449,7 +457,7 @@ namespace FendeVo.SqlDataProvider
             using (DataProvider dataProvider = new DataProvider(SqlHelper.GetTableName(contentType)))
             {
                 List<string> where = new List<string>();
-                if (state != ApproveState.All)
+                if (state != ApproveState.None)
                 {
                     where.Add("state=" + (int)state);
                 }
@@ -817,7 +825,7 @@ namespace FendeVo.SqlDataProvider
             sWhere += " order by ";
             switch (query.SortBy)
             {
-                case SearchSort.WeightAsc:
+                case SearchSort.Relevance:
                     sWhere += " ID ASC";
                     break;
                 case SearchSort.DateAsc:

@@ -4,10 +4,18 @@ using System.Data;
 using System.Data.SqlClient;
 using Meta.Data;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Data.CBO;
-using FendeVo.Articles;
 using Meta.UC;
+using ObjectSet = Meta.Web.Common.ObjectSet;
+using EnumItem = Meta.Web.Common.EnumItem;
+using EnumType = Meta.Web.Common.EnumType;
+using Query = Meta.Web.Common.Query;
+using CommonDataProvider = Meta.Web.Common.CommonDataProvider;
+using DataProvider = Meta.Data.CBO.DataProvider;
+using Entity = Meta.Web.Common.Entity;
+using EntityConfig = Meta.Web.Common.EntityConfig;
 namespace FendeVo.SqlDataProvider
 {
     public class SqlCommonDataProvider : CommonDataProvider

@@ -8,6 +8,7 @@ using Meta.Data;
 using Meta.Data.CBO;
 using Meta.Web.Common;
 using Meta.Web;
+using Meta;
 using FendeVo;
 using FendeVo.Articles;
 using FendeVo.Comment;

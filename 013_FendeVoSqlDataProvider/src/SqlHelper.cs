@@ -4,13 +4,14 @@ using System.Collections.Generic;
 using Meta.Data;
 using Meta.Data.CBO;
 using FendeVo;
-using FendeVo.Query;
-using FendeVo.Comment;
 using FendeVo.Configuration;
 using Meta.Web.Common;
 using Meta.Web;
+using Meta;
 using Meta.Common;
 using System.Data.SqlClient;
+using SortOrder = Meta.Web.Common.SortOrder;
+using SortOrderFlags = Meta.Web.Common.SortOrderFlags;
 
 namespace FendeVo.SqlDataProvider
 {
@@ -40,23 +41,23 @@ namespace FendeVo.SqlDataProvider
 
             if (!sortOrder.HasFlags)
             {
-                sortOrder.OrderSortFlags = SortOrderFlags.OrderByDateLineDesc;
+                sortOrder.OrderSortFlags = SortOrderFlags.CreatedDateDesc;
             }
             switch (sortOrder.OrderSortFlags)
             {
-                case SortOrderFlags.OrderByDateLine:
+                case SortOrderFlags.CreatedDate:
                     arg.Add("dateline");
                     break;
-                case SortOrderFlags.OrderByDateLineDesc:
+                case SortOrderFlags.CreatedDateDesc:
                     arg.Add("dateline desc ");
                     break;
-                case SortOrderFlags.OrderByOrderBy:
+                case SortOrderFlags.SortOrder:
                     arg.Add("sortOrder desc ");
                     break;
-                case SortOrderFlags.OrderByTotalView:
+                case SortOrderFlags.TotalView:
                     arg.Add("TotalView ");
                     break;
-                case SortOrderFlags.OrderByTotalViewDesc:
+                case SortOrderFlags.TotalViewDesc:
                     arg.Add("TotalView desc ");
                     break;
             }

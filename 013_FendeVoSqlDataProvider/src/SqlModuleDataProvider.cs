@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using Meta.Data.CBO;
 using Meta.Web;
+using Meta;
 using Meta.Data;
 using Meta.Web.Common;
 using Meta.Portal;

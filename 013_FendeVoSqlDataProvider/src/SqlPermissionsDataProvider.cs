@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Data;
 namespace FendeVo.SqlDataProvider
 {

@@ -7,6 +7,9 @@ using Meta.Data;
 using Meta.Data.CBO;
 using System.Data.SqlClient;
 using Meta.Portal.Channels;
+using Operate = Meta.Portal.Operate;
+using Special = Meta.Portal.Channels.Special;
+using DataProvider = Meta.Data.CBO.DataProvider;
 
 namespace FendeVo.SqlDataProvider
 {
@@ -97,7 +100,7 @@ namespace FendeVo.SqlDataProvider
         {
             switch (operate)
             {
-                case Operate.Insert:
+                case Operate.Create:
                     // The value returned by DataInsert becomes the new ChannelId on the same
                     // object that is returned.
                     cn.ChannelId = ObjectConverter.DataInsert(cn, "cms_Channels");
@@ -151,7 +154,7 @@ namespace FendeVo.SqlDataProvider
         {
             switch (operate)
             {
-                case Operate.Insert:
+                case Operate.Create:
                     ObjectConverter.DataInsert(parem, "cms_ChannelParams");
                     break;
                 case Operate.Update:
@@ -241,11 +244,11 @@ namespace FendeVo.SqlDataProvider
                 string strWhere = "";
                 // Any channelId below 0 leaves out the channel filter.
                 if (channelId > -1) strWhere = "channelId="+channelId;
-                // Closed maps to display=0 and Opened to display=1. Any other style, such as All,
+                // Hidden maps to display=0 and Visible to display=1. Any other style, such as None,
                 // adds no display filter. " and " is inserted only when a channel condition
                 // already exists.
-                if (dispaly == DisplayStyle.Closed) { if (strWhere.Length > 0)strWhere += " and "; strWhere += " display=0"; }
-                else if (dispaly == DisplayStyle.Opened) { if (strWhere.Length > 0)strWhere += " and "; strWhere += " display=1"; }
+                if (dispaly == DisplayStyle.Hidden) { if (strWhere.Length > 0)strWhere += " and "; strWhere += " display=0"; }
+                else if (dispaly == DisplayStyle.Visible) { if (strWhere.Length > 0)strWhere += " and "; strWhere += " display=1"; }
                 // The order clause is appended to the filter text itself, so it follows whatever
                 // conditions were built above, or stands alone when there are none.
                 strWhere += " order by sortorder"; 
@@ -267,7 +270,7 @@ namespace FendeVo.SqlDataProvider
         {
             switch (operate)
             {
-                case Operate.Insert:
+                case Operate.Create:
                     ObjectConverter.DataInsert(sp, "cms_Specials");
                     break;
                 case Operate.Update:
@@ -308,7 +311,7 @@ namespace FendeVo.SqlDataProvider
         {
             switch (operate)
             {
-                case Operate.Insert:
+                case Operate.Create:
                     // The id returned by DataInsert is stored in PageID, so callers get the saved
                     // page back with its new key.
                     page.PageID = ObjectConverter.DataInsert(page, "cms_Sidepages");

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using Meta.Data;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace FendeVo.SqlDataProvider {
     /// <summary>

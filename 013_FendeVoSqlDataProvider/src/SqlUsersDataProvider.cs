@@ -3,11 +3,18 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using Meta.Data;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Data.CBO;
 using Meta.Web;
+using Meta;
 using System.Text.RegularExpressions;
 using Meta.UC;
 using Meta.Web.Common;
+using ObjectSet = Meta.Web.Common.ObjectSet;
+using DataProvider = Meta.Data.CBO.DataProvider;
+using UC = Meta.UC;
+using ScoreAction = Meta.Contents.ScoreAction;
+using Operate = Meta.Data.Operate;
 
 namespace FendeVo.SqlDataProvider
 {
@@ -190,11 +197,11 @@ namespace FendeVo.SqlDataProvider
                 {
                     if (int.Parse(helper.Execute(string.Format(sql, "username", EscapeSql(username))).ToString()) > 0)
                     {
-                        status = UserCreateStatus.ExistLoginName;
+                        status = UserCreateStatus.DuplicateUserName;
                     }
                     if (int.Parse(helper.Execute(string.Format(sql, "nickname", EscapeSql(nickname))).ToString()) > 0)
                     {
-                        status = UserCreateStatus.ExistNickName;
+                        status = UserCreateStatus.DuplicateNickName;
                     }
                 }
                 if (status != UserCreateStatus.Success)
@@ -267,7 +274,7 @@ namespace FendeVo.SqlDataProvider
         }
         public void CreatePasswordVerify(PasswordVerify pv)
         {
-            ObjectConverter.ObjectOperate(pv, "cms_PasswordVerify", Operate.Insert);
+            ObjectConverter.ObjectOperate(pv, "cms_PasswordVerify", Operate.Create);
         }
 
         public PasswordVerify GetPasswordVerify(string verify, bool updateRequest)
@@ -310,8 +317,8 @@ namespace FendeVo.SqlDataProvider
 
         public override int ProfileAccessOperate(object objProfile, ObjectAction action)
         {
-            if (action == ObjectAction.Add)
-                return ObjectConverter.ObjectOperate(objProfile, "cms_profile", Operate.Insert);
+            if (action == ObjectAction.Create)
+                return ObjectConverter.ObjectOperate(objProfile, "cms_profile", Operate.Create);
             else if (action == ObjectAction.Delete)
                 return ObjectConverter.ObjectOperate(objProfile, "cms_profile", Operate.Delete);
             else
@@ -523,8 +530,8 @@ namespace FendeVo.SqlDataProvider
 
         public override int MessageAccessOperate(object objMsg, ObjectAction action)
         {
-            if (action == ObjectAction.Add)
-                return ObjectConverter.ObjectOperate(objMsg, "cms_messages", Operate.Insert);
+            if (action == ObjectAction.Create)
+                return ObjectConverter.ObjectOperate(objMsg, "cms_messages", Operate.Create);
             else if (action == ObjectAction.Delete)
                 return ObjectConverter.ObjectOperate(objMsg, "cms_messages", Operate.Delete);
             else
@@ -536,8 +543,8 @@ namespace FendeVo.SqlDataProvider
         #region Favorite
         public override int FavoriteAccessOperate(object objFavorite, ObjectAction action)
         {
-            if (action == ObjectAction.Add)
-                return ObjectConverter.ObjectOperate(objFavorite, "cms_favorites", Operate.Insert);
+            if (action == ObjectAction.Create)
+                return ObjectConverter.ObjectOperate(objFavorite, "cms_favorites", Operate.Create);
             else if (action == ObjectAction.Delete)
                 return ObjectConverter.ObjectOperate(objFavorite, "cms_favorites", Operate.Delete);
             else
@@ -593,8 +600,8 @@ namespace FendeVo.SqlDataProvider
         #region Friend
         public override int FriendAccess(Friend friend, ObjectAction action)
         {
-            if (action == ObjectAction.Add)
-                return ObjectConverter.ObjectOperate(friend, "cms_friends", Operate.Insert);
+            if (action == ObjectAction.Create)
+                return ObjectConverter.ObjectOperate(friend, "cms_friends", Operate.Create);
             else if (action == ObjectAction.Delete)
                 return ObjectConverter.ObjectOperate(friend, "cms_friends", Operate.Delete);
             else
@@ -673,8 +680,8 @@ namespace FendeVo.SqlDataProvider
 
         public override int GroupAccess(UC.Group group, ObjectAction action)
         {
-            if (action == ObjectAction.Add)
-                return ObjectConverter.ObjectOperate(group, "cms_groups", Operate.Insert);
+            if (action == ObjectAction.Create)
+                return ObjectConverter.ObjectOperate(group, "cms_groups", Operate.Create);
             else if (action == ObjectAction.Delete)
                 return ObjectConverter.ObjectOperate(group, "cms_groups", Operate.Delete);
             else
@@ -696,12 +703,12 @@ namespace FendeVo.SqlDataProvider
                                insert into cms_Statistics(createddate,TotalOnlines,TotalUsers,TotaContents,LastRegister) values ('{0}',{2},{3},{4},@un)
                                end";
 
-                if (key == StatisticsKey.NewUsers)
+                if (key == StatisticsKey.Register)
                 {
                     sql = string.Format(sql, date," TotalUsers = TotalUsers +" + count + " , LastRegister='" + EscapeSql(value) + "'"
                     , 0, count, 0);
                 }
-                else if (key == StatisticsKey.OnlineCounts)
+                else if (key == StatisticsKey.Online)
                 {
                     sql = string.Format(sql, date, " TotalOnlines = TotalOnlines+ " + count, count, 0, 0);
                 }
@@ -729,8 +736,8 @@ namespace FendeVo.SqlDataProvider
 
         public override int ScoreCUD(object score, ObjectAction action)
         {
-            if (action == ObjectAction.Add)
-                return ObjectConverter.ObjectOperate(score, "cms_userscore", Operate.Insert);
+            if (action == ObjectAction.Create)
+                return ObjectConverter.ObjectOperate(score, "cms_userscore", Operate.Create);
             else if (action == ObjectAction.Delete)
                 return ObjectConverter.ObjectOperate(score, "cms_userscore", Operate.Delete);
             else
@@ -739,7 +746,7 @@ namespace FendeVo.SqlDataProvider
 
         public override void Record(UC.ScoreRecord record)
         {
-            ObjectConverter.ObjectOperate(record, "cms_scorerecord", Operate.Insert);
+            ObjectConverter.ObjectOperate(record, "cms_scorerecord", Operate.Create);
         }
 
         public override ObjectSet GetScoreRecords(int userId,ScoreAction action, DateTime sdate, DateTime edate, int pageIndex, int pageSize)

@@ -168,8 +168,15 @@ namespace Meta.Passport
         /// </summary>
         public virtual string Language
         {
-            get { return System.Threading.Thread.CurrentThread.CurrentUICulture.Name; }
+            get { return language ?? System.Threading.Thread.CurrentThread.CurrentUICulture.Name; }
+            set { language = value; }
         }
+        private string language;
+
+        /// <summary>
+        /// 界面主题 (旧版会员表的 usertheme)
+        /// </summary>
+        public virtual string Theme { get; set; }
 
         /// <summary>
         /// UserId

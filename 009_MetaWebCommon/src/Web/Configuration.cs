@@ -45,13 +45,16 @@ namespace Meta.Web.Configuration
     }
 
     /// <summary>
-    /// 旧版的提供者登记: 名称在 meta.config 的 assemblies 中登记类型 (Meta.Assemblies), 每次新建一个实例
+    /// 旧版的提供者登记: 名称先在 meta.config 的 providers 节 (旧版各提供者, 如 013 的 SQL 提供者) 中找,
+    /// 再在 assemblies 中找 (Meta.Assemblies), 每次新建一个实例
     /// </summary>
     public static class ProviderManager
     {
         public static object Instance(string name)
         {
-            Type type = Assemblies.GetAssemblieType(name);
+            NameValueCollectionConfig providers = MetaConfig.GetSection("providers");
+            string typeName = providers == null ? null : providers.Get(name);
+            Type type = string.IsNullOrEmpty(typeName) ? Assemblies.GetAssemblieType(name) : Type.GetType(typeName, false, true);
             return type == null ? null : Activator.CreateInstance(type);
         }
     }

@@ -72,6 +72,7 @@ namespace Meta.Web
     public static class Messages
     {
         public static void RedirectErrorPage(string message) { PageHelper.RedirectErrorPage(message); }
+        public static void RedirectErrorPage(System.Exception ex) { RedirectErrorPage(ex.Message); }
     }
 
     public static class ResourceManager

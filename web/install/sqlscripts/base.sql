@@ -848,3 +848,315 @@ INSERT INTO [{prefix}EnumItem] ([Code], [ParentId], [EnumType]) VALUES (N'defaul
 INSERT INTO [{prefix}EnumItem] ([Code], [ParentId], [EnumType]) VALUES (N'Í·Ìõ', -1, N'recom')
 INSERT INTO [{prefix}EnumItem] ([Code], [ParentId], [EnumType]) VALUES (N'ÍÆ¼ö', -1, N'recom')
 GO
+
+CREATE TABLE [cms_Channels] (
+	[ChannelId] int IDENTITY (1, 1) NOT NULL,
+	[ParentId] int,
+	[ChannelCode] nvarchar(255),
+	[ChannelName] nvarchar(255),
+	[Description] nvarchar(4000),
+	[ChannelTemplate] nvarchar(255),
+	[ChannelPage] nvarchar(255),
+	[PageCount] int,
+	[ImageUrl] nvarchar(255),
+	[Display] int,
+	[ContentType] int,
+	[SortOrder] int,
+	[ChannelMetaDescription] nvarchar(255),
+	[ChannelMetaKeyWord] nvarchar(255),
+	[NavigateUrl] nvarchar(255),
+	[Extension] nvarchar(255),
+	[ContentPath] nvarchar(255),
+	[ContentTemplate] nvarchar(255),
+	CONSTRAINT [PK_cms_Channels] PRIMARY KEY ([ChannelId])
+)
+GO
+
+CREATE TABLE [cms_ChannelParams] (
+	[ParamId] int IDENTITY (1, 1) NOT NULL,
+	[ChannelId] int,
+	[ParamCode] nvarchar(255),
+	[ParamValue] nvarchar(4000),
+	CONSTRAINT [PK_cms_ChannelParams] PRIMARY KEY ([ParamId])
+)
+GO
+
+CREATE TABLE [cms_Specials] (
+	[SpecialId] int IDENTITY (1, 1) NOT NULL,
+	[ChannelId] int,
+	[SpecialCode] nvarchar(255),
+	[SpecialName] nvarchar(255),
+	[Description] nvarchar(4000),
+	[SpecialTemplate] nvarchar(255),
+	[SpecialPage] nvarchar(255),
+	[ImageUrl] nvarchar(255),
+	[Display] int,
+	[SortOrder] int,
+	[NavigateUrl] nvarchar(255),
+	[parentid] int,
+	CONSTRAINT [PK_cms_Specials] PRIMARY KEY ([SpecialId])
+)
+GO
+
+CREATE TABLE [cms_Sidepages] (
+	[PageID] int IDENTITY (1, 1) NOT NULL,
+	[Name] nvarchar(255),
+	[Single] bit,
+	[Content] nvarchar(4000),
+	[Template] nvarchar(255),
+	[FilePath] nvarchar(255),
+	[Description] nvarchar(4000),
+	CONSTRAINT [PK_cms_Sidepages] PRIMARY KEY ([PageID])
+)
+GO
+
+CREATE TABLE [cms_Template] (
+	[Id] int IDENTITY (1, 1) NOT NULL,
+	[ThemeId] int,
+	[SortId] int,
+	[Name] nvarchar(255),
+	[FileName] nvarchar(255),
+	[StaticPage] nvarchar(255),
+	[Description] nvarchar(4000),
+	[CreateDate] datetime,
+	[ModifyDate] datetime,
+	[Content] nvarchar(4000),
+	CONSTRAINT [PK_cms_Template] PRIMARY KEY ([Id])
+)
+GO
+
+CREATE TABLE [cms_ShortcutMenu] (
+	[Id] int IDENTITY (1, 1) NOT NULL,
+	[UserId] int,
+	[Caption] nvarchar(255),
+	[Url] nvarchar(255),
+	[SortOrder] int,
+	CONSTRAINT [PK_cms_ShortcutMenu] PRIMARY KEY ([Id])
+)
+GO
+
+CREATE TABLE [cms_comments] (
+	[Id] int IDENTITY (1, 1) NOT NULL,
+	[ContentId] uniqueidentifier,
+	[ParentId] int,
+	[UserId] int,
+	[UserName] nvarchar(255),
+	[UserIP] nvarchar(255),
+	[Dateline] datetime,
+	[EmoticonId] int,
+	[Subject] nvarchar(255),
+	[Content] nvarchar(4000),
+	[ContentType] nvarchar(255),
+	[commenttype] int,
+	[groupid] int,
+	[state] int,
+	CONSTRAINT [PK_cms_comments] PRIMARY KEY ([Id])
+)
+GO
+
+CREATE TABLE [cms_records] (
+	[RecordId] int IDENTITY (1, 1) NOT NULL,
+	[KeyWord] nvarchar(255),
+	[HotOrder] int,
+	[Type] int,
+	CONSTRAINT [PK_cms_records] PRIMARY KEY ([RecordId])
+)
+GO
+
+CREATE TABLE [cms_fields] (
+	[AttributeId] int IDENTITY (1, 1) NOT NULL,
+	[SortId] int,
+	[AttributeField] nvarchar(255),
+	[AttributeName] nvarchar(255),
+	[InputType] int,
+	[SelectType] nvarchar(255),
+	CONSTRAINT [PK_cms_fields] PRIMARY KEY ([AttributeId])
+)
+GO
+
+CREATE TABLE [cms_enumerations] (
+	[Id] int IDENTITY (1, 1) NOT NULL,
+	[Code] nvarchar(255),
+	[Text] nvarchar(255),
+	[Parent] int,
+	[EnumType] nvarchar(255),
+	[System] bit,
+	CONSTRAINT [PK_cms_enumerations] PRIMARY KEY ([Id])
+)
+GO
+
+CREATE TABLE [cms_enumtypes] (
+	[Code] nvarchar(255) NOT NULL,
+	[Name] nvarchar(255),
+	[Description] nvarchar(4000),
+	[System] bit,
+	CONSTRAINT [PK_cms_enumtypes] PRIMARY KEY ([Code])
+)
+GO
+
+CREATE TABLE [cms_Smilies] (
+	[SmileyID] int IDENTITY (1, 1) NOT NULL,
+	[SmileyCode] nvarchar(255),
+	[SmileyUrl] nvarchar(255),
+	[SmileyText] nvarchar(255),
+	[code] nvarchar(255),
+	[filename] nvarchar(255),
+	CONSTRAINT [PK_cms_Smilies] PRIMARY KEY ([SmileyID])
+)
+GO
+
+CREATE TABLE [cms_userscore] (
+	[UserId] int NOT NULL,
+	[Extend1] money,
+	[Extend2] money,
+	[Extend3] money,
+	[Extend4] money,
+	[Extend5] money,
+	[Extend6] money,
+	[Extend7] money,
+	[Extend8] money,
+	CONSTRAINT [PK_cms_userscore] PRIMARY KEY ([UserId])
+)
+GO
+
+CREATE TABLE [cms_scorerecord] (
+	[Id] int IDENTITY (1, 1) NOT NULL,
+	[UserId] int,
+	[RecordDate] datetime,
+	[Name] nvarchar(255),
+	[ScoreAction] int,
+	[ScoreValue] money,
+	[Comment] nvarchar(4000),
+	CONSTRAINT [PK_cms_scorerecord] PRIMARY KEY ([Id])
+)
+GO
+
+CREATE TABLE [cms_messages] (
+	[Id] int IDENTITY (1, 1) NOT NULL,
+	[UserId] int,
+	[FromUserId] int,
+	[SortId] int,
+	[Subject] nvarchar(255),
+	[Body] nvarchar(4000),
+	[PostDate] datetime,
+	[State] int,
+	CONSTRAINT [PK_cms_messages] PRIMARY KEY ([Id])
+)
+GO
+
+CREATE TABLE [cms_favorites] (
+	[Id] int IDENTITY (1, 1) NOT NULL,
+	[ContentID] uniqueidentifier,
+	[UserId] int,
+	[CreateDate] datetime,
+	[Type] int,
+	[Url] nvarchar(255),
+	[Subject] nvarchar(255),
+	CONSTRAINT [PK_cms_favorites] PRIMARY KEY ([Id])
+)
+GO
+
+CREATE TABLE [cms_friends] (
+	[UserID] int NOT NULL,
+	[FriendID] int,
+	[GroupID] int,
+	CONSTRAINT [PK_cms_friends] PRIMARY KEY ([UserID], [FriendID])
+)
+GO
+
+CREATE TABLE [cms_searchindexs] (
+	[id] int IDENTITY (1, 1) NOT NULL,
+	[word] nvarchar(255),
+	[contentid] uniqueidentifier,
+	[subject] nvarchar(255),
+	[description] nvarchar(4000),
+	[author] nvarchar(255),
+	[dateline] datetime,
+	[channelid] int,
+	[type] int,
+	[pageurl] nvarchar(255),
+	[weight] int,
+	[hits] int,
+	CONSTRAINT [PK_cms_searchindexs] PRIMARY KEY ([id])
+)
+GO
+
+CREATE TABLE [cms_SearchIgnoreWords] (
+	[Word] nvarchar(255) NOT NULL,
+	CONSTRAINT [PK_cms_SearchIgnoreWords] PRIMARY KEY ([Word])
+)
+GO
+
+CREATE TABLE [cms_Statistics] (
+	[CreatedDate] nvarchar(50) NOT NULL,
+	[TotalOnlines] int,
+	[TotalUsers] int,
+	[TotaContents] int,
+	[LastRegister] varchar(50),
+	CONSTRAINT [PK_cms_Statistics] PRIMARY KEY ([CreatedDate])
+)
+GO
+
+CREATE TABLE [cms_attributes] (
+	[contentid] uniqueidentifier NOT NULL,
+	[sortId] int,
+	CONSTRAINT [PK_cms_attributes] PRIMARY KEY ([contentid])
+)
+GO
+
+CREATE TABLE [cms_users] (
+	[userid] int IDENTITY (1, 1) NOT NULL,
+	[username] nvarchar(50),
+	[nickname] nvarchar(50),
+	[password] nvarchar(255),
+	[email] nvarchar(255),
+	[passwordquestion] nvarchar(255),
+	[passwordanswer] nvarchar(255),
+	[creationdate] datetime,
+	[creationip] nvarchar(50),
+	[LastLoginDate] datetime,
+	[LastloginIP] nvarchar(50),
+	[LastActivityDate] datetime,
+	[groupid] int,
+	[usertheme] nvarchar(50),
+	[userlanguage] nvarchar(50),
+	[state] int,
+	[isonline] int,
+	[isadmin] int,
+	CONSTRAINT [PK_cms_users] PRIMARY KEY ([userid])
+)
+GO
+
+CREATE TABLE [cms_profile] (
+	[UserId] int NOT NULL,
+	[AvatarFile] nvarchar(255),
+	[District] int,
+	[Address] nvarchar(255),
+	CONSTRAINT [PK_cms_profile] PRIMARY KEY ([UserId])
+)
+GO
+
+CREATE TABLE [cms_groups] (
+	[GroupId] int IDENTITY (1, 1) NOT NULL,
+	[UserId] int,
+	[GroupType] int,
+	[Name] nvarchar(255),
+	CONSTRAINT [PK_cms_groups] PRIMARY KEY ([GroupId])
+)
+GO
+
+CREATE TABLE [cms_RolesInUserGroup] (
+	[groupid] int NOT NULL,
+	[roleid] int NOT NULL,
+	CONSTRAINT [PK_cms_RolesInUserGroup] PRIMARY KEY ([groupid], [roleid])
+)
+GO
+
+CREATE TABLE [cms_PasswordVerify] (
+	[VerifyStr] nvarchar(255) NOT NULL,
+	[UserId] int,
+	[CreateDate] datetime,
+	[Request] int,
+	CONSTRAINT [PK_cms_PasswordVerify] PRIMARY KEY ([VerifyStr])
+)
+GO

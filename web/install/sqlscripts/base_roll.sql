@@ -197,3 +197,107 @@ GO
 if exists (select * from sysobjects where id = object_id(N'[{prefix}channels]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
 drop table [{prefix}channels]
 GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_Channels]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_Channels]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_ChannelParams]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_ChannelParams]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_Specials]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_Specials]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_Sidepages]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_Sidepages]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_Template]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_Template]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_ShortcutMenu]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_ShortcutMenu]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_comments]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_comments]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_records]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_records]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_fields]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_fields]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_enumerations]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_enumerations]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_enumtypes]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_enumtypes]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_Smilies]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_Smilies]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_userscore]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_userscore]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_scorerecord]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_scorerecord]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_messages]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_messages]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_favorites]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_favorites]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_friends]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_friends]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_searchindexs]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_searchindexs]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_SearchIgnoreWords]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_SearchIgnoreWords]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_Statistics]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_Statistics]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_attributes]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_attributes]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_users]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_users]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_profile]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_profile]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_groups]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_groups]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_RolesInUserGroup]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_RolesInUserGroup]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_PasswordVerify]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_PasswordVerify]
+GO
