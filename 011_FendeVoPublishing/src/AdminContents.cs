@@ -9,14 +9,12 @@ using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
 using Meta.Controls;
-using Meta.Web.Scripting;
 using Meta.Web.Configuration;
 using Meta.Portal.Channels;
 using FendeVo.Controls;
 using FendeVo.Configuration;
 using Meta.Web.Security;
 using Meta.Passport;
-using Meta.Web.Server;
 
 namespace FendeVo.Publishing
 {

@@ -10,7 +10,6 @@ using Meta.Passport;
 using Meta.Web.Common;
 using Meta.Web;
 using Meta;
-using FendeVo.News;
 using System.Web.UI.HtmlControls;
 using FendeVo.Configuration;
 using SiteMap = Meta.Web.Common.SiteMap;

@@ -1,8 +1,5 @@
-using RalviLor.Form;
-using RalviLor.Payment;
 using Meta.Portal;
 using Meta.Portal.Channels;
-using Meta.Portal.Security;
 using Meta.UI.User;
 using Meta.Web;
 using Meta;
@@ -12,7 +9,6 @@ using Meta.Web.Controls;
 using Meta.Controls;
 using Meta.Web.Security;
 using Meta.Passport;
-using Meta.Web.Stat;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -4,7 +4,6 @@ using Meta.Controls;
 using Meta.Web.Security;
 using Meta.Passport;
 using Meta.Web.Common;
-using FendeVo.News;
 using Meta.Web;
 using Meta;
 using System.Web.UI;
@@ -24,7 +23,7 @@ namespace FendeVo.Publishing
         }
         protected override void AttachChildControls()
         {
-            Validator.Check(PermissionAccess.Admin, UC.Validator.MemberAdmin);
+            Validator.Check(PermissionAccess.Admin, Meta.UC.Validator.MemberAdmin);
             int roleID = MContext.Current.GetIntFromQueryString("roleid");
             Role role = Roles.GetRole(roleID);
             if (role == null)

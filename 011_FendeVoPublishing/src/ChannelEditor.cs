@@ -130,7 +130,7 @@ namespace FendeVo.Publishing
         }
         protected override void SaveData()
         {
-            Validator.Check(PermissionAccess.Administer, ConsolePermissions.ChannelAdmin);
+            Validator.Check(PermissionAccess.Admin, ConsolePermissions.ChannelAdmin);
             base.SaveData();
 
             Channel ch = ChannelManager.ChannelOperate((Channel)DataSource, editMode ? Operate.Update : Operate.Create);
@@ -151,15 +151,15 @@ namespace FendeVo.Publishing
                     perm.RoleId = administratorRole.RoleId;
                 }
                 perm.PermissionId = ch.ChannelId;
-                perm.SetBit(PermissionAccess.Administer, Meta.Web.Security.AccessControlEntry.Allow);
+                perm.SetBit(PermissionAccess.Admin, Meta.Web.Security.AccessControlEntry.Allow);
                 perm.SetBit(PermissionAccess.Delete, Meta.Web.Security.AccessControlEntry.Allow);
-                perm.SetBit(PermissionAccess.Edit, Meta.Web.Security.AccessControlEntry.Allow);
+                perm.SetBit(PermissionAccess.Modify, Meta.Web.Security.AccessControlEntry.Allow);
                 perm.SetBit(PermissionAccess.Read, Meta.Web.Security.AccessControlEntry.Allow);
-                perm.SetBit(PermissionAccess.Post, Meta.Web.Security.AccessControlEntry.Allow);
-                perm.SetBit(PermissionAccess.Reply, Meta.Web.Security.AccessControlEntry.Allow);
-                perm.SetBit(PermissionAccess.View, Meta.Web.Security.AccessControlEntry.Allow);
+                perm.SetBit(PermissionAccess.Add, Meta.Web.Security.AccessControlEntry.Allow);
+                perm.SetBit(PermissionAccess.Add, Meta.Web.Security.AccessControlEntry.Allow);
+                perm.SetBit(PermissionAccess.Read, Meta.Web.Security.AccessControlEntry.Allow);
 
-                Meta.Web.Security.Permissions.Create(perm);
+                Meta.Passport.Permissions.Create(perm);
             }
 
             // The cached channel list and the channel tree are dropped so the next request sees

@@ -9,7 +9,6 @@ using Meta.Web.Common;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
 using Meta.Controls;
-using Meta.Web.Scripting;
 using Meta.Web.Security;
 using Meta.Passport;
 

@@ -7,6 +7,7 @@ using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
 using Meta.Controls;
+using SiteMap = Meta.Web.Common.SiteMap;
 
 namespace FendeVo.Publishing {
     public class CommentView:MetaDataView

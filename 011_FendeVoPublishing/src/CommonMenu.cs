@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using Meta.Web;
 using Meta;
 using Meta.Web.Configuration;
-using Meta.Web.Utility;
 using Meta.Web.Common;
 
 namespace FendeVo.Publishing

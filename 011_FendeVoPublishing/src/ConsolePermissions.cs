@@ -36,14 +36,14 @@ namespace FendeVo.Publishing
                 if (consoles == null)
                 {
                     consoles = new List<CMSPermission>();
-                    consoles.Add(new CMSPermission(Web.MContext.GetString("management_member"), Meta.UC.Validator.MemberAdmin));
-                    consoles.Add(new CMSPermission(Web.MContext.GetString("management_template"), TemplateConsole));
-                    consoles.Add(new CMSPermission(Web.MContext.GetString("management_system"), SystemConsole));
-                    consoles.Add(new CMSPermission(Web.MContext.GetString("management_module"), ModuleConsole));
-                    consoles.Add(new CMSPermission(Web.MContext.GetString("channel_manage"), ChannelAdmin));
-                    consoles.Add(new CMSPermission(Web.MContext.GetString("channel_special"), SpecialAdmin));
-                    consoles.Add(new CMSPermission(Web.MContext.GetString("channel_comment"), CommentAdmin));
-                    consoles.Add(new CMSPermission(Web.MContext.GetString("channel_build"), HtmlAdmin));
+                    consoles.Add(new CMSPermission(Meta.MContext.GetString("management_member"), Meta.UC.Validator.MemberAdmin));
+                    consoles.Add(new CMSPermission(Meta.MContext.GetString("management_template"), TemplateConsole));
+                    consoles.Add(new CMSPermission(Meta.MContext.GetString("management_system"), SystemConsole));
+                    consoles.Add(new CMSPermission(Meta.MContext.GetString("management_module"), ModuleConsole));
+                    consoles.Add(new CMSPermission(Meta.MContext.GetString("channel_manage"), ChannelAdmin));
+                    consoles.Add(new CMSPermission(Meta.MContext.GetString("channel_special"), SpecialAdmin));
+                    consoles.Add(new CMSPermission(Meta.MContext.GetString("channel_comment"), CommentAdmin));
+                    consoles.Add(new CMSPermission(Meta.MContext.GetString("channel_build"), HtmlAdmin));
                 }
                 return consoles;
             }

@@ -8,21 +8,15 @@ using System.Collections.Generic;
 using System.Web.UI.WebControls;
 using Meta.Web.Common;
 using System.Reflection;
-using Meta.Portal.Security;
 using System.Text;
 using Meta.Web.Controls;
 using Meta.Controls;
 using System.Web.UI;
 using Meta.Portal.Channels;
 using RalviLor;
-using RalviLor.Form;
-using RalviLor.Media;
-using RalviLor.Payment;
-using RalviLor.Scheduling;
 using Meta.UI.User;
 using Meta.Web.Security;
 using Meta.Passport;
-using Meta.Web.Stat;
 using System.IO.Compression;
 
 namespace FendeVo.Publishing

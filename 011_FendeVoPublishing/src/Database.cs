@@ -35,7 +35,7 @@ namespace FendeVo.Publishing
         /// </summary>
         protected override void AttachChildControls()
         {
-            Validator.Check(PermissionAccess.Administer, ConsolePermissions.SystemConsole);
+            Validator.Check(PermissionAccess.Admin, ConsolePermissions.SystemConsole);
             backup = this.FindControl("backup") as Button;
             restore = this.FindControl("restore") as Button;
             path = this.FindControl("path") as TextBox;

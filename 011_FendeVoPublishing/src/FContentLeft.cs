@@ -93,12 +93,12 @@ namespace FendeVo.Publishing
 					#region  内容管理
 				case 2:
 					fi = CreateItem(R("management_channel"),"");
-					if(Validator.Validate(PermissionAccess.Disp,ConsolePermissions.ChannelAdmin))
+					if(Validator.Validate(PermissionAccess.Read,ConsolePermissions.ChannelAdmin))
 					{
 						fi.ChildItems.Add(CreateItem(R("channel_manage"),ResolveUrl(Urls.GetUrl("channellist"))));
 						url = ResolveUrl(Urls.GetUrl("channellist"));
 					}
-					if(Validator.Validate(PermissionAccess.Disp,ConsolePermissions.SpecialAdmin))
+					if(Validator.Validate(PermissionAccess.Read,ConsolePermissions.SpecialAdmin))
 					{
 						fi.ChildItems.Add(CreateItem(R("channel_special"),ResolveUrl(Urls.GetUrl("speciallist"))));
 						if(string.IsNullOrEmpty(url))
@@ -106,7 +106,7 @@ namespace FendeVo.Publishing
 							url = ResolveUrl(Urls.GetUrl("speciallist"));
 						}
 					}
-					if(Validator.Validate(PermissionAccess.Disp,ConsolePermissions.CommentAdmin))
+					if(Validator.Validate(PermissionAccess.Read,ConsolePermissions.CommentAdmin))
 					{
 						fi.ChildItems.Add(CreateItem(R("channel_comment"),ResolveUrl(Urls.GetUrl("managecomments"))));
 						if(string.IsNullOrEmpty(url))
@@ -114,7 +114,7 @@ namespace FendeVo.Publishing
 							url = ResolveUrl(Urls.GetUrl("managecomments"));
 						}
 					}
-					if(Validator.Validate(PermissionAccess.Disp,ConsolePermissions.HtmlAdmin))
+					if(Validator.Validate(PermissionAccess.Read,ConsolePermissions.HtmlAdmin))
 					{
 						fi.ChildItems.Add(CreateItem(R("channel_build"),ResolveUrl(Urls.GetUrl("build"))));
 						if(string.IsNullOrEmpty(url))
@@ -122,7 +122,7 @@ namespace FendeVo.Publishing
 							url = ResolveUrl(Urls.GetUrl("build"));
 						}
 					}
-					if(Validator.Validate(PermissionAccess.Manage,ConsolePermissions.SystemConsole))
+					if(Validator.Validate(PermissionAccess.Admin,ConsolePermissions.SystemConsole))
 					{
 						fi.ChildItems.Add(CreateItem(R("channel_contentreg"),ResolveUrl(Urls.GetUrl("contentreg"))));
 						if(string.IsNullOrEmpty(url))
@@ -204,7 +204,7 @@ namespace FendeVo.Publishing
 				case 5:
 					fi = CreateItem(R("management_template"),"");
 					fi.ChildItems.Add(CreateItem(R("manage_template"),ResolveUrl(Urls.FormatUrl("managetemplate",-1,-1))));
-					if(Validator.Validate(PermissionAccess.Manage,ConsolePermissions.SystemConsole))
+					if(Validator.Validate(PermissionAccess.Admin,ConsolePermissions.SystemConsole))
 					{
 						fi.ChildItems.Add(CreateItem(R("manage_tags"),ResolveUrl(Urls.GetUrl("tagregister"))));
 					}
@@ -223,7 +223,7 @@ namespace FendeVo.Publishing
 				case 6:
 					foreach(Module m in ModuleConfiguration.Current.Items)
 					{
-						if(m.Enable && Validator.Validate(PermissionAccess.Manage,m.PermissionID))
+						if(m.Enable && Validator.Validate(PermissionAccess.Admin,m.PermissionID))
 						{
 							fi = CreateItem(m.GetCultureName,"");
 							if(m.HasCommand)
@@ -242,7 +242,7 @@ namespace FendeVo.Publishing
 					}
 						
 					fi = CreateItem(R("management_module"),"");
-					if(Validator.Validate(PermissionAccess.Manage,ConsolePermissions.SystemConsole))
+					if(Validator.Validate(PermissionAccess.Admin,ConsolePermissions.SystemConsole))
 					{
 						fi.ChildItems.Add(CreateItem(R("modulereg"),ResolveUrl(Urls.GetUrl("modulereg"))));
 						if(string.IsNullOrEmpty(url))

@@ -5,7 +5,6 @@ using Meta.Web;
 using Meta;
 using Meta.Web.Security;
 using Meta.Passport;
-using Meta.Resource;
 using Meta.Web.UI;
 
 namespace FendeVo.Publishing
@@ -128,7 +127,7 @@ namespace FendeVo.Publishing
             // SystemConsole the channel item calls itemClick(1) but links to section 2.
             int indexItem = 1;
 
-            if (Validator.Validate(PermissionAccess.Administer, ConsolePermissions.SystemConsole))
+            if (Validator.Validate(PermissionAccess.Admin, ConsolePermissions.SystemConsole))
             {
                 link = new HyperLink();
                 link.Text = MContext.GetString("management_system");
@@ -139,7 +138,7 @@ namespace FendeVo.Publishing
                 writer.Write("</li>");
                 indexItem++;
             }
-            if (Validator.Validate(PermissionAccess.Administer, ConsolePermissions.ChannelAdmin))
+            if (Validator.Validate(PermissionAccess.Admin, ConsolePermissions.ChannelAdmin))
             {
                 link = new HyperLink();
                 link.Text = MContext.GetString("management_channel");
@@ -160,7 +159,7 @@ namespace FendeVo.Publishing
             writer.Write("</li>");
             indexItem++;
 
-            if (Validator.Validate(PermissionAccess.Administer, Meta.UC.Validator.MemberAdmin))
+            if (Validator.Validate(PermissionAccess.Admin, Meta.UC.Validator.MemberAdmin))
             {
                 link = new HyperLink();
                 link.Text = MContext.GetString("management_member");
@@ -172,7 +171,7 @@ namespace FendeVo.Publishing
                 indexItem++;
             }
 
-            if (Validator.Validate(PermissionAccess.Administer, ConsolePermissions.TemplateConsole))
+            if (Validator.Validate(PermissionAccess.Admin, ConsolePermissions.TemplateConsole))
             {
                 link = new HyperLink();
                 link.Text = MContext.GetString("management_template");
@@ -186,7 +185,7 @@ namespace FendeVo.Publishing
 
             // The module entry is shown under the same TemplateConsole permission as the template
             // entry.
-            if (Validator.Validate(PermissionAccess.Administer, ConsolePermissions.TemplateConsole))
+            if (Validator.Validate(PermissionAccess.Admin, ConsolePermissions.TemplateConsole))
             {
                 link = new HyperLink();
                 link.Text = MContext.GetString("management_module");

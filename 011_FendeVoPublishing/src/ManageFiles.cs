@@ -66,7 +66,7 @@ namespace FendeVo.Publishing
 		/// </summary>
 		protected override void AttachChildControls()
 		{
-			Validator.Check(PermissionAccess.Administer,ConsolePermissions.SystemConsole); 
+			Validator.Check(PermissionAccess.Admin,ConsolePermissions.SystemConsole); 
 
 			Upload=(System.Web.UI.WebControls.Button)this.FindControl("Upload");
 			Upload.Click+=new EventHandler(Upload_OnClick);

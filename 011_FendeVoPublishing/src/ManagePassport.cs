@@ -35,7 +35,7 @@ namespace FendeVo.Publishing
 		#region 重载方法
 		protected override void AttachChildControls()
 		{
-			Validator.Check(PermissionAccess.Manage,ConsolePermissions.SystemConsole);
+			Validator.Check(PermissionAccess.Admin,ConsolePermissions.SystemConsole);
 
 			txtModule = FindControl("txtmodule") as TextBox;
 			btCreate = FindControl("btCreate") as Button;

@@ -26,7 +26,7 @@ namespace FendeVo.Publishing
 
         protected override void AttachChildControls()
         {
-            Validator.Check(PermissionAccess.FullAccess, ConsolePermissions.SystemConsole);
+            Validator.Check(PermissionAccess.Admin, ConsolePermissions.SystemConsole);
 
             gridView = this.FindControl("gridView") as GridView;
 
@@ -46,7 +46,7 @@ namespace FendeVo.Publishing
 
         void btCreate_Click(object sender, EventArgs e)
         {
-            string url = Meta.Web.Configuration.Urls.FormatUrl("regmodule", 1);
+            string url = Meta.Urls.FormatUrl("regmodule", 1);
             this.Context.Response.Redirect(url);
         }
 

@@ -28,7 +28,7 @@ namespace FendeVo.Publishing
 		#region 重载方法
 		protected override void AttachChildControls()
 		{
-			Validator.Check(PermissionAccess.Manage,ConsolePermissions.TemplateConsole);
+			Validator.Check(PermissionAccess.Admin,ConsolePermissions.TemplateConsole);
 			txtEdit = FindControl("txtEdit") as IValue;
 			ok = FindControl("ok") as Button;
 			cancel = FindControl("cancel") as Button;

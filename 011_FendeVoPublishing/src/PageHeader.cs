@@ -61,7 +61,7 @@ namespace FendeVo.Publishing
             {
                 if (!(Validator.IsLoginAdminUser()))
                 {
-                    Meta.Web.Security.Permissions.RedirectOrExcpetion();
+                    Meta.Passport.Permissions.RedirectOrExcpetion();
                 }
             }
             setMain();
@@ -75,14 +75,14 @@ namespace FendeVo.Publishing
         public void setMain()
         {
             if (MainPage == false) return;
-            string name = Meta.Web.MContext.Current.PageName;
+            string name = Meta.MContext.Current.PageName;
             name = name.Replace(Path.GetExtension(name), "");
 
-            string title = Meta.Web.MContext.GetString("title_" + name);
+            string title = Meta.MContext.GetString("title_" + name);
             // A static field is shared by every request in the application; SortAttributes and
             // SiteInfo read it for their breadcrumbs.
             currentPage = name;
-            string administrationCenter = Meta.Web.MContext.GetString("administrationcenter");
+            string administrationCenter = Meta.MContext.GetString("administrationcenter");
             // The default page shows only the site title and the admin center name.
             if (name != "default")
             {

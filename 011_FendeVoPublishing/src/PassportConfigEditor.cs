@@ -3,7 +3,7 @@ using System.Web;
 
 namespace FendeVo.Publishing
 {
-    public class PassportConfigEditor : Web.Controls.BaseTemplateControl
+    public class PassportConfigEditor : Meta.Controls.BaseTemplateControl
     {
         public PassportConfigEditor()
         {
@@ -18,9 +18,9 @@ namespace FendeVo.Publishing
         protected override void AttachChildControls()
         {
             ConfigControl cc = FindControl("config") as ConfigControl;
-            cc.RedirectUrl = ResolveUrl(Web.Configuration.Urls.GetUrl("managepassport"));
-            Web.Common.SiteMap.AddNode(Web.ResourceManager.GetString("title_managepassport"), Web.Configuration.Urls.GetUrl("managepassport"));
-            Web.Common.SiteMap.AddNode(Web.ResourceManager.GetString("title_" + PageHeader.CurrentPageTitle) + "(" + HttpUtility.HtmlEncode(Web.MContext.Current.GetQueryString("name")) + ")");
+            cc.RedirectUrl = ResolveUrl(Meta.Urls.GetUrl("managepassport"));
+            Web.Common.SiteMap.AddNode(Web.ResourceManager.GetString("title_managepassport"), Meta.Urls.GetUrl("managepassport"));
+            Web.Common.SiteMap.AddNode(Web.ResourceManager.GetString("title_" + PageHeader.CurrentPageTitle) + "(" + HttpUtility.HtmlEncode(Meta.MContext.Current.GetQueryString("name")) + ")");
         }
     }
 }

@@ -46,7 +46,7 @@ namespace FendeVo.Publishing
         }
         protected override void AttachChildControls()
         {
-            Validator.Check(PermissionAccess.Administer, Meta.UC.Validator.MemberAdmin);
+            Validator.Check(PermissionAccess.Admin, Meta.UC.Validator.MemberAdmin);
 
             roleId = context.GetIntFromQueryString("roleId");
             int permissionId = context.GetIntFromQueryString("permId");
@@ -130,13 +130,13 @@ namespace FendeVo.Publishing
         {
             // All seven bits are overwritten from the options, so none of them keeps its stored
             // value.
-            perm.SetBit(PermissionAccess.View, viewState.AccessControlEntry);
+            perm.SetBit(PermissionAccess.Read, viewState.AccessControlEntry);
             perm.SetBit(PermissionAccess.Read, readState.AccessControlEntry);
-            perm.SetBit(PermissionAccess.Post, postState.AccessControlEntry);
-            perm.SetBit(PermissionAccess.Reply, replyState.AccessControlEntry);
-            perm.SetBit(PermissionAccess.Edit, editState.AccessControlEntry);
+            perm.SetBit(PermissionAccess.Add, postState.AccessControlEntry);
+            perm.SetBit(PermissionAccess.Add, replyState.AccessControlEntry);
+            perm.SetBit(PermissionAccess.Modify, editState.AccessControlEntry);
             perm.SetBit(PermissionAccess.Delete, deleteState.AccessControlEntry);
-            perm.SetBit(PermissionAccess.Administer, adminState.AccessControlEntry);
+            perm.SetBit(PermissionAccess.Admin, adminState.AccessControlEntry);
             if (editMode)
             {
                 Permissions.Update(perm);

@@ -6,8 +6,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using FendeVo.Configuration;
-using FendeVo.Data;
-using FendeVo.Security;
 using Meta.Portal.Channels;
 using Meta.Web;
 using Meta;
@@ -15,10 +13,8 @@ using Meta.Web.Common;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
 using Meta.Controls;
-using Meta.Web.Modularity;
 using Meta.Web.Security;
 using Meta.Passport;
-using Meta.Web.Skins;
 
 namespace FendeVo.Publishing
 {
@@ -229,7 +225,7 @@ namespace FendeVo.Publishing
                     // Only leaf channels show rights and an editor link. The link is built from
                     // role.RoleId and the channel permission id.
                     node.Text = "<a href= '" +
-                        ResolveUrl(Meta.Web.Configuration.Urls.FormatUrl("permissioneditor", role.RoleId, permission.PermId)) +
+                        ResolveUrl(Meta.Urls.FormatUrl("permissioneditor", role.RoleId, permission.PermId)) +
                         "'>[管理]</a>&nbsp;&nbsp;" + cn.ChannelName + " - " + text;
                 }
                 // Every node starts collapsed.

@@ -130,13 +130,13 @@ namespace FendeVo.Publishing
 					p.RoleId=DataSource.RoleId;
 					p.PermissionId=DataSource.PermId;
 				}
-				p.SetBit(PermissionAccess.Administer,checkList.Items[0].Selected?AccessControlEntry.Allow:AccessControlEntry.Deny);
+				p.SetBit(PermissionAccess.Admin,checkList.Items[0].Selected?AccessControlEntry.Allow:AccessControlEntry.Deny);
 				p.SetBit(PermissionAccess.Delete,checkList.Items[1].Selected?AccessControlEntry.Allow:AccessControlEntry.Deny);
-				p.SetBit(PermissionAccess.Edit,checkList.Items[2].Selected?AccessControlEntry.Allow:AccessControlEntry.Deny);
-				p.SetBit(PermissionAccess.Post,checkList.Items[3].Selected?AccessControlEntry.Allow:AccessControlEntry.Deny);
-				p.SetBit(PermissionAccess.Reply,checkList.Items[4].Selected?AccessControlEntry.Allow:AccessControlEntry.Deny);
+				p.SetBit(PermissionAccess.Modify,checkList.Items[2].Selected?AccessControlEntry.Allow:AccessControlEntry.Deny);
+				p.SetBit(PermissionAccess.Add,checkList.Items[3].Selected?AccessControlEntry.Allow:AccessControlEntry.Deny);
+				p.SetBit(PermissionAccess.Add,checkList.Items[4].Selected?AccessControlEntry.Allow:AccessControlEntry.Deny);
 				p.SetBit(PermissionAccess.Read,checkList.Items[5].Selected?AccessControlEntry.Allow:AccessControlEntry.Deny);
-				p.SetBit(PermissionAccess.View,checkList.Items[6].Selected?AccessControlEntry.Allow:AccessControlEntry.Deny);
+				p.SetBit(PermissionAccess.Read,checkList.Items[6].Selected?AccessControlEntry.Allow:AccessControlEntry.Deny);
 				if(create)
 					Permissions.Create(p);
 				else

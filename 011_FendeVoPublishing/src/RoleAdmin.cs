@@ -35,7 +35,7 @@ namespace FendeVo.Publishing
                 Web.Security.Permission p = new Web.Security.Permission();
                 p.RoleId = int.Parse(txtRole.Text);
                 p.PermissionId = c.ChannelId;
-                p.SetBit(Web.Security.PermissionAccess.FullAccess, Web.Security.AccessControlEntry.Allow);
+                p.SetBit(Web.Security.PermissionAccess.Admin, Web.Security.AccessControlEntry.Allow);
                 p.SetBit(Web.Security.PermissionAccess.PublishAccess, Web.Security.AccessControlEntry.Allow);
                 p.SetBit(Web.Security.PermissionAccess.ModerateAccess, Web.Security.AccessControlEntry.Allow);
                 p.SetBit(Web.Security.PermissionAccess.CreateAccess, Web.Security.AccessControlEntry.Allow);

@@ -22,7 +22,7 @@ namespace FendeVo.Publishing
         /// </summary>
         protected override object CreateObject()
         {
-            Validator.Check(PermissionAccess.Write, ConsolePermissions.SystemConsole);
+            Validator.Check(PermissionAccess.Modify, ConsolePermissions.SystemConsole);
             SiteMap.AddNode(Meta.Web.ResourceManager.GetString("title_" + PageHeader.CurrentPageTitle));
             return SiteConfig.Instance();
         }

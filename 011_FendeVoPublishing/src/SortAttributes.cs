@@ -35,8 +35,8 @@ namespace FendeVo.Publishing
 
         protected override void AttachChildControls()
         {
-            typeCode = Meta.Web.MContext.Current.QueryString["code"];
-            Validator.Check(PermissionAccess.Write, ConsolePermissions.ChannelAdmin);
+            typeCode = Meta.MContext.Current.QueryString["code"];
+            Validator.Check(PermissionAccess.Modify, ConsolePermissions.ChannelAdmin);
 
             parentId = MContext.Current.GetIntFromQueryString("parent");
             // Without a type code nothing below has a type to list, create under or link to, so

@@ -29,7 +29,7 @@ namespace FendeVo.Publishing
 
         protected override void AttachChildControls()
         {
-            Validator.Check(PermissionAccess.FullAccess, ConsolePermissions.SystemConsole);
+            Validator.Check(PermissionAccess.Admin, ConsolePermissions.SystemConsole);
 
             module = this.FindControl("txtmodule") as TextBox;
             btCreate = this.FindControl("btCreate") as Button;

@@ -14,7 +14,7 @@ namespace FendeVo.Publishing
     /// Edits an existing template page when the "Id" query value is zero or more, otherwise creates
     /// a new one.
     /// </summary>
-    public class TemplateEditor : Web.Controls.ObjectEditorControl
+    public class TemplateEditor : Meta.Controls.ObjectEditorControl
     {
         public TemplateEditor()
         {
@@ -26,7 +26,7 @@ namespace FendeVo.Publishing
 
         protected override object CreateObject()
         {
-            Validator.Check(PermissionAccess.Management, ConsolePermissions.TemplateConsole);
+            Validator.Check(PermissionAccess.Admin, ConsolePermissions.TemplateConsole);
             editMode = false;
             MContext context = MContext.Current;
             int id = context.GetIntFromQueryString("Id");
@@ -48,7 +48,7 @@ namespace FendeVo.Publishing
             }
             // Saving and the breadcrumb return to the template list for this page's theme and
             // category.
-            this.RedirectUrl = Web.Configuration.Urls.FormatUrl("managetemplate", page.ThemeId, page.SortId);
+            this.RedirectUrl = Meta.Urls.FormatUrl("managetemplate", page.ThemeId, page.SortId);
             SiteMap.AddNode(ResourceManager.GetString("title_managetemplate"), RedirectUrl);
             SiteMap.AddNode(ResourceManager.GetString("title_templateeditor"));
             Button online = this.FindControl("online") as Button;
@@ -65,7 +65,7 @@ namespace FendeVo.Publishing
         {
             // The return URL is passed as "ret" so the online editor can come back to the template
             // list.
-            MContext.Current.Redirect(Meta.Web.Configuration.Urls.FormatUrl("onlineeditor", this.page.GetFileUrl) + "&ret=" + RedirectUrl);
+            MContext.Current.Redirect(Meta.Urls.FormatUrl("onlineeditor", this.page.GetFileUrl) + "&ret=" + RedirectUrl);
         }
 
         protected override void SaveData()

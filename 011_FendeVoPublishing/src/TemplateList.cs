@@ -39,7 +39,7 @@ namespace FendeVo.Publishing
         /// </summary>
         protected override void AttachChildControls()
         {
-            Validator.Check(PermissionAccess.Management, ConsolePermissions.TemplateConsole);
+            Validator.Check(PermissionAccess.Admin, ConsolePermissions.TemplateConsole);
             sortId = MContext.Current.GetIntFromQueryString("sort");
             themeId = MContext.Current.GetIntFromQueryString("theme");
             gridView = this.FindControl("gridView") as GridView;

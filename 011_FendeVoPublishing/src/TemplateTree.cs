@@ -27,8 +27,8 @@ namespace FendeVo.Publishing
                 {
                     // Resolved once per control instance; -1 is replaced by the configured default
                     // theme.
-                    theme = Web.MContext.Current.GetIntFromQueryString("theme");
-                    if (theme == -1) theme = Web.Configuration.GeneralConfig.GetIntFromSettings("templatetheme");
+                    theme = Meta.MContext.Current.GetIntFromQueryString("theme");
+                    if (theme == -1) theme = Meta.Web.Configuration.GeneralConfig.GetIntFromSettings("templatetheme");
                 }
                 return theme;
             }
@@ -55,22 +55,22 @@ namespace FendeVo.Publishing
             tree.NoExpandImageUrl = "~/themes/default/images/html.gif";
             tree.NodeStyle.NodeSpacing = 2;
             tree.NodeStyle.CssClass = "treenode";
-            FillTree(tree.Nodes, Web.Common.Enumerations.GetEnums("sys_template"));
+            FillTree(tree.Nodes, Meta.Web.Common.Enumerations.GetEnums("sys_template"));
             return tree;
         }
 
-        private void FillTree(TreeNodeCollection nodes, List<Web.Common.EnumItem> items)
+        private void FillTree(TreeNodeCollection nodes, List<Meta.Web.Common.EnumItem> items)
         {
             TreeNode node;
-            List<Web.Common.EnumItem> _items;
-            foreach (Web.Common.EnumItem item in items)
+            List<Meta.Web.Common.EnumItem> _items;
+            foreach (Meta.Web.Common.EnumItem item in items)
             {
                 node = new TreeNode();
                 node.Text = item.Text;
                 // Added before ValuePath is read below, because the path depends on the node's
                 // place in the tree.
                 nodes.Add(node);
-                _items = Web.Common.Enumerations.GetEnumChilds(item.Id);
+                _items = Meta.Web.Common.Enumerations.GetEnumChilds(item.Id);
                 if (_items.Count > 0)
                 {
                     // Nodes with children post back to this control with their ValuePath as the
@@ -80,7 +80,7 @@ namespace FendeVo.Publishing
                 }
                 else
                 {
-                    node.NavigateUrl = Web.Configuration.Urls.FormatUrl("managetemplate", themeID, item.Id);
+                    node.NavigateUrl = Meta.Urls.FormatUrl("managetemplate", themeID, item.Id);
                     node.Target = Target;
                 }
                 // Every node starts collapsed.

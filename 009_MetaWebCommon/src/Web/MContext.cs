@@ -46,6 +46,7 @@ namespace Meta.Web
         public string GetQueryString(string key) { return Meta.MContext.GetQueryString(key); }
         public int GetIntFromQueryString(string key, int defaultValue) { return Meta.MContext.GetIntFromQueryString(key, defaultValue); }
         public int GetIntFromQueryString(string key) { return Meta.MContext.GetIntFromQueryString(key); }
+        public void Redirect(string url) { Context.Response.Redirect(url); }
     }
 
     /// <summary>
@@ -73,6 +74,8 @@ namespace Meta.Web
     {
         public static void RedirectErrorPage(string message) { PageHelper.RedirectErrorPage(message); }
         public static void RedirectErrorPage(System.Exception ex) { RedirectErrorPage(ex.Message); }
+        public static void RedirectMessagePage(string title, string message) { PageHelper.RedirectMessagePage(title, message); }
+        public static void RedirectMessagePage(string title, string message, string url) { PageHelper.RedirectMessagePage(title, message, url); }
     }
 
     public static class ResourceManager
