@@ -5,15 +5,16 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
-using Meta.Web.Scripting;
+using Meta.Controls;
 using Meta.Web.Configuration;
 using Meta.Portal.Channels;
 using FendeVo.Controls;
 using FendeVo.Configuration;
 using Meta.Web.Security;
-using Meta.Web.Server;
+using Meta.Passport;
 
 namespace FendeVo.Publishing
 {

@@ -1,9 +1,11 @@
 using System.Text;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
-using FendeVo.News;
 using Meta.Web;
+using Meta;
 using System.Web.UI;
 using System.Data;
 using System.Web.UI.WebControls;
@@ -21,7 +23,7 @@ namespace FendeVo.Publishing
         }
         protected override void AttachChildControls()
         {
-            Validator.Check(PermissionAccess.Admin, UC.Validator.MemberAdmin);
+            Validator.Check(PermissionAccess.Admin, Meta.UC.Validator.MemberAdmin);
             int roleID = MContext.Current.GetIntFromQueryString("roleid");
             Role role = Roles.GetRole(roleID);
             if (role == null)

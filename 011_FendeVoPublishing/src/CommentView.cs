@@ -3,8 +3,11 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
+using SiteMap = Meta.Web.Common.SiteMap;
 
 namespace FendeVo.Publishing {
     public class CommentView:MetaDataView

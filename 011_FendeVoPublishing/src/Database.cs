@@ -5,9 +5,12 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace FendeVo.Publishing
 {
@@ -32,7 +35,7 @@ namespace FendeVo.Publishing
         /// </summary>
         protected override void AttachChildControls()
         {
-            Validator.Check(PermissionAccess.Administer, ConsolePermissions.SystemConsole);
+            Validator.Check(PermissionAccess.Admin, ConsolePermissions.SystemConsole);
             backup = this.FindControl("backup") as Button;
             restore = this.FindControl("restore") as Button;
             path = this.FindControl("path") as TextBox;

@@ -8,9 +8,12 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace FendeVo.Publishing
 {
@@ -63,7 +66,7 @@ namespace FendeVo.Publishing
 		/// </summary>
 		protected override void AttachChildControls()
 		{
-			Validator.Check(PermissionAccess.Administer,ConsolePermissions.SystemConsole); 
+			Validator.Check(PermissionAccess.Admin,ConsolePermissions.SystemConsole); 
 
 			Upload=(System.Web.UI.WebControls.Button)this.FindControl("Upload");
 			Upload.Click+=new EventHandler(Upload_OnClick);

@@ -3,10 +3,13 @@ using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 
 using Meta.UC;
 
@@ -32,7 +35,7 @@ namespace FendeVo.Publishing
 		#region 重载方法
 		protected override void AttachChildControls()
 		{
-			Validator.Check(PermissionAccess.Manage,ConsolePermissions.SystemConsole);
+			Validator.Check(PermissionAccess.Admin,ConsolePermissions.SystemConsole);
 
 			txtModule = FindControl("txtmodule") as TextBox;
 			btCreate = FindControl("btCreate") as Button;

@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using System.Web.UI.WebControls;
-using Meta.Web.Data;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 using FendeVo.Configuration;
 
 namespace FendeVo.Publishing
@@ -24,7 +26,7 @@ namespace FendeVo.Publishing
 
         protected override void AttachChildControls()
         {
-            Validator.Check(PermissionAccess.FullAccess, ConsolePermissions.SystemConsole);
+            Validator.Check(PermissionAccess.Admin, ConsolePermissions.SystemConsole);
 
             gridView = this.FindControl("gridView") as GridView;
 
@@ -44,7 +46,7 @@ namespace FendeVo.Publishing
 
         void btCreate_Click(object sender, EventArgs e)
         {
-            string url = Meta.Web.Configuration.Urls.FormatUrl("regmodule", 1);
+            string url = Meta.Urls.FormatUrl("regmodule", 1);
             this.Context.Response.Redirect(url);
         }
 

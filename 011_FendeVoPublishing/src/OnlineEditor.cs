@@ -2,9 +2,12 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Portal;
 
 namespace FendeVo.Publishing
@@ -25,7 +28,7 @@ namespace FendeVo.Publishing
 		#region 重载方法
 		protected override void AttachChildControls()
 		{
-			Validator.Check(PermissionAccess.Manage,ConsolePermissions.TemplateConsole);
+			Validator.Check(PermissionAccess.Admin,ConsolePermissions.TemplateConsole);
 			txtEdit = FindControl("txtEdit") as IValue;
 			ok = FindControl("ok") as Button;
 			cancel = FindControl("cancel") as Button;

@@ -6,18 +6,15 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using FendeVo.Configuration;
-using FendeVo.Data;
-using FendeVo.Security;
 using Meta.Portal.Channels;
 using Meta.Web;
-using Meta.Web.Caching;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
-using Meta.Web.Data;
-using Meta.Web.Modularity;
+using Meta.Controls;
 using Meta.Web.Security;
-using Meta.Web.Skins;
+using Meta.Passport;
 
 namespace FendeVo.Publishing
 {
@@ -228,7 +225,7 @@ namespace FendeVo.Publishing
                     // Only leaf channels show rights and an editor link. The link is built from
                     // role.RoleId and the channel permission id.
                     node.Text = "<a href= '" +
-                        ResolveUrl(Meta.Web.Configuration.Urls.FormatUrl("permissioneditor", role.RoleId, permission.PermId)) +
+                        ResolveUrl(Meta.Urls.FormatUrl("permissioneditor", role.RoleId, permission.PermId)) +
                         "'>[管理]</a>&nbsp;&nbsp;" + cn.ChannelName + " - " + text;
                 }
                 // Every node starts collapsed.

@@ -1,9 +1,11 @@
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
-using Meta.Web.Data;
 using Meta.Web.Security;
+using Meta.Passport;
 using System.Text;
 
 namespace FendeVo.Publishing
@@ -20,7 +22,7 @@ namespace FendeVo.Publishing
         /// </summary>
         protected override object CreateObject()
         {
-            Validator.Check(PermissionAccess.Write, ConsolePermissions.SystemConsole);
+            Validator.Check(PermissionAccess.Modify, ConsolePermissions.SystemConsole);
             SiteMap.AddNode(Meta.Web.ResourceManager.GetString("title_" + PageHeader.CurrentPageTitle));
             return SiteConfig.Instance();
         }

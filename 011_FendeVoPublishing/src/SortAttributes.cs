@@ -1,14 +1,16 @@
 using System;
 using System.Text;
 using Meta.Web;
+using Meta;
 
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
-using Meta.Web.Data;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace FendeVo.Publishing
 {
@@ -33,8 +35,8 @@ namespace FendeVo.Publishing
 
         protected override void AttachChildControls()
         {
-            typeCode = Meta.Web.MContext.Current.QueryString["code"];
-            Validator.Check(PermissionAccess.Write, ConsolePermissions.ChannelAdmin);
+            typeCode = Meta.MContext.Current.QueryString["code"];
+            Validator.Check(PermissionAccess.Modify, ConsolePermissions.ChannelAdmin);
 
             parentId = MContext.Current.GetIntFromQueryString("parent");
             // Without a type code nothing below has a type to list, create under or link to, so

@@ -2,11 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Meta.Web;
+using Meta;
 using System.IO;
 using System.Web.UI.WebControls;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 using FendeVo;
 namespace FendeVo.Publishing
@@ -36,7 +39,7 @@ namespace FendeVo.Publishing
         /// </summary>
         protected override void AttachChildControls()
         {
-            Validator.Check(PermissionAccess.Management, ConsolePermissions.TemplateConsole);
+            Validator.Check(PermissionAccess.Admin, ConsolePermissions.TemplateConsole);
             sortId = MContext.Current.GetIntFromQueryString("sort");
             themeId = MContext.Current.GetIntFromQueryString("theme");
             gridView = this.FindControl("gridView") as GridView;

@@ -82,6 +82,9 @@ namespace Meta.Web
         public static void RedirectErrorPage(string message, string url) { PageHelper.RedirectErrorPage(message, url); }
         public static void ShowDialog(string message) { PageHelper.ShowDialog(message, false); }
         public static void ShowDialog(string message, bool back) { PageHelper.ShowDialog(message, back); }
+        public static void RedirectErrorPage(System.Exception ex) { RedirectErrorPage(ex.Message); }
+        public static void RedirectMessagePage(string title, string message) { PageHelper.RedirectMessagePage(title, message); }
+        public static void RedirectMessagePage(string title, string message, string url) { PageHelper.RedirectMessagePage(title, message, url); }
     }
 
     public static class ResourceManager
