@@ -4,7 +4,9 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 
 namespace Meta.Web.Votes
@@ -75,7 +77,7 @@ namespace Meta.Web.Votes
         {
             string msg = MContext.GetString("votesuccess");
             this.vote.DoVote(ref msg);
-            Meta.Web.Controls.Messages.ShowDialog (msg );
+            Meta.Web.Messages.ShowDialog (msg );
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Web;
 
 using Meta.Web.Common;
 using Meta.Web.Configuration;
+using Meta;
 
 namespace Meta.Web.Votes
 {

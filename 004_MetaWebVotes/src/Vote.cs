@@ -1,7 +1,6 @@
 using System;
 
 using Meta.Portal;
-using Meta.Portal.Attributes;
 
 namespace Meta.Web.Votes
 {

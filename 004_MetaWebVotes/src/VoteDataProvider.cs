@@ -5,6 +5,7 @@ using Meta.Web.Common;
 
 namespace Meta.Web.Votes
 {
+#if OLDER_COPY
     //interface
     public interface IVoteDataProvider
     {
@@ -13,6 +14,7 @@ namespace Meta.Web.Votes
         List<Vote> GetVotes();
         ObjectSet GetVotes(int state,   int pageIndex, int pageSize);
     }
+#endif
 
     public abstract class VoteDataProvider
     {

@@ -4,11 +4,13 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
-using Meta.Web.Scripting;
+using Meta.Controls;
+using Meta.Web.UI;
 using Meta.Web.Common;
-using Meta.Web.Common.Logs;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Configuration;
 namespace Meta.Web.Votes
 {
@@ -18,7 +20,7 @@ namespace Meta.Web.Votes
         public VoteEditor()
         {
             base.FileUrl = "skins/modules/VoteEditor.ascx";
-            base.RedirectUrl = Meta.Web.Configuration.Urls.GetUrl("managevotes");
+            base.RedirectUrl = Meta.Urls.GetUrl("managevotes");
         }
 
         public bool PermissionValidate
@@ -36,7 +38,7 @@ namespace Meta.Web.Votes
 
         protected override object CreateObject()
         {
-            Meta.Web.Security.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Read);
+            Meta.Passport.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Read);
             
             this.editMode=false;
             Vote v = null;
@@ -51,7 +53,7 @@ namespace Meta.Web.Votes
                 if (v == null)
                 {
                     Messages.RedirectErrorPage(new MetaException(
-                        ExceptionType.ReferenceIsInvalid).Message);
+                        ExceptionType.Data_NotFound).Message);
                 }
 
             }else{
@@ -62,7 +64,7 @@ namespace Meta.Web.Votes
             }
             Meta.Web.Common.SiteMap.AddNode(
                 ResourceManager.GetString("title_managevotes"),
-                Meta.Web.Configuration.Urls.GetUrl("managevotes"));
+                Meta.Urls.GetUrl("managevotes"));
             Meta.Web.Common.SiteMap.AddNode(ResourceManager.GetString("title_voteeditor"));
             return v;
         }
@@ -71,11 +73,11 @@ namespace Meta.Web.Votes
         {
             if (this.editMode)
             {
-                Meta.Web.Security.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Edit);
+                Meta.Passport.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Modify);
             }
             else
             {
-                Meta.Web.Security.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Create);
+                Meta.Passport.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Add);
             }
             VoteAccess.Access((Vote)data, editMode ? ObjectAction.Update : ObjectAction.Create);
         }

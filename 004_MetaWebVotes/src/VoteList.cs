@@ -5,11 +5,13 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
-using Meta.Web.Common.Logs;
-using Meta.Web.Scripting;
+using Meta.Web.UI;
 using Meta.Web.Configuration;
 
 namespace Meta.Web.Votes
@@ -29,7 +31,7 @@ namespace Meta.Web.Votes
         }
         protected override void AttachChildControls()
         {           
-            Meta.Web.Security.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Query);
+            Meta.Passport.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Read);
 
             gridView =this.FindControl("gridView") as GridView;
             toPage = this.FindControl("toPage") as Pagination;
@@ -55,7 +57,7 @@ namespace Meta.Web.Votes
         #region Approve, deny and delete
         private void btDeny_Click(object sender, EventArgs e)
         {
-            Meta.Web.Security.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Approve);
+            Meta.Passport.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Admin);
             for (int i = 0; i < this.gridView.Rows.Count; i++)
             {
                 GridViewRow row = this.gridView.Rows[i];
@@ -74,7 +76,7 @@ namespace Meta.Web.Votes
 
         private void btAllow_Click(object sender, EventArgs e)
         {
-            Meta.Web.Security.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Approve);
+            Meta.Passport.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Admin);
             for (int i = 0; i < this.gridView.Rows.Count; i++)
             {
                 GridViewRow row = this.gridView.Rows[i];
@@ -84,7 +86,7 @@ namespace Meta.Web.Votes
                     int voteId = int.Parse(this.gridView.DataKeys[i].Value.ToString());
                     
                     Vote vote = VoteAccess.GetVote(voteId);
-                    vote.State = (int)ApproveState.Approved;
+                    vote.State = (int)ApproveState.Allow;
                     VoteAccess.Access(vote, ObjectAction.Update);
                 }
             }   
@@ -93,7 +95,7 @@ namespace Meta.Web.Votes
 
         private void btDelete_Click(object sender, EventArgs e)
         {
-            Meta.Web.Security.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Delete);
+            Meta.Passport.Permissions.AccessCheck(Vote.PermissionID, PermissionAccess.Delete);
             for (int i = 0; i < this.gridView.Rows.Count; i++)
             {
                 GridViewRow row = this.gridView.Rows[i];
@@ -175,7 +177,7 @@ namespace Meta.Web.Votes
 
             HyperLinkField hf = new HyperLinkField();
             hf.DataNavigateUrlFields = new string[] { "voteid" };
-            string url = Meta.Web.Configuration.Urls.GetUrl("showvote");
+            string url = Meta.Urls.GetUrl("showvote");
             hf.DataNavigateUrlFormatString = url;
             hf.Target = "_blank";
 
@@ -213,7 +215,7 @@ namespace Meta.Web.Votes
             hf = new HyperLinkField();
             hf.DataNavigateUrlFields = new string[] { "voteid" };
             hf.Text = MContext.GetString("cmd_edit");
-            hf.DataNavigateUrlFormatString = Meta.Web.Configuration.Urls.GetUrl("voteeditor") + "?voteid={0}";
+            hf.DataNavigateUrlFormatString = Meta.Urls.GetUrl("voteeditor") + "?voteid={0}";
             hf.ItemStyle.Width = 60;
             gridView.Columns.Add(hf);
         }

@@ -3,11 +3,13 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace Meta.Web.Votes
 {
     public class VoteListBox : TextBox , IValue  
     {
+        public void SetParam(object o) { }
         public VoteListBox()
         {
             this.TextMode = TextBoxMode.MultiLine;

@@ -4,12 +4,14 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 
 namespace Meta.Web.Votes
 {
     public class VoteModeSelect : EnumDropDownList  , IValue 
     {
+        public void SetParam(object o) { }
         protected override System.Type GetEnumType()
         {
             return typeof(VoteMode);

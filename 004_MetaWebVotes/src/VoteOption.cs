@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 
 namespace Meta.Web.Votes
 {

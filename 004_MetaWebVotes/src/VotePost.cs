@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Common;
 
 namespace Meta.Web.Votes

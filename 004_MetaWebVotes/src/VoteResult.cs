@@ -2,7 +2,9 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
+using Meta;
 
 using Meta.Web;
 

@@ -91,7 +91,7 @@ namespace Meta.Web.Votes
         protected override void CreateChildControls()
         {
             base.CreateChildControls();
-            int voteid = Meta.Web.MContext.Current.GetIntFromQueryString("voteid");
+            int voteid = Meta.MContext.Current.GetIntFromQueryString("voteid");
 
             Vote v = VoteAccess.GetVote(voteid);
 

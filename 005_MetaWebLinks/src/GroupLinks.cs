@@ -3,11 +3,14 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Portal.Tags;
-using Meta.Web.Scripting;
+using Meta.Web.UI;
 
 namespace Meta.Web.Links
 {

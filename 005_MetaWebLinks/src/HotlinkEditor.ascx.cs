@@ -6,9 +6,13 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 
 using Meta.Web.Common;
+using SiteMap = Meta.Web.Common.SiteMap;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.Web.Links
 {
@@ -47,7 +51,7 @@ namespace Meta.Web.Links
         {
             if (PermissionValidate)
             {
-                Permissions.AccessCheck(Hotlink.PermissionID, PermissionAccess.Set);
+                Permissions.AccessCheck(Hotlink.PermissionID, PermissionAccess.Modify);
             }
 
             this.editMode = false;
@@ -63,14 +67,14 @@ namespace Meta.Web.Links
 
                 if (hotlink == null)
                 {
-                    Messages.RedirectErrorPage(new MetaException(ExceptionType.ObjectNotFound));
+                    Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound));
                 }
             }
             else
             {
                 hotlink = new Hotlink();
                 // New links start Pending, so they stay hidden from visitors until approved.
-                hotlink.State = ApproveState.Pending;
+                hotlink.State = ApproveState.NotSet;
             }
 
             SiteMap.AddNode(ResourceManager.GetString("title_managelinks"), Urls.GetUrl("managelinks"));
@@ -87,7 +91,7 @@ namespace Meta.Web.Links
             // editMode is set in CreateObject, so the Update/Add choice depends on CreateObject
             // having run first in this request.
             if (editMode)
-                Permissions.AccessCheck(Hotlink.PermissionID, PermissionAccess.Update);
+                Permissions.AccessCheck(Hotlink.PermissionID, PermissionAccess.Modify);
             else
                 Permissions.AccessCheck(Hotlink.PermissionID, PermissionAccess.Add);
 

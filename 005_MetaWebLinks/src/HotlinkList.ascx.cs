@@ -8,10 +8,14 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
+using SiteMap = Meta.Web.Common.SiteMap;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
-using Meta.Web.Scripting;
+using Meta;
+using Meta.Web.UI;
 
 namespace Meta.Web.Links
 {
@@ -41,7 +45,7 @@ namespace Meta.Web.Links
         {
             // Query access is checked before any control is wired, so a user without it never gets
             // the grid bound.
-            Permissions.AccessCheck(Hotlink.PermissionID, PermissionAccess.Query);
+            Permissions.AccessCheck(Hotlink.PermissionID, PermissionAccess.Read);
 
             // The grid, the pager and the groupId list are used without null checks, so the skin
             // must contain them. The create and delete buttons are optional.
@@ -110,7 +114,7 @@ namespace Meta.Web.Links
                     // The removal only needs the Id, so the other fields stay unset.
                     Hotlink hotlink = new Hotlink();
                     hotlink.Id = id;
-                    HotlinkAccess.Access(hotlink, ObjectAction.Remove);
+                    HotlinkAccess.Access(hotlink, ObjectAction.Delete);
                 }
             }
 

@@ -31,7 +31,7 @@ namespace Meta.Web.Links
                 pageIndex = 1;
 
             // Visitors only ever get Approved links from this tag.
-            ObjectSet set = HotlinkAccess.GetHotlinks(groupId, ApproveState.Approved, pageIndex, pageSize);
+            ObjectSet set = HotlinkAccess.GetHotlinks(groupId, ApproveState.Allow, pageIndex, pageSize);
             return (System.Collections.Generic.List<object>)set.List;
         }
     }

@@ -1,4 +1,5 @@
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Common;
 
 namespace Meta.Web.Links

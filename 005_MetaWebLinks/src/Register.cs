@@ -1,5 +1,7 @@
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using FendeVo.Configuration;
 using Meta.Web;
 using System;

@@ -1,7 +1,10 @@
 using System;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using System.Web.UI;
 
@@ -12,7 +15,7 @@ using System.Web.UI.HtmlControls;
 
 namespace Meta.UC.Controls
 {
-    public class AddFriend : Meta.Web.Controls.BaseTemplateControl
+    public class AddFriend : Meta.Controls.BaseTemplateControl
     {
 
 

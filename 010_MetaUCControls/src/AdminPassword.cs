@@ -7,8 +7,11 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
+using SiteMap = Meta.Web.Common.SiteMap;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
 using System.Security.Permissions;
 
@@ -20,8 +23,8 @@ namespace Meta.UC.Controls
         private TextBox txtNew;
         private TextBox txtRnew;
         private Button btOk;
-        private MContext context;
-        private Meta.Web.Security.User changeUser;
+        private Meta.Web.CurrentContext context;
+        private Meta.Passport.User changeUser;
         public AdminPassword(){
             FileUrl = "skins/ucenter/adminPassword.ascx";
         }
@@ -31,7 +34,7 @@ namespace Meta.UC.Controls
             context = MContext.Current;
             Validator.Check(Meta.Web.Security.PermissionAccess.Delete);
             int userid = context.GetIntFromQueryString("userid");
-            changeUser = Meta.Web.Security.Users.GetUser(userid);
+            changeUser = Meta.Passport.Users.GetUser(userid);
             if (changeUser == null)
                 Messages.RedirectErrorPage("会员不存在!");
 
@@ -49,10 +52,10 @@ namespace Meta.UC.Controls
         {
             bool isok = true;
             string msg = "";
-            if (txtNew.Text.Length < Meta.Web.Security.Users.MinRequiredPasswordLength || txtNew.Text.Length > 20)
+            if (txtNew.Text.Length < Meta.Passport.Users.MinRequiredPasswordLength || txtNew.Text.Length > 20)
             {
                 isok = false;
-                msg = string.Format(MContext.GetString("reg_passwordinvalid"), Meta.Web.Security.Users.MinRequiredPasswordLength);
+                msg = string.Format(MContext.GetString("reg_passwordinvalid"), Meta.Passport.Users.MinRequiredPasswordLength);
             }
 
             if (isok)

@@ -3,6 +3,7 @@ using System.Text;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 
 namespace Meta.UC.Controls

@@ -1,8 +1,11 @@
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 
 namespace Meta.UC.Controls
 {

@@ -4,21 +4,23 @@ using System.Web.UI.WebControls;
 using System.Web.Security;
 
 using Meta.Web;
-using Meta.Web.DataAccess;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace Meta.UC.Controls
 {
-    public class ChangePassword : Meta.Web.Controls.BaseTemplateControl
+    public class ChangePassword : Meta.Controls.BaseTemplateControl
     {
         Literal litUserName;
         TextBox txtOld;
         TextBox txtNew;
         TextBox txtRnew;
         Button btOk;
-        MContext context;
-        Meta.Web.Security.User changeUser;
+        Meta.Web.CurrentContext context;
+        Meta.Passport.User changeUser;
         public ChangePassword()
         {
             this.FileUrl = "skins/ucenter/chanagepassword.ascx";

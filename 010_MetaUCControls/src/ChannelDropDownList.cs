@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using System.Web.UI.WebControls;
 using Meta.Web.Configuration;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI;
 
 
@@ -12,6 +14,7 @@ namespace Meta.UC.Controls
 {
     public class ChannelDropDownList : DropDownList,IValue 
     {
+        public void SetParam(object o) { }
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);

@@ -4,15 +4,18 @@ using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 namespace Meta.UC.Controls
 {
     public class ClientHander : BaseTemplateControl
     {
         string t;
-        MContext context;
+        Meta.Web.CurrentContext context;
 
         public ClientHander()
         {

@@ -1,8 +1,11 @@
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using Meta.Web;
 

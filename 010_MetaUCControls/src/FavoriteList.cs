@@ -6,10 +6,13 @@ using System.Web.UI.WebControls;
 using System.Web.UI;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
-using Meta.Web.Scripting;
+using Meta.Passport;
+using Meta.Web.UI;
 
 namespace Meta.UC.Controls
 {

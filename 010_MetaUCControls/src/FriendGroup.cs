@@ -2,8 +2,11 @@ using System;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 
 namespace Meta.UC.Controls

@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.Web;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Configuration;
 using System.Security.Permissions;
 

@@ -1,9 +1,12 @@
 using System;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.Security;
 using Meta.Web.Security;
+using Meta.Passport;
 
 
 namespace Meta.UC.Controls
@@ -40,7 +43,7 @@ namespace Meta.UC.Controls
 
         void btUsername_Click(object sender, EventArgs e)
         {
-            Meta.Web.Security.User user = Users.GetUser(txtUsername.Text);
+            Meta.Passport.User user = Users.GetUser(txtUsername.Text);
             if (user.UserName != Users.AnonymousUser)
             {
                 panUser.Visible = false;
@@ -54,7 +57,7 @@ namespace Meta.UC.Controls
         }
         void btQues_Click(object sender, EventArgs e)
         {
-            Meta.Web.Security.User user = Users.GetUser(txtUsername.Text);
+            Meta.Passport.User user = Users.GetUser(txtUsername.Text);
             if ( txtAn.Text == user.PasswordAnswer)
             {
                 panUser.Visible = false;
@@ -62,11 +65,11 @@ namespace Meta.UC.Controls
                 panOk.Visible = true;
                 PasswordVerify pwv = PasswordVerify.CreateVerify(user.UserId);
                 string url = MContext.Current.HostPath + 
-                    ResolveUrl( Meta.Web.Configuration.Urls.FormatUrl("resetpassUrl", pwv.VerifyStr ));
+                    ResolveUrl( Meta.Urls.FormatUrl("resetpassUrl", pwv.VerifyStr ));
 
                 try
                 {
-                    Meta.Web.Formatting formatting = new Web.Formatting();
+                    Meta.Formatting.TextFormatting formatting = new Web.Formatting();
                     formatting.Add("SiteName", Meta.Web.Configuration.GeneralConfig.SiteTitle);
                     formatting.Add("adminemailfrom", Meta.Web.Configuration.GeneralConfig.GetValue("AdminEmail"));
                     formatting.Add("resetpassurl", url);
@@ -81,7 +84,7 @@ namespace Meta.UC.Controls
                     }
                 }
                 catch (Exception exp) {
-                    Meta.Web.Diagnostics.Log.WriteError(DateTime.Now.ToString() + "\r\n发送邮件时发生错误:\r\n" + exp.ToString());
+                    Meta.Diagnostics.Log.WriteError(DateTime.Now.ToString() + "\r\n发送邮件时发生错误:\r\n" + exp.ToString());
                 }
             }
             else { Web.Messages.ShowDialog("问题答案不正确!"); }

@@ -3,13 +3,17 @@ using System.Collections.Generic;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 
 namespace Meta.UC.Controls
 {
     public class GroupDropDownList : DropDownList, IValue
     {
+        public void SetParam(object o) { }
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);

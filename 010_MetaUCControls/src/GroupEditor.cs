@@ -1,11 +1,14 @@
 using System.Web;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
 
 using Meta.Web.Security;
+using Meta.Passport;
 using System.Security.Permissions;
 
 namespace Meta.UC.Controls
@@ -31,7 +34,7 @@ namespace Meta.UC.Controls
                 editMode = true;
                 o = Enumerations.GetEnumItem(id);
                 if (o == null)
-                    Messages.RedirectErrorPage(new MetaException(ExceptionType.EmptyObject).Message);
+                    Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound).Message);
             }
             else
             {

@@ -6,8 +6,11 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
+using SiteMap = Meta.Web.Common.SiteMap;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
 using System.Security.Permissions;
 
@@ -56,7 +59,7 @@ namespace Meta.UC.Controls
                 EnumItem o = Enumerations.GetEnumItem(txtCode.Text);
                 if (o != null)
                 {
-                    Messages.RedirectErrorPage(new MetaException(ExceptionType.RepetitiveCode).Message);
+                    Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_Duplicate).Message);
                 }
                 o = new EnumItem();
                 o.Code = txtCode.Text;

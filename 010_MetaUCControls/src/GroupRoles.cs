@@ -1,9 +1,12 @@
 using System;
 using System.Text;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 using System.Web.UI.WebControls;
 using System.Web.UI;
@@ -11,14 +14,14 @@ using Meta.Web.Configuration;
 
 namespace Meta.UC.Controls
 {
-    public class GroupRoles: Meta.Web.Controls.BaseTemplateControl
+    public class GroupRoles: Meta.Controls.BaseTemplateControl
     {
         private Button btOK;
         private Button btCancel;
         private RoleCheckBoxList roleList;
 
         private int groupId;
-        private MContext context;
+        private Meta.Web.CurrentContext context;
 
         public GroupRoles()
         {

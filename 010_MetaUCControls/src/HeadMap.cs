@@ -1,7 +1,10 @@
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI.WebControls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 
 namespace Meta.UC.Controls

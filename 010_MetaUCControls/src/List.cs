@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 using System.Web.UI.WebControls;
 using System.Web.UI;
@@ -25,7 +27,7 @@ namespace Meta.UC.Controls
                 linkValue = this.ResolveUrl(item.Text);
                 if (!this.DesignMode)
                 {
-                    System.Collections.Specialized.NameValueCollection para = Meta.Web.MContext.Current.QueryString;
+                    System.Collections.Specialized.NameValueCollection para = Meta.MContext.Current.QueryString;
 
                     String[] p = new String[para.Count];
                     for (int i = 0; i < para.Count; i++)
@@ -41,7 +43,7 @@ namespace Meta.UC.Controls
                     else
                     {
                         linkValue = this.ResolveUrl(
-                            Meta.Web.Configuration.Urls.FormatUrl(item.Value, p));
+                            Meta.Urls.FormatUrl(item.Value, p));
                     }
                 }
                 string text = Web.ResourceManager.GetString(item.Text);

@@ -5,9 +5,12 @@ using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 
 namespace Meta.UC.Controls
@@ -110,7 +113,7 @@ namespace Meta.UC.Controls
 				User user = Users.GetUser(txtUsername.Text);
 				if (user != null)
 				{
-					MContext context = MContext.Current;
+					Meta.Web.CurrentContext context = MContext.Current;
                     if (user.State != (int)UserStatus.General)
                     {
                         Messages.RedirectErrorPage("会员未通过审核，请与管理员联系!");

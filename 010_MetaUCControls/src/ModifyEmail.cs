@@ -2,13 +2,16 @@ using System;
 using System.Web.UI.WebControls;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 
 namespace Meta.UC.Controls
 {
-    public class ModifyEmail : Meta.Web.Controls.BaseTemplateControl
+    public class ModifyEmail : Meta.Controls.BaseTemplateControl
     {
         TextBox txtName;
         TextBox txtPassword;
@@ -16,7 +19,7 @@ namespace Meta.UC.Controls
         TextBox txtEmail;
         Button btOK;
         Button btNext;
-        MContext context;
+        Meta.Web.CurrentContext context;
         ValidateCode validateCode;
         Panel panValidate;
         Panel panEmail;
@@ -61,7 +64,7 @@ namespace Meta.UC.Controls
         void btOK_Click(object sender, EventArgs e)
         {
             Users.ChangeProperty(context.UserName,"email" ,txtEmail.Text);
-            context.Redirect( Meta.Web.Configuration.Urls.GetUrl("space"));
+            context.Redirect( Meta.Urls.GetUrl("space"));
         }
     }
 }

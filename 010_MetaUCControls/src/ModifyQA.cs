@@ -3,9 +3,12 @@ using System.Web.UI.WebControls;
 using System.Web.UI;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.UC.Controls
 {
@@ -15,7 +18,7 @@ namespace Meta.UC.Controls
         TextBox txtQ, txtA;
         Button btOK;
 
-        MContext context;
+        Meta.Web.CurrentContext context;
         User changeUser;
 
         public ModifyQA()

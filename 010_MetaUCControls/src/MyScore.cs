@@ -1,7 +1,9 @@
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI;
 using System.Reflection;
 using Meta.Web.Configuration;
+using Meta;
 using System.Web.UI.WebControls;
 
 namespace Meta.UC.Controls
@@ -23,7 +25,7 @@ namespace Meta.UC.Controls
             {
                 set = new DefaultScoreSet();
             }
-            UserScore score = Scores.GetScore(Meta.Web.MContext.Current.User.UserId);
+            UserScore score = Scores.GetScore(Meta.MContext.Current.User.UserId);
             PropertyInfo[] propertyInfos = typeof(UserScore).GetProperties();
             foreach (PropertyInfo p in propertyInfos)
             {

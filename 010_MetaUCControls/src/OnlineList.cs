@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using System.Web.UI;
 
@@ -11,7 +14,7 @@ using Meta.Web.Configuration;
 
 namespace Meta.UC.Controls
 {
-    public class OnlineList : Meta.Web.Controls.MetaDataList
+    public class OnlineList : Meta.Controls.MetaDataList
     {
 
         protected override void OnInit(EventArgs e)
@@ -25,13 +28,13 @@ namespace Meta.UC.Controls
         {
             base.OnLoad(e);
             System.Collections.Hashtable runningList = Meta.Web.Security.UsersTracking.GetOnlineUserList();
-            List<Meta.Web.Security.User> list = new List<Meta.Web.Security.User>();
+            List<Meta.Passport.User> list = new List<Meta.Passport.User>();
             foreach (object key in runningList.Keys)
             {
                 Meta.Web.Security.Track t = runningList[key] as Meta.Web.Security.Track;
                 if (t != null && t.Registed)
                 {
-                    Meta.Web.Security.User u = Meta.Web.Security.Users.GetUser(t.UserName);
+                    Meta.Passport.User u = Meta.Passport.Users.GetUser(t.UserName);
                     Profile profile = ProfileAccess.GetProfile(u.UserId);
                     u["AvatarFile"] = profile.AvatarFile;
                     list.Add(u);

@@ -2,7 +2,9 @@ using System.Web;
 
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
+using Meta;
 using System.Security.Permissions;
 using Meta.Web;
 

@@ -1,9 +1,12 @@
 using System.Web;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.UC.Controls
 {
@@ -18,14 +21,14 @@ namespace Meta.UC.Controls
         {
             this.Page.Session["___location"] = "个人设置";
 
-            MContext context = MContext.Current;
+            Meta.Web.CurrentContext context = MContext.Current;
             int userid = context.GetIntFromQueryString("userid");
             if (userid == -1)
                 userid = MContext.Current.User.UserId;
 
             Profile profile = ProfileAccess.GetProfile(userid);
             if (profile == null)
-                Messages.RedirectErrorPage(new MetaException(ExceptionType.EmptyObject).Message);
+                Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound).Message);
 
             ModalDialog view = FindControl("btView") as ModalDialog;
             MetaFileUpload upload = FindControl("avatarFile") as MetaFileUpload;

@@ -1,7 +1,10 @@
 using System;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using System.Web.UI;
 
@@ -25,7 +28,7 @@ namespace Meta.UC.Controls
         }
         protected override object CreateObject()
         {
-            MContext c = MContext.Current;
+            Meta.Web.CurrentContext c = MContext.Current;
 
             int userId = c.GetIntFromQueryString("userid");
 

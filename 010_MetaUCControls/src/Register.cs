@@ -3,8 +3,11 @@ using System.Text;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Common;
 using System.Web;
@@ -119,7 +122,7 @@ namespace Meta.UC.Controls
                 group = Enumerations.GetEnumItemId(groupVal);
             }
             User user = Users.CreateUser(txtID.Text, txtNick.Text, txtPass.Text, txtEmail.Text, question.Text, answer.Text, group,out status);
-            MContext mContext = MContext.Current;
+            Meta.Web.CurrentContext mContext = MContext.Current;
             if (args.IsValid = status == UserCreateStatus.Success)
             {
                 Profile profile = new Profile();

@@ -7,8 +7,10 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
 using System.Security.Permissions;
 
@@ -20,10 +22,10 @@ namespace Meta.UC.Controls
         private TextBox txtNew;
         private TextBox txtRnew;
         private Button btOk;
-        private MContext context;
-        private Meta.Web.Security.User changeUser;
+        private Meta.Web.CurrentContext context;
+        private Meta.Passport.User changeUser;
         private string verifystr;
-        private Meta.Web.Security.PasswordVerify pver;
+        private Meta.Passport.PasswordVerify pver;
         public ResetPassword()
         {
             FileUrl = "skins/ucenter/resetpassword.ascx";
@@ -33,7 +35,7 @@ namespace Meta.UC.Controls
         {
             context = MContext.Current;
             verifystr = context.QueryString["verifystr"];
-            pver = Meta.Web.Security.PasswordVerify.GetPasswordVerify(verifystr, true);
+            pver = Meta.Passport.PasswordVerify.GetPasswordVerify(verifystr, true);
             if (pver == null)
             {
                 Page.Response.Redirect(Urls.GetUrl("space"));
@@ -46,7 +48,7 @@ namespace Meta.UC.Controls
                 Page.Response.Redirect(Urls.GetUrl("space"));
                 return;
             }
-            changeUser = Meta.Web.Security.Users.GetUser(pver.UserId);
+            changeUser = Meta.Passport.Users.GetUser(pver.UserId);
             if (changeUser == null)
             {
                 Page.Response.Redirect(Urls.GetUrl("space"));
@@ -66,9 +68,9 @@ namespace Meta.UC.Controls
                 Messages.ShowDialog("用户名不正确");
                 return;
             }
-            if (txtNew.Text.Length < Meta.Web.Security.Users.MinRequiredPasswordLength || txtNew.Text.Length > 20)
+            if (txtNew.Text.Length < Meta.Passport.Users.MinRequiredPasswordLength || txtNew.Text.Length > 20)
             {
-                Messages.ShowDialog(string.Format(MContext.GetString("reg_passwordinvalid"), Meta.Web.Security.Users.MinRequiredPasswordLength));
+                Messages.ShowDialog(string.Format(MContext.GetString("reg_passwordinvalid"), Meta.Passport.Users.MinRequiredPasswordLength));
                 return;
             }
 

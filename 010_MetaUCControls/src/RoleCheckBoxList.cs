@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Security;
+using Meta.Passport;
 
 using Meta.Web;
+using Meta;
 
 namespace Meta.UC.Controls
 {
@@ -19,7 +21,7 @@ namespace Meta.UC.Controls
         public override void DataBind()
         {
             try {
-                List<Role> userRoles = Roles.GetAllRole();
+                List<Role> userRoles = Roles.GetRoles();
                 DataSource = userRoles;
                 DataTextField = "rolename";
                 DataValueField = "roleid";

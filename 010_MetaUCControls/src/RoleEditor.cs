@@ -2,9 +2,12 @@ using System;
 using System.Text;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 
 namespace Meta.UC.Controls
@@ -16,7 +19,7 @@ namespace Meta.UC.Controls
         Button btUpdate;
         Button btCancel;
         Role role;
-        MContext context = MContext.Current;
+        Meta.Web.CurrentContext context = MContext.Current;
         public RoleEditor()
         {
             this.FileUrl = "skins/ucenter/roleeditor.ascx";
@@ -28,7 +31,7 @@ namespace Meta.UC.Controls
             role = Roles.GetRole(context.GetIntFromQueryString("roleid"));
             if (role == null)
             {
-                Messages.RedirectErrorPage(new MetaException(ExceptionType.ArgumentNull));
+                Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound));
             }
             txtName = FindControl("txtName") as TextBox;
             txtDescription = FindControl("txtDescription") as TextBox;

@@ -7,10 +7,13 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
+using SiteMap = Meta.Web.Common.SiteMap;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
-using Meta.Web.Scripting;
+using Meta.Web.UI;
 using System.Security.Permissions;
 
 namespace Meta.UC.Controls
@@ -62,7 +65,7 @@ namespace Meta.UC.Controls
                 {
                     int roleId = int.Parse(gridView.DataKeys[j].Value.ToString());
                     if (!SystemRoles.InSystemRoles(roleId))
-                        Meta.Web.Security.Roles.DeleteRole(roleId);
+                        Meta.Passport.Roles.DeleteRole(Meta.Passport.Roles.GetRole(roleId));
                     else
                         error = "系统角色,不能删除!";
                 }
@@ -77,7 +80,7 @@ namespace Meta.UC.Controls
         {
             try
             {
-                Meta.Web.Security.Roles.CreateRole(txtRoleName.Text);
+                Meta.Passport.Roles.CreateRole(new Meta.Passport.Role { RoleName = txtRoleName.Text });
                 txtRoleName.Text = "";
                 GridDataBind();
             }
@@ -114,7 +117,7 @@ namespace Meta.UC.Controls
         {
             InitGridView();
 
-            gridView.DataSource = Meta.Web.Security.Roles.GetAllRole();
+            gridView.DataSource = Meta.Passport.Roles.GetRoles();
             gridView.DataBind();
 
             string tmpScript = selects.Script();

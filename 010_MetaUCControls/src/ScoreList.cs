@@ -5,9 +5,12 @@ using System.Web.UI.WebControls;
 using System.Web.UI;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.UC.Controls
 {
@@ -105,7 +108,7 @@ namespace Meta.UC.Controls
 		protected void GridDataBind()
 		{
 			InitGridView();
-            MContext context = MContext.Current;
+            Meta.Web.CurrentContext context = MContext.Current;
             int t=context.GetIntFromQueryString("t");
             DateTime sDate = Utils.ToDateTime(this.Page.Request["sd"], DateTime.MinValue);
             DateTime eDate = Utils.ToDateTime(this.Page.Request["ed"], DateTime.MinValue);

@@ -1,7 +1,10 @@
 using System;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using System.Web.UI;
 
@@ -10,7 +13,7 @@ using Meta.Web.Configuration;
 
 namespace Meta.UC.Controls
 {
-    public class SendBox:Meta.Web.Controls.BaseTemplateControl
+    public class SendBox:Meta.Controls.BaseTemplateControl
     {
         public SendBox()
         {
@@ -24,7 +27,7 @@ namespace Meta.UC.Controls
         private Button btSend;
         private int userId;
 
-        MContext context;
+        Meta.Web.CurrentContext context;
 
         protected override void AttachChildControls()
         {

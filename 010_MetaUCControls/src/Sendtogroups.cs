@@ -4,8 +4,11 @@ using System.Web;
 using System.Data;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
+using SiteMap = Meta.Web.Common.SiteMap;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
 
 using System.Security.Permissions;
@@ -18,7 +21,7 @@ namespace Meta.UC.Controls
         System.Web.UI.WebControls.Button btOK;
         System.Web.UI.WebControls.TextBox txtTitle;
         System.Web.UI.WebControls.TextBox txtBody;
-        private MContext context;
+        private Meta.Web.CurrentContext context;
 
         public Sendtogroups()
         {

@@ -1,6 +1,8 @@
 using System;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
 
 using System.Web.UI.WebControls;
@@ -86,7 +88,7 @@ namespace Meta.UC.Controls
                 linkValue = this.ResolveUrl(item.Text);
                 if (!this.DesignMode)
                 {
-                    System.Collections.Specialized.NameValueCollection para = Meta.Web.MContext.Current.QueryString;
+                    System.Collections.Specialized.NameValueCollection para = Meta.MContext.Current.QueryString;
 
                     String[] p = new String[para.Count];
                     for (int i = 0; i < para.Count; i++)

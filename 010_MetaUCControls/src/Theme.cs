@@ -2,16 +2,19 @@ using System;
 using System.Web.UI.WebControls;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace Meta.UC.Controls
 {
-    public class Theme : Meta.Web.Controls.BaseTemplateControl
+    public class Theme : Meta.Controls.BaseTemplateControl
     {
         private Button btOK;
-        MContext context;
-        private Meta.Web.Security.User changeUser;
+        Meta.Web.CurrentContext context;
+        private Meta.Passport.User changeUser;
         public Theme()
         {
             this.FileUrl = "skins/ucenter/Theme.ascx";

@@ -3,8 +3,11 @@ using System.Web;
 
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 
 using System.Security.Permissions;

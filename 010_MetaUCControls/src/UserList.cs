@@ -2,18 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
+using SiteMap = Meta.Web.Common.SiteMap;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using Meta.Web.Configuration;
-using Meta.Web.Scripting;
+using Meta.Web.UI;
 
 namespace Meta.UC.Controls
 {
-    public class UserList: Meta.Web.Controls.BaseTemplateControl
+    public class UserList: Meta.Controls.BaseTemplateControl
     {
         private GridView gridView;
 

@@ -1,8 +1,11 @@
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Configuration;
 using System.Collections.Generic;
 using System;
@@ -14,7 +17,7 @@ namespace Meta.UC.Controls
         Button btOK;
         Button btCancel;
         RoleCheckBoxList roleList;
-        MContext context;
+        Meta.Web.CurrentContext context;
         int userId;
 
         public UserRoles()

@@ -4,9 +4,13 @@ using System.Web;
 using System.Data;
 
 using Meta.Web.Common;
+using SiteMap = Meta.Web.Common.SiteMap;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web;
+using Meta;
 
 namespace Meta.UC.Controls
 {

@@ -1,10 +1,13 @@
 using System;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 
 namespace Meta.UC.Controls

@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.Web.Notices
 {

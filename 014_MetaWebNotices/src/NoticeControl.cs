@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace Meta.Web.Notices
 {
@@ -41,7 +42,7 @@ namespace Meta.Web.Notices
         {
             try
             {
-                Meta.Web.MContext mContext = Meta.Web.MContext.Current;
+                Meta.Web.CurrentContext mContext = Meta.MContext.Current;
                 return mContext.GetIntFromQueryString(key);
             }
             catch { return -1; }

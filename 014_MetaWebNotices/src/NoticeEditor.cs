@@ -1,10 +1,13 @@
 using System;
 using System.Text;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Portal;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.Web.Notices
 {
@@ -26,11 +29,11 @@ namespace Meta.Web.Notices
         protected override object CreateObject()
         {
             // Opening the editor needs only VIEW. Saving checks MODIFY or CREATE in Update.
-            Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.VIEW);
+            Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.Read);
 
             editMode = false;
             Notice notice = null;
-            MContext portal = MContext.Current;
+            Meta.Web.CurrentContext portal = MContext.Current;
 
             int noticeid = MContext.Current.GetIntFromQueryString("noticeId");
             // Any id above -1, including 0, opens edit mode.
@@ -41,7 +44,7 @@ namespace Meta.Web.Notices
                 notice = NoticeAccess.GetNotice(noticeid, false);
                 if (notice == null)
                 {
-                    Messages.RedirectErrorPage(new MetaException(ExceptionType.NOTICE_NOTEXIST).Message);
+                    Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound).Message);
                 }
             }
             else
@@ -61,14 +64,14 @@ namespace Meta.Web.Notices
 
             if (editMode)
             {
-                Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.MODIFY);
+                Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.Modify);
             }
             else
             {
-                Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.CREATE);
+                Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.Add);
             }
             Notice notice = (Notice)data;
-            NoticeAccess.Access(notice, editMode ? ObjectAction.MODIFY : ObjectAction.ADD);
+            NoticeAccess.Access(notice, editMode ? ObjectAction.Update : ObjectAction.Create);
         }
     }
 }

@@ -2,12 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI.WebControls;
 using Meta.Portal;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
-using Meta.Web.Scripting;
+using SiteMap = Meta.Web.Common.SiteMap;
+using Meta.Web.UI;
 
 namespace Meta.Web.Notices
 {
@@ -32,12 +36,12 @@ namespace Meta.Web.Notices
         /// </summary>
         protected override void AttachChildControls()
         {
-            Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.FULLCONTROL);
+            Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.Admin);
 
             // These IDs must exist in the skin file, otherwise the lines below throw a
             // NullReferenceException.
             gridView = this.FindControl("gridView") as GridView;
-            toPage = this.FindControl("toPage") as Meta.Web.Controls.Pagination;
+            toPage = this.FindControl("toPage") as Meta.Controls.Pagination;
             btDelete = this.FindControl("delete") as Button;
             btAllow = this.FindControl("allow") as Button;
             btDeny = this.FindControl("deny") as Button;
@@ -65,7 +69,7 @@ namespace Meta.Web.Notices
 
         void btDeny_Click(object sender, EventArgs e)
         {
-            Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.APPROVE);
+            Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.Admin);
             // Row i and DataKeys[i] describe the same record. The checkbox is in cell 0 because
             // InitGridView adds the checkbox column first.
             for (int i = 0; i < gridView.Rows.Count; i++)
@@ -80,7 +84,7 @@ namespace Meta.Web.Notices
                     // entry.
                     Notice p = new Notice();
                     p.NoticeId = noticeid;
-                    NoticeAccess.PropertyOperate(p, "State", ApproveState.DENY);
+                    NoticeAccess.PropertyOperate(p, "State", ApproveState.Deny);
                 }
             }
             // Rebinds so the grid shows the new states.
@@ -89,7 +93,7 @@ namespace Meta.Web.Notices
 
         void btAllow_Click(object sender, EventArgs e)
         {
-            Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.APPROVE);
+            Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.Admin);
             for (int i = 0; i < gridView.Rows.Count; i++)
             {
                 GridViewRow row = gridView.Rows[i];
@@ -99,7 +103,7 @@ namespace Meta.Web.Notices
                     int noticeid = int.Parse(gridView.DataKeys[i].Value.ToString());
                     Notice p = new Notice();
                     p.NoticeId = noticeid;
-                    NoticeAccess.PropertyOperate(p, "State", ApproveState.NORMAL);
+                    NoticeAccess.PropertyOperate(p, "State", ApproveState.Allow);
                 }
             }
             GridDataBind();
@@ -107,7 +111,7 @@ namespace Meta.Web.Notices
 
         void btDelete_Click(object sender, EventArgs e)
         {
-            Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.DELETE);
+            Permissions.AccessCheck(Notice.PermissionID, PermissionAccess.Delete);
             for (int i = 0; i < gridView.Rows.Count; i++)
             {
                 GridViewRow row = gridView.Rows[i];
@@ -119,7 +123,7 @@ namespace Meta.Web.Notices
                     p.NoticeId = noticeid;
                     // Access clears the cache before deleting, so the rebind below reads the list
                     // without the deleted notices.
-                    NoticeAccess.Access(p, ObjectAction.DELETE);
+                    NoticeAccess.Access(p, ObjectAction.Delete);
                 }
             }
             GridDataBind();
@@ -196,7 +200,7 @@ namespace Meta.Web.Notices
             // The subject links to the editor with the notice id in the query string.
             HyperLinkField hf = new HyperLinkField();
             hf.DataNavigateUrlFields = new string[] { "noticeid" };
-            hf.DataNavigateUrlFormatString = Meta.Web.Configuration.Urls.GetUrl("noticeeditor") + "?noticeid={0}";
+            hf.DataNavigateUrlFormatString = Meta.Urls.GetUrl("noticeeditor") + "?noticeid={0}";
             hf.ItemStyle.Width = 160;
             hf.DataTextField = "Subject";
             hf.HeaderText = MContext.GetString("cpt_Subject");
@@ -225,7 +229,7 @@ namespace Meta.Web.Notices
 
             hf = new HyperLinkField();
             hf.DataNavigateUrlFields = new string[] { "userid" };
-            hf.DataNavigateUrlFormatString = Meta.Web.Configuration.Urls.GetUrl("userinfo") + "?userid={0}";
+            hf.DataNavigateUrlFormatString = Meta.Urls.GetUrl("userinfo") + "?userid={0}";
             hf.ItemStyle.Width = 100;
             hf.DataTextField = "username";
             hf.HeaderText = MContext.GetString("cpt_username");

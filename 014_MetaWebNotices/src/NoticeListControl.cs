@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 
 namespace Meta.Web.Notices

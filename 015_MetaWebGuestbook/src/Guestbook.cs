@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 using System.Data.SqlTypes;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.Web.Guestbook
 {

@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 using System.Configuration.Provider;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
+using Meta;
 
 namespace Meta.Web.Guestbook
 { 

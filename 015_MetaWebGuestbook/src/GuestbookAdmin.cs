@@ -5,11 +5,12 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Meta.Web.Common;
 using Meta.Web.Security;
-using Meta.Web.Scripting;
+using Meta.Passport;
+using Meta.Web.UI;
 
 namespace Meta.Web.Guestbook
 {
-	public class GuestbookAdmin:Meta.Web.Controls.BaseTemplateControl
+	public class GuestbookAdmin:Meta.Controls.BaseTemplateControl
 	{
 		public GuestbookAdmin()
 		{
@@ -45,7 +46,7 @@ namespace Meta.Web.Guestbook
 			book = GuestbookAccess.GetGuestbook(id);
             if (book == null)
             {
-                Messages.RedirectErrorPage(new MetaException(ExceptionType.ItemNotExists));
+                Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound));
             }
 
             User user = Users.GetUser(book.UserId);
@@ -71,7 +72,7 @@ namespace Meta.Web.Guestbook
 			btReply1.Click +=new EventHandler(btReply1_Click);
             btReply2.Click += new EventHandler(btReply1_Click);
 
-            Meta.Web.Common.SiteMap.AddNode(ResourceManager.GetString("title_manageguestbook"), Meta.Web.Configuration.Urls.GetUrl("manageguestbook"));
+            Meta.Web.Common.SiteMap.AddNode(ResourceManager.GetString("title_manageguestbook"), Meta.Urls.GetUrl("manageguestbook"));
 			Meta.Web.Common.SiteMap.AddNode(ResourceManager.GetString("title_guestbookadmin"));
 		}
 
@@ -79,16 +80,16 @@ namespace Meta.Web.Guestbook
 		private void btReply1_Click(object sender,EventArgs e)
 		{
 			book.Reply = txtReply.Text;
-            Permissions.AccessCheck(Guestbook.PermissionID, PermissionAccess.Append);
+            Permissions.AccessCheck(Guestbook.PermissionID, PermissionAccess.Add);
             GuestbookAccess.Access(book, ObjectAction.Update);
-            Context.Response.Redirect(Meta.Web.Configuration.Urls.GetUrl("manageGuestbook"));
+            Context.Response.Redirect(Meta.Urls.GetUrl("manageGuestbook"));
 		}
 
 		
 		
 		private void btCancel_Click(object sender,EventArgs e)
 		{
-            Context.Response.Redirect(Meta.Web.Configuration.Urls.GetUrl("manageGuestbook"));
+            Context.Response.Redirect(Meta.Urls.GetUrl("manageGuestbook"));
 		}
 
 		private TextBox txtReply ;

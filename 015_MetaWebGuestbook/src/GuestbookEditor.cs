@@ -4,12 +4,14 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Meta.Web.Common;
 using Meta.Web.Controls;
-using Meta.Web.Scripting;
+using Meta.Controls;
+using Meta.Web.UI;
 using Meta.Web.Configuration;
+using Meta;
 
 namespace Meta.Web.Guestbook
 {
-	public class GuestbookEditor:Meta.Web.Controls.ObjectEditorControl
+	public class GuestbookEditor:Meta.Controls.ObjectEditorControl
 	{
 		private bool editMode;
 
@@ -24,7 +26,7 @@ namespace Meta.Web.Guestbook
                 book = GuestbookAccess.GetGuestbook(id);
                 if (book == null)
                 {
-                    Messages.RedirectErrorPage(new MetaException(ExceptionType.ItemNotExists));
+                    Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound));
                 }
             }
             else
@@ -41,7 +43,7 @@ namespace Meta.Web.Guestbook
 		protected override void Update(object data)
 		{
 			GuestbookAccess.Access((Guestbook)DataSource,
-				editMode ? ObjectAction.Update : ObjectAction.Append );
+				editMode ? ObjectAction.Update : ObjectAction.Create );
             string url = "~/u/myguests.aspx";
             if (!MContext.Current.IsAuthenticated)
             {

@@ -5,10 +5,11 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace Meta.Web.Guestbook
 {
-	public class GuestbookList : Meta.Web.Controls.MetaDataList
+	public class GuestbookList : Meta.Controls.MetaDataList
 	{
 		protected override void OnLoad(EventArgs e)
 		{

@@ -5,11 +5,12 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Meta.Web.Common;
 using Meta.Web.Controls;
-using Meta.Web.Scripting;
+using Meta.Controls;
+using Meta.Web.UI;
 
 namespace Meta.Web.Guestbook
 {		
-	public class GuestbookView:Meta.Web.Controls.MetaDataView
+	public class GuestbookView:Meta.Controls.MetaDataView
 	{	
 		protected override void OnLoad(EventArgs e)
 		{

@@ -5,14 +5,17 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Meta.Web.Common;
 using Meta.Web.Controls;
-using Meta.Web.Scripting;
+using Meta.Controls;
+using Meta.Web.UI;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Configuration;
+using Meta;
 
 
 namespace Meta.Web.Guestbook
 {
-    public class ManageGuestbook : Meta.Web.Controls.BaseTemplateControl
+    public class ManageGuestbook : Meta.Controls.BaseTemplateControl
     {
         public ManageGuestbook()
         {
@@ -30,7 +33,7 @@ namespace Meta.Web.Guestbook
 
         protected override void AttachChildControls()
         {
-            Permissions.AccessCheck(Guestbook.PermissionID, PermissionAccess.Browse);
+            Permissions.AccessCheck(Guestbook.PermissionID, PermissionAccess.Read);
 
             this.gridView = this.FindControl("gridView") as GridView;
             this.toPage = this.FindControl("toPage") as Pagination;
@@ -72,7 +75,7 @@ namespace Meta.Web.Guestbook
 
         private void btHide_Click(object sender, EventArgs e)
         {
-            Permissions.AccessCheck(Guestbook.PermissionID, PermissionAccess.Write);
+            Permissions.AccessCheck(Guestbook.PermissionID, PermissionAccess.Modify);
             for (int i = 0; i < gridView.Rows.Count; i++)
             {
                 GridViewRow row = gridView.Rows[i];
@@ -89,7 +92,7 @@ namespace Meta.Web.Guestbook
 
         private void btDisplay_Click(object sender, EventArgs e)
         {
-            Permissions.AccessCheck(Guestbook.PermissionID, PermissionAccess.Write);
+            Permissions.AccessCheck(Guestbook.PermissionID, PermissionAccess.Modify);
             for (int i = 0; i < gridView.Rows.Count; i++)
             {
                 GridViewRow row = gridView.Rows[i];

@@ -5,14 +5,16 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Meta.Web.Common;
 using Meta.Web.Controls;
-using Meta.Web.Scripting;
+using Meta.Controls;
+using Meta.Web.UI;
 using Meta.Web.Configuration;
+using Meta;
 
 
 
 namespace Meta.Web.Guestbook
 {
-	public class MyGuests:Meta.Web.Controls.MetaDataList
+	public class MyGuests:Meta.Controls.MetaDataList
 	{
 		public int Size
 		{

@@ -1,5 +1,6 @@
 using FendeVo.Configuration;
 using Meta.Web.Configuration;
+using Meta;
 using Meta.Web.Common;
 using System.Web.UI.WebControls;
 

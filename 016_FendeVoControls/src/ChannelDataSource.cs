@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Text;
 using Meta.Portal.Channels;
-using Meta.Portal.Users;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 namespace FendeVo.Controls
 {
     /// <summary>
@@ -49,7 +51,7 @@ namespace FendeVo.Controls
                 if (ContentType > -1)
                     if (item.ContentType != ContentType)
                         continue;
-                if (Validate && !Validator.ChannelValidate(PermissionAccess.Channel_Collect, item.ChannelId))
+                if (Validate && !Validator.ChannelValidate(PermissionAccess.Admin, item.ChannelId))
                     continue;
                 temp.Add(item);
             }

@@ -2,8 +2,11 @@ using System;
 using System.Web.UI.WebControls;
 using Meta.Portal.Channels;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 
 using System.Collections.Generic;
 
@@ -14,6 +17,7 @@ namespace FendeVo.Controls
 	/// </summary>
 	public class ChannelDropDownList:DropDownList,IValue
 	{
+	    public void SetParam(object o) { }
 		/// <summary>
 		/// Content type
 		/// </summary>

@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Portal.Channels;
 
 namespace FendeVo.Controls

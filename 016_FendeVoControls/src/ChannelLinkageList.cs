@@ -2,10 +2,12 @@ namespace FendeVo.Controls
 {
     using Meta.Portal.Channels;
     using Meta.Web.Controls;
+    using Meta.Controls;
     using System;
 
     public class ChannelLinkageList : LinkageList, IValue
     {
+        public void SetParam(object o) { }
         public ChannelLinkageList()
         {
         }

@@ -3,7 +3,9 @@ using System.Web;
 using System.Collections.Generic;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Portal.Channels;
 
 namespace FendeVo.Controls

@@ -2,7 +2,9 @@ using System;
 using System.Web;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 using Meta.Portal.Channels;
 
@@ -36,7 +38,7 @@ namespace FendeVo.Controls
         {
             try
             {
-                MContext context = MContext.Current;
+                Meta.Web.CurrentContext context = MContext.Current;
                 return context.GetIntFromQueryString(key);
             }
             catch { return -1; }

@@ -2,6 +2,7 @@ namespace FendeVo.Controls
 {
     using Meta.Portal.Channels;
     using Meta.Web;
+    using Meta;
     using System.Collections.Generic;
     using System.Web;
     using System.Web.UI;

@@ -1,6 +1,7 @@
 using System;
 using System.Web.UI;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Collections.Generic;
 using Meta.Portal.Channels;
 

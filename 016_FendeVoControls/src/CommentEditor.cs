@@ -1,16 +1,19 @@
 namespace FendeVo.Controls
 {
     using Meta.Web;
+    using Meta;
     using Meta.Web.Common;
     using Meta.Web.Controls;
+    using Meta.Controls;
     using Meta.Web.Security;
+    using Meta.Passport;
     using System;
     using System.Web.Security;
     using System.Web.UI.WebControls;
 
     public class CommentEditor : BaseTemplateControl
     {
-        private MContext context;
+        private Meta.Web.CurrentContext context;
         private Button btLogin;
         private Button btPost;
         private CheckBox ckAnon;
@@ -74,7 +77,7 @@ namespace FendeVo.Controls
             model.Subject = "";
             model.UserIP = this.context.IPAddress;
             model.UserName = (this.ckAnon.Checked || !this.context.IsAuthenticated) ? "匿名" : this.context.User.NickName;
-            Comments.Access(model, ObjectAction.Add);
+            Comments.Access(model, ObjectAction.Create);
             this.context.Redirect("~/post.aspx?id=" + guidFromQueryString.ToString());
         }
     }

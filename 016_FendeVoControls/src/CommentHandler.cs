@@ -2,8 +2,8 @@ using System;
 using System.Text;
 using System.Web;
 using System.Web.UI.WebControls;
-using Meta.Portal.Users;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 namespace FendeVo.Controls
 {
@@ -15,7 +15,7 @@ namespace FendeVo.Controls
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            MContext ctx = MContext.Current;
+            Meta.Web.CurrentContext ctx = MContext.Current;
             HttpRequest req = Page.Request;
             try
             {
@@ -27,7 +27,7 @@ namespace FendeVo.Controls
                 comment.UserIP = req.UserHostAddress;
                 comment.UserName = req["ano"] == "1" || !ctx.IsAuthenticated ? "匿名" : ctx.User.NickName;
                 comment.Subject = req["subject"];
-                Comments.Access(comment, ObjectAction.ADD);
+                Comments.Access(comment, ObjectAction.Create);
             }
             catch (Exception ex)
             {

@@ -4,9 +4,12 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using System.Web.Security;
 
 
@@ -23,7 +26,7 @@ namespace FendeVo.Controls
 		protected override void  AttachChildControls()
 		{
 
-			MContext context = MContext.Current;
+			Meta.Web.CurrentContext context = MContext.Current;
 			HttpRequest Request = this.Page.Request;
 			Guid id = context .GetGuidFromQueryString("id");
 			string contentype = Request["contenttype"];
@@ -56,7 +59,7 @@ namespace FendeVo.Controls
 					#endregion
 					if(error =="")
 					{
-						if(!Permissions.Validate(channelId,PermissionAccess.Comment))
+						if(!Permissions.Validate(channelId,PermissionAccess.Add))
 						{
 							error = "你没有权限发表评论!";
 						}
@@ -71,7 +74,7 @@ namespace FendeVo.Controls
 							comment.UserIP = Request.UserHostAddress;
 							comment.UserName = nameless || !login ? "匿名" :context.User .NickName ;
 							comment.Subject = Request["subject"];
-							Comments.Access(comment, Meta.Web.Common.ObjectAction.Insert);
+							Comments.Access(comment, Meta.Web.Common.ObjectAction.Create);
 						}
 					}
 				}

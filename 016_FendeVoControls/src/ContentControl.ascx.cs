@@ -2,9 +2,11 @@ using System;
 using System.Web.UI.WebControls;
 using FendeVo;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web;
 using System.Web.UI;
 using Meta.Web;
+using Meta;
 
 namespace FendeVo.Controls
 {
@@ -56,7 +58,7 @@ namespace FendeVo.Controls
 		{
 			try
 			{
-				MContext context = MContext.Current;
+				Meta.Web.CurrentContext context = MContext.Current;
 				return context.GetGuidFromQueryString(key);
 			}
 			catch

@@ -1,7 +1,9 @@
 using System;
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
 
@@ -140,7 +142,7 @@ namespace FendeVo.Controls
         {
             try
             {
-                MContext context = MContext.Current;
+                Meta.Web.CurrentContext context = MContext.Current;
                 return context.GetIntFromQueryString(key);
             }
             catch { return -1; }

@@ -2,12 +2,15 @@ using System;
 using System.Web.UI.WebControls;
 using FendeVo.Configuration;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 
 namespace FendeVo.Controls
 {
 	public class ContentTypeSelect:DropDownList,IValue
 	{
+	    public void SetParam(object o) { }
 		protected override void OnLoad(EventArgs e)
 		{
 			base.OnLoad (e);

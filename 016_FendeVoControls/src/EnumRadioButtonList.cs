@@ -2,7 +2,9 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Collections.Generic;
 using Meta.Web.Common;
 
@@ -13,6 +15,7 @@ namespace FendeVo.Controls
     /// </summary>
     public class EnumRadioButtonList : RadioButtonList, IValue
     {
+        public void SetParam(object o) { }
         /// <summary>
         /// 枚举类型
         /// </summary>

@@ -1,7 +1,9 @@
 using System;
 using System.Web.UI;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 namespace FendeVo.Controls
 {
     public class ImagePreview : ModalDialog

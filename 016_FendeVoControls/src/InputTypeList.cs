@@ -1,7 +1,9 @@
 using System;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 
 namespace FendeVo.Controls
 {
@@ -10,6 +12,7 @@ namespace FendeVo.Controls
 	/// </summary>
 	public class InputTypeList:EnumDropDownList,IValue
 	{
+	    public void SetParam(object o) { }
 		#region IValue 成员
 		public object Value
 		{

@@ -1,7 +1,9 @@
 using System;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
+using Meta;
 
 namespace FendeVo.Controls
 {
@@ -10,6 +12,7 @@ namespace FendeVo.Controls
 	/// </summary>
 	public class LanguageDropDownList:DropDownList,IValue 
 	{
+	    public void SetParam(object o) { }
 		public LanguageDropDownList()
 		{}
 

@@ -1,7 +1,9 @@
 using System;
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 using FendeVo.Configuration;
 
@@ -89,7 +91,7 @@ namespace FendeVo.Controls
 			SortOrder so = new SortOrder();
 
 			
-			int userId = Meta.Web.MContext.Current.GetIntFromQueryString("userid");
+			int userId = Meta.MContext.Current.GetIntFromQueryString("userid");
 			if(userId<0) 
 				userId = MContext.Current.User.UserId;
 

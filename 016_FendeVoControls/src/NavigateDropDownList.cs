@@ -5,7 +5,9 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Collections.Generic;
 using Meta.Portal.Channels;
 
@@ -16,6 +18,7 @@ namespace FendeVo.Controls
     /// </summary>
     public class NavigateDropDownList : DropDownList, IValue
     {
+        public void SetParam(object o) { }
         protected override void OnLoad(EventArgs e)
         {
             if (!Page.IsPostBack)

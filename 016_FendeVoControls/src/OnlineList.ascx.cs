@@ -3,10 +3,13 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Collections;
 using System.Collections.Generic;
 using Meta.Web.Security;
+using Meta.Passport;
 
 
 namespace FendeVo.Controls
@@ -23,7 +26,7 @@ namespace FendeVo.Controls
 
 		protected override void AttachChildControls()
 		{
-			MContext context = MContext.Current;
+			Meta.Web.CurrentContext context = MContext.Current;
 			HttpRequest Request = this.Page.Request;
 
 			MetaDataList onlines = this.FindControl("onlines") as MetaDataList;

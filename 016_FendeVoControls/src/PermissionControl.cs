@@ -2,7 +2,9 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace FendeVo.Controls
 {
@@ -30,7 +32,7 @@ namespace FendeVo.Controls
            {
                int cid = Utils.ToInt(val);
                if (cid > -1)
-                   Permissions.AccessCheck(cid, PermissionAccess.View);
+                   Permissions.AccessCheck(cid, PermissionAccess.Read);
            }
            base.OnLoad(e);
        }

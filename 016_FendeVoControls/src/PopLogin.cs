@@ -1,8 +1,11 @@
 namespace FendeVo.Controls
 {
     using Meta.Web;
+    using Meta;
     using Meta.Web.Controls;
+    using Meta.Controls;
     using Meta.Web.Security;
+    using Meta.Passport;
     using System.Web.Security;
     using System.Web.UI;
     using System.Web.UI.WebControls;
@@ -33,7 +36,7 @@ namespace FendeVo.Controls
             }
             else
             {
-                MContext current = MContext.Current;
+                Meta.Web.CurrentContext current = MContext.Current;
                 current.User = Users.GetUser(this.txtUser.Text);
                 current.UserName = this.txtUser.Text;
                 if (current.User.State != 1)

@@ -1,9 +1,12 @@
 using System;
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Common;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Configuration;
 using Meta.Portal.Channels;
 using FendeVo.Configuration;
@@ -33,20 +36,20 @@ namespace FendeVo.Controls
             Guid id = MContext.Current.GetGuidFromQueryString("contentid");
             if (id != Guid.Empty)
             {
-                Validator.Check(PermissionAccess.UpdateContent,channelId);
+                Validator.Check(PermissionAccess.Modify,channelId);
 
                 ContentType contentType = ContentConfiguration.Current.Items[typeCode];
                 editMode = true;
                 data = Contents.GetContent(typeCode, id);
                 if (data == null)
                 {
-                    Messages.RedirectErrorPage(new MetaException(ExceptionType.UncertainEntity).Message);
+                    Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound).Message);
                 }
                 channelId = data.ChannelId;
             }
             else
             {
-                Validator.Check(PermissionAccess.CreateContent,channelId);
+                Validator.Check(PermissionAccess.Add,channelId);
 
                 ContentType contentType = ContentConfiguration.Current.Items[typeCode];
                 Type type = contentType.Type;
@@ -67,11 +70,11 @@ namespace FendeVo.Controls
 
             if (editMode)
             {
-                Validator.Check(PermissionAccess.UpdateContent, content.ChannelId);
+                Validator.Check(PermissionAccess.Modify, content.ChannelId);
             }
             else
             {
-                Validator.Check(PermissionAccess.CreateContent, content.ChannelId);
+                Validator.Check(PermissionAccess.Add, content.ChannelId);
             }
             Contents.Access(content, editMode ? ObjectAction.Update : ObjectAction.Create);
             Messages.ShowDialog("发布成功!");

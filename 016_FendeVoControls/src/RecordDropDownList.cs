@@ -1,6 +1,7 @@
 namespace FendeVo.Controls
 {
     using Meta.Web;
+    using Meta;
     using System;
     using System.Collections.Generic;
     using System.Web.UI;

@@ -5,7 +5,9 @@ using System.Reflection;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Portal.Channels;
 
 namespace FendeVo.Controls
@@ -26,7 +28,7 @@ namespace FendeVo.Controls
                 return;
             }
             string[] ks = keys.Split(',');
-            MContext context = MContext.Current;
+            Meta.Web.CurrentContext context = MContext.Current;
             try
             {
                 foreach (string k in ks)
@@ -89,7 +91,7 @@ namespace FendeVo.Controls
 
         private Content GetContent()
         {
-            MContext context = MContext.Current;
+            Meta.Web.CurrentContext context = MContext.Current;
             Guid id = context.GetGuidFromQueryString("id");
             string t = Page.Request["t"];
             int i = Utils.ToInt(t);

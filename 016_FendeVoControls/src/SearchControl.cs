@@ -1,10 +1,12 @@
 using System;
 using System.Web;
 using Meta.Web;
+using Meta;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using HtmlTextWriter = System.Web.UI.HtmlTextWriter;
 using Meta.Web.Controls;
+using Meta.Controls;
 namespace FendeVo.Controls
 {
     public class SearchControl : BaseTemplateControl
@@ -71,7 +73,7 @@ namespace FendeVo.Controls
 			channelList = FindControl("channelList") as ChannelLinkageList;
 			beginDate = FindControl("beginDate") as DropDownCalendar;
 			endDate = FindControl("endDate") as DropDownCalendar;
-			MContext mContext = MContext.Current;
+			Meta.Web.CurrentContext mContext = MContext.Current;
 			query = FendeVo.SearchIndexs.GetSearchQueryFromQueryString(mContext.QueryString);
 			txtKey.Text = query.QueryText;
 			if (contenttype != null && query.ContentsToSearch != null && query.ContentsToSearch.Length > 0)

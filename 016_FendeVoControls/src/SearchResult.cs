@@ -4,7 +4,9 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Collections.Generic;
 
 namespace FendeVo.Controls
@@ -23,7 +25,7 @@ namespace FendeVo.Controls
             MetaDataList onlines = this.FindControl("result") as MetaDataList;
             if (onlines != null)
             {
-                MContext context = MContext.Current;
+                Meta.Web.CurrentContext context = MContext.Current;
                 SearchQuery query = SearchIndexs.GetSearchQueryFromQueryString(context.QueryString);
                 query.PageIndex = 1; query.PageSize = 50;
                 Pagination pg = this.FindControl("topage") as Pagination;

@@ -1,7 +1,9 @@
 using System;
 using System.Web;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace FendeVo.Controls
 {
@@ -17,7 +19,7 @@ namespace FendeVo.Controls
 		{
 			get
 			{
-				MContext context = MContext.Current;
+				Meta.Web.CurrentContext context = MContext.Current;
 				object o= context.Items["__page_keywords"];
 				if (o != null)
 				{
@@ -35,7 +37,7 @@ namespace FendeVo.Controls
 		{
 			get
 			{
-				MContext context = MContext.Current;
+				Meta.Web.CurrentContext context = MContext.Current;
 				object o = context.Items["__page_description"];
 				if (o != null)
 				{
@@ -50,7 +52,7 @@ namespace FendeVo.Controls
 		}
 		public static void SetDesAndKeyWords(string des, string key)
 		{
-			MContext con = MContext.Current;
+			Meta.Web.CurrentContext con = MContext.Current;
 			con.Items["__page_description"] = des;
 			con.Items["__page_keywords"] = key;
 		}

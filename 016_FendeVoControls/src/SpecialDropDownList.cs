@@ -2,7 +2,9 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI.WebControls;
 using Meta.Portal.Channels;
 
@@ -13,6 +15,7 @@ namespace FendeVo.Controls
 	/// </summary>
 	public class SpecialDropDownList : DropDownList, IValue
 	{
+	    public void SetParam(object o) { }
 		protected override void OnLoad(EventArgs e)
 		{
 			base.OnLoad(e);

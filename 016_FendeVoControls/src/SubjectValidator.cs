@@ -1,5 +1,7 @@
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI;
 namespace FendeVo.Controls
 {
@@ -42,7 +44,7 @@ namespace FendeVo.Controls
             int i = 1;
             foreach (var item in res)
             {
-                msg += i + ":<a href='" + ResolveUrl(Meta.Web.Configuration.Urls.FormatUrl("contentedit",item.ContentType, item.ContentId)) + "'>" + item.Subject + "</a>(" + item.Dateline + " by " + item.UserName + ")<br/>";
+                msg += i + ":<a href='" + ResolveUrl(Meta.Urls.FormatUrl("contentedit",item.ContentType, item.ContentId)) + "'>" + item.Subject + "</a>(" + item.Dateline + " by " + item.UserName + ")<br/>";
                 i++;
             }
 

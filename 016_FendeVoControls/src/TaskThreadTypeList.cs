@@ -1,4 +1,5 @@
 using Meta.Web;
+using Meta;
 using Meta.Portal.Channels;
 using System;
 using System.Data;
@@ -9,12 +10,15 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using Meta.Web.Controls;
+using Meta.Controls;
+using Meta.Tasking;
 using Meta.Web.Common;
 
 namespace FendeVo.Controls
 {
     public class TaskThreadTypeList : EnumDropDownList, IValue
     {
+        public void SetParam(object o) { }
         protected override Type GetEnumType()
         {
             return typeof(TaskThreadType);
@@ -25,11 +29,11 @@ namespace FendeVo.Controls
             base.InaserItem(item);
         }
 
-        public Meta.Web.TaskThreadType ThreadType
+        public Meta.Tasking.TaskThreadType ThreadType
         {
             get
             {
-                return (Meta.Web.TaskThreadType)int.Parse(SelectedValue);
+                return (Meta.Tasking.TaskThreadType)int.Parse(SelectedValue);
             }
             set
             {
@@ -51,7 +55,7 @@ namespace FendeVo.Controls
             }
             set
             {
-                ThreadType = (Meta.Web.TaskThreadType)value;
+                ThreadType = (Meta.Tasking.TaskThreadType)value;
             }
         }
 

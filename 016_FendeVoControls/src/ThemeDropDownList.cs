@@ -1,12 +1,15 @@
 using System;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
+using Meta;
 
 namespace FendeVo.Controls
 {
 	public class ThemeDropDownList:DropDownList,IValue 
 	{
+	    public void SetParam(object o) { }
 		public ThemeDropDownList()
 		{}
 

@@ -1,7 +1,9 @@
 namespace FendeVo.Controls
 {
     using Meta.Web;
+    using Meta;
     using Meta.Web.Controls;
+    using Meta.Controls;
     using System;
     using System.Web;
     using System.Web.UI;

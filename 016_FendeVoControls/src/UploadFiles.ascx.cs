@@ -5,11 +5,14 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.IO;
 using Meta.Web.Configuration;
 
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace FendeVo.Controls
 {

@@ -1,8 +1,10 @@
 namespace FendeVo.Controls
 {
     using Meta.Web;
+    using Meta;
     using Meta.Web.Configuration;
     using Meta.Web.Controls;
+    using Meta.Controls;
     using System;
     using System.Drawing;
     using System.IO;

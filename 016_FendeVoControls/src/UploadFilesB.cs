@@ -1,10 +1,13 @@
 using System;
 using System.Linq;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Security;
+using Meta.Passport;
 using System.IO;
 using System.Web;
 using Meta.Web;
+using Meta;
 
 namespace FendeVo.Controls
 {

@@ -2,7 +2,9 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using FendeVo.Configuration;
 using System.Collections.Generic;
 using Meta.Web.Common;
@@ -19,7 +21,7 @@ namespace FendeVo.Controls
 			base.OnLoad(e);
 			if(!Page.IsPostBack)
 			{
-				MContext context = MContext.Current;
+				Meta.Web.CurrentContext context = MContext.Current;
 				int userid = context.GetIntFromQueryString("u");
 				string contentType = context.GetQueryString("t");
 				Pagination to = this.Parent.FindControl("topage") as Pagination;

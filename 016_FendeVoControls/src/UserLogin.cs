@@ -1,8 +1,11 @@
 using System;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace FendeVo.Controls
 {
@@ -63,7 +66,7 @@ namespace FendeVo.Controls
 			else 
 			{
 				
-				MContext context = MContext.Current;
+				Meta.Web.CurrentContext context = MContext.Current;
 				context.User = Users.GetUser(txtUser.Text);
 				context.UserName = txtUser.Text;
 

@@ -1,8 +1,11 @@
 namespace FendeVo.Controls
 {
     using Meta.Web;
+    using Meta;
     using Meta.Web.Controls;
+    using Meta.Controls;
     using Meta.Web.Security;
+    using Meta.Passport;
     using System.Web;
     using System.Web.Security;
     using System.Web.UI;
@@ -37,7 +40,7 @@ namespace FendeVo.Controls
         {
             TextBox box = this.FindControl("txtUser") as TextBox;
             TextBox box2 = this.FindControl("txtPass") as TextBox;
-            MContext current = MContext.Current;
+            Meta.Web.CurrentContext current = MContext.Current;
             if (Users.ValidateUser(box.Text, box2.Text))
             {
                 current.User = Users.GetUser(box.Text);

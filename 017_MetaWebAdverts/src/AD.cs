@@ -2,15 +2,15 @@ using System;
 using System.IO;
 using System.Web.UI;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
-using Meta.Web.Scripting;
+using Meta.Controls;
+using Meta.Web.UI;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using Meta.Portal;
-using Meta.Portal.Common;
-using Meta.Portal.Expressions;
-using Meta.Portal.DataControls;
 using Meta.Portal.Tags;
 
 namespace Meta.Web.Adverts
@@ -63,7 +63,7 @@ window.setInterval('[function]()',1)
             }
 
             Advert advert = AdvertAccess.GetCurrentAdvert(groupID);
-            if (advert != null && advert.State == ApproveState.Approved)
+            if (advert != null && advert.State == ApproveState.Allow)
             {
                 string adContent = "";
                 if (advert.AdType == AdvertType.ImageOrFlash)
@@ -90,7 +90,7 @@ window.setInterval('[function]()',1)
                     {
                         // File-based HTML is read with the gb2312 encoding. Inline Content is
                         // written as stored, without the quote escaping that JsAD applies.
-                        adContent = Meta.Web.Controls.IncludeControl.GetStringFromFile(advert.FileName, "gb2312");
+                        adContent = Meta.Controls.IncludeControl.GetStringFromFile(advert.FileName, "gb2312");
                     }
                     else
                     {
@@ -108,7 +108,7 @@ window.setInterval('[function]()',1)
                     int left = Attributes.GetInt("left");
                     int top = Attributes.GetInt("top");
                     int right = Attributes.GetInt("right", 0);
-                    Formatting fmt = new Formatting();
+                    Meta.Formatting.TextFormatting fmt = new Meta.Formatting.TextFormatting();
                     // The scroll variable and timer function are named after clientid: "ad1" gives
                     // ad1_Y and ad1_float. The timer runs every 1 ms and closes 10% of the gap per
                     // tick, at least 1px.

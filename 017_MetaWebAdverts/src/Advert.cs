@@ -1,9 +1,10 @@
 using Meta.Web.Common;
 using Meta.Web.Configuration;
-using Meta.Web.Data;
-using Meta.Web.Expressions;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace Meta.Web.Adverts
 {

@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
 using Meta.Web.Configuration;
-using Meta.Web.Data;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.Web.Adverts
 {
@@ -70,7 +71,7 @@ namespace Meta.Web.Adverts
             ObjectSet adSet = GetAdverts(groupID, 1, 1000);
             foreach (Advert ad in adSet.List)
             {
-                if (ad.State == ApproveState.Approved) return ad;
+                if (ad.State == ApproveState.Allow) return ad;
             }
             return null;
         }

@@ -1,5 +1,6 @@
 using Meta.Web.Common;
 using Meta.Web.Configuration;
+using Meta;
 
 namespace Meta.Web.Adverts
 {

@@ -1,5 +1,6 @@
 using System;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -10,6 +11,7 @@ namespace Meta.Web.Adverts
     /// </summary>
     public class AdvertDisplayStyleList : EnumDropDownList, IValue
     {
+        public void SetParam(object o) { }
         protected override Type GetEnumType()
         {
             return typeof(AdvertDisplayStyle);

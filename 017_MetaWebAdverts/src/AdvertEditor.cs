@@ -1,11 +1,13 @@
 using System.Data;
 using System.IO;
 using Meta.Web;
+using Meta;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Configuration;
 using Meta.Web.Common;
-using Meta.Web.Data;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 
 namespace Meta.Web.Adverts
@@ -37,7 +39,7 @@ namespace Meta.Web.Adverts
         {
             // Checked only when PermissionValidate is set, and that is off unless assigned.
             if (PermissionValidate)
-                Permissions.AccessCheck(Advert.PermissionID, PermissionAccess.Creator);
+                Permissions.AccessCheck(Advert.PermissionID, PermissionAccess.Add);
             // Update reads this flag, so CreateObject must run first in the same request.
             // Otherwise the flag stays false and saves are treated as creates.
             editMode = false;
@@ -52,7 +54,7 @@ namespace Meta.Web.Adverts
                 if (advert == null)
                 {
                     // An unknown id sends the user to the error page.
-                    Messages.RedirectErrorPage(new MetaException(ExceptionType.ObjectNotFound).Message);
+                    Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound).Message);
                 }
             }
             else
@@ -71,11 +73,11 @@ namespace Meta.Web.Adverts
         {
             // Editing needs the Editor right; creating needs Approve.
             if (editMode)
-                Permissions.AccessCheck(Advert.PermissionID, PermissionAccess.Editor);
+                Permissions.AccessCheck(Advert.PermissionID, PermissionAccess.Modify);
             else
-                Permissions.AccessCheck(Advert.PermissionID, PermissionAccess.Approve);
+                Permissions.AccessCheck(Advert.PermissionID, PermissionAccess.Admin);
 
-            AdvertAccess.Access((Advert)data, editMode ? ObjectAction.Edit : ObjectAction.Create);
+            AdvertAccess.Access((Advert)data, editMode ? ObjectAction.Update : ObjectAction.Create);
         }
     }
 }

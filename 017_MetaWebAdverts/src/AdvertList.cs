@@ -4,11 +4,15 @@ using System.Text;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
+using SiteMap = Meta.Web.Common.SiteMap;
 using Meta.Web.Controls;
-using Meta.Web.Scripting;
+using Meta.Controls;
+using Meta.Web.UI;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 
 namespace Meta.Web.Adverts
 {
@@ -32,7 +36,7 @@ namespace Meta.Web.Adverts
         protected override void AttachChildControls()
         {
             // Throws unless the user holds the view permission, before any control is wired.
-            Permissions.AccessCheck(Advert.PermissionID, PermissionAccess.Selected);
+            Permissions.AccessCheck(Advert.PermissionID, PermissionAccess.Read);
 
             // gridView, toPage and groupid must exist in the skin. The create and delete buttons
             // are optional.

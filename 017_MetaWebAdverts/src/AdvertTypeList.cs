@@ -2,6 +2,7 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace Meta.Web.Adverts
 {
@@ -10,6 +11,7 @@ namespace Meta.Web.Adverts
 	/// </summary>
 	public class AdvertTypeList : EnumDropDownList , IValue
 	{
+	    public void SetParam(object o) { }
 		protected override Type GetEnumType()
 		{
 			return typeof(AdvertType);

@@ -1,12 +1,13 @@
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
-using Meta.Web.Data;
-using Meta.Web.Expressions;
+using Meta;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
 using Meta.Web.Controls;
+using Meta.Controls;
 
 namespace Meta.Web.Adverts
 {
@@ -64,7 +65,7 @@ namespace Meta.Web.Adverts
                         ad = AdvertAccess.GetAdvert(AdvertID);
                     }
                 }
-                if (ad != null && ad.State != ApproveState.Approved) return null;
+                if (ad != null && ad.State != ApproveState.Allow) return null;
                 return ad;
             }
         }

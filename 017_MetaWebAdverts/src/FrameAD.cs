@@ -1,11 +1,13 @@
 using System.Web.UI;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
-using Meta.Web.Scripting;
+using Meta.Controls;
+using Meta.Web.UI;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
-using Meta.Portal.Common;
 using Meta.Portal.Tags;
 
 namespace Meta.Web.Adverts

@@ -1,11 +1,12 @@
 using System;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
 using Meta.Web.Security;
+using Meta.Passport;
 using Meta.Web.Common;
-using Meta.Web.Data;
-using Meta.Web.Expressions;
 using System.IO;
 using Meta.Portal.Tags;
 
@@ -75,7 +76,7 @@ window.setInterval('[function]()',1)
             }
             
             Advert ad = AdvertAccess.GetCurrentAdvert(groupid);
-            if (ad != null && ad.State == ApproveState.Approved)
+            if (ad != null && ad.State == ApproveState.Allow)
             {
                 string adContent = "";
                 if (ad.AdType == AdvertType.ImageOrFlash)
@@ -98,7 +99,7 @@ window.setInterval('[function]()',1)
                 {
                     if (!string.IsNullOrEmpty(ad.FileName))
                     {
-                        adContent = Meta.Web.Controls.IncludeControl.GetStringFromFile(ad.FileName, "gb2312");
+                        adContent = Meta.Controls.IncludeControl.GetStringFromFile(ad.FileName, "gb2312");
                     }
                     else
                     {
@@ -120,7 +121,7 @@ window.setInterval('[function]()',1)
                     // Each tick moves the div by 10% of the remaining scroll gap, rounded away
                     // from zero. Scrolling 250px moves it 25, then 23 (22.5 rounded up), and so
                     // on.
-                    Formatting fmt = new Formatting();
+                    Meta.Formatting.TextFormatting fmt = new Meta.Formatting.TextFormatting();
                     fmt.Add("lastScrollY", clientid + "_Y");
                     fmt.Add("id", clientid);
                     fmt.Add("function", clientid + "_float");

@@ -27,6 +27,7 @@ namespace Meta.Web
         }
 
         public HttpContext Context { get { return HttpContext.Current; } }
+        public System.Collections.IDictionary Items { get { return Context.Items; } }
         /// <summary>
         /// 本次请求的用户: 设置后本次请求内读到所设的用户
         /// </summary>
@@ -46,6 +47,8 @@ namespace Meta.Web
         public string GetQueryString(string key) { return Meta.MContext.GetQueryString(key); }
         public int GetIntFromQueryString(string key, int defaultValue) { return Meta.MContext.GetIntFromQueryString(key, defaultValue); }
         public int GetIntFromQueryString(string key) { return Meta.MContext.GetIntFromQueryString(key); }
+        public System.Guid GetGuidFromQueryString(string key) { return Meta.MContext.GetGuidFromQueryString(key); }
+        public void Redirect(string url) { Meta.MContext.Redirect(url); }
     }
 
     /// <summary>
@@ -72,6 +75,9 @@ namespace Meta.Web
     public static class Messages
     {
         public static void RedirectErrorPage(string message) { PageHelper.RedirectErrorPage(message); }
+        public static void ShowDialog(string message) { PageHelper.ShowDialog(message, false); }
+        public static void RedirectErrorPage(System.Exception ex) { PageHelper.RedirectErrorPage(ex); }
+        public static void RedirectMessagePage(string title, string message, string url) { PageHelper.RedirectMessagePage(title, message, url); }
     }
 
     public static class ResourceManager
