@@ -26,6 +26,7 @@ namespace Meta.Web.Notices
         private ApproveState state;
         private int userid;
         private string username;
+        private int groupId;
 
         /// <summary>
         /// 公告的ID
@@ -34,6 +35,29 @@ namespace Meta.Web.Notices
         {
             get { return noticeid; }
             set { noticeid = value; }
+        }
+        /// <summary>
+        /// 公告的ID (新版表 notice 的列 Id)
+        /// </summary>
+        public int Id
+        {
+            get { return noticeid; }
+            set { noticeid = value; }
+        }
+        /// <summary>
+        /// 接收公告的用户组, 0 为所有用户
+        /// </summary>
+        public int GroupId
+        {
+            get { return groupId; }
+            set { groupId = value; }
+        }
+        /// <summary>
+        /// 公告是否发给该用户
+        /// </summary>
+        public bool IsUserNotice(User user)
+        {
+            return GroupId == 0 || (user != null && user.GroupId == GroupId);
         }
         /// <summary>
         /// 标题

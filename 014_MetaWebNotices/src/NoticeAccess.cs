@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using Meta.Web.Common;
+using Meta.Passport;
+using ContentDataProvider = Meta.Contents.ContentDataProvider;
 
 namespace Meta.Web.Notices
 {
@@ -95,6 +97,52 @@ namespace Meta.Web.Notices
         {
             // State 1 and effective only; this is the list the public controls show.
             return GetNotices(1, true, pageIndex, pageSize);
+        }
+        #endregion
+
+        #region 新版的公告 (表 notice, Meta.Contents.ContentDataProvider)
+        /// <summary>
+        /// 获取一条当前有效的公告
+        /// </summary>
+        public static Notice GetEffectiveNotice(int noticeId)
+        {
+            return ContentDataProvider.Instance().GetNotice(noticeId);
+        }
+
+        /// <summary>
+        /// 所有当前有效的公告
+        /// </summary>
+        public static List<object> GetNotices()
+        {
+            List<object> notices = MCache.Get(CACHE_KEY) as List<object>;
+            if (notices == null)
+            {
+                notices = ContentDataProvider.Instance().GetNotices();
+                MCache.Insert(CACHE_KEY, notices);
+            }
+            return notices;
+        }
+
+        /// <summary>
+        /// 当前用户的有效公告
+        /// </summary>
+        public static List<object> GetUserNotices()
+        {
+            return GetUserNotices(Users.CurrentUser);
+        }
+
+        /// <summary>
+        /// 某一用户的有效公告
+        /// </summary>
+        public static List<object> GetUserNotices(User user)
+        {
+            List<object> notices = new List<object>();
+            foreach (Notice notice in GetNotices())
+            {
+                if (notice.IsUserNotice(user))
+                    notices.Add(notice);
+            }
+            return notices;
         }
         #endregion
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Meta.Data;
 using Meta.Passport;
+using Notice = Meta.Web.Notices.Notice;
 
 namespace Meta.Contents
 {

@@ -6,6 +6,7 @@ using System.Collections;
 
 using Meta;
 using Meta.Contents;
+using Notice = Meta.Web.Notices.Notice;
 using SqlColumnInfo = Meta.Data.Field;
 
 namespace Meta.Data

@@ -4,6 +4,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Data;
 using Meta.Contents;
+using Notice = Meta.Web.Notices.Notice;
+using NoticeAccess = Meta.Web.Notices.NoticeAccess;
 
 namespace Meta.Web.UI
 {

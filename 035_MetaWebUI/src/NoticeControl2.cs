@@ -5,6 +5,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Controls;
 using Meta.Contents;
+using Notice = Meta.Web.Notices.Notice;
+using NoticeAccess = Meta.Web.Notices.NoticeAccess;
 
 namespace Meta.Web.UI
 {
@@ -70,7 +72,7 @@ namespace Meta.Web.UI
 
         public void RaiseCallbackEvent(string eventArgument)
         {
-            Notice note = NoticeAccess.GetNotice(TypeParse.ToInt(eventArgument));
+            Notice note = NoticeAccess.GetEffectiveNotice(TypeParse.ToInt(eventArgument));
             if (note != null)
             {
                 ntext = "<p>" + note.Body + "</p>";

@@ -6,6 +6,8 @@ using Meta;
 using Meta.Data;
 using Meta.Controls;
 using Meta.Contents;
+using Notice = Meta.Web.Notices.Notice;
+using NoticeAccess = Meta.Web.Notices.NoticeAccess;
 using Meta.Passport;
 using Meta.Formatting;
 

@@ -5,6 +5,8 @@ using System.Web.UI.WebControls;
 
 using Meta.Controls;
 using Meta.Contents;
+using Notice = Meta.Web.Notices.Notice;
+using NoticeAccess = Meta.Web.Notices.NoticeAccess;
 
 using Meta.Passport;
 
@@ -17,7 +19,7 @@ namespace Meta.Member.Controls
             base.OnLoad(e);
             int connoticeId = MContext.GetIntFromQueryString("id");
 
-            Notice notice = NoticeAccess.GetNotice(connoticeId);
+            Notice notice = NoticeAccess.GetEffectiveNotice(connoticeId);
             if (notice != null && notice.IsUserNotice(Users.CurrentUser))
             {
                 DataSource = notice;
