@@ -44,7 +44,7 @@ namespace FendeVo.Controls
         }
         protected override void RenderContents(HtmlTextWriter writer)
         {
-            List<Channel> index=ChannelManager.GetChannels(ParentID, DisplayStyle.Index);            
+            List<Channel> index=ChannelManager.GetChannels(ParentID, DisplayStyle.Visible);            
             writer.Write("<ul>");
             int cid = Utils.ToInt(Page.Request.QueryString[QueryKey]);
             Channel cid_child = ChannelManager.GetChannel(cid);

@@ -20,7 +20,7 @@ namespace FendeVo.Controls
 			base.OnLoad(e);
 			if (!Page.IsPostBack)
 			{
-				List<Channel> cs = ChannelManager.GetChannels(-1, DisplayStyle.Index);
+				List<Channel> cs = ChannelManager.GetChannels(-1, DisplayStyle.Visible);
 				if (PageIndex > 0 && PageSize>0)
 				{
 					int end = (PageIndex-1) * PageSize-1;

@@ -164,7 +164,7 @@ namespace FendeVo.Controls
             }
             SortOrder order = new SortOrder();
             if (Ordering)
-				order.OrderSortFlags |= SortOrderFlags.Ordering;
+				order.OrderSortFlags |= SortOrderFlags.SortOrder;
 			if (SortOrderByTotalView)
 				order.OrderSortFlags |= SortOrderFlags.TotalView;
             ObjectSet os = Contents.GetContents(ContentType, SortId, Reccommend, pageIndex, pageSize, order);

@@ -127,7 +127,7 @@ namespace FendeVo.Controls
                 {
                     return (DisplayStyle)o;
                 }
-                return DisplayStyle.Index;
+                return DisplayStyle.Visible;
             }
             set
             {
@@ -139,7 +139,7 @@ namespace FendeVo.Controls
         {
             foreach (Channel c in cns)
             {
-                if (c.Display == (int)DisplayStyle.Index)
+                if (c.Display == (int)DisplayStyle.Visible)
                 {
                     Items.Add(new ListItem(sp + c.ChannelName, c.ChannelId.ToString()));
                     if (c.Childs.Count > 0)

@@ -104,7 +104,7 @@ namespace FendeVo.Controls
                 {
                     elementId = control.ClientID;
                 }
-                if (this.Type == RecordType.Keyword)
+                if (this.Type == RecordType.KeyWord)
                 {
                     base.Attributes.Add("onchange", "__setrecordvalue('" + elementId + "',this.value,0)");
                 }
@@ -141,7 +141,7 @@ namespace FendeVo.Controls
                 {
                     return (RecordType) obj2;
                 }
-                return RecordType.Keyword;
+                return RecordType.KeyWord;
             }
             set
             {

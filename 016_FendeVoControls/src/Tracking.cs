@@ -8,6 +8,7 @@ namespace FendeVo.Controls
     using System.Web;
     using System.Web.UI;
     using System.Web.UI.WebControls;
+    using Content = FendeVo.Content;
 
     public class Tracking : Literal
     {
@@ -85,7 +86,7 @@ namespace FendeVo.Controls
                         }
                         else
                         {
-                            this.Text = StringFormatting.Format(current, str6);
+                            this.Text = Meta.Formatting.TypeFormatting.Format(current, str6);
                         }
                     }
                 }

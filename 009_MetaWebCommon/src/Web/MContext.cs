@@ -36,7 +36,14 @@ namespace Meta.Web
             get { return (Context.Items["MContext.User"] as Meta.Passport.User) ?? Meta.Passport.Users.CurrentUser; }
             set { Context.Items["MContext.User"] = value; }
         }
-        public string UserName { get { return User.UserName; } }
+        /// <summary>
+        /// 本次请求的用户名: 设置后本次请求内读到所设的名称
+        /// </summary>
+        public string UserName
+        {
+            get { return (Context.Items["MContext.UserName"] as string) ?? User.UserName; }
+            set { Context.Items["MContext.UserName"] = value; }
+        }
         public bool IsAuthenticated { get { return Meta.Passport.Authentication.IsAuthenticated; } }
         public string IPAddress { get { return Meta.MContext.GetUserIP(); } }
         public NameValueCollection QueryString { get { return Meta.MContext.QueryString; } }
