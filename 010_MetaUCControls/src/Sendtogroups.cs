@@ -42,14 +42,14 @@ namespace Meta.UC.Controls
 
         private void btOK_Click(Object sender, System.EventArgs e)
         {
-            Meta.Web.Security.Message msg = new Meta.Web.Security.Message();
+            Meta.UC.Message msg = new Meta.UC.Message();
             msg.Subject = this.txtTitle.Text;
             msg.Body = this.txtBody.Text;
             msg.FromUserId = context.User.UserId;
             int[] ids = groups.SelectedIds;
             foreach (int id in ids)
             {
-                Meta.Web.Security.MessageAccess.Send(msg, id);
+                Meta.UC.MessageAccess.Send(msg, id);
             }
             context.Redirect(Urls.GetUrl("manageusers"));
         }

@@ -63,13 +63,13 @@ namespace Meta.UC.Controls
             {
                 if (item.Selected)
                 {
-                    Users.ChangeProperty(item.Value, "groupid", listUsergroup.SelectedId);
+                    Users.ChangeProperty(Users.GetUser(item.Value), "groupid", listUsergroup.SelectedId);
                     if (listUsergroup.SelectedId > -1)
                     {
                         User user = Users.GetUser(item.Value);
                         //remove roles;
-                        Roles.RemoveUserFromRoles(user.UserId, null);
-                        Roles.AddUserToRoles(user.UserId, RolesInUserGroup.RolesForUserGroup(listUsergroup.SelectedId));
+                        Roles.RemoveUsersFromRoles(new int[] { user.UserId }, null);
+                        Roles.AddUsersToRoles(new int[] { user.UserId }, RolesInUserGroup.RolesForUserGroup(listUsergroup.SelectedId));
                     }
                 }
             }
