@@ -4,8 +4,11 @@ using System.Web;
 using System.Data;
 
 using Meta.Web;
+using Meta;
 using Meta.Web.Common;
+using SiteMap = Meta.Web.Common.SiteMap;
 using Meta.Web.Controls;
+using Meta.Controls;
 using Meta.Web.Configuration;
 
 using System.Security.Permissions;
@@ -18,7 +21,7 @@ namespace Meta.UC.Controls
         System.Web.UI.WebControls.Button btOK;
         System.Web.UI.WebControls.TextBox txtTitle;
         System.Web.UI.WebControls.TextBox txtBody;
-        private MContext context;
+        private Meta.Web.CurrentContext context;
 
         public Sendtogroups()
         {
@@ -39,14 +42,14 @@ namespace Meta.UC.Controls
 
         private void btOK_Click(Object sender, System.EventArgs e)
         {
-            Meta.Web.Security.Message msg = new Meta.Web.Security.Message();
+            Meta.UC.Message msg = new Meta.UC.Message();
             msg.Subject = this.txtTitle.Text;
             msg.Body = this.txtBody.Text;
             msg.FromUserId = context.User.UserId;
             int[] ids = groups.SelectedIds;
             foreach (int id in ids)
             {
-                Meta.Web.Security.MessageAccess.Send(msg, id);
+                Meta.UC.MessageAccess.Send(msg, id);
             }
             context.Redirect(Urls.GetUrl("manageusers"));
         }

@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Collections.Generic;
 using Meta.Web;
+using Meta;
 using Meta.Portal.Channels;
 
 namespace FendeVo.Controls
@@ -43,7 +44,7 @@ namespace FendeVo.Controls
         }
         protected override void RenderContents(HtmlTextWriter writer)
         {
-            List<Channel> index=ChannelManager.GetChannels(ParentID, DisplayStyle.Index);            
+            List<Channel> index=ChannelManager.GetChannels(ParentID, DisplayStyle.Visible);            
             writer.Write("<ul>");
             int cid = Utils.ToInt(Page.Request.QueryString[QueryKey]);
             Channel cid_child = ChannelManager.GetChannel(cid);

@@ -5,7 +5,9 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web;
+using Meta;
 using Meta.Web.Controls;
+using Meta.Controls;
 using System.Collections.Generic;
 using Meta.Portal.Channels;
 
@@ -16,6 +18,7 @@ namespace FendeVo.Controls
     /// </summary>
     public class NavigateDropDownList : DropDownList, IValue
     {
+        public void SetParam(object o) { }
         protected override void OnLoad(EventArgs e)
         {
             if (!Page.IsPostBack)
@@ -124,7 +127,7 @@ namespace FendeVo.Controls
                 {
                     return (DisplayStyle)o;
                 }
-                return DisplayStyle.Index;
+                return DisplayStyle.Visible;
             }
             set
             {
@@ -136,7 +139,7 @@ namespace FendeVo.Controls
         {
             foreach (Channel c in cns)
             {
-                if (c.Display == (int)DisplayStyle.Index)
+                if (c.Display == (int)DisplayStyle.Visible)
                 {
                     Items.Add(new ListItem(sp + c.ChannelName, c.ChannelId.ToString()));
                     if (c.Childs.Count > 0)

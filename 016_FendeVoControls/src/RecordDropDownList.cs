@@ -1,6 +1,7 @@
 namespace FendeVo.Controls
 {
     using Meta.Web;
+    using Meta;
     using System;
     using System.Collections.Generic;
     using System.Web.UI;
@@ -103,7 +104,7 @@ namespace FendeVo.Controls
                 {
                     elementId = control.ClientID;
                 }
-                if (this.Type == RecordType.Keyword)
+                if (this.Type == RecordType.KeyWord)
                 {
                     base.Attributes.Add("onchange", "__setrecordvalue('" + elementId + "',this.value,0)");
                 }
@@ -140,7 +141,7 @@ namespace FendeVo.Controls
                 {
                     return (RecordType) obj2;
                 }
-                return RecordType.Keyword;
+                return RecordType.KeyWord;
             }
             set
             {

@@ -1,11 +1,14 @@
 namespace FendeVo.Controls
 {
     using Meta.Web;
+    using Meta;
     using Meta.Web.Controls;
+    using Meta.Controls;
     using System;
     using System.Web;
     using System.Web.UI;
     using System.Web.UI.WebControls;
+    using Content = FendeVo.Content;
 
     public class Tracking : Literal
     {
@@ -83,7 +86,7 @@ namespace FendeVo.Controls
                         }
                         else
                         {
-                            this.Text = StringFormatting.Format(current, str6);
+                            this.Text = Meta.Formatting.TypeFormatting.Format(current, str6);
                         }
                     }
                 }

@@ -27,6 +27,7 @@ namespace Meta.Web
         }
 
         public HttpContext Context { get { return HttpContext.Current; } }
+        public System.Collections.IDictionary Items { get { return Context.Items; } }
         /// <summary>
         /// 本次请求的用户: 设置后本次请求内读到所设的用户
         /// </summary>
@@ -35,7 +36,14 @@ namespace Meta.Web
             get { return (Context.Items["MContext.User"] as Meta.Passport.User) ?? Meta.Passport.Users.CurrentUser; }
             set { Context.Items["MContext.User"] = value; }
         }
-        public string UserName { get { return User.UserName; } }
+        /// <summary>
+        /// 本次请求的用户名: 设置后本次请求内读到所设的名称
+        /// </summary>
+        public string UserName
+        {
+            get { return (Context.Items["MContext.UserName"] as string) ?? User.UserName; }
+            set { Context.Items["MContext.UserName"] = value; }
+        }
         public bool IsAuthenticated { get { return Meta.Passport.Authentication.IsAuthenticated; } }
         public string IPAddress { get { return Meta.MContext.GetUserIP(); } }
         public NameValueCollection QueryString { get { return Meta.MContext.QueryString; } }
@@ -47,7 +55,6 @@ namespace Meta.Web
         public int GetIntFromQueryString(string key, int defaultValue) { return Meta.MContext.GetIntFromQueryString(key, defaultValue); }
         public int GetIntFromQueryString(string key) { return Meta.MContext.GetIntFromQueryString(key); }
         public System.Guid GetGuidFromQueryString(string key) { return Meta.MContext.GetGuidFromQueryString(key); }
-        public System.Collections.IDictionary Items { get { return Meta.MContext.Items; } }
         public void Redirect(string url) { Meta.MContext.Redirect(url); }
     }
 
