@@ -50,6 +50,14 @@ namespace Alipay
               "BUYER_PAY",tradeParams.Quantity.ToString());
             HttpContext.Current.Response.Redirect(sHtmlText);
         }
+
+        public void PayReturn(HttpContext context)
+        {
+        }
+
+        public void PayNotify(HttpContext context)
+        {
+        }
         #endregion
         #region 静态方法
         /// <summary>

@@ -71,7 +71,7 @@ namespace Alipay
                     Payment hh = cc[cfg.ConfigID];
                     if (hh != null)
                     {
-                        hh.GetPaycall.Paid(coll, Request["out_trade_no"]);
+                        hh.GetPaycall.NotifyCall(Request["out_trade_no"], 1);
                     }
                     Response.Write("success");
                     return;

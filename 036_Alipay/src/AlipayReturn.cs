@@ -60,7 +60,7 @@ namespace Alipay
         //判断是否是支付宝发来的请求
         if (mysign == sign && responseTxt == "true" && trade_status == "TRADE_FINISHED")
         {
-            Response.Redirect("/api/payret.aspx?id=" + Request.QueryString["out_trade_no"]);
+            PaymentConfig.GetConfig()[cfg.ConfigID].GetPaycall.ReturnCall(coll, cfg.ConfigID, Request.QueryString["out_trade_no"], Request.QueryString["trade_no"], 1);
         }
     }
     }

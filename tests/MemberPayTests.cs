@@ -1,0 +1,99 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Meta.Tests
+{
+    /// <summary>
+    /// The member centre's points, balance and payments, member content and member administration on an installed site
+    /// (package user); the payment gateway is the stand-in stubs/Alipay, named in the site copy's alipay.config.
+    /// </summary>
+    [Collection("Data")]
+    public class MemberPayTests : IClassFixture<InstalledSite>, IClassFixture<MemberPayTests.Gateway>
+    {
+        private readonly InstalledSite site;
+        private readonly Gateway gateway;
+
+        public MemberPayTests(InstalledSite site, Gateway gateway)
+        {
+            this.site = site;
+            this.gateway = gateway;
+            string config = Path.Combine(site.Site.Root, "configs/alipay.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("http://127.0.0.1:18092", gateway.Url));
+        }
+
+        /// <summary>The Alipay gateway stand-in (stubs/Alipay) built and run with mono on a free port.</summary>
+        public sealed class Gateway : IDisposable
+        {
+            public readonly string Url;
+            private readonly string dir = Path.Combine(Path.GetTempPath(), "alipay-" + Guid.NewGuid().ToString("N"));
+            private readonly Process process;
+
+            public Gateway()
+            {
+                string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+                Process build = Process.Start(new ProcessStartInfo("dotnet", "build \"" + root + "/stubs/Alipay/Alipay.csproj\" -nologo -v q -o \"" + dir + "\"") { UseShellExecute = false });
+                build.WaitForExit();
+                if (build.ExitCode != 0) throw new Exception("stubs/Alipay does not build");
+                TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                int port = ((IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+                Url = "http://127.0.0.1:" + port;
+                process = Process.Start(new ProcessStartInfo("mono", "\"" + dir + "/Alipay.exe\" --port " + port + " --partner partner1 --key alipaykey") { UseShellExecute = false, RedirectStandardOutput = true });
+                process.StandardOutput.ReadLine();
+            }
+
+            public string Get(string url)
+            {
+                using (WebClient client = new WebClient()) return client.DownloadString(url);
+            }
+
+            public void Dispose()
+            {
+                process.Kill();
+                process.WaitForExit();
+                Directory.Delete(dir, true);
+            }
+        }
+
+        private Browser Register(string name)
+        {
+            Browser b = site.Browser();
+            b.Get("member/register.aspx");
+            b.Submit("usertype", "1", "username", name, "password", "pass1234", "password2", "pass1234", "email", name + "@example.com", "btnreg", "register");
+            return b;
+        }
+
+        private decimal Balance(string name)
+        {
+            return Convert.ToDecimal(site.Scalar("select Balance from meta_usercapital where Id = (select max(Id) from meta_usercapital c join meta_users u on u.UserId = c.UserId where u.UserName = '" + name + "')") ?? 0m);
+        }
+
+        [Fact]
+        public void AMemberTopsUpThroughTheGatewayWhichAnswersUnpaidUntilPaid()
+        {
+            Browser b = Register("payer");
+            b.Get("space-app-voucher.aspx");
+            b.Submit("payList", "2", "amount", "50", "pay", "pay");
+            Assert.StartsWith(gateway.Url + "/gateway.do?", b.Location);
+            string trade = Regex.Match(b.Location, "out_trade_no=(\\d+)").Groups[1].Value;
+            Assert.Equal(trade + " WAIT_BUYER_PAY", gateway.Get(b.Location));
+            Assert.Equal("ILLEGAL_SIGN", gateway.Get(b.Location.Replace("price=50", "price=1")));
+            Assert.Equal(0m, Balance("payer"));
+
+            string paid = gateway.Get(gateway.Url + "/pay?out_trade_no=" + trade);
+            b.Get("api/alipay_return.aspx?" + paid.Replace("total_fee=50", "total_fee=500"));
+            Assert.Null(b.Location);
+            Assert.Equal(0m, Balance("payer"));
+            b.Get("api/alipay_return.aspx?" + paid);
+            Assert.Equal("/member/space-app-voucher.aspx?tradeno=" + trade, b.Location);
+            Assert.Equal(50m, Balance("payer"));
+            Assert.Equal("success", b.Send("api/alipay_notify.aspx", paid));
+        }
+    }
+}
