@@ -23,7 +23,8 @@ namespace Meta.Tests
             this.site = site;
             this.gateway = gateway;
             string config = Path.Combine(site.Site.Root, "configs/alipay.config");
-            File.WriteAllText(config, File.ReadAllText(config).Replace("http://127.0.0.1:18092", gateway.Url));
+            if (File.ReadAllText(config).Contains(":18092"))
+                File.WriteAllText(config, File.ReadAllText(config).Replace("http://127.0.0.1:18092", gateway.Url));
         }
 
         /// <summary>The Alipay gateway stand-in (stubs/Alipay) built and run with mono on a free port.</summary>

@@ -460,7 +460,7 @@ namespace Meta.Member{
 				List<Meta.Contents.Score> ls=  Scoreset.GetConfig().Items;
 				foreach(Meta.Contents.Score s in ls){
 					if(!string.IsNullOrEmpty(s.Exchange)){
-					   ens.Items.Add(new ListItem(s.Name,s.Name));
+					   ens.Items.Add(new ListItem(s.Name,s.ExtendName));
 					}
 				}
 				
