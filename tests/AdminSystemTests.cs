@@ -130,11 +130,11 @@ namespace Meta.Tests
             browser.Get("admin/payeditor.aspx");
             browser.Submit("name", "Counter", "type", "Meta.Contents.Testpay, Meta", "imageurl", "", "comment", "pay at the counter", "callapi", "", "ok", "确定");
             Assert.Equal("/admin/adminpay.aspx", browser.Location);
-            Assert.Contains("ID=\"1\" Name=\"Counter\" Type=\"Meta.Contents.Testpay, Meta\"", Config("payment.config"));
+            Assert.Contains("ID=\"3\" Name=\"Counter\" Type=\"Meta.Contents.Testpay, Meta\"", Config("payment.config"));
             string list = browser.Get("admin/adminpay.aspx");
             Assert.Contains("pay at the counter", list);
-            Assert.Contains("payeditor.aspx?n=1", list);
-            browser.Submit("__EVENTTARGET", "pay$skin$gridView", "__EVENTARGUMENT", "delete$0");
+            Assert.Contains("payeditor.aspx?n=3", list);
+            browser.Submit("__EVENTTARGET", "pay$skin$gridView", "__EVENTARGUMENT", "delete$2");
             Assert.DoesNotContain("Counter", Config("payment.config"));
         }
 
