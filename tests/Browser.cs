@@ -301,6 +301,10 @@ namespace Meta.Tests
             request.ContentType = contentType;
             if (contentType != null) request.Body = Encoding.GetEncoding(28591).GetBytes(form);
             HttpRuntime.ProcessRequest(request);
+            // Mono can leave the abort of Response.End requested when a page catches it (a redirect inside catch (Exception)):
+            // a server's request thread ends there, the test's thread goes on to its next request.
+            if ((System.Threading.Thread.CurrentThread.ThreadState & System.Threading.ThreadState.AbortRequested) != 0)
+                System.Threading.Thread.ResetAbort();
             typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory").GetMethod("DisableWatchers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             return new[] { writer.ToString(), request.Location }.Concat(request.SetCookies).ToArray();
         }
