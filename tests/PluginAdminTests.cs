@@ -92,27 +92,12 @@ namespace Meta.Tests
         [Fact]
         public void CollectRuleIsEditedTestedRunCopiedExportedAndDeletedOnTheCollectScreen()
         {
-            HttpListener server = new HttpListener();
-            int port = new Random().Next(20000, 30000);
-            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            server.Start();
-            System.Threading.Tasks.Task.Run(() =>
-            {
-                while (server.IsListening)
-                {
-                    HttpListenerContext context = server.GetContext();
-                    string path = context.Request.Url.AbsolutePath;
-                    byte[] page = Encoding.UTF8.GetBytes(path == "/list.html" ? "<a href=\"/a1.html\">1</a>" : "<h1>Collected " + path.Substring(2, 1) + "</h1><div>Text</div>");
-                    context.Response.OutputStream.Write(page, 0, page.Length);
-                    context.Response.Close();
-                }
-            });
-            try
+            using (PageServer server = new PageServer("<a href=\"/a1.html\">1</a>", "Collected"))
             {
                 Browser browser = site.AdminBrowser();
                 Assert.Contains("href=\"/admin/collects.aspx\"", browser.Get("admin/left.aspx?l=6"));
                 browser.Get("admin/editor.aspx?t=das");
-                browser.Submit("Name", "news", "ContentType", "1000", "ChannelIds", "1", "Listing", "http://127.0.0.1:" + port + "/list.html",
+                browser.Submit("Name", "news", "ContentType", "1000", "ChannelIds", "1", "Listing", server.Url + "list.html",
                     "Pattern", "<a href=\"{href}\">", "ContentPatterns", "<h1>{subject}</h1><div>{body}</div>", "Fields", "{[default][]}{[charset][utf-8]}", "ReplaceType", "1", "ok", "确定");
                 Assert.Contains("value=\"1\" checked=\"checked\"", browser.Get("admin/editor.aspx?t=das&id=" + site.Scalar("select Id from meta_collects")));
 
@@ -130,10 +115,6 @@ namespace Meta.Tests
                 browser.Get("admin/collects.aspx");
                 Command(browser, "_del\\$1");
                 Assert.Equal("news", site.Scalar("select group_concat(Name) from meta_collects"));
-            }
-            finally
-            {
-                server.Stop();
             }
         }
     }

@@ -128,25 +128,10 @@ namespace Meta.Tests
         public void ImportedCollectRuleRunByTheSchedulersTaskReadsTheListedPagesIntoArticles()
         {
             Channel cn = Channels.ChannelAltering(new Channel { ChannelName = "collected", ContentType = 1000 }, ActionType.Add);
-            HttpListener server = new HttpListener();
-            int port = new Random().Next(20000, 30000);
-            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            server.Start();
-            System.Threading.Tasks.Task.Run(() =>
-            {
-                while (server.IsListening)
-                {
-                    HttpListenerContext context = server.GetContext();
-                    string path = context.Request.Url.AbsolutePath;
-                    byte[] page = Encoding.UTF8.GetBytes(path == "/list.html" ? "<a href=\"/a1.html\">1</a><a href=\"/a2.html\">2</a>" : "<h1>Story " + path.Substring(2, 1) + "</h1><div>Text</div>");
-                    context.Response.OutputStream.Write(page, 0, page.Length);
-                    context.Response.Close();
-                }
-            });
-            try
+            using (PageServer server = new PageServer("<a href=\"/a1.html\">1</a><a href=\"/a2.html\">2</a>", "Story"))
             {
                 // The rule as the admin's import reads it from a file, and exported again.
-                string xml = "<Collect><Name>news</Name><Listing>http://127.0.0.1:" + port + "/list.html</Listing><Pattern>&lt;a href=\"{href}\"&gt;</Pattern>"
+                string xml = "<Collect><Name>news</Name><Listing>" + server.Url + "list.html</Listing><Pattern>&lt;a href=\"{href}\"&gt;</Pattern>"
                     + "<ContentPatterns>&lt;h1&gt;{subject}&lt;/h1&gt;&lt;div&gt;{body}&lt;/div&gt;</ContentPatterns><Fields>{[default][]}{[charset][utf-8]}</Fields><ContentType>1000</ContentType></Collect>";
                 CollectItem rule = CollectAccess.GetCollect(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
                 rule.ChannelIds = cn.ChannelId.ToString();
@@ -162,10 +147,38 @@ namespace Meta.Tests
                 Assert.Equal(new object[] { cn.ChannelId, "Text" }, new object[] { story.ChannelId, story.Body });
                 Assert.Single(Accessor.GetContents("art", "Story 1"));
             }
-            finally
+        }
+    }
+
+    /// <summary>
+    /// A web site on this machine for the collector to read: /list.html links the articles, /aN.html is article N
+    /// ("{title} N" and a body).
+    /// </summary>
+    public sealed class PageServer : IDisposable
+    {
+        private readonly HttpListener server = new HttpListener();
+        public readonly string Url = "http://127.0.0.1:" + new Random().Next(20000, 30000) + "/";
+
+        public PageServer(string list, string title)
+        {
+            server.Prefixes.Add(Url);
+            server.Start();
+            System.Threading.Tasks.Task.Run(() =>
             {
-                server.Stop();
-            }
+                while (server.IsListening)
+                {
+                    HttpListenerContext context = server.GetContext();
+                    string path = context.Request.Url.AbsolutePath;
+                    byte[] page = Encoding.UTF8.GetBytes(path == "/list.html" ? list : "<h1>" + title + " " + path.Substring(2, 1) + "</h1><div>Text</div>");
+                    context.Response.OutputStream.Write(page, 0, page.Length);
+                    context.Response.Close();
+                }
+            });
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
         }
     }
 }
