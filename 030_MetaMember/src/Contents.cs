@@ -250,7 +250,7 @@ namespace Meta.Member
             check.ItemStyle.Width = 30;
             gridView.Columns.Add(check);
             ImageField rb = new ImageField();
-            rb.DataImageUrlField = "recommends";
+            rb.DataImageUrlField = "Recommends";
             rb.DataImageUrlFormatString = "{0}";
             rb.ItemStyle.Width = 20;
             rb.ItemStyle.HorizontalAlign = HorizontalAlign.Center;

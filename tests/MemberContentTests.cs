@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Meta.Tests
+{
+    /// <summary>
+    /// Members' own content from the member centre of an installed site (package user): channels an administrator
+    /// opens to the Member role, the generic editor with the skins of web/member/controls/, the member's lists.
+    /// </summary>
+    [Collection("Data")]
+    public class MemberContentTests : IClassFixture<InstalledSite>
+    {
+        private readonly InstalledSite site;
+        private readonly Browser admin;
+
+        public MemberContentTests(InstalledSite site)
+        {
+            this.site = site;
+            admin = site.AdminBrowser();
+        }
+
+        private Browser Register(string name)
+        {
+            Browser b = site.Browser();
+            b.Get("member/register.aspx");
+            b.Submit("usertype", "1", "username", name, "password", "pass1234", "password2", "pass1234", "email", name + "@example.com", "btnreg", "register");
+            return b;
+        }
+
+        /// <summary>A channel of the content type, with the approval level given, where the Member role may list, view and publish.</summary>
+        private string Channel(string code, string type, string approval)
+        {
+            admin.Get("admin/channeleditor.aspx");
+            admin.Submit("ChannelName", code, "ChannelCode", code, "ContentType", type, "Approval", approval, "ContentTemplate", "art_show.htm", "ok", "确定");
+            string cid = site.Scalar("select ChannelId from meta_channels where ChannelCode='" + code + "'").ToString();
+            string page = admin.Get("admin/channelpermissions.aspx?cid=" + cid);
+            var form = new List<string>();
+            foreach (Match box in Regex.Matches(page, "name=\"(permissions\\$skin\\$list\\$ctl0(\\d)\\$permset\\$\\d)\"( checked=\"checked\")? value=\"(\\d+)\""))
+                if (box.Groups[3].Success || box.Groups[2].Value == "2" && "013".Contains(box.Groups[4].Value))
+                    form.AddRange(new[] { box.Groups[1].Value, box.Groups[4].Value });
+            form.AddRange(new[] { "ok", "确定" });
+            admin.Submit(form.ToArray());
+            return cid;
+        }
+
+        [Fact]
+        public void MemberPublishesAnArticleThatWaitsInTheAdministratorsApprovalInbox()
+        {
+            admin.Get("admin/appflowedit.aspx");
+            admin.Submit("name", "Check", "sysroles", "1", "add", "&gt;");
+            admin.Submit("ok", "确定");
+            string cid = Channel("posts", "1000", site.Scalar("select Id from meta_appflow where Name='Check'").ToString());
+
+            Browser ann = Register("ann");
+            ann.Get("space-app-post.aspx?t=1000&p=3");
+            Assert.Contains("<option value=\"" + cid + "\">posts</option>", ann.Page);
+            Assert.DoesNotContain("<option value=\"1\">", ann.Page);
+            Assert.Contains("/space-app-content.aspx?cid=" + cid, ann.Submit("selector", cid, "ok", "ok"));
+
+            ann.Get("space-app-content.aspx?cid=" + cid);
+            ann.Submit("Subject", "My first post", "Body", "hello", "ok", "ok");
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("select State from meta_article where Subject='My first post'")));
+            Assert.Equal(site.Scalar("select UserId from meta_users where UserName='ann'"), site.Scalar("select UserId from meta_article where Subject='My first post'"));
+            Assert.Contains("My first post", ann.Get("member/mycons.aspx?t=1000&c=" + cid + "&s=1"));
+
+            Assert.Contains(">Wait approve[1]</a>", admin.Get("admin/main.aspx"));
+        }
+
+        [Fact]
+        public void MembersPostOnlyInChannelsOpenToThemAndReadTheCommentsOnTheirOwnItemsAlone()
+        {
+            string cid = Channel("open", "1000", "-1");
+            Browser cat = Register("cat");
+            Assert.Contains("you do not have permission to operate", cat.Get("space-app-content.aspx?cid=1"));
+            Assert.Equal(0, Convert.ToInt32(site.Scalar("select count(*) from meta_article where ChannelId=1 and UserName='cat'")));
+
+            // In a channel without approval the item is published at once; the administrator comments on its page.
+            cat.Get("space-app-content.aspx?cid=" + cid);
+            cat.Submit("Subject", "Open post", "Body", "hello", "ok", "ok");
+            Assert.Equal(2, Convert.ToInt32(site.Scalar("select State from meta_article where Subject='Open post'")));
+            string id = site.Scalar("select Id from meta_article where Subject='Open post'").ToString();
+            string action = System.Web.HttpUtility.HtmlDecode(Regex.Match(admin.Get("view-1000-" + id + ".aspx"), "action='/([^']+)'").Groups[1].Value);
+            admin.Send(action, "content=Well+said");
+
+            string comments = "space-app-comments.aspx?t=art&gid=" + site.Scalar("select ContentId from meta_article where Id=" + id);
+            Assert.Contains("<td>Well said</td>", cat.Get(comments));
+            Assert.Contains("你访问的信不存在", Register("dan").Get(comments));
+        }
+    }
+}
