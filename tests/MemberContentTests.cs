@@ -88,5 +88,22 @@ namespace Meta.Tests
             Assert.Contains("<td>Well said</td>", cat.Get(comments));
             Assert.Contains("你访问的信不存在", Register("dan").Get(comments));
         }
+
+        [Fact]
+        public void MemberPublishesACouponAndAnEventThroughTheSameEditor()
+        {
+            string coupons = Channel("coupons", "1009", "-1"), events = Channel("events", "1008", "-1");
+            Browser eve = Register("eve");
+            eve.Get("space-app-content.aspx?cid=" + coupons);
+            eve.Submit("Subject", "Spring sale", "Discount", "20%", "Exptime", "2030-06-30", "Body", "one per member", "ok", "ok");
+            Assert.Equal("20%", site.Scalar("select Discount from meta_coupon where Subject='Spring sale' and UserName='eve' and State=2"));
+            Assert.Equal(new DateTime(2030, 6, 30), site.Scalar("select Exptime from meta_coupon where Subject='Spring sale'"));
+            Assert.Contains("Spring sale", eve.Get("member/mycons.aspx?t=1009&s=2"));
+
+            eve.Get("space-app-content.aspx?cid=" + events);
+            eve.Submit("Subject", "Picnic", "Address", "Park", "Regsdate", "2030-05-01", "Actdate", "2030-05-02", "Actedate", "2030-05-03", "ok", "ok");
+            Assert.Equal("Park", site.Scalar("select Address from meta_activity where Subject='Picnic' and UserName='eve' and State=2"));
+            Assert.Equal(new DateTime(2030, 5, 2), site.Scalar("select Actdate from meta_activity where Subject='Picnic'"));
+        }
     }
 }
