@@ -64,6 +64,9 @@ namespace Meta.Tests
             Assert.Equal(1, Convert.ToInt32(site.Scalar("select State from meta_article where Subject='My first post'")));
             Assert.Equal(site.Scalar("select UserId from meta_users where UserName='ann'"), site.Scalar("select UserId from meta_article where Subject='My first post'"));
             Assert.Contains("My first post", ann.Get("member/mycons.aspx?t=1000&c=" + cid + "&s=1"));
+            // An item waiting for approval is deleted only with the channel's delete permission, which members lack here.
+            Assert.Contains("you do not have permission to operate:posts:My first post", ann.Submit("gridView$ctl02$check", "on", "btDelete", "delete"));
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("select count(*) from meta_article where Subject='My first post'")));
 
             Assert.Contains(">Wait approve[1]</a>", admin.Get("admin/main.aspx"));
         }
