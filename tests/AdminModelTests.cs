@@ -83,6 +83,16 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void NoticeOfTheUsersMenuIsAddedInTheEntityEditor()
+        {
+            Browser browser = site.AdminBrowser();
+            Assert.Contains("href=\"/admin/simplelist.aspx?t=notice\"", browser.Get("admin/left.aspx?l=4"));
+            browser.Get("admin/editor.aspx?t=notice");
+            browser.Submit("Subject", "Closed Sunday", "Body", "maintenance", "ok", "确定");
+            Assert.Equal("maintenance", site.Scalar("select Body from meta_notice where Subject = 'Closed Sunday'"));
+        }
+
+        [Fact]
         public void CreatedUserLogsInUntilLocked()
         {
             Browser browser = site.AdminBrowser();

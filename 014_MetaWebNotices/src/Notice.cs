@@ -10,7 +10,7 @@ namespace Meta.Web.Notices
     /// Notice entity. The date defaults make a new notice valid from its construction for ten
     /// years.
     /// </summary>
-    public class Notice : BaseObject
+    public class Notice : Meta.Data.BaseObject
     {
         private int noticeid;
         private string subject;
