@@ -96,5 +96,27 @@ namespace Meta.Tests
             Assert.Equal(50m, Balance("payer"));
             Assert.Equal("success", b.Send("api/alipay_notify.aspx", paid));
         }
+
+        [Fact]
+        public void AMemberPaysFromTheBalanceButNotMoreThanIt()
+        {
+            Browser b = Register("spender");
+            b.Get("space-app-voucher.aspx");
+            b.Submit("payList", "2", "amount", "50", "pay", "pay");
+            gateway.Get(b.Location);
+            b.Get("api/alipay_return.aspx?" + gateway.Get(gateway.Url + "/pay?out_trade_no=" + Regex.Match(b.Location, "out_trade_no=(\\d+)").Groups[1].Value));
+            Assert.Equal(50m, Balance("spender"));
+
+            b.Get("space-app-voucher.aspx");
+            Assert.Contains("支付失败，余额不足!", b.Submit("payList", "1", "amount", "80", "pay", "pay"));
+            Assert.Equal(50m, Balance("spender"));
+
+            // What the balance pays for here is the page's top-up: the debit (Users.Spending), then the 30 it bought.
+            b.Get("space-app-voucher.aspx");
+            b.Submit("payList", "1", "amount", "30", "pay", "pay");
+            Assert.StartsWith("/member/space-app-voucher.aspx?tradeno=", b.Location);
+            Assert.Equal(20m, Convert.ToDecimal(site.Scalar("select c.Balance from meta_usercapital c join meta_users u on u.UserId = c.UserId where u.UserName = 'spender' and c.BusinesType = 1 and c.Amount = 30")));
+            Assert.Equal(50m, Balance("spender"));
+        }
     }
 }
