@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -28,37 +26,18 @@ namespace Meta.Tests
         }
 
         /// <summary>The Alipay gateway stand-in (stubs/Alipay) built and run with mono on a free port.</summary>
-        public sealed class Gateway : IDisposable
+        public sealed class Gateway : StandInProcess
         {
             public readonly string Url;
-            private readonly string dir = Path.Combine(Path.GetTempPath(), "alipay-" + Guid.NewGuid().ToString("N"));
-            private readonly Process process;
 
-            public Gateway()
+            public Gateway() : base("Alipay", "--partner partner1 --key alipaykey")
             {
-                string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
-                Process build = Process.Start(new ProcessStartInfo("dotnet", "build \"" + root + "/stubs/Alipay/Alipay.csproj\" -nologo -v q -o \"" + dir + "\"") { UseShellExecute = false });
-                build.WaitForExit();
-                if (build.ExitCode != 0) throw new Exception("stubs/Alipay does not build");
-                TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                int port = ((IPEndPoint)free.LocalEndpoint).Port;
-                free.Stop();
-                Url = "http://127.0.0.1:" + port;
-                process = Process.Start(new ProcessStartInfo("mono", "\"" + dir + "/Alipay.exe\" --port " + port + " --partner partner1 --key alipaykey") { UseShellExecute = false, RedirectStandardOutput = true });
-                process.StandardOutput.ReadLine();
+                Url = "http://127.0.0.1:" + Port;
             }
 
             public string Get(string url)
             {
                 using (WebClient client = new WebClient()) return client.DownloadString(url);
-            }
-
-            public void Dispose()
-            {
-                process.Kill();
-                process.WaitForExit();
-                Directory.Delete(dir, true);
             }
         }
 

@@ -209,34 +209,18 @@ namespace Meta.Tests
         /// <summary>
         /// The partner site's service (stubs/Partner) built and run with mono on a free port, as lormetia.config's AppUrl.
         /// </summary>
-        private sealed class Partner : IDisposable
+        private sealed class Partner : StandInProcess
         {
             public readonly string Url;
-            private readonly string dir = Path.Combine(Path.GetTempPath(), "partner-" + Guid.NewGuid().ToString("N"));
-            private readonly Process process;
 
-            public Partner()
+            public Partner() : base("Partner", "--secret s3cret")
             {
-                string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
-                Process build = Process.Start(new ProcessStartInfo("dotnet", "build \"" + root + "/stubs/Partner/Partner.csproj\" -nologo -v q -o \"" + dir + "\"") { UseShellExecute = false });
-                build.WaitForExit();
-                if (build.ExitCode != 0) throw new Exception("stubs/Partner does not build");
-                int port = FreePort();
-                Url = "http://127.0.0.1:" + port;
-                process = Process.Start(new ProcessStartInfo("mono", "\"" + dir + "/Partner.exe\" --port " + port + " --secret s3cret") { UseShellExecute = false, RedirectStandardOutput = true });
-                process.StandardOutput.ReadLine();
+                Url = "http://127.0.0.1:" + Port;
             }
 
             public string Received()
             {
-                return process.StandardOutput.ReadLine();
-            }
-
-            public void Dispose()
-            {
-                process.Kill();
-                process.WaitForExit();
-                Directory.Delete(dir, true);
+                return Process.StandardOutput.ReadLine();
             }
         }
 

@@ -8,31 +8,49 @@ using System.Net.Sockets;
 namespace Meta.Tests
 {
     /// <summary>
-    /// The SQL Server stand-in (stubs/SqlServer) built and run with mono, as the start command runs it, on a free
-    /// port with a fresh data folder; the connection string "metasql" of this process points at it until Dispose.
+    /// A stand-in of stubs/ built with dotnet and run with mono on a free port of this machine (its other arguments may
+    /// name its folder as {0}) until Dispose; it has started once it has written its first line.
     /// </summary>
-    public class SqlServerStandIn : IDisposable
+    public class StandInProcess : IDisposable
     {
-        public readonly string ConnectionString;
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "sqlserver-" + Guid.NewGuid().ToString("N"));
-        private readonly Process process;
+        public readonly int Port;
+        private readonly string dir;
+        protected readonly Process Process;
 
-        public SqlServerStandIn()
+        public StandInProcess(string name, string args)
         {
+            dir = Path.Combine(Path.GetTempPath(), name.ToLowerInvariant() + "-" + Guid.NewGuid().ToString("N"));
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
-            string bin = Path.Combine(dir, "bin");
-            Process build = Process.Start(new ProcessStartInfo("dotnet", "build \"" + root + "/stubs/SqlServer/SqlServer.csproj\" -nologo -v q -o \"" + bin + "\"") { UseShellExecute = false });
+            Process build = Process.Start(new ProcessStartInfo("dotnet", "build \"" + root + "/stubs/" + name + "/" + name + ".csproj\" -nologo -v q -o \"" + dir + "/bin\"") { UseShellExecute = false });
             build.WaitForExit();
-            if (build.ExitCode != 0) throw new Exception("stubs/SqlServer does not build");
-
+            if (build.ExitCode != 0) throw new Exception("stubs/" + name + " does not build");
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            Port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            process = Process.Start(new ProcessStartInfo("mono", "\"" + bin + "/SqlServer.exe\" --port " + port + " --data \"" + dir + "/data\"") { UseShellExecute = false, RedirectStandardOutput = true });
-            process.StandardOutput.ReadLine();
+            Process = Process.Start(new ProcessStartInfo("mono", "\"" + dir + "/bin/" + name + ".exe\" --port " + Port + " " + string.Format(args, dir)) { UseShellExecute = false, RedirectStandardOutput = true });
+            Process.StandardOutput.ReadLine();
+        }
 
-            ConnectionString = "Data Source=127.0.0.1," + port + ";Initial Catalog=meta;User ID=sa;Password=sa";
+        public virtual void Dispose()
+        {
+            Process.Kill();
+            Process.WaitForExit();
+            try { Directory.Delete(dir, true); } catch (IOException) { }
+        }
+    }
+
+    /// <summary>
+    /// The SQL Server stand-in (stubs/SqlServer), as the start command runs it, with a fresh data folder; the
+    /// connection string "metasql" of this process points at it until Dispose.
+    /// </summary>
+    public class SqlServerStandIn : StandInProcess
+    {
+        public readonly string ConnectionString;
+
+        public SqlServerStandIn() : base("SqlServer", "--data \"{0}/data\"")
+        {
+            ConnectionString = "Data Source=127.0.0.1," + Port + ";Initial Catalog=meta;User ID=sa;Password=sa";
             SetConnectionString(ConnectionString);
         }
 
@@ -49,12 +67,10 @@ namespace Meta.Tests
                 ConfigurationManager.ConnectionStrings.Remove("metasql");
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             SetConnectionString(null);
-            process.Kill();
-            process.WaitForExit();
-            try { Directory.Delete(dir, true); } catch (IOException) { }
+            base.Dispose();
         }
     }
 }
