@@ -168,17 +168,39 @@ namespace Meta.Tests
         }
 
         /// <summary>
-        /// A browser logged in at the admin login (urls.config adminlogin), the captcha typed as a person reads its
-        /// image: a page added to the copy shows the code that ac.ashx keeps in the session.
+        /// The captcha code as a person reads its image: a page added to the copy shows the code that ac.ashx keeps in
+        /// the session.
         /// </summary>
-        public Browser AdminBrowser(string user = Admin, string password = AdminPassword)
+        public string Authcode(Browser browser)
         {
             File.WriteAllText(Path.Combine(Site.Root, "authcode.aspx"), "<%@ Page Language=\"C#\" %><%= Session[\"authcode\"] %>");
+            browser.Send("ac.ashx", null);
+            return browser.Send("authcode.aspx", null);
+        }
+
+        /// <summary>A browser logged in at the admin login (urls.config adminlogin).</summary>
+        public Browser AdminBrowser(string user = Admin, string password = AdminPassword)
+        {
             Browser browser = Browser();
             browser.Get("admin/login.aspx");
-            browser.Send("ac.ashx", null);
-            browser.Submit("username", user, "password", password, "authcode", browser.Send("authcode.aspx", null), "blogin", "登录");
+            browser.Submit("username", user, "password", password, "authcode", Authcode(browser), "blogin", "登录");
             return browser;
+        }
+
+        /// <summary>A member of type 1 registered on member/register.aspx (password pass1234), and so logged in.</summary>
+        public Browser Register(string name)
+        {
+            Browser b = Browser();
+            b.Get("member/register.aspx");
+            b.Submit("usertype", "1", "username", name, "password", "pass1234", "password2", "pass1234", "email", name + "@example.com", "btnreg", "register");
+            return b;
+        }
+
+        /// <summary>The member login, with the captcha read or the code given.</summary>
+        public string LogIn(Browser b, string name, string password, string code = null)
+        {
+            b.Get("login.aspx");
+            return b.Submit("username", name, "password", password, "authcode", code ?? Authcode(b), "blogin", "login");
         }
 
         /// <summary>

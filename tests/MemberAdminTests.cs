@@ -18,20 +18,9 @@ namespace Meta.Tests
             this.site = site;
         }
 
-        private Browser Register(string name)
-        {
-            Browser b = site.Browser();
-            b.Get("member/register.aspx");
-            b.Submit("usertype", "1", "username", name, "password", "pass1234", "password2", "pass1234", "email", name + "@example.com", "btnreg", "register");
-            return b;
-        }
-
         private string LogIn(string name, string password)
         {
-            Browser b = site.Browser();
-            b.Get("login.aspx");
-            b.Send("ac.ashx", null);
-            return b.Submit("username", name, "password", password, "authcode", b.Send("authcode.aspx", null), "blogin", "login");
+            return site.LogIn(site.Browser(), name, password);
         }
 
         private object State(string name)
@@ -42,7 +31,7 @@ namespace Meta.Tests
         [Fact]
         public void AnAdministratorFindsDeniesApprovesAndResetsAMemberThenLogsInAsTheMemberAndLeaves()
         {
-            Register("fay");
+            site.Register("fay");
             Browser admin = site.AdminBrowser();
             Assert.Contains("fay@example.com", admin.Get("admin/memberlist.aspx?s=2&t=1"));
             admin.Submit("check", "on", "deny", "deny");
@@ -74,7 +63,7 @@ namespace Meta.Tests
         [Fact]
         public void MembersAreRefusedByTheMemberList()
         {
-            Browser gus = Register("gus");
+            Browser gus = site.Register("gus");
             Assert.Contains("history.back()", gus.Get("admin/memberlist.aspx"));
             Assert.DoesNotContain("gus@example.com", gus.Page);
         }

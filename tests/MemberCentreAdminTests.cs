@@ -23,14 +23,6 @@ namespace Meta.Tests
             return File.ReadAllText(site.Site.Config("userapp.config"));
         }
 
-        private Browser Register(string name)
-        {
-            Browser b = site.Browser();
-            b.Get("member/register.aspx");
-            b.Submit("usertype", "1", "username", name, "password", "pass1234", "password2", "pass1234", "email", name + "@example.com", "btnreg", "register");
-            return b;
-        }
-
         private string SitePath(string path)
         {
             return Path.Combine(site.Site.Root, path);
@@ -60,7 +52,7 @@ namespace Meta.Tests
             Assert.Contains("Theme=\"blue\"", Apps());
 
             // A member's centre lists what the administrator set.
-            string centre = Register("max").Get("member/default.aspx");
+            string centre = site.Register("max").Get("member/default.aspx");
             Assert.Contains("<a href=\"/bbs/\">论坛</a>", centre);
             Assert.Contains("href='/space-pro-album.aspx'>相册</a>", centre);
             Assert.Contains("href='/space-app-voucher.aspx'>充值</a>", centre);
@@ -70,8 +62,8 @@ namespace Meta.Tests
         [Fact]
         public void AdministratorBuildsTheSpacePagesOfARangeOfMembers()
         {
-            Register("kim");
-            Register("lou");
+            site.Register("kim");
+            site.Register("lou");
             string kim = site.Scalar("select UserId from meta_users where UserName='kim'").ToString();
             string lou = site.Scalar("select UserId from meta_users where UserName='lou'").ToString();
 

@@ -21,14 +21,6 @@ namespace Meta.Tests
             admin = site.AdminBrowser();
         }
 
-        private Browser Register(string name)
-        {
-            Browser b = site.Browser();
-            b.Get("member/register.aspx");
-            b.Submit("usertype", "1", "username", name, "password", "pass1234", "password2", "pass1234", "email", name + "@example.com", "btnreg", "register");
-            return b;
-        }
-
         /// <summary>A channel of the content type, with the approval level given, where the Member role may list, view and publish.</summary>
         private string Channel(string code, string type, string approval)
         {
@@ -53,7 +45,7 @@ namespace Meta.Tests
             admin.Submit("ok", "确定");
             string cid = Channel("posts", "1000", site.Scalar("select Id from meta_appflow where Name='Check'").ToString());
 
-            Browser ann = Register("ann");
+            Browser ann = site.Register("ann");
             ann.Get("space-app-post.aspx?t=1000&p=3");
             Assert.Contains("<option value=\"" + cid + "\">posts</option>", ann.Page);
             Assert.DoesNotContain("<option value=\"1\">", ann.Page);
@@ -75,7 +67,7 @@ namespace Meta.Tests
         public void MembersPostOnlyInChannelsOpenToThemAndReadTheCommentsOnTheirOwnItemsAlone()
         {
             string cid = Channel("open", "1000", "-1");
-            Browser cat = Register("cat");
+            Browser cat = site.Register("cat");
             Assert.Contains("you do not have permission to operate", cat.Get("space-app-content.aspx?cid=1"));
             Assert.Equal(0, Convert.ToInt32(site.Scalar("select count(*) from meta_article where ChannelId=1 and UserName='cat'")));
 
@@ -89,14 +81,14 @@ namespace Meta.Tests
 
             string comments = "space-app-comments.aspx?t=art&gid=" + site.Scalar("select ContentId from meta_article where Id=" + id);
             Assert.Contains("<td>Well said</td>", cat.Get(comments));
-            Assert.Contains("你访问的信不存在", Register("dan").Get(comments));
+            Assert.Contains("你访问的信不存在", site.Register("dan").Get(comments));
         }
 
         [Fact]
         public void MemberPublishesACouponAndAnEventThroughTheSameEditor()
         {
             string coupons = Channel("coupons", "1009", "-1"), events = Channel("events", "1008", "-1");
-            Browser eve = Register("eve");
+            Browser eve = site.Register("eve");
             eve.Get("space-app-content.aspx?cid=" + coupons);
             eve.Submit("Subject", "Spring sale", "Discount", "20%", "Exptime", "2030-06-30", "Body", "one per member", "ok", "ok");
             Assert.Equal("20%", site.Scalar("select Discount from meta_coupon where Subject='Spring sale' and UserName='eve' and State=2"));

@@ -41,14 +41,6 @@ namespace Meta.Tests
             }
         }
 
-        private Browser Register(string name)
-        {
-            Browser b = site.Browser();
-            b.Get("member/register.aspx");
-            b.Submit("usertype", "1", "username", name, "password", "pass1234", "password2", "pass1234", "email", name + "@example.com", "btnreg", "register");
-            return b;
-        }
-
         private decimal Balance(string name)
         {
             return Convert.ToDecimal(site.Scalar("select Balance from meta_usercapital where Id = (select max(Id) from meta_usercapital c join meta_users u on u.UserId = c.UserId where u.UserName = '" + name + "')") ?? 0m);
@@ -57,7 +49,7 @@ namespace Meta.Tests
         [Fact]
         public void AMemberTopsUpThroughTheGatewayWhichAnswersUnpaidUntilPaid()
         {
-            Browser b = Register("payer");
+            Browser b = site.Register("payer");
             b.Get("space-app-voucher.aspx");
             b.Submit("payList", "2", "amount", "50", "pay", "pay");
             Assert.StartsWith(gateway.Url + "/gateway.do?", b.Location);
@@ -79,7 +71,7 @@ namespace Meta.Tests
         [Fact]
         public void AMemberPaysFromTheBalanceButNotMoreThanIt()
         {
-            Browser b = Register("spender");
+            Browser b = site.Register("spender");
             b.Get("space-app-voucher.aspx");
             b.Submit("payList", "2", "amount", "50", "pay", "pay");
             gateway.Get(b.Location);

@@ -20,16 +20,6 @@ namespace Meta.Tests
         public MemberSiteTests(InstalledSite site)
         {
             this.site = site;
-            // The captcha is an image; this page of the test's site copy reads the code that ac.ashx kept in the session.
-            File.WriteAllText(Path.Combine(site.Site.Root, "authcode.aspx"), "<%@ Page Language=\"C#\" %><%= Session[\"authcode\"] %>");
-        }
-
-        private Browser Register(string name)
-        {
-            Browser b = site.Browser();
-            b.Get("member/register.aspx");
-            b.Submit("usertype", "1", "username", name, "password", "pass1234", "password2", "pass1234", "email", name + "@example.com", "btnreg", "register");
-            return b;
         }
 
         private int Id(string name)
@@ -42,18 +32,6 @@ namespace Meta.Tests
         {
             return Directory.GetFiles(Path.Combine(site.Site.Root, "logs/mail")).Select(File.ReadAllText).Where(m => m.Contains("To: " + name + "@"))
                 .Select(m => Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Split(m, "\r?\n\r?\n")[1]))).ToArray();
-        }
-
-        private static string Authcode(Browser b)
-        {
-            b.Send("ac.ashx", null);
-            return b.Send("authcode.aspx", null);
-        }
-
-        private string LogIn(Browser b, string name, string password, string code = null)
-        {
-            b.Get("login.aspx");
-            return b.Submit("username", name, "password", password, "authcode", code ?? Authcode(b), "blogin", "login");
         }
 
         /// <summary>
@@ -72,10 +50,10 @@ namespace Meta.Tests
         [Fact]
         public void MembersRegisterLogOutAndLogInAgainWhileTakenNamesAndWrongPasswordsAreRefused()
         {
-            Browser ann = Register("ann");
+            Browser ann = site.Register("ann");
             Assert.Contains("window.location.href='/space-pro-profile.aspx'", ann.Page);
             Assert.Contains(Mails("ann"), m => m.StartsWith("ann，您好！"));
-            Assert.Contains("has been registered", Register("ann").Page);
+            Assert.Contains("has been registered", site.Register("ann").Page);
             Browser form = site.Browser();
             form.Get("member/register.aspx");
             Assert.Equal(new[] { "0|1", "0|" }, form.Callbacks("ann", "nobody"));
@@ -89,9 +67,9 @@ namespace Meta.Tests
             ann.Get("member/default.aspx");
             Assert.Equal("/login.aspx", ann.Location);
 
-            Assert.Contains("Username or password wrong", LogIn(ann, "ann", "wrong"));
-            Assert.Contains("Securitycode error", LogIn(ann, "ann", "pass1234", "0"));
-            Assert.Contains("window.location.href='/member/'", LogIn(ann, "ann", "pass1234"));
+            Assert.Contains("Username or password wrong", site.LogIn(ann, "ann", "wrong"));
+            Assert.Contains("Securitycode error", site.LogIn(ann, "ann", "pass1234", "0"));
+            Assert.Contains("window.location.href='/member/'", site.LogIn(ann, "ann", "pass1234"));
             ann.Get("member/default.aspx");
             Assert.Null(ann.Location);
 
@@ -109,20 +87,20 @@ namespace Meta.Tests
         [Fact]
         public void AForgottenPasswordIsResetThroughTheMailedLink()
         {
-            Register("bea");
+            site.Register("bea");
             Browser b = site.Browser();
             b.Get("member/getpassword.aspx");
             Assert.Contains("输入的邮箱不正确", b.Submit("txtUsername", "bea", "txtEmial", "other@example.com", "btEmail", "send"));
             b.Submit("txtUsername", "bea", "txtEmial", "bea@example.com", "btEmail", "send");
             b.Get(Regex.Match(Mails("bea").Single(m => m.Contains("rspw.aspx")), @"member/rspw\.aspx\?verifystr=[\w-]+").Value);
             Assert.Contains("Set Passowrd Success", b.Submit("txtUser", "bea", "txtNew", "newpass1", "txtRnew", "newpass1", "btOk", "ok"));
-            Assert.Contains("window.location.href=", LogIn(b, "bea", "newpass1"));
+            Assert.Contains("window.location.href=", site.LogIn(b, "bea", "newpass1"));
         }
 
         [Fact]
         public void AMemberChangesTheEmailBindsAMobileBySmsCodeAndSendsItATextMessage()
         {
-            Browser cal = Register("cal");
+            Browser cal = site.Register("cal");
             cal.Get("member/changeemail.aspx");
             Assert.Contains("密码不正确", cal.Submit("password", "wrong", "next", "next"));
             cal.Submit("password", "pass1234", "next", "next");
@@ -145,7 +123,7 @@ namespace Meta.Tests
         [Fact]
         public void AMemberEditsTheProfileAndAvatarThatTheSpaceAndTheDirectoryShow()
         {
-            Browser dan = Register("dan");
+            Browser dan = site.Register("dan");
             dan.Get("space-pro-profile.aspx");
             Assert.Contains("设置成功", dan.Submit("Name", "Dan D", "profile", "about dan", "ok", "save"));
             Assert.Contains("about dan", dan.Get());
@@ -178,7 +156,7 @@ namespace Meta.Tests
         [Fact]
         public void MembersBecomeFriendsAndReadTheMessagesSentToThem()
         {
-            Browser eve = Register("eve"), fin = Register("fin");
+            Browser eve = site.Register("eve"), fin = site.Register("fin");
             eve.Get("member/addfriend.aspx?uid=" + Id("fin"));
             Assert.Contains("hidePopWin", eve.Submit("opt", "optNew", "txtGroup", "pals", "ok", "ok"));
             Assert.Contains("This user is your friend", eve.Submit("opt", "optOld", "ok", "ok"));
@@ -207,7 +185,7 @@ namespace Meta.Tests
         [Fact]
         public void VisitorsLeaveMessagesReviewsAndVotesOnASpaceAndItsOwnerReplies()
         {
-            Browser gil = Register("gil"), hana = Register("hana");
+            Browser gil = site.Register("gil"), hana = site.Register("hana");
             string space = "view-user-" + Id("gil") + "x0.aspx?u=" + Id("gil");
             hana.Get(space);
             hana.Referer = "http://localhost/" + space;
@@ -229,7 +207,7 @@ namespace Meta.Tests
         [Fact]
         public void MembersKeepAndRemoveFavourites()
         {
-            Browser ida = Register("ida");
+            Browser ida = site.Register("ida");
             ida.Get("view-1000-1.aspx");
             string id = site.Scalar("select ContentId from meta_article where Id=1").ToString();
             Browser visitor = site.Browser();
@@ -243,7 +221,7 @@ namespace Meta.Tests
         [Fact]
         public void MemberPagesReportTheirVisitorsToTheOnlineList()
         {
-            Browser joe = Register("joe");
+            Browser joe = site.Register("joe");
             joe.Get("member/default.aspx");
             string script = Regex.Matches(joe.Page, "src=\"/(WebResource\\.axd[^\"]*)\"").Cast<Match>().Select(m => joe.Send(m.Groups[1].Value.Replace("&amp;", "&"), null)).Single(s => s.Contains("track.ashx?url="));
             joe.Send("track.ashx?url=http%3A%2F%2Flocalhost%2Fmember%2F&tit=centre&ref=", null);
