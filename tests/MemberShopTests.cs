@@ -54,6 +54,13 @@ namespace Meta.Tests
             Assert.Contains("<h1>Sue Shop</h1><p> 555-1</p>", page);
             Assert.Contains("ann: nice shop", page);
 
+            // A request sent from the shop's page is the shop's: its owner handles it in admin mode.
+            Browser visitor = site.Browser();
+            visitor.Referer = "http://localhost/shop.html";
+            visitor.Send("tag.ashx?key=" + Meta.Generating.Tags.DynamicCreater.DESEncode(typeof(Meta.Member.Tags.IttPost).AssemblyQualifiedName), "type=shop&cid=" + content + "&uid=" + Id("sue") + "&Consignee=Zed");
+            Assert.Contains("1个订单未处理", sue.Get("space-app-intent.aspx"));
+            Assert.Contains("Zed", sue.Get("space-app-iview.aspx?id=" + site.Scalar("select Id from meta_intent where Consignee='Zed'")));
+
             // The owner names a delegate, who then finds the shop among his own and replies to its comment.
             sue.Get("space-app-shopv.aspx");
             Assert.Contains(">tom</label>", sue.Submit("txtUser", "tom", "add", "add"));
@@ -78,6 +85,39 @@ namespace Meta.Tests
             sue.Post("__EVENTTARGET", "admin", "__EVENTARGUMENT", "");
             Assert.NotNull(sue.Location);
             Assert.DoesNotContain("Sue Shop", sue.Get("space-app-shop.aspx"));
+        }
+
+        [Fact]
+        public void AVisitorSendsAnOrderRequestThatTheSiteAdministratorOrTheOwnerHandles()
+        {
+            // The article page carries the order form (mb:IttPost), which posts to tag.ashx.
+            string article = Regex.Match(StarterSiteTests.Page(site, "news/index.html"), "<li><a href=\"(/news/[^\"]+)\">").Groups[1].Value;
+            Match form = Regex.Match(StarterSiteTests.Page(site, article), "action='/(tag.ashx[^']*)'><input type=\"hidden\" name=\"type\" value=\"art\"/><input type=\"hidden\" name=\"cid\" value=\"([^\"]+)\"/>");
+            string send = "type=art&cid=" + form.Groups[2].Value + "&Consignee=Ivy&tel=555-2&body=two+boxes&color=red";
+            Browser ivy = Register("ivy");
+            ivy.Referer = "http://localhost" + article;
+            Assert.Contains("提交成功", ivy.Send(form.Groups[1].Value, send));
+            Assert.Contains("预订信息不正确", ivy.Send(form.Groups[1].Value, "type=art&cid=" + Guid.NewGuid()));
+            object id = site.Scalar("select Id from meta_intent where OwnerId=-1");
+
+            // Requests with no owner are the site administrator's.
+            Browser admin = site.AdminBrowser();
+            Assert.Contains("href=\"/admin/adminintent.aspx\"", admin.Get("admin/left.aspx?l=6"));
+            Assert.Contains("1个订单未处理", admin.Get("admin/adminintent.aspx"));
+            Assert.Contains("<th>color</th><td>red</td>", admin.Get("admin/adminiview.aspx?id=" + id));
+            admin.Submit("remark", "sent", "flag", "on", "ok", "ok");
+            Assert.Equal("1 sent", site.Scalar("select cast(Flag as varchar) + ' ' + Remark from meta_intent where Id=" + id));
+            Assert.DoesNotContain("gridView", ivy.Get("admin/adminintent.aspx"));
+
+            // A request to a member is handled by that member alone.
+            Browser ned = Register("ned");
+            Assert.Contains("提交成功", ivy.Send(form.Groups[1].Value, send + "&uid=" + Id("ned")));
+            object mine = site.Scalar("select Id from meta_intent where OwnerId=" + Id("ned"));
+            Assert.Contains("1个订单未处理", ned.Get("space-app-intent.aspx"));
+            Assert.Contains("555-2 two boxes", ned.Get("space-app-iview.aspx?id=" + mine));
+            ned.Submit("remark", "called", "flag", "on", "ok", "ok");
+            Assert.Equal("1 called", site.Scalar("select cast(Flag as varchar) + ' ' + Remark from meta_intent where Id=" + mine));
+            Assert.Contains("数据不存在", ivy.Get("space-app-iview.aspx?id=" + mine));
         }
     }
 }

@@ -32,7 +32,7 @@ namespace Meta.Member
             }
 
             Content con=Accessor.GetContent(ContentConfig.GetCode(data.ContentType), data.ContentId);
-            if(!Authentication.IsAdmin && data.OwnerId != Users.CurrentUser.UserId || Authentication.IsAdmin && !Authorize.Validate("shop",con.Id))
+            if(!Authentication.IsAdmin && data.OwnerId != Users.CurrentUser.UserId || Authentication.IsAdmin && con.UserId != Users.CurrentUser.UserId && !Authorize.Validate("shop",con.Id))
             {
                 PageHelper.RedirectErrorPage("数据不存在！");
                 return;

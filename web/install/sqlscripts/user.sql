@@ -128,8 +128,12 @@ CREATE TABLE [{prefix}intent] (
 	[ContentType] int,
 	[Subject] nvarchar(255),
 	[Remark] nvarchar(1000),
+	[Fields] ntext,
 	CONSTRAINT [PK_{prefix}intent] PRIMARY KEY ([Id])
 )
+GO
+
+INSERT INTO [{prefix}permissions] ([id], [roleid], [allowstring]) VALUES (2001, 1, N'|4|100|')
 GO
 
 CREATE TABLE [{prefix}tagged] (
