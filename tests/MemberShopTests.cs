@@ -80,6 +80,12 @@ namespace Meta.Tests
             Assert.DoesNotContain("Sue Shop", eve.Get("space-app-shop.aspx"));
             Assert.Contains("disabled", eve.Get("member/boardreply.aspx?cid=" + comment));
 
+            // Once the owner takes the grant back, the delegate can't enter the shop either.
+            sue.Get("space-app-shopv.aspx");
+            Assert.DoesNotContain(">tom</label>", sue.Submit("user$0", Id("tom").ToString(), "del", "delete"));
+            tom.Get("space-app-shops.aspx");
+            Assert.Equal(new[] { "0|" }, tom.Callbacks(shop.ToString()));
+
             // The owner leaves admin mode.
             sue.Get("space-app-shop.aspx");
             sue.Post("__EVENTTARGET", "admin", "__EVENTARGUMENT", "");
