@@ -17,14 +17,6 @@ namespace Meta.Tests
             this.site = site;
         }
 
-        private Browser Register(string name)
-        {
-            Browser b = site.Browser();
-            b.Get("member/register.aspx");
-            b.Submit("usertype", "1", "username", name, "password", "pass1234", "password2", "pass1234", "email", name + "@example.com", "btnreg", "register");
-            return b;
-        }
-
         private int Id(string name)
         {
             return Convert.ToInt32(site.Scalar("select UserId from meta_users where UserName='" + name + "'"));
@@ -41,7 +33,7 @@ namespace Meta.Tests
         [Fact]
         public void AShopOwnerAndADelegateRunTheShopWhileOtherMembersCantEnterIt()
         {
-            Browser sue = Register("sue"), tom = Register("tom"), eve = Register("eve");
+            Browser sue = site.Register("sue"), tom = site.Register("tom"), eve = site.Register("eve");
             Guid content = Guid.NewGuid();
             site.Scalar("insert into meta_shop (ContentId, UserId, UserName, Subject, State, ChannelId, Tel) values ('" + content + "', " + Id("sue") + ", 'sue', 'Sue Shop', 2, -1, '555-1')");
             object shop = site.Scalar("select Id from meta_shop where Subject='Sue Shop'");
@@ -100,7 +92,7 @@ namespace Meta.Tests
             string article = Regex.Match(StarterSiteTests.Page(site, "news/index.html"), "<li><a href=\"(/news/[^\"]+)\">").Groups[1].Value;
             Match form = Regex.Match(StarterSiteTests.Page(site, article), "action='/(tag.ashx[^']*)'><input type=\"hidden\" name=\"type\" value=\"art\"/><input type=\"hidden\" name=\"cid\" value=\"([^\"]+)\"/>");
             string send = "type=art&cid=" + form.Groups[2].Value + "&Consignee=Ivy&tel=555-2&body=two+boxes&color=red";
-            Browser ivy = Register("ivy");
+            Browser ivy = site.Register("ivy");
             ivy.Referer = "http://localhost" + article;
             Assert.Contains("提交成功", ivy.Send(form.Groups[1].Value, send));
             Assert.Contains("预订信息不正确", ivy.Send(form.Groups[1].Value, "type=art&cid=" + Guid.NewGuid()));
@@ -116,7 +108,7 @@ namespace Meta.Tests
             Assert.DoesNotContain("gridView", ivy.Get("admin/adminintent.aspx"));
 
             // A request to a member is handled by that member alone.
-            Browser ned = Register("ned");
+            Browser ned = site.Register("ned");
             Assert.Contains("提交成功", ivy.Send(form.Groups[1].Value, send + "&uid=" + Id("ned")));
             object mine = site.Scalar("select Id from meta_intent where OwnerId=" + Id("ned"));
             Assert.Contains("1个订单未处理", ned.Get("space-app-intent.aspx"));
