@@ -5,6 +5,8 @@ using Meta.Portal;
 using Meta.Portal.Channels;
 using Meta.UC;
 using Meta.Web.Common;
+using Meta.Web.Links;
+using FendeVo.Products;
 using Xunit;
 
 namespace Meta.Tests
@@ -57,6 +59,29 @@ namespace Meta.Tests
             ObjectSet second = FavoriteAccess.GetFavorites(5, 2, 2);
             Assert.Equal(3, second.TotalCount);
             Assert.Equal(new[] { "page 1" }, second.List.Cast<Favorite>().Select(f => f.Subject));
+        }
+
+        [Fact]
+        public void LinksArePagedByGroupAndStateThroughTheModuleProvider()
+        {
+            foreach (int sort in new[] { 3, 1, 2 })
+                HotlinkAccess.Access(new Hotlink { Name = "link " + sort, Url = "/l" + sort, GroupId = 4, OrderSort = sort, State = ApproveState.Allow }, ObjectAction.Create);
+            HotlinkAccess.Access(new Hotlink { Name = "denied", Url = "/d", GroupId = 4, OrderSort = 0, State = ApproveState.Deny }, ObjectAction.Create);
+            ObjectSet links = HotlinkAccess.GetHotlinks(4, ApproveState.Allow, 1, 2);
+            Assert.Equal(3, links.TotalCount);
+            Assert.Equal(new[] { "link 1", "link 2" }, links.List.Cast<Hotlink>().Select(l => l.Name));
+        }
+
+        [Fact]
+        public void OrdersAreCountedByStateThroughTheContentProvider()
+        {
+            foreach (OrderState state in new[] { OrderState.Verifying, OrderState.Verifying, OrderState.Success })
+                ProductManager.Instance().OrderAccess(new Order { Number = "n-" + state, UserId = 9, ProductName = "pen", State = state, CreateDate = DateTime.Now }, ObjectAction.Create);
+            Assert.Equal(3, Orders.GetOrderToatl(OrderState.None));
+            Assert.Equal(2, Orders.GetOrderToatl(OrderState.Verifying));
+            ObjectSet last = Orders.GetOrders(9, 2, 2);
+            Assert.Equal(3, last.TotalCount);
+            Assert.Equal(OrderState.Verifying, last.List.Cast<Order>().Single().State);
         }
     }
 }

@@ -120,10 +120,10 @@ namespace Meta.Data.CBO
             return ExecuteReader("select * from " + from + Where(where, order));
         }
 
-        public SqlDataReader GetDataReader(int pageSize, int pageIndex, string where, out int totalCount)
+        public SqlDataReader GetDataReader(int pageSize, int pageIndex, string where, out int totalCount, params string[] order)
         {
             totalCount = 0;
-            return GetDataReader(pageSize, pageIndex, where, ref totalCount, null);
+            return GetDataReader(pageSize, pageIndex, where, ref totalCount, order.Length == 0 ? null : order[0]);
         }
 
         /// <summary>

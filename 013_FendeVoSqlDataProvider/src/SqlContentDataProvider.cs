@@ -11,13 +11,13 @@ using Meta.Web;
 using Meta;
 using FendeVo;
 using FendeVo.Articles;
-using FendeVo.Comment;
 
 using FendeVo.Products;
-using FendeVo.Query.HQLParser;
 using FendeVo.CategoryMessage;
 using FendeVo.Downloads;
-using FendeVo.Group;
+using ObjectSet = Meta.Web.Common.ObjectSet;
+using SortOrder = Meta.Web.Common.SortOrder;
+using DataProvider = Meta.Data.CBO.DataProvider;
 
 namespace FendeVo.SqlDataProvider
 {
@@ -123,9 +123,9 @@ namespace FendeVo.SqlDataProvider
 
         public int BrandAccess(Brand brand, ObjectAction action)
         {
-            if (action == ObjectAction.Insert)
+            if (action == ObjectAction.Create)
             {
-                return ObjectConverter.ObjectOperate(brand, "cms_brands", Operate.Insert);
+                return ObjectConverter.ObjectOperate(brand, "cms_brands", Operate.Create);
             }
             else if (action == ObjectAction.Delete)
             {
@@ -276,7 +276,7 @@ namespace FendeVo.SqlDataProvider
         {
             using (MetaSqlHelper msh = new MetaSqlHelper())
             {
-                if (state ==OrderState.Nodate)
+                if (state ==OrderState.None)
                 {
                     return Utils.ToInt(msh.Execute("select count(orderid) from  cms_orders "));
                 }
@@ -318,7 +318,7 @@ namespace FendeVo.SqlDataProvider
                 {
                     where = "userId=" + userId;
                 }
-                if (state != OrderState.Nodate)
+                if (state != OrderState.None)
                 {
                     if (where.Length > 0)
                         where += " and ";
@@ -500,9 +500,9 @@ namespace FendeVo.SqlDataProvider
 
         public int OrderAccess(Order order, ObjectAction action)
         {
-            if (action == ObjectAction.Insert)
+            if (action == ObjectAction.Create)
             {
-                return ObjectConverter.ObjectOperate(order, "cms_orders", Operate.Insert);
+                return ObjectConverter.ObjectOperate(order, "cms_orders", Operate.Create);
             }
             else if (action == ObjectAction.Delete)
             {
@@ -542,9 +542,9 @@ namespace FendeVo.SqlDataProvider
 
         public void ConsigneeAccess(Consignee cons, ObjectAction action)
         {
-            if (action == ObjectAction.Insert)
+            if (action == ObjectAction.Create)
             {
-                ObjectConverter.ObjectOperate(cons, "cms_Consignee", Operate.Insert);
+                ObjectConverter.ObjectOperate(cons, "cms_Consignee", Operate.Create);
             }
             else if (action == ObjectAction.Delete)
             {
@@ -591,7 +591,7 @@ namespace FendeVo.SqlDataProvider
 
         public void InserScore(ScoreCache sc)
         {
-            ObjectConverter.ObjectOperate(sc, "cms_ScoreCache", Operate.Insert);
+            ObjectConverter.ObjectOperate(sc, "cms_ScoreCache", Operate.Create);
         }
         #endregion
         #region IDownloadDataProvider Members

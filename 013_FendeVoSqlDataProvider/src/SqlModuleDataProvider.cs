@@ -16,6 +16,9 @@ using Meta.Web.Votes;
 using Meta.Web.Links;
 using Meta.Web.Notices;
 using Meta.Web.Adverts;
+using ObjectSet = Meta.Web.Common.ObjectSet;
+using DataProvider = Meta.Data.CBO.DataProvider;
+using Operate = Meta.Data.Operate;
 
 namespace FendeVo.SqlDataProvider
 {
@@ -32,12 +35,12 @@ namespace FendeVo.SqlDataProvider
         /// </summary>
         public int Access(Vote vote, ObjectAction action)
         {
-            // Any action other than 新建 or 删除 falls through to an update of the whole vote.
-            if (action == ObjectAction.新建)
+            // Any action other than Create or Delete falls through to an update of the whole vote.
+            if (action == ObjectAction.Create)
             {
-                return ObjectConverter.ObjectOperate(vote, "cms_votes", Operate.Insert);
+                return ObjectConverter.ObjectOperate(vote, "cms_votes", Operate.Create);
             }
-            else if (action == ObjectAction.删除)
+            else if (action == ObjectAction.Delete)
             {
                 // Deletion passes only the key, so the other fields of vote are not read.
                 return ObjectConverter.ObjectOperate(vote.VoteId, "cms_votes", Operate.Delete);
@@ -111,12 +114,12 @@ namespace FendeVo.SqlDataProvider
 
         public int Access(Hotlink link, ObjectAction action)
         {
-            // As with votes, any action other than 新建 or 删除 updates the whole link.
-            if (action == ObjectAction.新建)
+            // As with votes, any action other than Create or Delete updates the whole link.
+            if (action == ObjectAction.Create)
             {
-                return ObjectConverter.ObjectOperate(link, "cms_hotlinks", Operate.Insert);
+                return ObjectConverter.ObjectOperate(link, "cms_hotlinks", Operate.Create);
             }
-            else if (action == ObjectAction.删除)
+            else if (action == ObjectAction.Delete)
             {
                 return ObjectConverter.ObjectOperate(link.Id, "cms_hotlinks", Operate.Delete);
             }
@@ -174,11 +177,11 @@ namespace FendeVo.SqlDataProvider
 
         public int Access(Notice notice, ObjectAction action)
         {
-            if (action == ObjectAction.新建)
+            if (action == ObjectAction.Create)
             {
-                return ObjectConverter.ObjectOperate(notice, "cms_notices", Operate.Insert);
+                return ObjectConverter.ObjectOperate(notice, "cms_notices", Operate.Create);
             }
-            else if (action == ObjectAction.删除)
+            else if (action == ObjectAction.Delete)
             {
                 return ObjectConverter.ObjectOperate(notice.NoticeId, "cms_notices", Operate.Delete);
             }
@@ -262,11 +265,11 @@ namespace FendeVo.SqlDataProvider
         /// </summary>
         public int Access(Advert advert, ObjectAction action)
         {
-            if (action == ObjectAction.新建)
+            if (action == ObjectAction.Create)
             {
-                return ObjectConverter.ObjectOperate(advert, "cms_adverts", Operate.Insert);
+                return ObjectConverter.ObjectOperate(advert, "cms_adverts", Operate.Create);
             }
-            else if (action == ObjectAction.删除)
+            else if (action == ObjectAction.Delete)
             {
                 return ObjectConverter.ObjectOperate(advert.AdvertId, "cms_adverts", Operate.Delete);
             }
@@ -436,13 +439,13 @@ namespace FendeVo.SqlDataProvider
         /// </summary>
         public int GuestbookAccess(Meta.Web.Guestbook.Guestbook book, ObjectAction action)
         {
-            // Any action other than 新建 or 删除 updates the whole message. Deletion passes only
+            // Any action other than Create or Delete updates the whole message. Deletion passes only
             // book.Id.
-            if (action == ObjectAction.新建)
+            if (action == ObjectAction.Create)
             {
-                return ObjectConverter.ObjectOperate(book, "cms_guestbook", Operate.Insert);
+                return ObjectConverter.ObjectOperate(book, "cms_guestbook", Operate.Create);
             }
-            else if (action == ObjectAction.删除)
+            else if (action == ObjectAction.Delete)
             {
                 return ObjectConverter.ObjectOperate(book.Id, "cms_guestbook", Operate.Delete);
             }

@@ -1161,3 +1161,153 @@ CREATE TABLE [cms_PasswordVerify] (
 	CONSTRAINT [PK_cms_PasswordVerify] PRIMARY KEY ([VerifyStr])
 )
 GO
+
+CREATE TABLE [cms_votes] (
+	[VoteId] int IDENTITY (1, 1) NOT NULL,
+	[Title] nvarchar(255),
+	[Content] nvarchar(4000),
+	[Result] nvarchar(4000),
+	[BeginDate] datetime,
+	[EndDate] datetime,
+	[CreateDate] datetime,
+	[State] int,
+	[Mode] int,
+	CONSTRAINT [PK_cms_votes] PRIMARY KEY ([VoteId])
+)
+GO
+
+CREATE TABLE [cms_hotlinks] (
+	[Id] int IDENTITY (1, 1) NOT NULL,
+	[Name] nvarchar(255),
+	[Url] nvarchar(255),
+	[Description] nvarchar(4000),
+	[GroupId] int,
+	[OrderSort] int,
+	[State] int,
+	CONSTRAINT [PK_cms_hotlinks] PRIMARY KEY ([Id])
+)
+GO
+
+CREATE TABLE [cms_notices] (
+	[NoticeId] int IDENTITY (1, 1) NOT NULL,
+	[Subject] nvarchar(255),
+	[Color] nvarchar(255),
+	[BeginDate] datetime,
+	[EndDate] datetime,
+	[Body] nvarchar(4000),
+	[State] int,
+	[TotalView] int,
+	[UserId] int,
+	[UserName] nvarchar(255),
+	[CreateDate] datetime,
+	CONSTRAINT [PK_cms_notices] PRIMARY KEY ([NoticeId])
+)
+GO
+
+CREATE TABLE [cms_adverts] (
+	[AdvertId] int IDENTITY (1, 1) NOT NULL,
+	[Name] nvarchar(255),
+	[Description] nvarchar(4000),
+	[GroupID] int,
+	[Height] nvarchar(255),
+	[Width] nvarchar(255),
+	[AdType] int,
+	[Display] int,
+	[FileName] nvarchar(255),
+	[Content] nvarchar(4000),
+	[NavigateUrl] nvarchar(255),
+	[State] int,
+	CONSTRAINT [PK_cms_adverts] PRIMARY KEY ([AdvertId])
+)
+GO
+
+CREATE TABLE [cms_guestbook] (
+	[Id] int IDENTITY (1, 1) NOT NULL,
+	[Name] nvarchar(255),
+	[Sex] bit,
+	[Email] nvarchar(255),
+	[Contact] nvarchar(255),
+	[Subject] nvarchar(255),
+	[Content] nvarchar(4000),
+	[Display] bit,
+	[UserId] int,
+	[CreateDate] datetime,
+	[IPAddress] nvarchar(255),
+	[GuestbookType] int,
+	[Reply] nvarchar(4000),
+	[TotalView] int,
+	CONSTRAINT [PK_cms_guestbook] PRIMARY KEY ([Id])
+)
+GO
+
+CREATE TABLE [cms_brands] (
+	[BrandId] int IDENTITY (1, 1) NOT NULL,
+	[Description] nvarchar(4000),
+	[Name] nvarchar(255),
+	[SortId] int,
+	[GroupId] int,
+	[HomePage] nvarchar(255),
+	[Logofile] nvarchar(255),
+	[Images] nvarchar(255),
+	[ParentId] int,
+	[Color] nvarchar(255),
+	[Recommends] nvarchar(255),
+	[SortOrder] int,
+	[PageUrl] nvarchar(255),
+	CONSTRAINT [PK_cms_brands] PRIMARY KEY ([BrandId])
+)
+GO
+
+CREATE TABLE [cms_orders] (
+	[OrderId] int IDENTITY (1, 1) NOT NULL,
+	[Price] money,
+	[State] int,
+	[Number] nvarchar(255),
+	[UserId] int,
+	[ContentId] uniqueidentifier,
+	[ProductName] nvarchar(255),
+	[ProductCode] nvarchar(255),
+	[Quantity] int,
+	[CreateDate] datetime,
+	[Paydate] datetime,
+	[DeliveryDate] datetime,
+	[DeliveryCode] nvarchar(255),
+	[Properties] nvarchar(4000),
+	[Consignee] nvarchar(255),
+	[Address] nvarchar(255),
+	[Postcode] nvarchar(255),
+	[Tel] nvarchar(255),
+	[Mob] nvarchar(255),
+	[Email] nvarchar(255),
+	[Deliverytime] nvarchar(255),
+	[Comments] nvarchar(4000),
+	[Invoice] nvarchar(255),
+	[DeliveryType] int,
+	[PaymentType] int,
+	CONSTRAINT [PK_cms_orders] PRIMARY KEY ([OrderId])
+)
+GO
+
+CREATE TABLE [cms_Consignee] (
+	[ConsigneeId] int IDENTITY (1, 1) NOT NULL,
+	[UserId] int,
+	[Name] nvarchar(255),
+	[District] int,
+	[Address] nvarchar(255),
+	[Postcode] nvarchar(255),
+	[Tel] nvarchar(255),
+	[Mob] nvarchar(255),
+	CONSTRAINT [PK_cms_Consignee] PRIMARY KEY ([ConsigneeId])
+)
+GO
+
+CREATE TABLE [cms_ScoreCache] (
+	[Id] int IDENTITY (1, 1) NOT NULL,
+	[Number] nvarchar(255),
+	[UserId] int,
+	[ExtendName] nvarchar(255),
+	[Name] nvarchar(255),
+	[ScoreValue] money,
+	CONSTRAINT [PK_cms_ScoreCache] PRIMARY KEY ([Id])
+)
+GO

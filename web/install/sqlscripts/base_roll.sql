@@ -301,3 +301,39 @@ GO
 if exists (select * from sysobjects where id = object_id(N'[cms_PasswordVerify]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
 drop table [cms_PasswordVerify]
 GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_votes]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_votes]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_hotlinks]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_hotlinks]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_notices]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_notices]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_adverts]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_adverts]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_guestbook]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_guestbook]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_brands]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_brands]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_orders]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_orders]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_Consignee]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_Consignee]
+GO
+
+if exists (select * from sysobjects where id = object_id(N'[cms_ScoreCache]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)
+drop table [cms_ScoreCache]
+GO
