@@ -24,12 +24,17 @@ namespace Meta.Tests
             Process build = Process.Start(new ProcessStartInfo("dotnet", "build \"" + root + "/stubs/" + name + "/" + name + ".csproj\" -nologo -v q -o \"" + dir + "/bin\"") { UseShellExecute = false });
             build.WaitForExit();
             if (build.ExitCode != 0) throw new Exception("stubs/" + name + " does not build");
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            Port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            Process = Process.Start(new ProcessStartInfo("mono", "\"" + dir + "/bin/" + name + ".exe\" --port " + Port + " " + string.Format(args, dir)) { UseShellExecute = false, RedirectStandardOutput = true });
-            Process.StandardOutput.ReadLine();
+            for (int attempt = 1; ; attempt++)
+            {
+                TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                Port = ((IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+                Process = Process.Start(new ProcessStartInfo("mono", "\"" + dir + "/bin/" + name + ".exe\" --port " + Port + " " + string.Format(args, dir)) { UseShellExecute = false, RedirectStandardOutput = true });
+                // Another socket can take the free port before the stand-in listens on it: the stand-in then ends unstarted.
+                if (Process.StandardOutput.ReadLine() != null) break;
+                if (attempt == 5) throw new Exception("stubs/" + name + " does not start");
+            }
         }
 
         public virtual void Dispose()
@@ -61,10 +66,10 @@ namespace Meta.Tests
         private static void SetConnectionString(string value)
         {
             System.Web.HttpRuntime.Cache.Get("");
+            // A fixture that failed after its stand-in started leaves its connection string: it is replaced.
+            ConfigurationManager.ConnectionStrings.Remove("metasql");
             if (value != null)
                 ConfigurationManager.ConnectionStrings.Add(new ConnectionStringSettings("metasql", value));
-            else
-                ConfigurationManager.ConnectionStrings.Remove("metasql");
         }
 
         public override void Dispose()
