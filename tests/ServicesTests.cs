@@ -218,9 +218,11 @@ namespace Meta.Tests
                 Url = "http://127.0.0.1:" + Port;
             }
 
+            /// <summary>The call the partner printed, or null if none came within a minute.</summary>
             public string Received()
             {
-                return Process.StandardOutput.ReadLine();
+                System.Threading.Tasks.Task<string> line = Process.StandardOutput.ReadLineAsync();
+                return line.Wait(60000) ? line.Result : null;
             }
         }
 
