@@ -203,6 +203,12 @@ namespace Meta.Tests
             return b.Submit("username", name, "password", password, "authcode", code ?? Authcode(b), "blogin", "login");
         }
 
+        /// <summary>The id of a user, by name.</summary>
+        public int UserId(string name)
+        {
+            return Convert.ToInt32(Scalar("select UserId from meta_users where UserName='" + name + "'"));
+        }
+
         /// <summary>
         /// One value read from the database.
         /// </summary>

@@ -42,7 +42,7 @@ namespace Meta.Tests
             Assert.Equal(2, State("fay"));
 
             // The password reset that the list's edit page leads to (035 AdminPassword) is seen at the member's login.
-            admin.Get("admin/password.aspx?uid=" + site.Scalar("select UserId from meta_users where UserName = 'fay'"));
+            admin.Get("admin/password.aspx?uid=" + site.UserId("fay"));
             admin.Submit("txtNew", "newpass1", "txtNewr", "newpass1", "ok", "ok");
             Assert.Contains("Username or password wrong", LogIn("fay", "pass1234"));
             Assert.Contains("window.location.href=", LogIn("fay", "newpass1"));

@@ -64,8 +64,8 @@ namespace Meta.Tests
         {
             site.Register("kim");
             site.Register("lou");
-            string kim = site.Scalar("select UserId from meta_users where UserName='kim'").ToString();
-            string lou = site.Scalar("select UserId from meta_users where UserName='lou'").ToString();
+            string kim = site.UserId("kim").ToString();
+            string lou = site.UserId("lou").ToString();
 
             // The member generator of meta.config (tab 4) queues the pages of the members of a type whose ids are in the range.
             Browser admin = site.AdminBrowser();

@@ -17,11 +17,6 @@ namespace Meta.Tests
             this.site = site;
         }
 
-        private int Id(string name)
-        {
-            return Convert.ToInt32(site.Scalar("select UserId from meta_users where UserName='" + name + "'"));
-        }
-
         /// <summary>Picks a shop on the switcher page (a postback of mm:Shops) and returns where it leads.</summary>
         private static string Enter(Browser b, object shop)
         {
@@ -35,7 +30,7 @@ namespace Meta.Tests
         {
             Browser sue = site.Register("sue"), tom = site.Register("tom"), eve = site.Register("eve");
             Guid content = Guid.NewGuid();
-            site.Scalar("insert into meta_shop (ContentId, UserId, UserName, Subject, State, ChannelId, Tel) values ('" + content + "', " + Id("sue") + ", 'sue', 'Sue Shop', 2, -1, '555-1')");
+            site.Scalar("insert into meta_shop (ContentId, UserId, UserName, Subject, State, ChannelId, Tel) values ('" + content + "', " + site.UserId("sue") + ", 'sue', 'Sue Shop', 2, -1, '555-1')");
             object shop = site.Scalar("select Id from meta_shop where Subject='Sue Shop'");
             site.Scalar("insert into meta_comments (ContentId, ParentId, State, UserName, Content, ContentType) values ('" + content + "', 0, 1, 'ann', 'nice shop', 'shop')");
             object comment = site.Scalar("select Id from meta_comments where Content like 'nice shop'");
@@ -49,7 +44,7 @@ namespace Meta.Tests
             // A request sent from the shop's page is the shop's: its owner handles it in admin mode.
             Browser visitor = site.Browser();
             visitor.Referer = "http://localhost/shop.html";
-            visitor.Send("tag.ashx?key=" + Meta.Generating.Tags.DynamicCreater.DESEncode(typeof(Meta.Member.Tags.IttPost).AssemblyQualifiedName), "type=shop&cid=" + content + "&uid=" + Id("sue") + "&Consignee=Zed");
+            visitor.Send("tag.ashx?key=" + Meta.Generating.Tags.DynamicCreater.DESEncode(typeof(Meta.Member.Tags.IttPost).AssemblyQualifiedName), "type=shop&cid=" + content + "&uid=" + site.UserId("sue") + "&Consignee=Zed");
             Assert.Contains("1个订单未处理", sue.Get("space-app-intent.aspx"));
             Assert.Contains("Zed", sue.Get("space-app-iview.aspx?id=" + site.Scalar("select Id from meta_intent where Consignee='Zed'")));
 
@@ -74,7 +69,7 @@ namespace Meta.Tests
 
             // Once the owner takes the grant back, the delegate can't enter the shop either.
             sue.Get("space-app-shopv.aspx");
-            Assert.DoesNotContain(">tom</label>", sue.Submit("user$0", Id("tom").ToString(), "del", "delete"));
+            Assert.DoesNotContain(">tom</label>", sue.Submit("user$0", site.UserId("tom").ToString(), "del", "delete"));
             tom.Get("space-app-shops.aspx");
             Assert.Equal(new[] { "0|" }, tom.Callbacks(shop.ToString()));
 
@@ -109,8 +104,8 @@ namespace Meta.Tests
 
             // A request to a member is handled by that member alone.
             Browser ned = site.Register("ned");
-            Assert.Contains("提交成功", ivy.Send(form.Groups[1].Value, send + "&uid=" + Id("ned")));
-            object mine = site.Scalar("select Id from meta_intent where OwnerId=" + Id("ned"));
+            Assert.Contains("提交成功", ivy.Send(form.Groups[1].Value, send + "&uid=" + site.UserId("ned")));
+            object mine = site.Scalar("select Id from meta_intent where OwnerId=" + site.UserId("ned"));
             Assert.Contains("1个订单未处理", ned.Get("space-app-intent.aspx"));
             Assert.Contains("555-2 two boxes", ned.Get("space-app-iview.aspx?id=" + mine));
             ned.Submit("remark", "called", "flag", "on", "ok", "ok");

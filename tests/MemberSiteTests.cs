@@ -22,11 +22,6 @@ namespace Meta.Tests
             this.site = site;
         }
 
-        private int Id(string name)
-        {
-            return Convert.ToInt32(site.Scalar("select UserId from meta_users where UserName='" + name + "'"));
-        }
-
         /// <summary>The bodies of the mails to a member, as delivered to the pickup folder that web.config names.</summary>
         private string[] Mails(string name)
         {
@@ -75,7 +70,7 @@ namespace Meta.Tests
 
             // The login box of a space page (mb:Login) posts to tag.ashx.
             Browser visitor = site.Browser();
-            visitor.Get("view-user-" + Id("ann") + "x0.aspx");
+            visitor.Get("view-user-" + site.UserId("ann") + "x0.aspx");
             visitor.Referer = "http://localhost/" + visitor.Url;
             string login = Regex.Match(visitor.Page, "action='/(tag.ashx[^']*)'").Groups[1].Value;
             Assert.Contains("登录失败", visitor.Send(login, "username=ann&password=wrong"));
@@ -115,7 +110,7 @@ namespace Meta.Tests
             Assert.Equal("13800000002", text[1]);
             Assert.Contains("<span id=\"mym\">13800000002</span>", cal.Submit("code", text[2], "ok", "ok"));
 
-            cal.Get("view-user-" + Id("cal") + "x0.aspx");
+            cal.Get("view-user-" + site.UserId("cal") + "x0.aspx");
             Assert.Equal("lormetia_fun:sent()", TagCall(cal, "sendsm", "hello"));
             Assert.EndsWith("13800000002\thello", File.ReadAllLines(sms).Last());
         }
@@ -137,37 +132,37 @@ namespace Meta.Tests
                 png = stream.ToArray();
             }
             dan.Get("space-pro-avatar.aspx");
-            Assert.Contains("src=\"/member/faces/" + Id("dan") + ".png\"", dan.Upload("fileUpload", "me.png", png, "upload", "upload"));
+            Assert.Contains("src=\"/member/faces/" + site.UserId("dan") + ".png\"", dan.Upload("fileUpload", "me.png", png, "upload", "upload"));
             dan.Submit("avatar", "10,5,20,30");
-            using (Bitmap face = new Bitmap(Path.Combine(site.Site.Root, "member/faces/" + Id("dan") + ".png")))
+            using (Bitmap face = new Bitmap(Path.Combine(site.Site.Root, "member/faces/" + site.UserId("dan") + ".png")))
                 Assert.Equal(new Size(20, 30), face.Size);
 
-            string space = site.Browser().Get("view-user-" + Id("dan") + "x0.aspx");
+            string space = site.Browser().Get("view-user-" + site.UserId("dan") + "x0.aspx");
             Assert.Contains("<h1>Dan D</h1>", space);
             Assert.Contains("<p>about dan</p>", space);
-            Assert.Contains("<a href=\"view-user-" + Id("dan") + "x0.aspx\">dan</a>", dan.Get("space-pro-users.aspx"));
+            Assert.Contains("<a href=\"view-user-" + site.UserId("dan") + "x0.aspx\">dan</a>", dan.Get("space-pro-users.aspx"));
 
             // The member search of the member centre (template member/main.htm): members of type 1 by name.
             Match search = Regex.Match(dan.Get("member/default.aspx"), "var data = '([^']*)';\\s*var url = '/tag.ashx\\?p='\\+p\\+'(&s=\\d+&)'\\+document.getElementById\\('mq'\\).value\\+'(&key=[^']*)'");
             dan.Referer = "http://localhost/member/default.aspx";
-            Assert.Equal("<p><a href=\"/space/" + Id("dan") + "/\">Dan D</a></p>", dan.Send("tag.ashx?p=1" + search.Groups[2].Value + "t=1&q=Dan" + search.Groups[3].Value + "&" + search.Groups[1].Value, null));
+            Assert.Equal("<p><a href=\"/space/" + site.UserId("dan") + "/\">Dan D</a></p>", dan.Send("tag.ashx?p=1" + search.Groups[2].Value + "t=1&q=Dan" + search.Groups[3].Value + "&" + search.Groups[1].Value, null));
         }
 
         [Fact]
         public void MembersBecomeFriendsAndReadTheMessagesSentToThem()
         {
             Browser eve = site.Register("eve"), fin = site.Register("fin");
-            eve.Get("member/addfriend.aspx?uid=" + Id("fin"));
+            eve.Get("member/addfriend.aspx?uid=" + site.UserId("fin"));
             Assert.Contains("hidePopWin", eve.Submit("opt", "optNew", "txtGroup", "pals", "ok", "ok"));
             Assert.Contains("This user is your friend", eve.Submit("opt", "optOld", "ok", "ok"));
             eve.Get("space-pro-friends.aspx");
-            Assert.Contains("<p>fin <a href=\"javascript:_delf(" + Id("fin") + ")\">", eve.Page);
+            Assert.Contains("<p>fin <a href=\"javascript:_delf(" + site.UserId("fin") + ")\">", eve.Page);
             Assert.Contains(">pals</option>", eve.Page);
-            eve.Get("member/friendgroup.aspx?uid=" + Id("fin"));
+            eve.Get("member/friendgroup.aspx?uid=" + site.UserId("fin"));
             eve.Submit("opt", "optNew", "txtGroup", "work", "ok", "ok");
-            Assert.Contains("<option selected=\"selected\" value=\"" + site.Scalar("select GroupId from meta_groups where Name='work'") + "\">work</option>", eve.Get("member/friendgroup.aspx?uid=" + Id("fin")));
+            Assert.Contains("<option selected=\"selected\" value=\"" + site.Scalar("select GroupId from meta_groups where Name='work'") + "\">work</option>", eve.Get("member/friendgroup.aspx?uid=" + site.UserId("fin")));
 
-            eve.Get("member/sendpm.aspx?uid=" + Id("fin"));
+            eve.Get("member/sendpm.aspx?uid=" + site.UserId("fin"));
             Assert.Contains("发送成功", eve.Submit("txtTitle", "hi fin", "txtBody", "hello from eve", "ok", "send"));
             Assert.Contains("用户不存在", eve.Submit("txtUser", "nobody", "txtTitle", "x", "txtBody", "x", "ok", "send"));
             string id = site.Scalar("select Id from meta_pm where Subject='hi fin'").ToString();
@@ -186,12 +181,12 @@ namespace Meta.Tests
         public void VisitorsLeaveMessagesReviewsAndVotesOnASpaceAndItsOwnerReplies()
         {
             Browser gil = site.Register("gil"), hana = site.Register("hana");
-            string space = "view-user-" + Id("gil") + "x0.aspx?u=" + Id("gil");
+            string space = "view-user-" + site.UserId("gil") + "x0.aspx?u=" + site.UserId("gil");
             hana.Get(space);
             hana.Referer = "http://localhost/" + space;
             string[] forms = Regex.Matches(hana.Page, "action='/([^']*)'").Cast<Match>().Select(m => m.Groups[1].Value).Skip(1).ToArray();
             Assert.Contains("提交成功", hana.Send(forms[0], "content=nice+space"));
-            Assert.Contains("提交成功", hana.Send(forms[1], "userid=" + Id("gil") + "&grade=5&body=good+member"));
+            Assert.Contains("提交成功", hana.Send(forms[1], "userid=" + site.UserId("gil") + "&grade=5&body=good+member"));
             Assert.Contains("已提交", TagCall(hana, "poll", "1"));
             Assert.Contains("你已投过票", TagCall(hana, "poll", "1"));
 
