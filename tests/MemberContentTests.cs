@@ -100,5 +100,34 @@ namespace Meta.Tests
             Assert.Equal("Park", site.Scalar("select Address from meta_activity where Subject='Picnic' and UserName='eve' and State=2"));
             Assert.Equal(new DateTime(2030, 5, 2), site.Scalar("select Actdate from meta_activity where Subject='Picnic'"));
         }
+
+        [Fact]
+        public void EditorsFillTheFormOfEachContentTypeAndAMemberOpensAShop()
+        {
+            // Type, table, a column and the value it should hold, then the fields of web/admin/skins/plugin/{type}.ascx.
+            var forms = new[] {
+                new[] { "1005", "vote", "Options", "Pizza|Sushi", "Subject", "Lunch?", "Options", "Pizza\r\nSushi", "Mode", "1", "EndDate", "2030-01-02" },
+                new[] { "1001", "picture", "Images", "7,8", "Subject", "Gallery", "TitleImage", "7", "Images", "7,8" },
+                new[] { "1002", "product", "Unit", "pc", "Subject", "Phone", "Price", "199.5", "Unit", "pc", "Body", "new" },
+                new[] { "1003", "classified", "Tel", "555", "Subject", "Room to let", "Name", "Ann", "Tel", "555", "ValidityDate", "2030-03-04" },
+                new[] { "1004", "ask", "Body", "because", "Subject", "Why?", "Reward", "5", "Body", "because" } };
+            foreach (string[] f in forms)
+            {
+                admin.Get("admin/contentedit.aspx?cid=" + Channel(f[1] + "s", f[0], "-1"));
+                var form = new List<string>(f);
+                form.RemoveRange(0, 4);
+                form.AddRange(new[] { "ok", "发布" });
+                admin.Submit(form.ToArray());
+                Assert.Equal(f[3], site.Scalar("select " + f[2] + " from meta_" + f[1] + " where Subject='" + f[5] + "'"));
+            }
+
+            // A member opens a shop through the member editor (web/member/controls/shop.ascx), then finds it among his shops.
+            string shops = Channel("shops", "1007", "-1");
+            Browser fay = site.Register("fay");
+            fay.Get("space-app-content.aspx?cid=" + shops);
+            fay.Submit("Subject", "Fay Shop", "Address", "1 High St", "Tel", "555-1", "Hours", "9-5", "ok", "ok");
+            Assert.Equal("1 High St", site.Scalar("select Address from meta_shop where Subject='Fay Shop' and UserName='fay' and State=2"));
+            Assert.Contains("Fay Shop", fay.Get("space-app-shops.aspx"));
+        }
     }
 }
