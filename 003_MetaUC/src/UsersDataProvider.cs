@@ -74,6 +74,7 @@ namespace Meta.Web.Security
         public int District { get; set; }
         public string Address { get; set; }
         public string RealName { get; set; }
+        public int Sex { get; set; }
         public string Mobile { get; set; }
     }
 }
@@ -118,6 +119,7 @@ namespace Meta.UC
     /// </summary>
     public interface IPost
     {
+        System.Collections.Generic.List<EnumItem> GetChannels { get; }
     }
 
     /// <summary>

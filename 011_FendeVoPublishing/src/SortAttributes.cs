@@ -43,7 +43,7 @@ namespace FendeVo.Publishing
             // the user is sent to the error page.
             if (string.IsNullOrEmpty(typeCode))
             {
-                Messages.RedirectErrorPage(new MetaException(ExceptionType.ParameterError).Message);
+                Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound).Message);
             }
 
             txtCode = FindControl("txtCode") as TextBox;
@@ -110,7 +110,7 @@ namespace FendeVo.Publishing
                 EnumItem item = Enumerations.GetEnumItem(txtCode.Text);
                 if (item != null)
                 {
-                    Messages.RedirectErrorPage(new MetaException(ExceptionType.InvalidParameters).Message);
+                    Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_Duplicate).Message);
                 }
                 item = new EnumItem();
                 item.Code = txtCode.Text;

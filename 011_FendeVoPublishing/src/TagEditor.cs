@@ -41,7 +41,7 @@ namespace FendeVo.Publishing
 
             // One toolbar per tag register. Each is inserted at index 0, so later registers appear
             // above earlier ones and above the toolbar added above.
-            if (InsertTagStyle == InsertTagStyle.ToolBar)
+            if (InsertTagStyle == InsertTagStyle.Button)
             {
                 TagRegister[] tagRegs = TagTool.GetTagAssemblys();
                 foreach (TagRegister tagReg in tagRegs)
@@ -104,7 +104,7 @@ namespace FendeVo.Publishing
         {
             get
             {
-                // Defaults to DropDownList, so per-tag toolbars appear only when ToolBar is set.
+                // Defaults to DropDownList, so per-tag toolbars appear only when Button is set.
                 object state = ViewState["InsertTagStyle"];
                 if (state != null) return (InsertTagStyle)state;
                 return InsertTagStyle.DropDownList;

@@ -194,7 +194,7 @@ namespace FendeVo.Publishing
             if ((themeList.SelectedId) > -1)
             {
                 SiteConfig.Instance().TemplateTheme = themeList.SelectedId;
-                ConfigManager.SaveGeneralConfig();
+                ConfigManager.SaveConfig(SiteConfig.Instance());
             }
         }
 

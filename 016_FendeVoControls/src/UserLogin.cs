@@ -1,4 +1,5 @@
 using System;
+using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Web.Controls;
 using Meta.Controls;
@@ -36,7 +37,7 @@ namespace FendeVo.Controls
 				Literal userInfo = FindControl("userInfo") as Literal;
 				User user = MContext.Current.User;
 				
-				Meta.UC.Profile p = Meta.UC.ProfileAccess.GetProfile(user.UserId);
+				Profile p = Meta.UC.ProfileAccess.GetProfile(user.UserId);
 				userInfo.Text = string.IsNullOrEmpty(p.RealName) ? user.UserName : p.RealName;
 				if(p.Sex==1)userInfo.Text += "先生";
 				else userInfo.Text += "女士";

@@ -17,7 +17,6 @@ namespace FendeVo.Controls
         public UserTrack()
         {
             this.FileUrl = "~/themes/controls/UserTrack.ascx";
-            base.ThemePath = false;
         }
 
         protected override void AttachChildControls()

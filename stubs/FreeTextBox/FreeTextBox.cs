@@ -1,7 +1,8 @@
 // Stand-in for the FreeTextBox rich-text editor control (namespace FreeTextBoxControls), which no package
 // registry serves. It holds only the members that 009_MetaWebCommon (HtmlEditor, InsertSmileyDropDownList,
-// FTBImageGallery) calls: the editor renders a plain <textarea> that posts its HTML back as Text; toolbars
-// are kept as a list and not drawn; the image gallery lists and uploads images of one folder.
+// FTBImageGallery) and 011_FendeVoPublishing (TagEditor, its drop-downs) call: the editor renders a plain
+// <textarea> that posts its HTML back as Text; toolbars are kept as a list and not drawn; the image gallery
+// lists and uploads images of one folder.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -88,6 +89,7 @@ namespace FreeTextBoxControls
     {
         public string ButtonImage { get; set; }
         public ToolbarButton() { }
+        public ToolbarButton(string title, string buttonImage) : this(title, "", buttonImage) { }
         public ToolbarButton(string title, string commandIdentifier, string buttonImage)
         {
             Title = title; CommandIdentifier = commandIdentifier; ButtonImage = buttonImage;

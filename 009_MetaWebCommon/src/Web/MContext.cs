@@ -50,6 +50,7 @@ namespace Meta.Web
         public string HostPath { get { return Meta.MContext.HostPath; } }
         public string HostUrl { get { return Meta.MContext.UrlBase; } }
         public string ApplicationPath { get { return Meta.MContext.ApplicationPath; } }
+        public string PageName { get { return Meta.MContext.GetPageName(); } }
         public string MapPath(string path) { return Meta.MContext.MapPath(path); }
         public string GetQueryString(string key) { return Meta.MContext.GetQueryString(key); }
         public int GetIntFromQueryString(string key, int defaultValue) { return Meta.MContext.GetIntFromQueryString(key, defaultValue); }
