@@ -7,6 +7,7 @@ using Meta.UC;
 using Meta.Web.Common;
 using Meta.Web.Links;
 using FendeVo.Products;
+using ShortcutMenu = Meta.Contents.ShortcutMenu;
 using Xunit;
 
 namespace Meta.Tests

@@ -10,6 +10,7 @@ using ObjectSet = Meta.Web.Common.ObjectSet;
 using SortOrder = Meta.Web.Common.SortOrder;
 using ApproveState = Meta.Web.Common.ApproveState;
 using BaseObject = Meta.Web.Common.BaseObject;
+using ShortcutMenu = Meta.Contents.ShortcutMenu;
 using FendeVo;
 using Meta.Data;
 using Meta.Portal.Channels;

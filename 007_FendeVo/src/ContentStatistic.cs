@@ -6,6 +6,7 @@ using Meta;
 using Meta.Web.Security;
 using Meta.Passport;
 using Meta.Web.Common;
+using IStatistic = Meta.Contents.IStatistic;
 #endregion
 
 namespace FendeVo

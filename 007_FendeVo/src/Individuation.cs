@@ -9,6 +9,7 @@ using FendeVo.Configuration;
 using Meta.Web;
 using Meta;
 using Meta.Web.Common;
+using ShortcutMenu = Meta.Contents.ShortcutMenu;
 #endregion
 
 namespace FendeVo

@@ -1,4 +1,5 @@
 using System;
+using InputType = Meta.Web.Common.InputType;
 
 namespace FendeVo
 {

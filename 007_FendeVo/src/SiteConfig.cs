@@ -5,6 +5,7 @@ using Meta.Web;
 using Meta;
 using Meta.Web.Configuration;
 using IConfig = Meta.Web.Configuration.IConfig;
+using IStatistic = Meta.Contents.IStatistic;
 using Meta.Web.Common;
 using Meta.Portal;
 using System.ComponentModel;

@@ -10,6 +10,7 @@ using Meta.Passport;
 using System.Reflection;
 using Meta.Portal.Channels;
 using FendeVo.Configuration;
+using IStatistic = Meta.Contents.IStatistic;
 
 namespace FendeVo
 {

@@ -12,6 +12,7 @@ using Meta;
 using Meta.Web.Configuration;
 using System.Web.UI.HtmlControls;
 using SiteMap = Meta.Web.Common.SiteMap;
+using ShortcutMenu = Meta.Contents.ShortcutMenu;
 
 namespace FendeVo.Publishing
 {

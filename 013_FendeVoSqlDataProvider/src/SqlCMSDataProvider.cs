@@ -22,6 +22,7 @@ using DataProvider = Meta.Data.CBO.DataProvider;
 using EnumItem = Meta.Web.Common.EnumItem;
 using Operate = Meta.Data.Operate;
 using Word = Meta.Contents.Word;
+using ShortcutMenu = Meta.Contents.ShortcutMenu;
 
 namespace FendeVo.SqlDataProvider
 {

@@ -1,5 +1,6 @@
 using FendeVo;
 using Meta.Web.Common;
+using IStatistic = Meta.Contents.IStatistic;
 
 namespace Meta.Web.Guestbook 
 { 

@@ -4,6 +4,7 @@ using Meta.Web.Controls;
 using Meta.Controls;
 using Meta.Web;
 using Meta;
+using InputType = Meta.Web.Common.InputType;
 
 namespace FendeVo.Controls
 {

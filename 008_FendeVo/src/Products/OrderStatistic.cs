@@ -3,7 +3,7 @@ using Meta;
 using FendeVo.Products;
 
 namespace FendeVo.Products{
-	public class OrderStatistic : FendeVo.IStatistic {
+	public class OrderStatistic : Meta.Contents.IStatistic {
 
 		/// <summary>
 		/// HTML格式统计内容
