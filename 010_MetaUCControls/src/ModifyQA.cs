@@ -53,8 +53,8 @@ namespace Meta.UC.Controls
 
         void btOK_Click(object sender, EventArgs e)
         {
-            changeUser.ChangeProperty("PasswordQuestion", txtQ.Text);
-            changeUser.ChangeProperty("PasswordAnswer", txtA.Text);
+            Users.ChangeProperty(changeUser, "PasswordQuestion", txtQ.Text);
+            Users.ChangeProperty(changeUser, "PasswordAnswer", txtA.Text);
         }
     }
 }

@@ -44,8 +44,8 @@ namespace Meta.UC.Controls
             DropDownList theme = FindControl("theme") as DropDownList;
             DropDownList language = FindControl("language") as DropDownList;
 
-            Users.ChangeProperty(changeUser.UserName, "Theme", theme.SelectedValue);
-            Users.ChangeProperty(changeUser.UserName, "Language", language.SelectedValue);
+            Users.ChangeProperty(changeUser, "Theme", theme.SelectedValue);
+            Users.ChangeProperty(changeUser, "Language", language.SelectedValue);
         }
     }
 }
