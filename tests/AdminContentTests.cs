@@ -131,8 +131,8 @@ namespace Meta.Tests
         public void ContentListsAndMyContentsRefuseWithoutALicence()
         {
             Browser browser = site.AdminBrowser();
-            Assert.Contains("systemerror", browser.Get("admin/contentlist-1.aspx"));
-            Assert.Contains("systemerror", browser.Get("admin/mycontents.aspx?s=-1"));
+            Assert.Contains("系统错误", browser.Get("admin/contentlist-1.aspx"));
+            Assert.Contains("系统错误", browser.Get("admin/mycontents.aspx?s=-1"));
             string log = File.ReadAllText(Directory.GetFiles(Path.Combine(site.Site.Root, "logs"), "*.log")[0]);
             Assert.Contains("LicenseException", log);
             Assert.Contains("at Meta.Web.UI.MyContents.AttachChildControls", log);

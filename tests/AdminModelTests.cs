@@ -104,7 +104,7 @@ namespace Meta.Tests
             // A user name that is taken is refused.
             browser.Get("admin/createuser.aspx");
             browser.Submit("txtID", "bob", "txtPass", "other1", "txtNick", "Bob2", "txtEmail", "bob2@example.com", "usertype", "0", "ok", "确定");
-            Assert.Contains("DuplicateUserName", browser.Page);
+            Assert.Contains("用户名已被注册", browser.Page);
 
             browser.Get("admin/userlist.aspx");
             browser.Submit(Regex.Match(browser.Page, "name=\"([^\"]+\\$check)\" /></td><td[^>]*><a>bob<").Groups[1].Value, "on", "deny", "锁定");

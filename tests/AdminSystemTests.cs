@@ -39,7 +39,7 @@ namespace Meta.Tests
 
             // The channel tab checks the licence (Meta.Keys.Validate) and refuses.
             Browser browser = site.AdminBrowser();
-            Assert.Contains("systemerror", browser.Get("admin/generator.aspx"));
+            Assert.Contains("系统错误", browser.Get("admin/generator.aspx"));
             Assert.Contains("LicenseException", File.ReadAllText(Directory.GetFiles(SitePath("logs"), "*.log")[0]));
 
             // The tabs, the custom generator of meta.config, and the whole site's tab, which queues the builds.

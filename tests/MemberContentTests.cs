@@ -64,6 +64,16 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void MyContentsTabsAndTheMemberListNameApprovalStatesByTheResourceFile()
+        {
+            Browser fay = site.Register("fay");
+            Assert.Contains("<li class='menuon'><a href='javascript:void(0)'>等待审核</a></li>", fay.Get("member/mycons.aspx?t=1000&s=1"));
+            Assert.Contains(">草稿</a></li>", fay.Page);
+            // The member's state, Allow, is named by a synonym of the enum; its text goes by value.
+            Assert.Matches(">fay</th>.*>通过</th>", admin.Get("admin/memberlist.aspx?t=1"));
+        }
+
+        [Fact]
         public void MembersPostOnlyInChannelsOpenToThemAndReadTheCommentsOnTheirOwnItemsAlone()
         {
             string cid = Channel("open", "1000", "-1");

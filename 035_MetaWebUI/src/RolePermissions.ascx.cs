@@ -251,7 +251,7 @@ function selectcol(checked,id)
                 CheckBoxList list = e.Item.FindControl("permset") as CheckBoxList;
 
                 CheckBox all = e.Item.FindControl("title") as CheckBox;
-                all.Text = item.PermissionName;
+                all.Text = Meta.ResourceLoader.Replace(item.PermissionName);
                 all.Attributes.Add("onclick", "selectrow(this)");
 
                 // The ToolTip carries the permission id back to the server, where ok_Click reads
