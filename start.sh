@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds the site and runs it on 127.0.0.1: the SQL Server stand-in, fastcgi-mono-server4 and nginx.
-# Settings (environment): WEB_PORT (8080), FASTCGI_PORT (9000), SQL_PORT (14330), DATA_DIR (./data).
+# Settings (environment): WEB_PORT (8080), FASTCGI_PORT (9000), SQL_PORT (14330), DATA_DIR (./data); APPS_DIR (none):
+# a folder of app and patch packages, served by the app server stand-in on the port of meta.config appsettings/appserver.
 # Ctrl-C (or `kill` of this script) stops all three.
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -17,6 +18,11 @@ dotnet build 027_MetaData/Meta.Data.SqlServer.csproj -v q -nologo
 dotnet build 038_MetaContentsServices/Meta.Contents.Services.csproj -v q -nologo
 dotnet build 030_MetaMember/Meta.Member.csproj -v q -nologo
 dotnet build stubs/SqlServer/SqlServer.csproj -v q -nologo -o "$run/sqlserver"
+if [ -n "${APPS_DIR:-}" ]; then
+  APP_PORT=$(sed -n 's|.*key="appserver" value="http://127.0.0.1:\([0-9]*\)/*".*|\1|p' web/configs/meta.config)
+  : "${APP_PORT:?meta.config appsettings/appserver names no port of 127.0.0.1}"
+  dotnet build stubs/AppServer/AppServer.csproj -v q -nologo -o "$run/appserver"
+fi
 
 pids=()
 stop() { for p in "${pids[@]}"; do kill "$p" 2>/dev/null || true; done; wait 2>/dev/null || true; }
@@ -55,6 +61,11 @@ fastcgi-mono-server4 /applications=/:"$root/web/" /socket=tcp:127.0.0.1:$FASTCGI
 pids+=($!)
 nginx -c "$run/nginx.conf" &
 pids+=($!)
+if [ -n "${APPS_DIR:-}" ]; then
+  mono "$run/appserver/AppServer.exe" --port "$APP_PORT" --packages "$APPS_DIR" --apikey API_KEY_PLACEHOLDER --secret API_SECRET_PLACEHOLDER > "$run/appserver.log" 2>&1 &
+  pids+=($!)
+  echo "App server stand-in: http://127.0.0.1:$APP_PORT/ (packages in $APPS_DIR)"
+fi
 
 echo "SQL Server stand-in: 127.0.0.1,$SQL_PORT (data in $DATA_DIR)"
 echo "Site: http://127.0.0.1:$WEB_PORT/"

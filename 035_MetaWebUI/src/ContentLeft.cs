@@ -262,7 +262,7 @@ namespace Meta.Web.UI
                     }
                     if (Permissions.Validate(9002,2)) {
                         item = CreateItem("应用管理","");
-                        Dictionary<int,AppClass> apps2 = AppServer.GetClass();
+                        Dictionary<int,AppClass> apps2 = AppServer.GetClass() ?? new Dictionary<int,AppClass>();
                         foreach(AppClass app in apps2.Values) {
                             item.ChildItems.Add(CreateItem(app.Name,ResolveUrl(Urls.FormatUrl("installapp",app.Id))));
                         }

@@ -20,10 +20,10 @@ namespace Meta.Platform.CodeAnalysis
             param.GenerateExecutable = false;			//是否可执行文件
             param.GenerateInMemory = true;					// 是否直接生成内存中 默认false
             param.ReferencedAssemblies.Add("System.dll");	//动态添加引用的程序集文件
-            param.ReferencedAssemblies.Add("System.XML.dll");
+            param.ReferencedAssemblies.Add("System.Xml.dll");
             param.ReferencedAssemblies.Add("System.Data.dll");
             param.ReferencedAssemblies.Add("System.Web.dll");
-            string dir = AppDomain.CurrentDomain.BaseDirectory + "Bin\\";
+            string dir = AppDomain.CurrentDomain.BaseDirectory + "bin/";
 
             if (Directory.Exists(dir))
             {

@@ -107,7 +107,7 @@ namespace Meta.Platform.Controls
 
         private void install_Click(object sender, EventArgs e)
         {           
-            string path = AppDomain.CurrentDomain.BaseDirectory + "update\\";
+            string path = AppDomain.CurrentDomain.BaseDirectory + "update/";
             if (!Directory.Exists(path)) Directory.CreateDirectory(path);
             if (upload.HasFile)
             {
@@ -137,7 +137,7 @@ namespace Meta.Platform.Controls
                 up = new PatchInstaller(GetPatch);
                 up.UnCompress();
             }
-           string js="<script type='text/javascript'>update();</script>";
+           string js="<script type='text/javascript'>path='';update();</script>";
            Page.ClientScript.RegisterStartupScript(GetType(), "update", js);
         }
 
