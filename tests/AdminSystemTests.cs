@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading;
+using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 
 namespace Meta.Tests
@@ -237,6 +239,94 @@ namespace Meta.Tests
             browser.Submit("send", "全部通知");
             Assert.Equal(true, site.Scalar("select Sended from meta_VouchCode where Skey='" + key + "'"));
             Assert.Contains(key, site.Scalar("select Body from meta_Emsg where Subject='Open day' and Email='admin@example.com'").ToString());
+        }
+
+        /// <summary>
+        /// A package: update.xml (described by the given elements) copies {name}.htm to ~/{name}/ and runs {name}.sql,
+        /// which creates the table {name}.
+        /// </summary>
+        private static byte[] Package(string name, string describe)
+        {
+            MemoryStream zip = new MemoryStream();
+            using (ZipOutputStream output = new ZipOutputStream(zip))
+            {
+                foreach (string[] file in new[] {
+                    new[] { "update.xml", "<root>" + describe + "<SqlFile>" + name + ".sql</SqlFile><Files><FileItem FileName=\"" + name + ".htm\" DestPath=\"~/" + name + "/" + name + ".htm\" /></Files></root>" },
+                    new[] { name + ".sql", "create table {prefix}" + name + " (id int)" }, new[] { name + ".htm", name } })
+                {
+                    output.PutNextEntry(new ZipEntry(file[0]));
+                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(file[1]);
+                    output.Write(bytes, 0, bytes.Length);
+                }
+            }
+            return zip.ToArray();
+        }
+
+        /// <summary>The app server stand-in serving the site copy's folder apps/, named by meta.config appserver.</summary>
+        private StandInProcess AppServer()
+        {
+            Directory.CreateDirectory(SitePath("apps"));
+            StandInProcess server = new StandInProcess("AppServer", "--packages \"" + SitePath("apps") + "\" --apikey API_KEY_PLACEHOLDER --secret API_SECRET_PLACEHOLDER");
+            File.WriteAllText(site.Site.Config("meta.config"), Regex.Replace(Config("meta.config"), "key=\"appserver\" value=\"[^\"]*\"", "key=\"appserver\" value=\"http://127.0.0.1:" + server.Port + "/\""));
+            return server;
+        }
+
+        /// <summary>What the install and update pages' script does: download (0), wait, copy the files (2), run the scripts (3), wait.</summary>
+        private static void Install(Browser browser, string code)
+        {
+            browser.Callbacks("0" + code);
+            for (int i = 0; i < 300 && !browser.Callbacks("1" + code)[0].EndsWith("DownloadCompleted"); i++) Thread.Sleep(100);
+            browser.Callbacks("2" + code, "3" + code);
+            for (int i = 0; i < 300 && !browser.Callbacks("1" + code)[0].EndsWith("UpdateCompleted"); i++) Thread.Sleep(100);
+        }
+
+        [Fact]
+        public void AnAppOfTheServersClassesIsInstalledFromTheAppsSection()
+        {
+            using (AppServer())
+            {
+                File.WriteAllBytes(SitePath("apps/hello.zip"), Package("hello", "<AppName>Hello</AppName><AppClass>工具</AppClass><Version>1.0</Version>"));
+                Browser browser = site.AdminBrowser();
+                Assert.Contains("left.aspx?l=7", browser.Get("admin/default.aspx"));
+                Assert.Contains("<a href=\"/admin/installapp.aspx?c=1\" target=\"mainFrame\">工具</a>", browser.Get("admin/left.aspx?l=7"));
+                Assert.Contains("path='hello';update();", browser.Get("admin/installapp.aspx?c=1"));
+                Install(browser, "hello");
+                Assert.Equal("hello", File.ReadAllText(SitePath("hello/hello.htm")));
+                Assert.Equal(0, Convert.ToInt32(site.Scalar("select count(*) from meta_hello")));
+                for (int i = 0; i < 100 && !browser.Get("admin/installapp.aspx?c=1").Contains("value='已安装'"); i++) Thread.Sleep(100);
+                Assert.Contains("value='已安装'", browser.Page);
+            }
+        }
+
+        [Fact]
+        public void AnUploadedAppZipIsInstalledWithoutTheServer()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/installapp.aspx");
+            Assert.Contains("path='';update();", browser.Upload("upload", "upapp.zip", Package("upapp", ""), "install", "安装"));
+            Install(browser, "");
+            Assert.Equal("upapp", File.ReadAllText(SitePath("upapp/upapp.htm")));
+            Assert.Equal(0, Convert.ToInt32(site.Scalar("select count(*) from meta_upapp")));
+            for (int i = 0; i < 100 && site.Scalar("select Id from meta_AppSoft where Code='upapp'") == null; i++) Thread.Sleep(100);
+            Assert.NotNull(site.Scalar("select Id from meta_AppSoft where Code='upapp'"));
+        }
+
+        [Fact]
+        public void TheDashboardOffersTheServersNewerPatchAndTheUpdatePageAppliesIt()
+        {
+            using (AppServer())
+            {
+                Browser browser = site.AdminBrowser();
+                Assert.DoesNotContain("update.aspx", browser.Get("admin/main.aspx"));
+                File.WriteAllBytes(SitePath("apps/20601.zip"), Package("patched", "<Version>5.0.0.20601</Version>"));
+                Assert.Contains("update.aspx?v=5.0.0.20510", browser.Get("admin/main.aspx"));
+                Assert.Contains("20601：5.0.0.20601", browser.Get("admin/update.aspx?v=5.0.0.20510"));
+                Install(browser, "");
+                Assert.Equal("patched", File.ReadAllText(SitePath("patched/patched.htm")));
+                Assert.Equal(0, Convert.ToInt32(site.Scalar("select count(*) from meta_patched")));
+                Assert.Contains("key=\"patchnum\" value=\"20601\"", Config("meta.config"));
+                Assert.Contains("已经是最新版本", browser.Get("admin/update.aspx?v=5.0.0.20601"));
+            }
         }
     }
 }
