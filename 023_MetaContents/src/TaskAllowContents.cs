@@ -50,7 +50,7 @@ namespace Meta.Contents
 			{
 				Channel cn = Channels.GetChannel( c.ChannelId );
 
-				if(c.PageUrl == ""){// 生成相关列表
+				if(string.IsNullOrEmpty(c.PageUrl)){// 生成相关列表
 					List<Channel> lp = GetPs(cn);
 					foreach(Channel cf in lp)
 					{

@@ -736,9 +736,9 @@ namespace Meta.Plugin
 				Directory.CreateDirectory(dirpath);
 			string fileName = DateTime.Now.ToFileTime().ToString() + Path.GetExtension(url);
 
-			img.Save(dirpath + "\\" + fileName);
+			img.Save(Path.Combine(dirpath, fileName));
 			img.Dispose();
-			return match.Value.Replace(url, (urlpath + "/" + fileName));
+			return match.Value.Replace(url, Urls.ResolveUrl(urlpath + "/" + fileName));
 		}
 		/// <summary>
 		/// 获取属性
@@ -888,18 +888,18 @@ namespace Meta.Plugin
 		/// <returns></returns>
 		private string Upload(HttpPostedFile postedFile)
 		{
-			string path = SiteConfig.GetConfig().UploadfilesPath;
+			string path = SiteConfig.GetConfig().UploadfilesPath.TrimEnd('/') + "/";
 			string yearmonth, urlfile;
 			string saveFilepath;
 			DateTime dt = DateTime.Now;
 			yearmonth = dt.ToString("yyyyMM");
 			urlfile = yearmonth + @"/" + System.DateTime.Now.ToFileTime().ToString() + System.IO.Path.GetExtension(postedFile.FileName);
-			if (!System.IO.Directory.Exists(MContext.MapPath(path + @"\" + yearmonth)))
-				System.IO.Directory.CreateDirectory(MContext.MapPath(path + @"\" + yearmonth));
-			saveFilepath = MContext.MapPath(path + @"\" + urlfile);
+			if (!System.IO.Directory.Exists(MContext.MapPath(path + yearmonth)))
+				System.IO.Directory.CreateDirectory(MContext.MapPath(path + yearmonth));
+			saveFilepath = MContext.MapPath(path + urlfile);
 			postedFile.SaveAs(saveFilepath);
 
-			return path + @"/" + urlfile.Replace(@"\", @"/");
+			return Urls.ResolveUrl(path + urlfile);
 		}
 	}
 }

@@ -48,8 +48,8 @@ namespace Meta.Plugin
                 if (!string.IsNullOrEmpty(word))
                 {
                     word = Query.CleanSqlString(word);
-                    q.AddParam("(subject", "'%" + word + "%'", "like", LogicalOperator.Or);
-                    q.AddParam("content", "'%" + word + "%')", "like", LogicalOperator.And);
+                    q.AddParam("(subject", "'%" + word + "%'", "like", LogicalOperator.And);
+                    q.AddParam("content", "'%" + word + "%')", "like", LogicalOperator.Or);
                 }
 
                 if (string.IsNullOrEmpty(sortOrder) || !IsSortOrder(sortOrder))
