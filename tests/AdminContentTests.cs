@@ -114,6 +114,11 @@ namespace Meta.Tests
             string view = site.Browser().Get("view-1000-" + id + ".aspx");
             Assert.Contains("<h1>Match report</h1>", view);
             Assert.Contains("<div><p>We won</p></div>", view);
+            // Its channel's page, rebuilt in the background, lists it.
+            string channel = Path.Combine(site.Site.Root, "news", "index.html");
+            for (int i = 0; i < 100 && !File.ReadAllText(channel).Contains(">Match report</a>"); i++)
+                Thread.Sleep(100);
+            Assert.Contains(">Match report</a>", File.ReadAllText(channel));
 
             // W12: the author of the channel's articles (the list's filter: none), changed by a background task.
             browser.Get("admin/resetf.aspx?c=1");

@@ -342,6 +342,8 @@ namespace Meta.Tests
             Assert.Equal(new[] { "北京今天天气很好", "上海新闻" }, Search("北京"));
             Assert.Equal("北京今天天气很好", Search("天气北京")[0]);
             Assert.Empty(Search("广州"));
+            Indexed(cn, "周末的足球比赛", "");
+            Assert.Equal(new[] { "周末的足球比赛" }, Search("比赛"));
         }
 
         [Fact]

@@ -176,8 +176,8 @@ namespace Meta.Tests
             site.Scalar("insert into meta_comments (ContentId, ParentId, State, UserName, Content, ContentType) values ('" + id + "', 0, 1, 'ann', 'hi', 'art')");
             RefererHost host = (RefererHost)ApplicationHost.CreateApplicationHost(typeof(RefererHost), "/", site.Site.Root);
             Func<Type, string, string> tag = (type, query) => host.Get("tag.ashx", "tag=js&key=" + DynamicCreater.DESEncode(type.AssemblyQualifiedName) + "&" + query, "http://localhost/news/index.html");
-            Assert.Equal("<li><a href=\\\"" + site.Scalar("select PageUrl from meta_article") + "\\\">欢迎使用UECMS</a></li>", tag(typeof(Meta.Contents.Tags.JList), "formatKey=list&p=1&s=20&t=art&c=1&r=-1&uid=-2&sid=-1"));
-            Assert.Equal("<li>ann: hi</li>", tag(typeof(Meta.Contents.Tags.JRev), "formatKey=rev&c=10&id=" + id));
+            Assert.Equal("document.write('<li><a href=\\\"" + site.Scalar("select PageUrl from meta_article") + "\\\">欢迎使用UECMS</a></li>');", tag(typeof(Meta.Contents.Tags.JList), "formatKey=list&p=1&s=20&t=art&c=1&r=-1&uid=-2&sid=-1"));
+            Assert.Equal("document.write('<li>ann: hi</li>');", tag(typeof(Meta.Contents.Tags.JRev), "formatKey=rev&c=10&id=" + id));
         }
     }
 

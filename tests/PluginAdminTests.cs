@@ -94,6 +94,7 @@ namespace Meta.Tests
         {
             using (PageServer server = new PageServer("<a href=\"/a1.html\">1</a>", "Collected"))
             {
+                server.Body = "<img src=\"" + server.Url + "p.png\" />";
                 Browser browser = site.AdminBrowser();
                 Assert.Contains("href=\"/admin/collects.aspx\"", browser.Get("admin/left.aspx?l=6"));
                 browser.Get("admin/editor.aspx?t=das");
@@ -110,6 +111,10 @@ namespace Meta.Tests
                 for (int i = 0; i < 50 && Convert.ToInt32(site.Scalar("select count(*) from meta_article where Subject = 'Collected 1'")) == 0; i++)
                     System.Threading.Thread.Sleep(100);
                 Assert.Equal("1", site.Scalar("select ChannelId from meta_article where Subject = 'Collected 1'").ToString());
+                // The article's image is saved under upload/ and shown from there.
+                string image = Regex.Match(site.Scalar("select Body from meta_article where Subject = 'Collected 1'").ToString(), "^<img src=\"/(upload/" + DateTime.Now.ToString("yyyyMM") + "/\\d+\\.png)\" />$").Groups[1].Value;
+                using (System.Drawing.Image saved = System.Drawing.Image.FromFile(System.IO.Path.Combine(site.Site.Root, image)))
+                    Assert.Equal(4, saved.Width);
 
                 Assert.Contains("Please select a", browser.Submit("upload", "导入"));
                 browser.Get("admin/collects.aspx");

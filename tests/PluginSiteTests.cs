@@ -102,10 +102,14 @@ namespace Meta.Tests
             site.Scalar("insert into meta_usersinroles (userid, roleid) values (0, 3)");
             site.Scalar("insert into meta_permissions (id, roleid, allowstring) values (" + (20000 + type) + ", 3, '|" + board + "|')");
             Browser browser = site.Browser();
-            string page = Template(browser, "vt_show.htm", "<plugin:Msg gid=\"" + closed + "\">x</plugin:Msg><plugin:Msg gid=\"" + board + "\">x</plugin:Msg>");
+            string page = Template(browser, "vt_show.htm", "<plugin:Msg gid=\"" + closed + "\">x</plugin:Msg><plugin:Msg gid=\"" + board + "\"><input type=\"file\" name=\"photo\" /></plugin:Msg>");
             MatchCollection forms = Regex.Matches(page, "action='/(tag.ashx[^']*)'");
             Assert.Contains("alert('你所在的用户组没有权限发留言!')", browser.Send(forms[0].Groups[1].Value, "name=ann&subject=Hi&content=Hello"));
-            Assert.Contains("alert('提交成功，感谢你的参与！')", browser.Send(forms[1].Groups[1].Value, "name=ann&subject=Hi&content=Hello+there&city=Rome"));
+            // With a photo, saved under upload/ and linked from the message.
+            browser.Url = forms[1].Groups[1].Value;
+            Assert.Contains("alert('提交成功，感谢你的参与！')", browser.Upload("photo", "p.png", new byte[] { 1, 2, 3 }, "name", "ann", "subject", "Hi", "content", "Hello there", "city", "Rome"));
+            string photo = Regex.Match(site.Scalar("select Fields from meta_messages").ToString(), "<a href='/(upload/" + DateTime.Now.ToString("yyyyMM") + "/\\d+\\.png)'").Groups[1].Value;
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(site.Site.Root, photo)));
             int id = Convert.ToInt32(site.Scalar("select Id from meta_messages where GroupId = " + board + " and State = 0"));
 
             // Approved (as the admin's message list does), it is listed and shown.
@@ -113,9 +117,14 @@ namespace Meta.Tests
             page = Template(browser, "vt_show.htm", "[<plugin:MsgList gid=\"" + board + "\" pagesize=\"5\">{Subject}:{Content};</plugin:MsgList>][<plugin:MMsgList pagesize=\"5\"><ItemFormat>{Name};</ItemFormat></plugin:MMsgList>]<plugin:DMsgs ID=\"d\" gid=\"" + board + "\"><ItemFormat>{Content};</ItemFormat><Pager><Pages>[{PageIndex}]</Pages></Pager></plugin:DMsgs>");
             Assert.Contains("[Hi:Hello there;][ann;]", page);
             Assert.Equal("Hello there;", Callback(browser, "1"));
+            // A keyword (the page's q) finds the messages whose subject or content has it.
+            browser.Url = "guestbook.html?q=there";
+            Assert.Equal("Hello there;", Callback(browser, "1"));
+            browser.Url = "guestbook.html?q=nothing";
+            Assert.Equal("", Callback(browser, "1"));
             Template(browser, "vt_show.htm", "<plugin:MsgView ID=\"m\">{Subject}:{Content}{FieldsHtml}</plugin:MsgView>");
             browser.Url = "guestbook.html?id=" + id;
-            Assert.Equal("Hi:Hello there<tr><th>city</th><td>Rome</td></tr>", Callback(browser, ""));
+            Assert.Equal("Hi:Hello there<tr><th>city</th><td>Rome</td></tr><tr><th>photo</th><td>" + HttpUtility.HtmlEncode("<a href='/" + photo + "' target='_blank'>/" + photo + "</a>") + "</td></tr>", Callback(browser, ""));
         }
 
         [Fact]

@@ -152,12 +152,13 @@ namespace Meta.Tests
 
     /// <summary>
     /// A web site on this machine for the collector to read: /list.html links the articles, /aN.html is article N
-    /// ("{title} N" and a body).
+    /// ("{title} N" and the body), /p.png an image.
     /// </summary>
     public sealed class PageServer : IDisposable
     {
         private readonly HttpListener server = new HttpListener();
         public readonly string Url = "http://127.0.0.1:" + new Random().Next(20000, 30000) + "/";
+        public string Body = "Text";
 
         public PageServer(string list, string title)
         {
@@ -169,7 +170,14 @@ namespace Meta.Tests
                 {
                     HttpListenerContext context = server.GetContext();
                     string path = context.Request.Url.AbsolutePath;
-                    byte[] page = Encoding.UTF8.GetBytes(path == "/list.html" ? list : "<h1>" + title + " " + path.Substring(2, 1) + "</h1><div>Text</div>");
+                    byte[] page = Encoding.UTF8.GetBytes(path == "/list.html" ? list : "<h1>" + title + " " + path.Substring(2, 1) + "</h1><div>" + Body + "</div>");
+                    if (path == "/p.png")
+                        using (MemoryStream png = new MemoryStream())
+                        using (Bitmap bmp = new Bitmap(4, 3))
+                        {
+                            bmp.Save(png, ImageFormat.Png);
+                            page = png.ToArray();
+                        }
                     context.Response.OutputStream.Write(page, 0, page.Length);
                     context.Response.Close();
                 }
