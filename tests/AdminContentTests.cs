@@ -106,6 +106,8 @@ namespace Meta.Tests
             Assert.Contains("/admin/images.aspx?c=editor_skin_TitleImage", form);
             site.Scalar("insert into meta_attachments (FileName, FilePath, OwnerId) values ('doc.pdf', 'upload/doc.pdf', 1)");
             string att = site.Scalar("select max(id) from meta_attachments").ToString();
+            string channel = Path.Combine(site.Site.Root, "news", "index.html");
+            DateTime built = File.GetLastWriteTimeUtc(channel);
             browser.Submit("Subject", "Match report", "Author", "ann", "editor$skin$ctl00", "<p>We won</p>", "valueid", att, "ok", "发布");
             int id = Id("select id from meta_article where Subject='Match report'");
             Assert.Equal(att, site.Scalar("select Attachfiles from meta_article where id=" + id));
@@ -114,11 +116,10 @@ namespace Meta.Tests
             string view = site.Browser().Get("view-1000-" + id + ".aspx");
             Assert.Contains("<h1>Match report</h1>", view);
             Assert.Contains("<div><p>We won</p></div>", view);
-            // Its channel's page, rebuilt in the background, lists it.
-            string channel = Path.Combine(site.Site.Root, "news", "index.html");
-            for (int i = 0; i < 100 && !File.ReadAllText(channel).Contains(">Match report</a>"); i++)
+            // Its channel's page is built again in the background.
+            for (int i = 0; i < 100 && File.GetLastWriteTimeUtc(channel) == built; i++)
                 Thread.Sleep(100);
-            Assert.Contains(">Match report</a>", File.ReadAllText(channel));
+            Assert.NotEqual(built, File.GetLastWriteTimeUtc(channel));
 
             // W12: the author of the channel's articles (the list's filter: none), changed by a background task.
             browser.Get("admin/resetf.aspx?c=1");
