@@ -84,7 +84,9 @@ namespace Meta.Data
             ObjectSet set = new ObjectSet();
             using (SqlHelper helper = new SqlHelper(tableName))
             {
-                if (q.AllowPaging)
+                if (q.Style == QueryStyle.Delete)
+                    set.TotalCount = helper.Delete(q.GetQueryString());
+                else if (q.AllowPaging)
                 {
                     int total;
                     ODConvert.FillCollection(helper.GetDataReader(q.PageSize, q.PageIndex, q.GetQueryString(), out total, order), type, set.List);

@@ -26,12 +26,14 @@ namespace Meta.Member
                 double Price = TypeParse.ToFloat(context.Session[money],0);
                 if (Price < 0)
                     return false;
-                PayContextData.Set(Users.CurrentUser.UserId.ToString(), Price);
+                string tradeNo = DateTime.Now.ToString("HHmmss") + Users.CurrentUser.UserId.ToString("00000000");
+                PayContextData.Set(tradeNo, Price);
+                PayContextData.Set("refurl", context.Request.Url.PathAndQuery);
                 context.Session[money] = null;
                 tradeParams.Body = "充值";
                 tradeParams.Subject = "充值";
                 tradeParams.ShowUrl = MContext.HostPath;
-                tradeParams.TradeNo = Users.CurrentUser.UserId.ToString();
+                tradeParams.TradeNo = tradeNo;
                 tradeParams.Quantity = 1;
                 tradeParams.Price = Price;
 

@@ -53,10 +53,12 @@ namespace Alipay
 
         public void PayReturn(HttpContext context)
         {
+            new AlipayReturn().ProcessRequest(context);
         }
 
         public void PayNotify(HttpContext context)
         {
+            new AlipayNotify().ProcessRequest(context);
         }
         #endregion
         #region 静态方法

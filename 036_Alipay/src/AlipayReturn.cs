@@ -29,7 +29,9 @@ namespace Alipay
         string responseTxt = Alipay.Get_Http(gateway, 120000);
 
         //获取支付宝的通知返回参数，可参考技术文档中服务器异步通知参数列表
-        NameValueCollection coll = Request.QueryString;
+        //payreturn.aspx 的 type (支付方式) 不是支付宝的参数, 不参与签名
+        NameValueCollection coll = new NameValueCollection(Request.QueryString);
+        coll.Remove("type");
 
         string[] requestItem = coll.AllKeys;
         string[] Sortedstr = Alipay.BubbleSort(requestItem);

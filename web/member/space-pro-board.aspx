@@ -5,5 +5,5 @@
 <form runat="server">
 <mm:Menubar ID="menu" runat="server" />
 <mc:Pagination ID="topage" runat="server" />
-<mm:BoardListControl ID="boards" runat="server" ItemFormatString="<p>{UserName}: {Body} / {Reply} <a href=&quot;boardreply.aspx?id={Id}&quot;>reply</a></p>" />
+<mm:BoardListControl ID="boards" runat="server" ItemFormatString="<p>{UserName}: {Body} / {Reply} <a href=&quot;boardreply.aspx?id={Id}&quot;>reply</a> <a href=&quot;javascript:_del({Id})&quot;>x</a></p>" />
 </form></body></html>

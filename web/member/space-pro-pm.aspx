@@ -5,5 +5,5 @@
 <form runat="server">
 <mm:Menubar ID="menu" runat="server" />
 <mc:Pagination ID="topage" runat="server" />
-<mm:PmListControl ID="pms" runat="server" ItemFormatString="<p id=&quot;p{Id}&quot;>{SendName}: {Subject} - {Body}</p>" />
+<mm:PmListControl ID="pms" runat="server" ItemFormatString="<p id=&quot;p{Id}&quot;>{SendName}: <a href=&quot;javascript:fun({Id},0,'{IsRead}')&quot;>{Subject}</a> <span id=&quot;s{Id}&quot; style=&quot;display:none&quot;>{Body}</span> <a href=&quot;javascript:fun({Id},1,'{IsRead}')&quot;>x</a></p>" />
 </form></body></html>

@@ -468,7 +468,7 @@ namespace Meta.Member{
 		}
 		private void exc_Click(object sender,EventArgs e){
 			if(!string.IsNullOrEmpty (ens.SelectedValue)){
-				int s = UserScoreset.Initial(ens.SelectedValue);
+				int s = Scores.Get(ens.SelectedValue);
 				int v = TypeParse.ToInt(sv.Text,0);
 				if(v==0){return;}
 				if(v> s){v=s;}
