@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -88,6 +89,51 @@ namespace Meta.Tests
             Assert.StartsWith("/member/space-app-voucher.aspx?tradeno=", b.Location);
             Assert.Equal(20m, Convert.ToDecimal(site.Scalar("select c.Balance from meta_usercapital c join meta_users u on u.UserId = c.UserId where u.UserName = 'spender' and c.BusinesType = 1 and c.Amount = 30")));
             Assert.Equal(50m, Balance("spender"));
+        }
+
+        [Fact]
+        public void APurchaseOnThePayPageIsCreditedOnItsPaidReturn()
+        {
+            // The calling application puts the price into the session under the id it passes to payapi.aspx.
+            Browser b = site.Register("buyer");
+            File.WriteAllText(Path.Combine(site.Site.Root, "order.aspx"), "<%@ Page Language=\"C#\" %><% Session[\"order1\"] = 25; %>");
+            b.Send("order.aspx", null);
+            b.Get("api/payapi.aspx?id=order1");
+            b.Submit("payList", "2", "ok", "pay");
+            gateway.Get(b.Location);
+            string trade = Regex.Match(b.Location, "out_trade_no=(\\d+)").Groups[1].Value;
+            b.Get("api/alipay_return.aspx?" + gateway.Get(gateway.Url + "/pay?out_trade_no=" + trade));
+            Assert.Equal("/api/payapi.aspx?id=order1&tradeno=" + trade, b.Location);
+            Assert.Equal(25m, Balance("buyer"));
+        }
+
+        [Fact]
+        public void TheGenericReturnAndNotifyPagesHandAlipaysCallsToIt()
+        {
+            Browser b = site.Register("returner");
+            b.Get("space-app-voucher.aspx");
+            b.Submit("payList", "2", "amount", "40", "pay", "pay");
+            gateway.Get(b.Location);
+            string trade = Regex.Match(b.Location, "out_trade_no=(\\d+)").Groups[1].Value, paid = gateway.Get(gateway.Url + "/pay?out_trade_no=" + trade);
+            b.Get("api/payreturn.aspx?type=2&" + paid);
+            Assert.Equal("/member/space-app-voucher.aspx?tradeno=" + trade, b.Location);
+            Assert.Equal(40m, Balance("returner"));
+            Assert.Equal("success", b.Send("api/paynotify.aspx?type=2", paid));
+        }
+
+        [Fact]
+        public void AMemberExchangesNoMorePointsThanHeHolds()
+        {
+            // 金币 (Extend2, 100 to start with) exchanges into 积分 at 2 for 1, as the administrator's score editor saves it.
+            Browser admin = site.AdminBrowser();
+            admin.Get("admin/scoreeditor.aspx");
+            admin.Submit("name", "金币", "unit", "枚", "rate", "2", "initial", "100", "exchange", "Extend1", "extend", "Extend2", "ok", "确定");
+            Browser b = site.Register("saver");
+            int id = site.UserId("saver");
+            site.Scalar("insert into meta_userscore (UserId, Extend1, Extend2) values (" + id + ", 0, 60)");
+            b.Get("space-app-score.aspx");
+            b.Submit("ens", "Extend2", "sv", "90", "exc", "exchange");
+            Assert.Equal(new object[] { 120, 0 }, new[] { "Extend1", "Extend2" }.Select(e => site.Scalar("select " + e + " from meta_userscore where UserId=" + id)));
         }
     }
 }

@@ -56,6 +56,7 @@ namespace Meta.Tests
             // The member centre: the menus of userapp.config; anonymous visitors are sent to the login page.
             ann.Get("member/default.aspx");
             Assert.Contains("href='/space-pro-friends.aspx'>", ann.Page);
+            Assert.True(File.Exists(Path.Combine(site.Site.Root, Regex.Match(ann.Page, "id=\"logo\" src=\"../([^\"]+)\"").Groups[1].Value)));
             ann.Post("__EVENTTARGET", "menu", "__EVENTARGUMENT", "0");
             Assert.Equal("/member/default.aspx", ann.Location);
             ann.Get("logout.aspx");
@@ -166,7 +167,8 @@ namespace Meta.Tests
             Assert.Contains("发送成功", eve.Submit("txtTitle", "hi fin", "txtBody", "hello from eve", "ok", "send"));
             Assert.Contains("用户不存在", eve.Submit("txtUser", "nobody", "txtTitle", "x", "txtBody", "x", "ok", "send"));
             string id = site.Scalar("select Id from meta_pm where Subject='hi fin'").ToString();
-            Assert.Contains("<p id=\"p" + id + "\">eve: hi fin - hello from eve</p>", fin.Get("space-pro-pm.aspx"));
+            Assert.Contains("<p id=\"p" + id + "\">eve: <a href=\"javascript:fun(" + id + ",0,'False')\">hi fin</a> <span id=\"s" + id + "\" style=\"display:none\">hello from eve</span> <a href=\"javascript:fun(" + id + ",1,'False')\">",
+                fin.Get("space-pro-pm.aspx"));
             // The centre's unread count (mb:Pm in member/main.htm), before and after the message is read.
             string unread = Regex.Match(fin.Get("member/default.aspx"), "src='/(tag.ashx\\?tag=js[^']*)'").Groups[1].Value;
             fin.Referer = "http://localhost/member/default.aspx";
@@ -175,6 +177,8 @@ namespace Meta.Tests
             fin.Callbacks(id + "-0-false");
             Assert.True(Convert.ToBoolean(site.Scalar("select IsRead from meta_pm where Id=" + id)));
             Assert.Equal("document.write('');", fin.Send(unread, null));
+            fin.Callbacks(id + "-1-True");
+            Assert.Null(site.Scalar("select Id from meta_pm where Id=" + id));
         }
 
         [Fact]
@@ -196,7 +200,9 @@ namespace Meta.Tests
             Assert.Contains("disabled", hana.Get("member/boardreply.aspx?id=" + board));
             gil.Get("member/boardreply.aspx?id=" + board);
             gil.Submit("txtBody", "thanks", "btOk", "ok");
-            Assert.Contains("<p>hana: nice space / thanks ", gil.Get("space-pro-board.aspx"));
+            Assert.Contains("<p>hana: nice space / thanks <a href=\"boardreply.aspx?id=" + board + "\">reply</a> <a href=\"javascript:_del(" + board + ")\">", gil.Get("space-pro-board.aspx"));
+            gil.Callbacks(board);
+            Assert.Null(site.Scalar("select Id from meta_board where Id=" + board));
         }
 
         [Fact]
