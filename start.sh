@@ -31,6 +31,7 @@ events { worker_connections 64; }
 http {
   access_log $run/nginx-access.log;
   client_body_temp_path $run/body;
+  client_body_buffer_size 20m;
   fastcgi_temp_path $run/fastcgi;
   proxy_temp_path $run/proxy;
   uwsgi_temp_path $run/uwsgi;
