@@ -109,7 +109,9 @@ namespace Meta.Tests
             browser.Get("admin/userlist.aspx");
             browser.Submit(Regex.Match(browser.Page, "name=\"([^\"]+\\$check)\" /></td><td[^>]*><a>bob<").Groups[1].Value, "on", "deny", "锁定");
             Assert.Contains(ToLogin, site.AdminBrowser("bob", "bobpass1").Get("admin/default.aspx"));
+            // W25: a locked user is listed under the tab of locked users.
             Assert.Contains("<a>bob</a>", browser.Get("admin/userlist.aspx?s=2"));
+            Assert.Contains("class='active'><a>Deny users", browser.Page);
         }
 
         [Fact]

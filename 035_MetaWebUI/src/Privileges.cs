@@ -101,13 +101,13 @@ namespace Meta.Web.UI
     }
 
     /// <summary>
-    /// 用户状态 (User.State): 1 正常, 2 审核, 4 注销
+    /// 用户状态 (User.State): 1 正常, 0 审核, 2 禁用
     /// </summary>
     public enum UserState
     {
         Normal = 1,
-        NotApproved = 2,
-        Deny = 4
+        NotApproved = 0,
+        Deny = 2
     }
 
     public enum UserStatus
