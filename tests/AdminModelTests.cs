@@ -69,9 +69,15 @@ namespace Meta.Tests
         }
 
         [Fact]
-        public void EntityListAndEditorCreateARole()
+        public void EntityListAndEditorCreateARoleAndAGroup()
         {
             Browser browser = site.AdminBrowser();
+            // W24: a group saved in the editor is in the group lists at once.
+            Assert.DoesNotContain(">Editors<", browser.Get("admin/createuser.aspx"));
+            browser.Get("admin/editor.aspx?t=ug");
+            browser.Submit("GroupName", "Editors", "Description", "edits", "ok", "确定");
+            Assert.Contains(">Editors</option>", browser.Get("admin/createuser.aspx"));
+
             Assert.Contains("editor.aspx?t=ro&amp;id=1", browser.Get("admin/simplelist.aspx?t=ro"));
             browser.Get("admin/editor.aspx?t=ro&ret=/admin/simplelist.aspx?t=ro");
             browser.Submit("RoleName", "Auditor", "Description", "checks", "ok", "确定");

@@ -51,5 +51,11 @@ namespace Meta.Contents
             return Permissions.Validate(9004, 1);
         }
 
+        public override bool Update()
+        {
+            MCache.Remove("MCACHE_USERGROUPS");
+            return base.Update();
+        }
+
     }
 }
