@@ -93,9 +93,13 @@ namespace Meta.Tests
         {
             Browser browser = site.AdminBrowser();
             Assert.Contains("href=\"/admin/simplelist.aspx?t=notice\"", browser.Get("admin/left.aspx?l=4"));
+            Assert.DoesNotContain("Closed Sunday", browser.Get("admin/main.aspx"));
             browser.Get("admin/editor.aspx?t=notice");
             browser.Submit("Subject", "Closed Sunday", "Body", "maintenance", "ok", "确定");
             Assert.Equal("maintenance", site.Scalar("select Body from meta_notice where Subject = 'Closed Sunday'"));
+            // The notice is stamped with its author and shown on the dashboard at once.
+            Assert.Equal(InstalledSite.Admin, site.Scalar("select UserName from meta_notice where Subject = 'Closed Sunday' and CreateDate is not null"));
+            Assert.Contains("Closed Sunday", browser.Get("admin/main.aspx"));
         }
 
         [Fact]

@@ -154,6 +154,21 @@ namespace Meta.Web.Notices
             }
         }
         /// <summary>
+        /// Saved by the entity editor: a new notice is stamped as NoticeEditor does, and the cached notices are cleared as NoticeAccess.Access does.
+        /// </summary>
+        public override bool Update()
+        {
+            if (Id == 0)
+            {
+                User user = Users.CurrentUser;
+                CreateDate = DateTime.Now;
+                UserId = user.UserId;
+                UserName = user.UserName;
+            }
+            MCache.RemoveByPattern("notices.");
+            return base.Update();
+        }
+        /// <summary>
         /// 默认权限
         /// </summary>
         public static int PermissionID = 11003;
