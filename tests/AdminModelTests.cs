@@ -146,7 +146,7 @@ namespace Meta.Tests
         }
 
         [Fact]
-        public void ThemeIsCreatedAndMadeTheDefault()
+        public void ThemeIsCreatedMadeTheDefaultAndDownloaded()
         {
             Browser browser = site.AdminBrowser();
             browser.Get("admin/themes.aspx");
@@ -156,6 +156,11 @@ namespace Meta.Tests
             Assert.Contains("~/templets/blue/", File.ReadAllText(site.Site.Config("generat.config")));
             browser.Submit("__EVENTTARGET", "themes$skin$gridView", "__EVENTARGUMENT", "dodef$0");
             Assert.Contains("~/templets/default/", File.ReadAllText(site.Site.Config("generat.config")));
+
+            // W27: the theme's zip names its files from the theme's folder down.
+            string zip = browser.Post("__EVENTTARGET", "themes$skin$gridView", "__EVENTARGUMENT", "down$0");
+            Assert.Contains("member/main.htm", zip);
+            Assert.DoesNotContain("templets/", zip);
         }
 
         [Fact]

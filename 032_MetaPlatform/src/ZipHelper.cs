@@ -38,7 +38,7 @@ namespace Meta.Platform
                     FileStream fs = File.OpenRead(file);
                     byte[] buffer = new byte[fs.Length];
                     fs.Read(buffer, 0, buffer.Length);
-                    string tempfile = file.Substring(staticFile.LastIndexOf("\\")+1);
+                    string tempfile = file.Substring(staticFile.LastIndexOf(Path.DirectorySeparatorChar)+1);
                     ZipEntry entry = new ZipEntry(tempfile);
                     entry.DateTime = DateTime.Now;
                     entry.Size = fs.Length;
