@@ -164,10 +164,20 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void InstalledThemesSubFolderIsATabWhoseScanListsItsTemplates()
+        {
+            Browser browser = site.AdminBrowser();
+            string tab = Regex.Match(browser.Get("admin/templets.aspx"), "templets.aspx\\?t=(\\d+)'>member<").Groups[1].Value;
+            browser.Get("admin/templets.aspx?t=" + tab);
+            Assert.Contains("main.htm", browser.Submit("extension", "htm", "search", "扫描"));
+        }
+
+        [Fact]
         public void EditedTemplateChangesTheGeneratedPage()
         {
             Browser browser = site.AdminBrowser();
-            browser.Get("admin/templet.aspx?t=1");
+            // W28: a template added without a theme goes to the default theme.
+            browser.Get("admin/templet.aspx");
             browser.Submit("Name", "about", "FileName", "about.htm", "StaticPage", "about.html", "Content", "<p>about one</p>", "ok", "确定");
             Assert.Equal("/admin/templets.aspx?t=1", browser.Location);
             string id = site.Scalar("select Id from meta_template where FileName = 'about.htm'").ToString();

@@ -248,7 +248,7 @@ function progress(args,context){
                     string[] directorys = Directory.GetDirectories (templetPath);
                     foreach (string directory in directorys)
                     {
-                        string[] items = directory.Split (new char[] { '\\' });
+                        string[] items = directory.Split (new char[] { Path.DirectorySeparatorChar });
                         string themeName = items [items.Length - 1];
                         Meta.Data.EnumItem newItem = new Meta.Data.EnumItem ();
                         newItem.Code = themeName;

@@ -46,7 +46,7 @@ namespace Meta.Web.UI
             {
                 page = new TemplatePage();
                 page.CreateDate = DateTime.Now;
-                int t = MContext.GetIntFromQueryString("t");
+                int t = MContext.GetIntFromQueryString("t", SiteConfig.GetConfig().TemplateTheme);
                 page.ThemeId = t;
             }
 #endregion
