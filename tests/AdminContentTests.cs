@@ -211,6 +211,23 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void WholeSiteUpdateWritesASpecialsPageAndTheHomePage()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/specialeditor.aspx");
+            browser.Submit("SpecialName", "Expo", "SpecialCode", "expo", "ChannelId", "1", "SpecialTemplate", "index.html", "SpecialPage", "index.html", "ok", "确定");
+            string home = Path.Combine(site.Site.Root, "index.html"), special = Path.Combine(site.Site.Root, "expo", "index.html");
+            File.Delete(home);
+            // W30: the whole-site tab with only its specials and home page boxes ticked.
+            browser.Get("admin/generator.aspx?g=3");
+            browser.Post("__CALLBACKID", "ctl00", "__CALLBACKPARAM", "&gcontent=false&gchannel=false&gsp=true&gside=false&gindex=true");
+            for (int i = 0; i < 100 && !(File.Exists(home) && File.Exists(special)); i++)
+                Thread.Sleep(100);
+            Assert.True(File.Exists(home));
+            Assert.True(File.Exists(special));
+        }
+
+        [Fact]
         public void AdministratorDefinesAnApprovalFlow()
         {
             Browser browser = site.AdminBrowser();

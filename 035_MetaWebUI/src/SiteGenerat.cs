@@ -144,6 +144,10 @@ function doMsg(args,context){
                 TaskGeneratSideContents tgsc = new TaskGeneratSideContents(list);
                 AsyncTaskRuntime.Instance().RegistTask(tgsc, base.GetLang("Site", " update", " singlepage"));
             }
+            if (TypeParse.ToBoolean(args["gindex"], true))
+            {
+                AsyncTaskRuntime.Instance().RegistTask(new TaskIndexGenerator(), base.GetLang("Site", " update", " home"));
+            }
 
             return base.GetLang("Site", " update", " tasks executed");
         }
