@@ -91,7 +91,8 @@ namespace Meta.Tests
             Assert.Contains("<AllowRegister>false</AllowRegister>", Config("general.config"));
 
             // Watermark and uploads; an unreadable font size falls back to 8.
-            browser.Get("admin/watermark.aspx");
+            // W31: the box labelled picture sends type 1, the one that is drawn.
+            Assert.Matches("value=\"1\"[^>]*/><label[^>]*>图片<", browser.Get("admin/watermark.aspx"));
             browser.Submit("wstu", "1", "wpos", "5", "wtext", "harbour", "wsize", "big", "wtran", "7", "filepath", "~/upload/", "filelink", "~/upload/", "filetypes", "jpg,png", "btOk", "确定");
             string config = Config("general.config");
             Assert.Contains("<WatermarkType>1</WatermarkType>", config);

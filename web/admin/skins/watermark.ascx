@@ -1,5 +1,5 @@
 <%@ Control Language="C#" %>
-<asp:RadioButtonList ID="wstu" runat="server"><asp:ListItem Value="0">图片</asp:ListItem><asp:ListItem Value="1">文字</asp:ListItem></asp:RadioButtonList>
+<asp:RadioButtonList ID="wstu" runat="server"><asp:ListItem Value="1">图片</asp:ListItem><asp:ListItem Value="0">文字</asp:ListItem></asp:RadioButtonList>
 <asp:RadioButtonList ID="wpos" runat="server" RepeatColumns="3"><asp:ListItem>1</asp:ListItem><asp:ListItem>2</asp:ListItem><asp:ListItem>3</asp:ListItem><asp:ListItem>4</asp:ListItem><asp:ListItem>5</asp:ListItem><asp:ListItem>6</asp:ListItem><asp:ListItem>7</asp:ListItem><asp:ListItem>8</asp:ListItem><asp:ListItem>9</asp:ListItem></asp:RadioButtonList>
 wimage <asp:TextBox ID="wimage" runat="server" /><br />
 wtext <asp:TextBox ID="wtext" runat="server" /><br />
