@@ -152,6 +152,11 @@ namespace Meta.Tests
             browser.Get("admin/scoreeditor.aspx");
             Assert.Contains("已被使用", browser.Submit("name", "银币", "unit", "枚", "rate", "1", "initial", "0", "extend", "Extend1", "ok", "确定"));
             Assert.DoesNotContain("银币", Config("scoreset.config"));
+            // W35: nor is it saved with the next type.
+            browser.Get("admin/scoreeditor.aspx");
+            browser.Submit("name", "铜币", "unit", "枚", "rate", "1", "initial", "0", "extend", "Extend3", "ok", "确定");
+            Assert.Contains("Name=\"铜币\"", Config("scoreset.config"));
+            Assert.DoesNotContain("银币", Config("scoreset.config"));
 
             browser.Get("admin/adminscoreratio.aspx");
             browser.Submit("idtype", "0", "txtID", "2", "txtValue", "1.5", "create", "添加");

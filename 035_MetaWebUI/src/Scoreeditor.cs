@@ -83,7 +83,6 @@ namespace Meta.Web.UI
             {
                 one = new Score();
                 one.Name= name.Text;
-                sset.Items.Add(one);
             }
             // Each extension name may back at most one score type; the name comparison ignores
             // case.
@@ -96,6 +95,8 @@ namespace Meta.Web.UI
                     return;
                 }
             }
+            if (sset[name.Text] == null)
+                sset.Items.Add(one);
             one.Unit = unit.Text;
             // Text that will not parse saves a rate of 0 instead of failing.
             one.Rate = Td(rate.Text);
