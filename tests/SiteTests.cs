@@ -136,6 +136,17 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void StarterChannelTemplateListsTheChannelsOwnArticles()
+        {
+            Channel sport = Channels.ChannelAltering(new Channel { ChannelName = "Sport", ContentType = 1000, ChannelTemplate = "art_list.htm", ContentTemplate = "art_show.htm" }, ActionType.Add);
+            Accessor.Access(new Article { ContentId = Guid.NewGuid(), Subject = "Kickoff", Body = "<p>k</p>", ChannelId = sport.ChannelId, State = ApproveState.Approved, Dateline = DateTime.Now }, ActionType.Add);
+            Assert.Contains(">Kickoff</a>", site.Get("list-" + sport.ChannelId + ".aspx"));
+            string list = site.Get("list-" + news.ChannelId + ".aspx");
+            Assert.Contains(">Welcome</a>", list);
+            Assert.DoesNotContain(">Kickoff</a>", list);
+        }
+
+        [Fact]
         public void ChannelFeedListsItsArticles()
         {
             Assert.Contains("<item><title>Welcome</title>", site.Get("rss.ashx", "id=" + news.ChannelId));
