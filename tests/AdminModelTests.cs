@@ -69,9 +69,15 @@ namespace Meta.Tests
         }
 
         [Fact]
-        public void EntityListAndEditorCreateARole()
+        public void EntityListAndEditorCreateARoleAndAGroup()
         {
             Browser browser = site.AdminBrowser();
+            // W24: a group saved in the editor is in the group lists at once.
+            Assert.DoesNotContain(">Editors<", browser.Get("admin/createuser.aspx"));
+            browser.Get("admin/editor.aspx?t=ug");
+            browser.Submit("GroupName", "Editors", "Description", "edits", "ok", "确定");
+            Assert.Contains(">Editors</option>", browser.Get("admin/createuser.aspx"));
+
             Assert.Contains("editor.aspx?t=ro&amp;id=1", browser.Get("admin/simplelist.aspx?t=ro"));
             browser.Get("admin/editor.aspx?t=ro&ret=/admin/simplelist.aspx?t=ro");
             browser.Submit("RoleName", "Auditor", "Description", "checks", "ok", "确定");
@@ -87,9 +93,13 @@ namespace Meta.Tests
         {
             Browser browser = site.AdminBrowser();
             Assert.Contains("href=\"/admin/simplelist.aspx?t=notice\"", browser.Get("admin/left.aspx?l=4"));
+            Assert.DoesNotContain("Closed Sunday", browser.Get("admin/main.aspx"));
             browser.Get("admin/editor.aspx?t=notice");
             browser.Submit("Subject", "Closed Sunday", "Body", "maintenance", "ok", "确定");
             Assert.Equal("maintenance", site.Scalar("select Body from meta_notice where Subject = 'Closed Sunday'"));
+            // The notice is stamped with its author and shown on the dashboard at once.
+            Assert.Equal(InstalledSite.Admin, site.Scalar("select UserName from meta_notice where Subject = 'Closed Sunday' and CreateDate is not null"));
+            Assert.Contains("Closed Sunday", browser.Get("admin/main.aspx"));
         }
 
         [Fact]
@@ -109,7 +119,9 @@ namespace Meta.Tests
             browser.Get("admin/userlist.aspx");
             browser.Submit(Regex.Match(browser.Page, "name=\"([^\"]+\\$check)\" /></td><td[^>]*><a>bob<").Groups[1].Value, "on", "deny", "锁定");
             Assert.Contains(ToLogin, site.AdminBrowser("bob", "bobpass1").Get("admin/default.aspx"));
+            // W25: a locked user is listed under the tab of locked users.
             Assert.Contains("<a>bob</a>", browser.Get("admin/userlist.aspx?s=2"));
+            Assert.Contains("class='active'><a>Deny users", browser.Page);
         }
 
         [Fact]
@@ -134,7 +146,7 @@ namespace Meta.Tests
         }
 
         [Fact]
-        public void ThemeIsCreatedAndMadeTheDefault()
+        public void ThemeIsCreatedMadeTheDefaultAndDownloaded()
         {
             Browser browser = site.AdminBrowser();
             browser.Get("admin/themes.aspx");
@@ -144,13 +156,28 @@ namespace Meta.Tests
             Assert.Contains("~/templets/blue/", File.ReadAllText(site.Site.Config("generat.config")));
             browser.Submit("__EVENTTARGET", "themes$skin$gridView", "__EVENTARGUMENT", "dodef$0");
             Assert.Contains("~/templets/default/", File.ReadAllText(site.Site.Config("generat.config")));
+
+            // W27: the theme's zip names its files from the theme's folder down.
+            string zip = browser.Post("__EVENTTARGET", "themes$skin$gridView", "__EVENTARGUMENT", "down$0");
+            Assert.Contains("member/main.htm", zip);
+            Assert.DoesNotContain("templets/", zip);
+        }
+
+        [Fact]
+        public void InstalledThemesSubFolderIsATabWhoseScanListsItsTemplates()
+        {
+            Browser browser = site.AdminBrowser();
+            string tab = Regex.Match(browser.Get("admin/templets.aspx"), "templets.aspx\\?t=(\\d+)'>member<").Groups[1].Value;
+            browser.Get("admin/templets.aspx?t=" + tab);
+            Assert.Contains("main.htm", browser.Submit("extension", "htm", "search", "扫描"));
         }
 
         [Fact]
         public void EditedTemplateChangesTheGeneratedPage()
         {
             Browser browser = site.AdminBrowser();
-            browser.Get("admin/templet.aspx?t=1");
+            // W28: a template added without a theme goes to the default theme.
+            browser.Get("admin/templet.aspx");
             browser.Submit("Name", "about", "FileName", "about.htm", "StaticPage", "about.html", "Content", "<p>about one</p>", "ok", "确定");
             Assert.Equal("/admin/templets.aspx?t=1", browser.Location);
             string id = site.Scalar("select Id from meta_template where FileName = 'about.htm'").ToString();

@@ -93,7 +93,8 @@ namespace Meta.Tests
             Assert.Contains("<AllowRegister>false</AllowRegister>", Config("general.config"));
 
             // Watermark and uploads; an unreadable font size falls back to 8.
-            browser.Get("admin/watermark.aspx");
+            // W31: the box labelled picture sends type 1, the one that is drawn.
+            Assert.Matches("value=\"1\"[^>]*/><label[^>]*>图片<", browser.Get("admin/watermark.aspx"));
             browser.Submit("wstu", "1", "wpos", "5", "wtext", "harbour", "wsize", "big", "wtran", "7", "filepath", "~/upload/", "filelink", "~/upload/", "filetypes", "jpg,png", "btOk", "确定");
             string config = Config("general.config");
             Assert.Contains("<WatermarkType>1</WatermarkType>", config);
@@ -152,6 +153,11 @@ namespace Meta.Tests
             // An extended score column already taken by another score type is refused.
             browser.Get("admin/scoreeditor.aspx");
             Assert.Contains("已被使用", browser.Submit("name", "银币", "unit", "枚", "rate", "1", "initial", "0", "extend", "Extend1", "ok", "确定"));
+            Assert.DoesNotContain("银币", Config("scoreset.config"));
+            // W35: nor is it saved with the next type.
+            browser.Get("admin/scoreeditor.aspx");
+            browser.Submit("name", "铜币", "unit", "枚", "rate", "1", "initial", "0", "extend", "Extend3", "ok", "确定");
+            Assert.Contains("Name=\"铜币\"", Config("scoreset.config"));
             Assert.DoesNotContain("银币", Config("scoreset.config"));
 
             browser.Get("admin/adminscoreratio.aspx");
