@@ -66,11 +66,11 @@ namespace Meta.Tests
         [Fact]
         public void MyContentsTabsAndTheMemberListNameApprovalStatesByTheResourceFile()
         {
-            Browser fay = site.Register("fay");
-            Assert.Contains("<li class='menuon'><a href='javascript:void(0)'>等待审核</a></li>", fay.Get("member/mycons.aspx?t=1000&s=1"));
-            Assert.Contains(">草稿</a></li>", fay.Page);
+            Browser gil = site.Register("gil");
+            Assert.Contains("<li class='menuon'><a href='javascript:void(0)'>等待审核</a></li>", gil.Get("member/mycons.aspx?t=1000&s=1"));
+            Assert.Contains(">草稿</a></li>", gil.Page);
             // The member's state, Allow, is named by a synonym of the enum; its text goes by value.
-            Assert.Matches(">fay</th>.*>通过</th>", admin.Get("admin/memberlist.aspx?t=1"));
+            Assert.Matches(">gil</th>.*>通过</th>", admin.Get("admin/memberlist.aspx?t=1"));
         }
 
         [Fact]
