@@ -506,12 +506,12 @@ namespace Meta.Plugin
             bool knownExtension = IsImageExtension(extension);
             string strImageFilename = DateTime.Now.ToFileTime().ToString() + (knownExtension ? extension : ".png");
             if (knownExtension)
-                image.Save(dirPath + "\\" + strImageFilename);
+                image.Save(Path.Combine(dirPath, strImageFilename));
             else
-                image.Save(dirPath + "\\" + strImageFilename, ImageFormat.Png);
+                image.Save(Path.Combine(dirPath, strImageFilename), ImageFormat.Png);
             image.Dispose();
 
-            return match.Value.Replace(src, uploadDir + "/" + strImageFilename);
+            return match.Value.Replace(src, Urls.ResolveUrl(uploadDir + "/" + strImageFilename));
         }
 
         private static bool IsImageExtension(string extension)
