@@ -73,10 +73,7 @@ namespace Meta.Tests
         public void AMemberPaysFromTheBalanceButNotMoreThanIt()
         {
             Browser b = site.Register("spender");
-            b.Get("space-app-voucher.aspx");
-            b.Submit("payList", "2", "amount", "50", "pay", "pay");
-            gateway.Get(b.Location);
-            b.Get("api/alipay_return.aspx?" + gateway.Get(gateway.Url + "/pay?out_trade_no=" + Regex.Match(b.Location, "out_trade_no=(\\d+)").Groups[1].Value));
+            b.Get("api/alipay_return.aspx?" + PaidTopUp(b, 50)[1]);
             Assert.Equal(50m, Balance("spender"));
 
             b.Get("space-app-voucher.aspx");
@@ -111,14 +108,24 @@ namespace Meta.Tests
         public void TheGenericReturnAndNotifyPagesHandAlipaysCallsToIt()
         {
             Browser b = site.Register("returner");
-            b.Get("space-app-voucher.aspx");
-            b.Submit("payList", "2", "amount", "40", "pay", "pay");
-            gateway.Get(b.Location);
-            string trade = Regex.Match(b.Location, "out_trade_no=(\\d+)").Groups[1].Value, paid = gateway.Get(gateway.Url + "/pay?out_trade_no=" + trade);
-            b.Get("api/payreturn.aspx?type=2&" + paid);
-            Assert.Equal("/member/space-app-voucher.aspx?tradeno=" + trade, b.Location);
+            string[] paid = PaidTopUp(b, 40);
+            b.Get("api/payreturn.aspx?type=2&" + paid[1]);
+            Assert.Equal("/member/space-app-voucher.aspx?tradeno=" + paid[0], b.Location);
             Assert.Equal(40m, Balance("returner"));
-            Assert.Equal("success", b.Send("api/paynotify.aspx?type=2", paid));
+            Assert.Equal("success", b.Send("api/paynotify.aspx?type=2", paid[1]));
+        }
+
+        /// <summary>
+        /// A top-up on the member's page through the gateway stand-in, set paid by the test: the trade number and the
+        /// gateway's signed return query.
+        /// </summary>
+        private string[] PaidTopUp(Browser b, int amount)
+        {
+            b.Get("space-app-voucher.aspx");
+            b.Submit("payList", "2", "amount", amount.ToString(), "pay", "pay");
+            gateway.Get(b.Location);
+            string trade = Regex.Match(b.Location, "out_trade_no=(\\d+)").Groups[1].Value;
+            return new[] { trade, gateway.Get(gateway.Url + "/pay?out_trade_no=" + trade) };
         }
 
         [Fact]
