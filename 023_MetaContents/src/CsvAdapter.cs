@@ -56,7 +56,7 @@ namespace Meta.Contents
 
 		/// <summary>
 		/// Splits on commas but rejoins pieces while the quotes are unbalanced, so a quoted comma
-		/// stays inside one field; the quotes themselves are kept.
+		/// stays inside one field; a quoted field loses its quotes and its doubled inner quotes are undone.
 		/// </summary>
 		private string[] GetCols(string str)
 		{
@@ -75,7 +75,8 @@ namespace Meta.Contents
 				}
 				if(!IsPart(last))
 				{
-					items.Add(last);
+					Match quoted=Regex.Match(last,"^\"(.*)\"$",RegexOptions.Singleline);
+					items.Add(quoted.Success?quoted.Groups[1].Value.Replace("\"\"","\""):last);
 					last="";
 				}
 			}

@@ -144,19 +144,36 @@ function uploadimg(e)
    e.disabled='disabled';  
    __doPostBack(e.name,'');
 }
+
+var selected;
+function divClick(e,name)
+{
+   selected=e;
+   document.getElementById('[file]').value=name;
+}
+
+function app(c)
+{
+   var src=selected.getElementsByTagName('img')[0].getAttribute('src');
+   for(var i=0;i<parent.frames.length;i++)
+   {
+      try{ var field=parent.frames[i].document.getElementById(c); if(field) field.value=src; }catch(ex){}
+   }
+   parent.hidePopWin();
+}
  
 </script>";
 
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
+            if (!Page.ClientScript.IsClientScriptBlockRegistered(GetType().FullName))
+            {
+                Page.ClientScript.RegisterClientScriptBlock(GetType(), GetType().FullName, script.Replace("[id]",txtfolder.ClientID).Replace("[file]",selectFile.ClientID));
+            }
             if (!dataAdmin)
             {
                 return;
-            }
-            if (!Page.ClientScript.IsClientScriptBlockRegistered(GetType().FullName))
-            {
-                Page.ClientScript.RegisterClientScriptBlock(GetType(), GetType().FullName, script.Replace("[id]",txtfolder.ClientID));
             }
             upload.Attributes.Add("onclick", "uploadimg(this);");
             createFolder.Attributes.Add("onclick", "createfolder(this)");
