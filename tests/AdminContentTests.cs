@@ -66,6 +66,12 @@ namespace Meta.Tests
             browser.Submit("__EVENTTARGET", "list$skin$gridView", "__EVENTARGUMENT", "Delete$1");
             Assert.Equal(0, Id("select count(*) from meta_channels where ChannelId=" + sports));
             Assert.DoesNotContain(">Sports</a>", browser.Page);
+
+            // W4: the children of news exported, then imported back beside the first: the quotes of each field go.
+            browser.Get("admin/channellist.aspx?pid=1");
+            byte[] csv = System.Text.Encoding.UTF8.GetBytes(browser.Post("export", "导出"));
+            browser.Upload("upload", "channels.csv", csv, "input", "导入");
+            Assert.Equal(2, Id("select count(*) from meta_channels where ParentId=1 and ChannelName='Football' and ContentType=(select ContentType from meta_channels where ChannelId=" + football + ")"));
         }
 
         [Fact]
@@ -103,6 +109,10 @@ namespace Meta.Tests
             Browser browser = site.AdminBrowser();
             string form = browser.Get("admin/contentedit.aspx?cid=1");
             Assert.Contains("upload_url: \"/a.ashx\"", form);
+            // W14: the upload control's scripts (the SWFUpload stand-in and the page's handlers) are in the site where the form names them.
+            Assert.Contains("<script type=\"text/javascript\" src=\"/admin/data/swfupload.js\">", form);
+            Assert.Contains("function SWFUpload(settings)", File.ReadAllText(Path.Combine(site.Site.Root, "admin/data/swfupload.js")));
+            Assert.Contains("function uploadSuccess(", File.ReadAllText(Path.Combine(site.Site.Root, "admin/data/handlers.js")));
             Assert.Contains("/admin/images.aspx?c=editor_skin_TitleImage", form);
             site.Scalar("insert into meta_attachments (FileName, FilePath, OwnerId) values ('doc.pdf', 'upload/doc.pdf', 1)");
             string att = site.Scalar("select max(id) from meta_attachments").ToString();
@@ -125,6 +135,11 @@ namespace Meta.Tests
             // The edit form shows the article and its attachment.
             Guid gid = (Guid)site.Scalar("select ContentId from meta_article where id=" + id);
             Assert.Contains("<a href='a.ashx?d=" + att + "'>doc.pdf</a>", browser.Get("admin/contentedit.aspx?cid=1&gid=" + gid));
+
+            // Its link button's popup keeps an address as an attachment and answers the form's function through the frame.
+            browser.Get("admin/utility/attach.aspx?call=fileuploadSuccessAttachfiles&att=0");
+            string answer = browser.Submit("url", "http://example.com/files/map.pdf", "ok", "确定");
+            Assert.Contains("top.callback('fileuploadSuccessAttachfiles(" + site.Scalar("select Id from meta_attachments where FileName='map.pdf'") + ")')", answer);
         }
 
         [Fact]
@@ -262,6 +277,10 @@ namespace Meta.Tests
             string page = browser.Get("admin/images.aspx?cif=upload&c=editor_skin_TitleImage");
             Assert.Contains("<img src=\"/upload/red.png\" unselectable=\"on\" width=\"20\" height=\"10\"", page);
             Assert.Contains("ondblclick=\"app(&#39;editor_skin_TitleImage&#39;)\"", page);
+            // W15: the page defines what its images call: a click selects, a double click fills the form's field.
+            Assert.Contains("function divClick(e,name)", page);
+            Assert.Contains("document.getElementById('selectFile').value=name", page);
+            Assert.Contains("function app(c)", page);
 
             browser.Submit("txtfolder", "pics", "createFolder", "新建文件夹");
             Assert.True(Directory.Exists(Path.Combine(folder, "pics")));

@@ -211,7 +211,10 @@ namespace Meta.Tests
             browser.Get("admin/sitefiles.aspx?cif=upload");
             browser.Post("__CALLBACKID", "files", "__CALLBACKPARAM", "photos");
             Assert.True(Directory.Exists(SitePath("upload/photos")));
-            Assert.Contains("divClick(this,&#39;:photos&#39;)", browser.Get());
+            string page = browser.Get();
+            Assert.Contains("divClick(this,&#39;:photos&#39;)", page);
+            // W39: the upload control's button and progress have their places.
+            Assert.Contains("<span id=\"spanButtonPlaceholder\"></span><div id=\"divFileProgressContainer\"></div>", page);
 
             // A folder outside the site is refused.
             browser.Post("__CALLBACKID", "files", "__CALLBACKPARAM", "../../escaped");

@@ -45,6 +45,10 @@ namespace Meta.Tests
             Assert.DoesNotContain(ToLogin, frame);
             Assert.Contains("href=\"left.aspx?l=2\" target=\"leftFrame\"", frame);
             Assert.Contains("href=\"contentlist--1.aspx?t=1000\" target=\"mainFrame\"", frame);
+            // The frame answers its dialogs' calls to the frame that opened them.
+            Assert.Contains("function popback() {", frame);
+            Assert.Contains("function callback(js) {", frame);
+            Assert.Contains("function bodyreload() {", frame);
             Assert.Contains("href=\"/admin/channellist.aspx\" target=\"mainFrame\"", browser.Get("admin/left.aspx?l=2"));
             Assert.Contains("href=\"contentlist-1.aspx\" target=\"mainFrame\"", browser.Get("admin/left.aspx?l=3"));
             Assert.Contains("window.parent.mainFrame.location.href ='/admin/main.aspx'", browser.Get("admin/left.aspx"));
