@@ -221,6 +221,7 @@ namespace Meta.Tests
             Assert.True(Directory.Exists(SitePath("upload/photos")));
             string page = browser.Get();
             Assert.Contains("divClick(this,&#39;:photos&#39;)", page);
+            Assert.Matches("function divClick\\(e,name\\)\\{\\s*document.getElementById\\('[^']*SelectFile'\\)", page);
             // W39: the upload control's button and progress have their places.
             Assert.Contains("<span id=\"spanButtonPlaceholder\"></span><div id=\"divFileProgressContainer\"></div>", page);
 

@@ -119,7 +119,7 @@ namespace Meta.Web.UI
 
             if (!this.Page.ClientScript.IsClientScriptBlockRegistered(GetType().FullName))
             {
-                string js = script.Replace("[id]", txtfolder.ClientID).Replace("[DoCallback]", Page.ClientScript.GetCallbackEventReference(this, "flag", "callback", null));
+                string js = script.Replace("[id]", txtfolder.ClientID).Replace("[file]", SelectFile.ClientID).Replace("[DoCallback]", Page.ClientScript.GetCallbackEventReference(this, "flag", "callback", null));
 
                 this.Page.ClientScript.RegisterClientScriptBlock(GetType(), GetType().FullName, js);
             }
@@ -582,6 +582,9 @@ namespace Meta.Web.UI
            document.getElementById('createFolder').disabled='disabled';
            [DoCallback];  
        }
+}
+ function divClick(e,name){
+       document.getElementById('[file]').value=name;
 }
  function moveFiles(from,to){
        var flag =from+'|||'+to;  
