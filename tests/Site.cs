@@ -15,9 +15,6 @@ namespace Meta.Tests
 
         public Site()
         {
-            // The browsers of one site are application domains over the same folder, and so share Mono's build folder:
-            // a domain that starts must not delete the assemblies (App_GlobalResources) that another one compiled against.
-            Environment.SetEnvironmentVariable("MONO_ASPNET_NODELETE", "1");
             string web = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../web"));
             Root = Path.Combine(Path.GetTempPath(), "metasite-" + Guid.NewGuid().ToString("N"));
             Copy(web, Root);

@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Web;
 using System.Web.UI;
+using System.Xml;
 
 namespace Meta
 {
     /// <summary>
-    /// 界面文字资源. 键即默认(英文)文字; 网站 App_GlobalResources/meta.resx 中有该键时取其译文.
+    /// 界面文字资源. 键即默认(英文)文字; {configPath}meta.resx 中有该键时取其译文.
     /// 不是文字的键(如 approvestate.draft, noselected)在该文件中; "$Create$User" 是以 $ 连接的键
     /// </summary>
     public static class ResourceLoader
@@ -31,16 +34,33 @@ namespace Meta
             Meta.Data.ApproveState state;
             if (key.StartsWith("approvestate.", StringComparison.OrdinalIgnoreCase) && Enum.TryParse(key.Substring(13), true, out state))
                 key = "approvestate." + (int)state;
-            try
-            {
-                string value = HttpContext.GetGlobalResourceObject("meta", key.Trim()) as string
-                    ?? HttpContext.GetGlobalResourceObject("meta", key.Trim().ToLowerInvariant()) as string;
-                if (value != null) return key.StartsWith(" ") ? " " + value : value;
-            }
-            catch (Exception)
-            {
-            }
+            string value;
+            if (Texts().TryGetValue(key.Trim(), out value) || Texts().TryGetValue(key.Trim().ToLowerInvariant(), out value))
+                return key.StartsWith(" ") ? " " + value : value;
             return key;
+        }
+
+        private static Dictionary<string, string> texts;
+
+        /// <summary>
+        /// meta.resx 的 data 项(名称与文字), 读一次
+        /// </summary>
+        private static Dictionary<string, string> Texts()
+        {
+            if (texts == null)
+            {
+                Dictionary<string, string> read = new Dictionary<string, string>();
+                string file = MContext.MapPath(AppSettings.ConfigPath + "meta.resx");
+                if (File.Exists(file))
+                {
+                    XmlDocument doc = new XmlDocument();
+                    doc.Load(file);
+                    foreach (XmlElement data in doc.SelectNodes("/root/data"))
+                        read[data.GetAttribute("name")] = data["value"].InnerText;
+                }
+                texts = read;
+            }
+            return texts;
         }
 
         /// <summary>
