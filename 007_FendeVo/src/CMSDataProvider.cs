@@ -11,6 +11,7 @@ using SortOrder = Meta.Web.Common.SortOrder;
 using ApproveState = Meta.Web.Common.ApproveState;
 using BaseObject = Meta.Web.Common.BaseObject;
 using ShortcutMenu = Meta.Contents.ShortcutMenu;
+using RecordType = Meta.Web.UI.RecordType;
 using FendeVo;
 using Meta.Data;
 using Meta.Portal.Channels;

@@ -19,6 +19,7 @@ using Meta.Passport;
 using Meta.Portal.Channels;
 using FendeVo.Configuration;
 using Meta.Web.Common;
+using RecordType = Meta.Web.UI.RecordType;
 #endregion
 
 namespace FendeVo

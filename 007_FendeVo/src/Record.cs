@@ -1,5 +1,6 @@
 using System;
 using InputType = Meta.Web.Common.InputType;
+using RecordType = Meta.Web.UI.RecordType;
 
 namespace FendeVo
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web;
 using Meta.Web;
 using Meta;
+using RecordType = Meta.Web.UI.RecordType;
 
 namespace FendeVo
 {

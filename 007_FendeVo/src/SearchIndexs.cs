@@ -9,6 +9,7 @@ using Meta.Web.Security;
 using Meta.Passport;
 using Meta.WordSeg;
 using Word = Meta.Contents.Word;
+using SearchSort = Meta.Contents.SearchSort;
 
 namespace FendeVo
 {

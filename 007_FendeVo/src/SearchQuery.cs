@@ -1,5 +1,6 @@
 using System;
 using FendeVo.Configuration;
+using SearchSort = Meta.Contents.SearchSort;
 
 namespace FendeVo
 {

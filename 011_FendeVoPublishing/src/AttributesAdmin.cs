@@ -43,7 +43,7 @@ namespace FendeVo.Publishing
 
             if (channelId == -1)
             {
-                Messages.RedirectErrorPage(new MetaException(ExceptionType.UrlParameter).Message);
+                Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound).Message);
             }
 
             txtName = this.FindControl("txtName") as TextBox;

@@ -19,7 +19,7 @@ namespace FendeVo.Publishing
         {
             base.OnLoad(e);
 
-            MContext context = MContext.Current;
+            Meta.Web.CurrentContext context = MContext.Current;
             // Users who are not authenticated, or whose group is not an admin group, are sent to
             // the login page through the parent frame. Only the browser is redirected; the server
             // still renders the page.

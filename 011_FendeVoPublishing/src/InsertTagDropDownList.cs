@@ -6,6 +6,7 @@ using System.Web;
 using System.Text;
 using FreeTextBoxControls  ;
 using System.Web.UI.WebControls ;
+using IDesgin = Meta.Generating.Tags.IDesgin;
 
 namespace FendeVo.Publishing
 {

@@ -7,6 +7,7 @@ using Meta.Web;
 using Meta;
 using Meta.Web.Common;
 using System.Reflection;
+using IDesgin = Meta.Generating.Tags.IDesgin;
 
 namespace FendeVo.Publishing
 {

@@ -28,14 +28,14 @@ namespace FendeVo.Publishing
         {
             Validator.Check(PermissionAccess.Admin, ConsolePermissions.TemplateConsole);
             editMode = false;
-            MContext context = MContext.Current;
+            Meta.Web.CurrentContext context = MContext.Current;
             int id = context.GetIntFromQueryString("Id");
             if (id > -1)
             {
                 editMode = true;
                 page = Templates.GetTemplatePage(id);
                 // A missing page sends the user to the error page.
-                if (page == null) Messages.RedirectErrorPage(new MetaException(ExceptionType.ObjectCreateFailure).Message);
+                if (page == null) Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound).Message);
             }
             else
             {
@@ -71,8 +71,8 @@ namespace FendeVo.Publishing
         protected override void SaveData()
         {
             base.SaveData();
-            // editMode, fixed in CreateObject, decides between Modify and Create.
-            Templates.Access((TemplatePage)DataSource, editMode ? ObjectAction.Modify : ObjectAction.Create);
+            // editMode, fixed in CreateObject, decides between Update and Create.
+            Templates.Access((TemplatePage)DataSource, editMode ? ObjectAction.Update : ObjectAction.Create);
         }
     }
 }

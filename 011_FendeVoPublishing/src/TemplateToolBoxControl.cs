@@ -6,6 +6,7 @@ using Meta.Web;
 using Meta;
 using Meta.Portal.Tags;
 using Meta.Portal;
+using IDesgin = Meta.Generating.Tags.IDesgin;
 namespace FendeVo.Publishing
 {
     public class InsertDropDownList : DropDownList

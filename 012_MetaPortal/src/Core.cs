@@ -30,6 +30,7 @@ namespace Meta.Portal
     }
 
 
+#if OLDER_COPY // IObjectProvider is built from 028_MetaGenerating/src/IObjectProvider.cs
     /// <summary>
     /// Returns a plain object, so callers must cast it.
     /// </summary>
@@ -37,6 +38,7 @@ namespace Meta.Portal
     {
         object GetObject();
     }
+#endif
 
     /// <summary>
     /// 解析器接口

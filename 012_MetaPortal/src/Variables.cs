@@ -7,6 +7,7 @@ using Meta;
 using System.Text.RegularExpressions;
 using System.Collections.Specialized;
 using Meta.Portal.Tags;
+using ChannelParameter = Meta.Contents.ChannelParameter;
 
 namespace Meta.Portal
 {

@@ -23,6 +23,8 @@ using EnumItem = Meta.Web.Common.EnumItem;
 using Operate = Meta.Data.Operate;
 using Word = Meta.Contents.Word;
 using ShortcutMenu = Meta.Contents.ShortcutMenu;
+using RecordType = Meta.Web.UI.RecordType;
+using SearchSort = Meta.Contents.SearchSort;
 
 namespace FendeVo.SqlDataProvider
 {

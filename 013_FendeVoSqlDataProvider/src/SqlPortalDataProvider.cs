@@ -10,6 +10,7 @@ using Meta.Portal.Channels;
 using Operate = Meta.Portal.Operate;
 using Special = Meta.Portal.Channels.Special;
 using DataProvider = Meta.Data.CBO.DataProvider;
+using ChannelParameter = Meta.Contents.ChannelParameter;
 
 namespace FendeVo.SqlDataProvider
 {

@@ -1,3 +1,5 @@
+using RecordType = Meta.Web.UI.RecordType;
+
 namespace FendeVo.Controls
 {
     using Meta.Web;

@@ -4,6 +4,7 @@ using System.IO;
 using Meta.Web;
 using Meta;
 using System;
+using ChannelParameter = Meta.Contents.ChannelParameter;
 
 namespace Meta.Portal.Channels
 {

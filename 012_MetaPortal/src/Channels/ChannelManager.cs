@@ -3,6 +3,7 @@ using Meta.Portal.DataProvider;
 using System.Web;
 using Meta.Web;
 using Meta;
+using ChannelParameter = Meta.Contents.ChannelParameter;
 
 namespace Meta.Portal.Channels
 {

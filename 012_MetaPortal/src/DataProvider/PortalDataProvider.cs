@@ -3,6 +3,7 @@ using Meta.Web.Configuration;
 using Meta;
 using Meta.Web;
 using Meta.Portal.Channels;
+using ChannelParameter = Meta.Contents.ChannelParameter;
 
 namespace Meta.Portal.DataProvider
 {

@@ -1,5 +1,6 @@
 using System;
 using Attributes = Meta.Generating.Tags.Attributes;
+using IObjectProvider = Meta.Generating.IObjectProvider;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -15,7 +16,7 @@ namespace Meta.Portal.Tags
     /// Calls the method named by "Method" on the provider named by "Provider" through reflection.
     /// Each argument comes from the attribute that has the parameter's name.
     /// </summary>
-    public class ObjectInfo : IObjectProvider, Meta.Generating.IObjectProvider
+    public class ObjectInfo : IObjectProvider
     {
         object _provider;
         Attributes _attributes;

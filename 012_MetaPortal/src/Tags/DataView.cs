@@ -1,4 +1,5 @@
 using System;
+using IObjectProvider = Meta.Generating.IObjectProvider;
 
 namespace Meta.Portal.Tags
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 namespace Meta.Portal.Tags
 {
+#if OLDER_COPY // IDesgin and TagParam are built from 028_MetaGenerating (Meta.Generating.Tags)
     /// <summary>
     /// Metadata a tag exposes for editing: its parameters, a default parameter, a title, a
     /// description and a button image.
@@ -15,6 +16,7 @@ namespace Meta.Portal.Tags
         string ButtonImage { get; }
         TagParam DefaulParam { get;}
     }
+#endif
 }
 
 namespace Meta.Portal

@@ -1,5 +1,7 @@
 using System;
 using Attributes = Meta.Generating.Tags.Attributes;
+using IDesgin = Meta.Generating.Tags.IDesgin;
+using TagParam = Meta.Generating.Tags.TagParam;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using TagParam = Meta.Generating.Tags.TagParam;
 
 namespace Meta.Portal.Tags
 {
