@@ -134,8 +134,8 @@ namespace Meta.Tests
     }
 
     /// <summary>
-    /// A copy of web/ installed through the install wizard on a fresh stand-in database, with the packages base and
-    /// user and the administrator "admin" (password "secret1!"). Browsers made by <see cref="Browser"/> share it.
+    /// A copy of web/ installed through the install wizard on a fresh stand-in database, with the packages base,
+    /// user and shop, and the administrator "admin" (password "secret1!"). Browsers made by <see cref="Browser"/> share it.
     /// </summary>
     public class InstalledSite : IDisposable
     {
@@ -154,7 +154,7 @@ namespace Meta.Tests
             browser.Submit("db_server", new SqlConnectionStringBuilder(Server.ConnectionString).DataSource, "db_name", "meta", "db_login", "sa", "db_password", "sa", "txtPrefix", "meta_", "btNext", "next");
             for (int i = 0; i < 100 && !File.ReadAllText(Path.Combine(Site.Root, "web.config")).Contains("metasql"); i++)
                 System.Threading.Thread.Sleep(100);
-            browser.Submit("scriptList$0", "base", "scriptList$1", "user", "btNext", "next");
+            browser.Submit("scriptList$0", "base", "scriptList$1", "user", "scriptList$2", "shop", "btNext", "next");
             browser.Submit("txtUser", Admin, "txtPassword", AdminPassword, "txtPasswordconfirm", AdminPassword, "txtEmail", "admin@example.com", "btNext", "next");
             browser.Callbacks("0", "1", "2", "3");
             browser.Get();

@@ -54,13 +54,13 @@ namespace Meta.Tests
                     // Installing again runs each _roll script first, which drops what the last install made.
                     for (int i = 0; i < 2; i++)
                     {
-                        foreach (string name in new[] { "base", "user" })
+                        foreach (string name in new[] { "base", "user", "shop" })
                         {
                             Assert.True(step.ExecuteSqlInFile(InstallFile("sqlscripts/" + name + "_roll.sql")));
                             Assert.True(step.ExecuteSqlInFile(InstallFile("sqlscripts/" + name + ".sql")));
                         }
                     }
-                    Assert.Equal(new[] { 1, 1, 0 }, new[] { TableCount(DataHelper.Tableprefix + "channels"), TableCount(DataHelper.Tableprefix + "userProfile"), TableCount(DataHelper.Tableprefix + "good") });
+                    Assert.Equal(new[] { 1, 1, 1 }, new[] { TableCount(DataHelper.Tableprefix + "channels"), TableCount(DataHelper.Tableprefix + "userProfile"), TableCount(DataHelper.Tableprefix + "good") });
                     foreach (Entity entity in FileEntities(true))
                     {
                         Assert.True(TableCount(SqlHelper.GetTableNameByCode(entity.Code)) == 1, entity.Code);

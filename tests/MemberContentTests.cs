@@ -120,7 +120,9 @@ namespace Meta.Tests
                 new[] { "1001", "picture", "Images", "7,8", "Subject", "Gallery", "TitleImage", "7", "Images", "7,8" },
                 new[] { "1002", "product", "Unit", "pc", "Subject", "Phone", "Price", "199.5", "Unit", "pc", "Body", "new" },
                 new[] { "1003", "classified", "Tel", "555", "Subject", "Room to let", "Name", "Ann", "Tel", "555", "ValidityDate", "2030-03-04" },
-                new[] { "1004", "ask", "Body", "because", "Subject", "Why?", "Reward", "5", "Body", "because" } };
+                new[] { "1004", "ask", "Body", "because", "Subject", "Why?", "Reward", "5", "Body", "because" },
+                new[] { "1011", "brand", "HomePage", "http://acme.example/", "Subject", "Acme", "HomePage", "http://acme.example/", "Logofile", "acme.gif" },
+                new[] { "1010", "good", "Code || '|' || BrandId || '|' || Price", "R-1|1|9.5", "Subject", "Rocket", "Code", "R-1", "Price", "9.5", "BrandId", "1", "ExpiryDate", "2030-05-06" } };
             foreach (string[] f in forms)
             {
                 admin.Get("admin/contentedit.aspx?cid=" + Channel(f[1] + "s", f[0], "-1"));

@@ -8,4 +8,5 @@
 <asp:CheckBoxList ID="scriptList" runat="server">
 <asp:ListItem Value="base" Selected="True" Text="<b>基础数据</b>" />
 <asp:ListItem Value="user" Text="<b>会员中心</b>" />
+<asp:ListItem Value="shop" Text="<b>商城</b>" />
 </asp:CheckBoxList>
