@@ -206,6 +206,7 @@ namespace Meta.Tests
             browser.Get("admin/sidepagelist.aspx");
             browser.Submit("__EVENTTARGET", "list$skin$gridView", "__EVENTARGUMENT", "Delete$0");
             Assert.Equal(0, Id("select count(*) from meta_sidepages where PageId=" + page));
+            Assert.Equal(0, Id("select count(*) from meta_article where ChannelId=" + (5000 + page)));
         }
 
         [Fact]

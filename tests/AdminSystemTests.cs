@@ -197,6 +197,18 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void TaskEditorShowsTheSavedThreadTypeAndSavesItBack()
+        {
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/taskeditor.aspx");
+            browser.Submit("name", "multi", "tasktype", "Meta.Contents.IndexGenerator, Meta", "threadType", "1", "ok", "确定");
+            // Saved unchanged: a browser posts the option shown selected.
+            browser.Get("admin/taskeditor.aspx?n=multi");
+            browser.Submit("threadType", Regex.Match(browser.Page, "<option selected=\"selected\" value=\"(\\d)\">").Groups[1].Value, "ok", "确定");
+            Assert.Contains("Name=\"multi\" TaskType=\"Meta.Contents.IndexGenerator, Meta\" ThreadType=\"Multi\"", Config("tasks.config"));
+        }
+
+        [Fact]
         public void DatabaseIsBackedUpAndSqlRun()
         {
             Browser browser = site.AdminBrowser();

@@ -173,7 +173,9 @@ namespace Meta.Tests
         {
             Page(site, "index.html");
             object id = site.Scalar("select ContentId from meta_article");
-            site.Scalar("insert into meta_comments (ContentId, ParentId, State, UserName, Content, ContentType) values ('" + id + "', 0, 1, 'ann', 'hi', 'art')");
+            // Only the approved comment (state 1) is listed; 0 waits, 2 is blocked.
+            foreach (int state in new[] { 0, 1, 2 })
+                site.Scalar("insert into meta_comments (ContentId, ParentId, State, UserName, Content, ContentType) values ('" + id + "', 0, " + state + ", 'ann', 'hi', 'art')");
             RefererHost host = (RefererHost)ApplicationHost.CreateApplicationHost(typeof(RefererHost), "/", site.Site.Root);
             Func<Type, string, string> tag = (type, query) => host.Get("tag.ashx", "tag=js&key=" + DynamicCreater.DESEncode(type.AssemblyQualifiedName) + "&" + query, "http://localhost/news/index.html");
             Assert.Equal("document.write('<li><a href=\\\"" + site.Scalar("select PageUrl from meta_article") + "\\\">欢迎使用UECMS</a></li>');", tag(typeof(Meta.Contents.Tags.JList), "formatKey=list&p=1&s=20&t=art&c=1&r=-1&uid=-2&sid=-1"));

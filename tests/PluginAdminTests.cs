@@ -99,7 +99,7 @@ namespace Meta.Tests
                 Assert.Contains("href=\"/admin/collects.aspx\"", browser.Get("admin/left.aspx?l=6"));
                 browser.Get("admin/editor.aspx?t=das");
                 browser.Submit("Name", "news", "ContentType", "1000", "ChannelIds", "1", "Listing", server.Url + "list.html",
-                    "Pattern", "<a href=\"{href}\">", "ContentPatterns", "<h1>{subject}</h1><div>{body}</div>", "Fields", "{[default][]}{[charset][utf-8]}", "ReplaceType", "1", "ok", "确定");
+                    "Pattern", "<a href=\"{href}\">", "ContentPatterns", "<h1>{subject}</h1><div>{body}</div>", "Fields", "{[charset][utf-8]}", "ReplaceType", "1", "ok", "确定");
                 Assert.Contains("value=\"1\" checked=\"checked\"", browser.Get("admin/editor.aspx?t=das&id=" + site.Scalar("select Id from meta_collects")));
 
                 Assert.Contains(">news</td>", browser.Get("admin/collects.aspx"));

@@ -40,7 +40,7 @@ namespace Meta.Contents.Tags
                 int pageSize = TypeParse.ToInt(request["c"], 10);
                 if (pageSize < 1)
                     pageSize = 10;
-                return Comments.GetComments(contentId, 1, pageSize).List;
+                return Comments.GetComments(contentId, 1, 1, pageSize, false).List;
             }
             catch (Exception ex)
             {

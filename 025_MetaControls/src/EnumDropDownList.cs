@@ -70,16 +70,13 @@ namespace Meta.Controls
             }
         }
         /// <summary>
-        /// Binds only on the first request; on postbacks the items come back from ViewState, so
-        /// binding again would duplicate them.
+        /// Binds on every request while the control is initialised, before the editor that holds it sets
+        /// its value and before ViewState is tracked (so the items are not kept in ViewState).
         /// </summary>
-        protected override void OnLoad(EventArgs e)
+        protected override void OnInit(EventArgs e)
         {
-            base.OnLoad(e);
-            if (this.Page != null && !this.Page.IsPostBack)
-            {
-                this.DataBind();
-            }
+            base.OnInit(e);
+            this.DataBind();
         }
         public override void DataBind()
         {

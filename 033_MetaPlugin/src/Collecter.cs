@@ -116,7 +116,7 @@ namespace Meta.Plugin
 
 			//初始化默认值
 			this.defaultValues = new System.Collections.Specialized.NameValueCollection();
-			String[] propvalus = ci["default"].Split('\r');
+			String[] propvalus = (ci["default"] ?? "").Split('\r');
 			foreach (string pv in propvalus)
 			{
 				if (String.IsNullOrEmpty(pv))

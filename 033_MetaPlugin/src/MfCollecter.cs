@@ -109,7 +109,7 @@ namespace Meta.Plugin
 
             //默认采集设置
             defaultValues = new NameValueCollection();
-            foreach (string temp in ci["default"].Split('\r'))
+            foreach (string temp in (ci["default"] ?? "").Split('\r'))
             {
                 if (!string.IsNullOrEmpty(temp))
                 {

@@ -75,7 +75,11 @@ namespace Meta.Web.UI
       try
       {
         int id = int.Parse(gridView.DataKeys[e.RowIndex].Value.ToString());
-        Channels.SidepageAltering(Channels.GetSidepage(id), ActionType.Delete);
+        Sidepage page = Channels.GetSidepage(id);
+        // 删除单页生成的内容, 如同删除栏目时删除其内容
+        if (page.ContentTypeCode.Length > 0)
+          Accessor.SetContents(page.ContentTypeCode, page.ChannelId, 0);
+        Channels.SidepageAltering(page, ActionType.Delete);
       }
       catch (Exception ex)
       {

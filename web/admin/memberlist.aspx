@@ -8,7 +8,7 @@
 <form id="form1" runat="server">
 <ui:AdminCheck ID="check" runat="server" />
 <asp:TextBox ID="word" runat="server" />
-<asp:RadioButtonList ID="states" runat="server"><asp:ListItem Value="-1" /><asp:ListItem Value="1" /><asp:ListItem Value="2" /><asp:ListItem Value="3" /></asp:RadioButtonList>
+<asp:RadioButtonList ID="states" runat="server"><asp:ListItem Value="-1" Text="不限" /><asp:ListItem Value="1" Text="等待审核" /><asp:ListItem Value="2" Text="通过" /><asp:ListItem Value="3" Text="禁止" /></asp:RadioButtonList>
 <mm:UserTypeList ID="usertype" runat="server" />
 <asp:Button ID="search" runat="server" Text="search" />
 <asp:GridView ID="gridView" runat="server" />
