@@ -234,6 +234,15 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void SiteFileIsDownloadedWithoutThePageAfterIt()
+        {
+            File.WriteAllText(SitePath("upload/tide.txt"), "tide table\n");
+            Browser browser = site.AdminBrowser();
+            browser.Get("admin/sitefiles.aspx?cif=upload");
+            Assert.Equal("tide table\n", browser.Post("SelectFile", "tide.txt", "Download", "下载"));
+        }
+
+        [Fact]
         public void VoucherCodesAreIssuedForAnActivityAndSent()
         {
             Guid activity = Guid.NewGuid();

@@ -296,6 +296,12 @@ namespace Meta.Tests
                 return true;
             }
 
+            // A file the page sends (Response.TransmitFile) is part of the answer, as a server sends it.
+            public override void SendResponseFromFile(string filename, long offset, long length)
+            {
+                SendResponseFromMemory(File.ReadAllBytes(filename).Skip((int)offset).Take((int)length).ToArray(), (int)length);
+            }
+
             public override void SendKnownResponseHeader(int index, string value)
             {
                 if (index == HeaderSetCookie)

@@ -186,6 +186,8 @@ namespace Meta.Web.UI
                     Page.Response.AddHeader("Content-Disposition", "attachment;filename=" + SelectFile.Value);
                     Page.Response.TransmitFile(downloadfileName);
                     Page.Response.Flush();
+                    // Mono may let the page go on past End (its abort caught below); nothing more is sent.
+                    Page.Response.SuppressContent = true;
                     Page.Response.End();
                     ResultsMessage.Text = GetLang("download") + SelectFile.Value;
 
