@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Xml;
 using Meta.Tasking;
 using Meta.Watching;
+using Meta.Watching.ComponentModel;
 using Meta.WordSeg;
 using Xunit;
 
@@ -137,6 +140,28 @@ namespace Meta.Tests
                 watcher.Stop();
                 Directory.Delete(dir, true);
             }
+        }
+
+        [Fact]
+        public void NewFileInASubFolderIsQueuedOnceAsCreatedUnderItsOwnPathWithMonosEvents()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "watch-" + Guid.NewGuid().ToString("N"));
+            string page = Path.Combine(dir, "news", "stray.html");
+            FileWatcher watcher = new FileWatcher();
+            // Mono's managed watcher names a file in a sub-folder by its full path, and a new file's Changed comes first.
+            MethodInfo onChanged = typeof(FileWatcher).GetMethod("OnChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+            onChanged.Invoke(watcher, new object[] { null, new FileSystemEventArgs(WatcherChangeTypes.Changed, dir, page) });
+            onChanged.Invoke(watcher, new object[] { null, new FileSystemEventArgs(WatcherChangeTypes.Created, dir, page) });
+
+            // Taken at once, before the one second any watcher's timer waits; events of other tests are left out.
+            NotifyQueue queue = (NotifyQueue)MCache.Get("FileWatcher_Queue");
+            List<FileSystemEventArgs> queued = new List<FileSystemEventArgs>();
+            for (NotifyEvent notify = queue.Dequeue(); notify != null; notify = queue.Dequeue())
+                if (notify.FileSystemEventArgs.FullPath.Contains(dir))
+                    queued.Add(notify.FileSystemEventArgs);
+            FileSystemEventArgs e = Assert.Single(queued);
+            Assert.Equal(WatcherChangeTypes.Created, e.ChangeType);
+            Assert.Equal(page, e.FullPath);
         }
 
         [Fact]

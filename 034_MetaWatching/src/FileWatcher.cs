@@ -174,11 +174,18 @@ namespace Meta.Watching
             watching.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
             // An item leaves the queue only once it has waited over one second, so a burst of
             // events for the same file within that second arrives as one notification.
-            while (Queue.HasNotifys)
+            while (true)
             {
                 try
                 {
-                    NotifyEvent notify = Queue.Dequeue();
+                    NotifyEvent notify;
+                    // Mono raises each file event on a thread of its own, so the queue is used under the lock.
+                    lock (lockHelper)
+                    {
+                        if (!Queue.HasNotifys)
+                            break;
+                        notify = Queue.Dequeue();
+                    }
                     if (notify == null)
                     { continue; }
 
@@ -366,10 +373,17 @@ namespace Meta.Watching
 
         protected void OnChanged(object sender, FileSystemEventArgs e)
         {
-            // An event for a path already waiting in the queue is dropped, so one file has at most
-            // one queued notification at a time.
-            if (!Queue.InQueue(e))
-                Queue.Enqueue(new NotifyEvent(e,(AppFileSystemWatcher)sender));
+            // Mono's managed watcher names a file in a sub-folder by its full path, which FullPath would add
+            // to the folder again.
+            if (Path.IsPathRooted(e.Name))
+                e = new FileSystemEventArgs(e.ChangeType, Path.GetDirectoryName(e.Name), Path.GetFileName(e.Name));
+            // An event for a path already waiting in the queue is dropped (a Created one takes the place
+            // of the queued event), so one file has at most one queued notification at a time.
+            lock (lockHelper)
+            {
+                if (!Queue.InQueue(e))
+                    Queue.Enqueue(new NotifyEvent(e,(AppFileSystemWatcher)sender));
+            }
         }
 
         private byte[] ReadFile(string fileName)
@@ -387,7 +401,7 @@ namespace Meta.Watching
 
         class NotifyQueueItem
         {
-            internal readonly NotifyEvent Notify;
+            internal NotifyEvent Notify;
             internal readonly DateTime EnTime;
 
             public NotifyQueueItem(NotifyEvent ne)
@@ -429,6 +443,9 @@ namespace Meta.Watching
                         // different file.
                         if (queueItem.Notify.FileSystemEventArgs.FullPath == fe.FullPath)
                         {
+                            // A new file's Changed can come before its Created, which tells what happened.
+                            if (fe.ChangeType == WatcherChangeTypes.Created)
+                                queueItem.Notify = new NotifyEvent(fe, queueItem.Notify.AppFileSystemWatcher);
                             return true;
                         }
                     }
