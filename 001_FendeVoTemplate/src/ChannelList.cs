@@ -50,13 +50,13 @@ namespace FendeVo.Template
                 List<Channel> result = new List<Channel>();
                 int next = 0;
                 // Sort leaves counts in ascending order, so walking backwards yields the highest
-                // first. A count of 0 or less still returns one item, because the check follows
-                // the add.
+                // first. A count of 0 or less, as when the attribute is absent, returns the whole
+                // list.
                 for (int i = temp.Count - 1; i >= 0; i--)
                 {
                     result.Add(temp[i]);
                     next++;
-                    if (next >= count)
+                    if (count > 0 && next >= count)
                     {
                         break;
                     }
