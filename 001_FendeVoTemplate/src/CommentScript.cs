@@ -18,14 +18,14 @@ function sendComment()
      var ano = document.getElementById('[a]');
      var data = 'contentid='+document.getElementById('__contentid').value + '&';      
      data += 'contenttype='+document.getElementById('__contenttype').value+ '&';  
-     data += 'body='+body.value+ '&';  
+     data += 'body='+encodeURIComponent(body.value)+ '&';  
      data += 'ano='+ (ano.checked==true? '1':'0')+'&';    
-     data += 'subject='+ document.getElementById('__subject').value+'&'; 
+     data += 'subject='+ encodeURIComponent(document.getElementById('__subject').value)+'&'; 
      data += 'cid='+ document.getElementById('__channelid').value;  
      var e = document.getElementById('[user]');
      if ( e!=null){ 
-         data += '&un='+ e.value+'&'; 
-         data += 'pass='+ document.getElementById('[pass]').value+'&'; 
+         data += '&un='+ encodeURIComponent(e.value)+'&'; 
+         data += 'pass='+ encodeURIComponent(document.getElementById('[pass]').value)+'&'; 
      }
      body.value='';
      ano.checked = false;
