@@ -26,7 +26,7 @@ namespace FendeVo.Template
             }
             string type = Attributes["type"];
             int sortid = Attributes.GetInt("sortId");
-            List<EnumItem> list = string.IsNullOrEmpty(type) ? Enumerations.GetEnums(type) : Enumerations.GetEnumChilds(sortid);
+            List<EnumItem> list = string.IsNullOrEmpty(type) ? Enumerations.GetEnumChilds(sortid) : Enumerations.GetEnums(type);
             
             object[] result = new object[list.Count];
             // Each result entry is an object[2]: the item, then its child items.
@@ -65,7 +65,7 @@ namespace FendeVo.Template
             }
             string type = Attributes["type"];
             int sortId = Attributes.GetInt("sortId");
-            List<EnumItem> list = string.IsNullOrEmpty(type) ? Enumerations.GetEnums(type) : Enumerations.GetEnumChilds(sortId);
+            List<EnumItem> list = string.IsNullOrEmpty(type) ? Enumerations.GetEnumChilds(sortId) : Enumerations.GetEnums(type);
             
             int pageindex = Attributes.GetInt("pageindex");
             int pagesize = Attributes.GetInt("pagesize");
