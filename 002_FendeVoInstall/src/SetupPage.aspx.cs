@@ -526,7 +526,7 @@ namespace FendeVo.Install
 
         private bool CheckLoginValid()
         {
-            if (scriptList.Items.Count > 0 && scriptList.Items[0].Selected)
+            if (scriptList.Items.Count == 0 || !scriptList.Items[0].Selected)
                 return true;
             if (txtUsername.Text.Trim().Length == 0)
             {

@@ -585,7 +585,7 @@ namespace Meta.Install
 
         private bool CheckLoginValid()
         {
-            if (scriptList.Items.Count > 0 && scriptList.Items[0].Selected)
+            if (scriptList.Items.Count == 0 || !scriptList.Items[0].Selected)
                 return true;
 
             if (txtUsername.Text.Trim().Length == 0)
