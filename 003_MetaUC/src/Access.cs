@@ -10,20 +10,12 @@ namespace Meta.UC
     /// </summary>
     public class Access
     {
-        #region Private Members
-        private static Web.CurrentContext _context = null;
-        #endregion Private Members
-
         #region Protected Methods
         protected static Web.CurrentContext Context
         {
             get
             {
-                if (_context == null)
-                {
-                    _context = MContext.Current;
-                }
-                return _context;
+                return MContext.Current;
             }
         }
         #endregion Protected Methods
