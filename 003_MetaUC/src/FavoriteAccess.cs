@@ -14,7 +14,9 @@ namespace Meta.UC
             object objAction = favorite;
             // Delete gives the provider only the Id. Every other action passes the whole Favorite.
             if (action == ObjectAction.Delete) objAction = favorite.Id;
-            return UsersDataProvider.Instance().FavoriteAccessOperate(objAction, action);
+            int result = UsersDataProvider.Instance().FavoriteAccessOperate(objAction, action);
+            if (HttpContext.Current != null) Context[string.Format("favorite-{0}", favorite.Id)] = null;
+            return result;
         }
 
         public static Favorite GetFavorite(int favoriteId)
