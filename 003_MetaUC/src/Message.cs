@@ -101,12 +101,12 @@ namespace Meta.UC
 
         public string UserName
         {
-            get { return ToOrFromUser.UserName; }
+            get { return ToOrFromUser != null ? ToOrFromUser.UserName : null; }
         }
 
         public string AvatarFile
         {
-            get { return UserProfile.AvatarFile; }
+            get { return UserProfile != null ? UserProfile.AvatarFile : null; }
         }
     }
 }
