@@ -10,7 +10,7 @@ namespace Meta.Web.Votes
         public static int Access(Vote vote, ObjectAction action)
         {
             MCache.Remove(string.Format("vote-{0}", vote.VoteId));
-            MCache.RemoveByPattern("Votes.");
+            MCache.RemoveByPattern("votes");
 
             return VoteDataProvider.Instance().Access(vote, action);
         }
