@@ -29,6 +29,8 @@ namespace FendeVo
             // so list pages are read again afterwards.
             MCache.RemoveByPattern(string.Format("comments-{0}.",comment.ContentId));
             MCache.RemoveByPattern(string.Format("comments-user-{0}.", comment.UserId));
+            // Single-comment entries ("comments-" followed by a numeric id) are dropped as well.
+            MCache.RemoveByPattern("comments-\\d+$");
 
             // The score call is made only when a comment is created.
             if (action == ObjectAction.Create)
