@@ -39,7 +39,7 @@ namespace FendeVo.Configuration
             InnerList.Remove(contentType);
         }
         /// <summary>
-        /// file is a comma-separated list of names under path. Names are not trimmed, so "a.aspx,
+        /// file is a bar-separated list of names under path. Names are not trimmed, so "a.aspx|
         /// b.aspx" looks for " b.aspx". Missing files are skipped, and null or empty input does
         /// nothing.
         /// </summary>
@@ -47,7 +47,7 @@ namespace FendeVo.Configuration
         {
             if (!string.IsNullOrEmpty(file))
             {
-                string[] fileNames = file.Split(',');
+                string[] fileNames = file.Split('|');
                 foreach (string f in fileNames)
                 {
                     string tr = MContext.Current.MapPath(path + "/" + f);

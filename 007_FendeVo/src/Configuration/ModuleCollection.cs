@@ -64,14 +64,14 @@ namespace FendeVo.Configuration
         }
 
         /// <summary>
-        /// file is a comma-separated list of names relative to path; null or empty does nothing,
+        /// file is a bar-separated list of names relative to path; null or empty does nothing,
         /// and missing files are skipped.
         /// </summary>
         private void DelFile(string file, string path)
         {
             if (!string.IsNullOrEmpty(file))
             {
-                string[] files = file.Split(',');
+                string[] files = file.Split('|');
                 string tmp;
                 foreach (string f in files)
                 {
