@@ -25,7 +25,7 @@ namespace FendeVo
             Scoreset set = Scoreset.GetConfig;
             foreach (Score s in set.Items)
             {
-                if (s.ExtendName.ToLower() == extend.ToLower())
+                if (s.ExtendName != null && s.ExtendName.ToLower() == extend.ToLower())
                 {
                     return s.Name;
                 }
@@ -38,7 +38,7 @@ namespace FendeVo
             Scoreset set = Scoreset.GetConfig;
             foreach (Score s in set.Items)
             {
-                if (s.ExtendName.ToLower() == extend.ToLower())
+                if (s.ExtendName != null && s.ExtendName.ToLower() == extend.ToLower())
                 {
                     return s.Unit;
                 }
@@ -51,7 +51,7 @@ namespace FendeVo
             Scoreset set = Scoreset.GetConfig;
             foreach (Score s in set.Items)
             {
-                if (s.ExtendName.ToLower() == extend.ToLower())
+                if (s.ExtendName != null && s.ExtendName.ToLower() == extend.ToLower())
                 {
                     return s.Initial;
                 }

@@ -75,7 +75,7 @@ namespace FendeVo.Configuration
         {
             foreach (Score i in Items)
             {
-                if (i.ExtendName.ToLower() == ext.ToLower()) return i;
+                if (i.ExtendName != null && i.ExtendName.ToLower() == ext.ToLower()) return i;
             }
             return null;
         }
