@@ -419,6 +419,10 @@ namespace FendeVo
             {
                 // Empty entries are kept, so "a,,b" gives three elements and a trailing comma
                 // gives an empty last tag.
+                if (tags == null)
+                {
+                    return new string[0];
+                }
                 return tags.Split(new char[] { ',' });
             }
         }

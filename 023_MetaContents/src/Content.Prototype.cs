@@ -725,7 +725,7 @@ namespace Meta.Contents
         /// </summary>
         public string[] TagArray
         {
-            get { return this.Tags.Split(','); }
+            get { return this.Tags == null ? new string[0] : this.Tags.Split(','); }
         }
         #endregion
 
