@@ -35,9 +35,10 @@ namespace FendeVo
 
         protected virtual void WriteStyleSheet(string path)
         {
-            // The href is the request host name followed directly by the path. For example, host
-            // "a.b" and "/rss.xsl" give "a.b/rss.xsl".
-            this.WriteRaw(string.Format(styleElement, (MContext.Current.Context.Request.Url.Host+ path)));
+            // The href is the request scheme and host (with a port other than the scheme's default)
+            // followed directly by the path. For example, scheme "http", host "a.b" and "/rss.xsl"
+            // give "http://a.b/rss.xsl".
+            this.WriteRaw(string.Format(styleElement, (MContext.Current.Context.Request.Url.Scheme + "://" + MContext.Current.Context.Request.Url.Authority+ path)));
         }
 
         StringWriter sw = null;

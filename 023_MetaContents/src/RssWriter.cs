@@ -40,9 +40,9 @@ namespace Meta.Contents
         /// <param name="path"></param>
         protected virtual void WriteStyleSheet(string path)
         {
-            // The request host is put in front of the path with no scheme, so this only works
-            // while an HTTP request is current.
-            WriteRaw(string.Format(styleElement, HttpContext.Current.Request.Url.Host+ path));
+            // The request scheme and host are put in front of the path, so this only works while
+            // an HTTP request is current.
+            WriteRaw(string.Format(styleElement, HttpContext.Current.Request.Url.Scheme + "://" + HttpContext.Current.Request.Url.Authority+ path));
         }
         private RssWriter(List<Content> cons, Channel c, StringWriter sw) : base(sw)
         {
