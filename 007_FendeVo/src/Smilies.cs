@@ -19,11 +19,15 @@ namespace FendeVo
                 smilies = new NameValueCollection();
                 MCache.Max("smiliesdata", smilies);
             }
-            string f= smilies[code];
-            if (string.IsNullOrEmpty(f))
+            string f;
+            lock (smilies)
             {
-                f = CMSDataProvider.Instance().GetSmiliesFile(code);
-                smilies.Add(code, f);
+                f = smilies[code];
+                if (string.IsNullOrEmpty(f))
+                {
+                    f = CMSDataProvider.Instance().GetSmiliesFile(code);
+                    smilies[code] = f;
+                }
             }
             return f;
         }
