@@ -232,7 +232,15 @@ namespace FendeVo
                 }
                 MCache.Insert(key, items);
             }
-            return items;
+            List<IStatistic> result = new List<IStatistic>(items);
+            for (int i = 0; i < result.Count; i++)
+            {
+                if (result[i] is Statistic)
+                {
+                    result[i] = Statistic.Current;
+                }
+            }
+            return result;
         }
     }
 }
