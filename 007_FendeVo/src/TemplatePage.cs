@@ -225,16 +225,18 @@ namespace FendeVo
             // Uses the same site charset as ReadFile, so a file read and saved back keeps its
             // encoding.
             Encoding encoding = Encoding.GetEncoding(SiteConfig.GetConfig().Charset);
+            byte[] data = encoding.GetBytes(Content);
             // FileMode.Create truncates an existing file before the new content is written.
             FileStream fs = File.Open(filefullpath, FileMode.Create);
             
             try
             {
-                byte[] data = encoding.GetBytes(Content);
                 fs.Write(data, 0, data.Length);
             }
             catch
-            { }
+            {
+                throw;
+            }
             finally
             {
                 // Closed in finally so the handle is released whether or not the write succeeds.
