@@ -169,13 +169,13 @@ namespace FendeVo
         /// <returns></returns>
         public static UserStatistical ToCount(int userID, string contentType, int channelid)
         {
-            // Key holds the user and channel ids, e.g. user 7 in channel 3 gives
-            // "UserStatistical-7-3".
-            UserStatistical us = MCache.Get("UserStatistical-" + userID + "-" + channelid) as UserStatistical;
+            // Key holds the user and channel ids and the content type, e.g. user 7 in channel 3
+            // with type "a" gives "UserStatistical-7-3-a".
+            UserStatistical us = MCache.Get("UserStatistical-" + userID + "-" + channelid + "-" + contentType) as UserStatistical;
             if (us == null)
             {
                 us = CMSDataProvider.Instance().ToCountOfUser(userID, contentType, channelid);
-                MCache.Insert("UserStatistical-" + userID + "-" + channelid, us);
+                MCache.Insert("UserStatistical-" + userID + "-" + channelid + "-" + contentType, us);
             }
             // The user is looked up on every call, cache hit or not, and stored on the shared
             // cached object.
