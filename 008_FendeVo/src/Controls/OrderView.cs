@@ -153,7 +153,7 @@ namespace FendeVo.Controls {
                 paydate.Text = (o.Paydate == System.DateTime.Parse("1900-1-1")) ? "未付款" : o.Paydate.ToString("d");
                 deliverytype.Text = Meta.Web.Common.Enumerations.IDToText(o.DeliveryType);
                 deliverydate.Text = (o.DeliveryDate == System.DateTime.Parse("1900-1-1")) ? "未发货" : o.DeliveryDate.ToString("d");
-                Comment.Text = o.Comments;
+                Comment.Text = System.Web.HttpUtility.HtmlEncode(o.Comments);
 
                 productname.Text = o.ProductName;
                 productCode.Text = o.ProductCode;
@@ -168,19 +168,19 @@ namespace FendeVo.Controls {
                     txtdeliveryCode.Visible = false;
                 }
                 foreach (string key in ps.Keys) {
-                    properties.Text += key + ":" + ps[key] + "\n";
+                    properties.Text += System.Web.HttpUtility.HtmlEncode(key + ":" + ps[key]) + "\n";
                 }
 
-                consignee.Text = o.Consignee;
-                email.Text = o.Email;
-                tel.Text = o.Tel;
-                mob.Text = o.Mob;
-                postcode.Text = o.Postcode;
-                deliverytime.Text = o.Deliverytime;
-                address.Text = o.Address;
+                consignee.Text = System.Web.HttpUtility.HtmlEncode(o.Consignee);
+                email.Text = System.Web.HttpUtility.HtmlEncode(o.Email);
+                tel.Text = System.Web.HttpUtility.HtmlEncode(o.Tel);
+                mob.Text = System.Web.HttpUtility.HtmlEncode(o.Mob);
+                postcode.Text = System.Web.HttpUtility.HtmlEncode(o.Postcode);
+                deliverytime.Text = System.Web.HttpUtility.HtmlEncode(o.Deliverytime);
+                address.Text = System.Web.HttpUtility.HtmlEncode(o.Address);
 
-                invoice.Text = o.Invoice;
-                deliveryCode.Text = o.DeliveryCode; 
+                invoice.Text = System.Web.HttpUtility.HtmlEncode(o.Invoice);
+                deliveryCode.Text = System.Web.HttpUtility.HtmlEncode(o.DeliveryCode); 
             }
             catch {
             }
