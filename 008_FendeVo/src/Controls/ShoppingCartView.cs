@@ -52,7 +52,7 @@ namespace FendeVo.Controls
             listDeli = this.FindControl("listDeli") as EnumRadioButtonList;
             if (!MContext.Current.IsAuthenticated)
             {
-                btOK.Attributes.Add("onclick", "window.scrollTo(0,0);showPopWin('poplogin.aspx?ret=" + this.Page.Request.Url.AbsolutePath
+                btOK.Attributes.Add("onclick", "window.scrollTo(0,0);showPopWin('poplogin.aspx?ret=" + System.Web.HttpUtility.JavaScriptStringEncode(this.Page.Request.Url.AbsolutePath)
                     + "', 300, 200, 'eeee');return false;");
             }
 
