@@ -147,7 +147,7 @@ namespace FendeVo.Controls
                 Score ite = Scoreset.GetConfig[score.SelectedItem.Text];
                 ShoppingCart sc = new ShoppingCart();
 
-                us -= sc.GetScoreValue(quantity.SelectedValue);
+                us -= sc.GetScoreValue(c);
 
                 bool flag = true;
                 // Count 0: the balance times Rate must cover CurrentPrice × amount, e.g. balance
