@@ -40,7 +40,7 @@ namespace FendeVo.Products
                     postage = 0.00M;
                 System.Globalization.NumberFormatInfo ni = new System.Globalization.NumberFormatInfo();
                  ni = new System.Globalization.CultureInfo("en-US", false).NumberFormat;
-                return decimal.Parse(postage.ToString("N",ni));
+                return decimal.Parse(postage.ToString("N",ni), ni);
             }
             set
             {
@@ -58,7 +58,7 @@ namespace FendeVo.Products
                     price = 0.00M;
                 System.Globalization.NumberFormatInfo ni = new System.Globalization.NumberFormatInfo();
                 ni = new System.Globalization.CultureInfo("en-US", false).NumberFormat;
-                return decimal.Parse(price.ToString("N", ni));
+                return decimal.Parse(price.ToString("N", ni), ni);
             }
             set
             {
@@ -77,7 +77,7 @@ namespace FendeVo.Products
                     price2 = 0.00M;
                 System.Globalization.NumberFormatInfo ni = new System.Globalization.NumberFormatInfo();
                 ni = new System.Globalization.CultureInfo("en-US", false).NumberFormat;
-                return decimal.Parse(price2.ToString("N", ni));
+                return decimal.Parse(price2.ToString("N", ni), ni);
             }
             set
             {
@@ -96,7 +96,7 @@ namespace FendeVo.Products
                     vipPrice = 0.00M;
                 System.Globalization.NumberFormatInfo ni = new System.Globalization.NumberFormatInfo();
                 ni = new System.Globalization.CultureInfo("en-US", false).NumberFormat;
-                return decimal.Parse(vipPrice.ToString("N", ni));
+                return decimal.Parse(vipPrice.ToString("N", ni), ni);
             }
             set
             {
@@ -246,7 +246,7 @@ namespace FendeVo.Products
             {           
                 System.Globalization.NumberFormatInfo ni = new System.Globalization.NumberFormatInfo();
                 ni = new System.Globalization.CultureInfo("en-US", false).NumberFormat;
-                return decimal.Parse(this.promotionPrice.ToString("N",ni));
+                return decimal.Parse(this.promotionPrice.ToString("N",ni), ni);
             }
             set
             {
@@ -429,7 +429,10 @@ namespace FendeVo.Products
         {
             get
             {
-                return this.Brand.Logofile;
+                Brand b = this.Brand;
+                if (b != null)
+                    return b.Logofile;
+                return "";
             }
         }
         /// <summary>

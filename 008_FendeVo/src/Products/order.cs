@@ -55,7 +55,7 @@ namespace FendeVo.Products
             {
                 NumberFormatInfo nfi = new NumberFormatInfo();
                 nfi = new CultureInfo("en-US", false).NumberFormat;
-                return decimal.Parse(price.ToString("N", nfi));
+                return decimal.Parse(price.ToString("N", nfi), nfi);
             }
             set { price = value; }
         }
