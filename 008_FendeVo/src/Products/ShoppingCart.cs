@@ -106,7 +106,11 @@ namespace FendeVo.Products {
         /// <param name="shop"></param>
         public void AddShopping(Shopping shop) {
             Shopping item = this.Get(shop.ProductID, shop.Params);
-            this.Add(shop);           
+            if (this.Contains(item) && item.Score == shop.Score) {
+                item.Amount += shop.Amount;
+            } else {
+                this.Add(shop);
+            }
         }
 
 		/// <summary>
