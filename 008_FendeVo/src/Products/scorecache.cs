@@ -96,7 +96,16 @@ namespace FendeVo.Products
                 cache.ExtendName = s.ExtendName;
                 ProductManager.Instance().InserScore(cache);
             }
+            Refresh(userId, number);
+            Refresh(-1, number);
         }
+
+        private static void Refresh(int userId, string number)
+        {
+            string key = string.Format("scorecache:{0}-{1}", userId, number);
+            MCache.Insert(key, ProductManager.Instance().GetScores(userId, number));
+        }
+
         static public void Finish(int userId, string number)
         {
             List<ScoreCache> list = GetScores(-1,  number);
@@ -119,6 +128,8 @@ namespace FendeVo.Products
             // the order cleared.
             Meta.UC.Scores.Operate(userscore, ObjectAction.Update);
             ProductManager.Instance().ClearScore(number);
+            Refresh(-1, number);
+            Refresh(userId, number);
         }
     }
 }
