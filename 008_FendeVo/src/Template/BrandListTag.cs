@@ -49,7 +49,7 @@ namespace FendeVo.Template
             int lastPageIndex;
             if (MoreInfo)
             {
-                if (pmax == -1)
+                if (pmax == -1 && ch != null)
                     pmax = ch.PageCount;
                 if (pmax > 1)
                 {
