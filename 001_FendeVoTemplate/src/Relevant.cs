@@ -17,7 +17,7 @@ namespace FendeVo.Template
 
         /// <summary>
         /// Lists up to pagesize contents of the given type that share any tag with the current
-        /// content. The template's ID must parse as an int.
+        /// content. A template ID that is no number or no content lists nothing.
         /// </summary>
         protected override object GetProvider()
         {
@@ -28,7 +28,12 @@ namespace FendeVo.Template
             }
             string contentType = Attributes["contenttype"];
             string id = Template.Attributes["ID"];
-            Content c = Contents.GetContent(contentType, int.Parse(id));
+            int cid;
+            Content c = int.TryParse(id, out cid) ? Contents.GetContent(contentType, cid) : null;
+            if (c == null)
+            {
+                return new System.Collections.Generic.List<object>();
+            }
             ObjectSet os = Contents.GetContents(contentType, c.Tags.Split(','), 1, ps, new SortOrder());
             return os.List;
         }

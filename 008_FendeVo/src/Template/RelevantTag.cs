@@ -37,7 +37,11 @@ namespace FendeVo.Template{
 			}
             string contentType = this.Attributes["contenttype"];
             string id = this.Template.Attributes["ID"];
-            FendeVo.Products.Brand brand = Brands.GetBrand(int.Parse(id));
+            int brandId;
+            FendeVo.Products.Brand brand = int.TryParse(id, out brandId) ? Brands.GetBrand(brandId) : null;
+            if (brand == null) {
+                return new List<object>();
+            }
             ObjectSet set = Contents.GetContents(contentType, new string[] { brand.Name }, 1, size, new SortOrder());
             return set.List;
 		}
