@@ -93,15 +93,16 @@ namespace Meta.Web.Common
                     return DateTime.Now;
                 else
                 {
-                    int h, m, s;
+                    int h, m, s, d;
                     DateTime date;
                     try
                     {
                         h = Utils.ToInt(hours.SelectedValue, DateTime.Now.Hour);
                         m = Utils.ToInt(minutes.SelectedValue, DateTime.Now.Minute);
                         s = Utils.ToInt(seconds.SelectedValue, DateTime.Now.Second);
+                        d = Math.Min(Utils.ToInt(days.SelectedValue, 1), DateTime.DaysInMonth(Utils.ToInt(years.SelectedValue, DateTime.Now.Year), Utils.ToInt(months.SelectedValue, DateTime.Now.Month)));
                         date = DateTime.Parse(
-                        years.SelectedValue + "-" + months.SelectedValue + "-" + days.SelectedValue + " " + h + ":" + m + ":" + s);
+                        years.SelectedValue + "-" + months.SelectedValue + "-" + d + " " + h + ":" + m + ":" + s);
                     }
                     catch
                     {

@@ -104,17 +104,18 @@ namespace Meta.Web.UI
 
                 try
                 {
-                    int h, m, s;
+                    int h, m, s, d;
 
                     // A missing time part falls back to the current time of day.
                     h = TypeParse.ToInt(hours.SelectedValue, DateTime.Now.Hour);
                     m = TypeParse.ToInt(minutes.SelectedValue, DateTime.Now.Minute);
                     s = TypeParse.ToInt(seconds.SelectedValue, DateTime.Now.Second);
+                    d = Math.Min(TypeParse.ToInt(days.SelectedValue, 1), DateTime.DaysInMonth(TypeParse.ToInt(years.SelectedValue, DateTime.Now.Year), TypeParse.ToInt(months.SelectedValue, DateTime.Now.Month)));
 
 
-                    // Builds "2024-2-31 7:5:0"-style text; an impossible date like 31 February
-                    // fails to parse and yields DateTime.Now.
-                    return DateTime.Parse(years.SelectedValue + "-" + months.SelectedValue + "-" + days.SelectedValue
+                    // Builds "2024-2-29 7:5:0"-style text; a day past the month's end, like 31
+                    // February, becomes the month's last day.
+                    return DateTime.Parse(years.SelectedValue + "-" + months.SelectedValue + "-" + d
                         + " " + h + ":" + m + ":" + s);
                 }
                 catch
