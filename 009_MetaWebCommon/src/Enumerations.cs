@@ -17,7 +17,7 @@ namespace Meta.Web.Common
                 return -1;
             }
             MCache.RemoveByPattern("enums.");
-            MCache.Remove(string.Format("enumitem-{0}", item.Id));
+            MCache.RemoveByPattern("enumitem-");
             return CommonDataProvider.Instance().EnumItemAccess(item, action);
         }
 
