@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Collections.Specialized;
@@ -68,7 +69,7 @@ namespace Meta.Web.Common
             HyperLink c = FindControl("create") as HyperLink;
             c.NavigateUrl = this.CreateUrl;
             HyperLink f = FindControl("find") as HyperLink;
-            f.NavigateUrl = string.Format("javascript:showPopWin('{0}', {1}, {2}, 'eeee');", this.FindDialogUrl + "code=" + _qc, 400, 300);
+            f.NavigateUrl = string.Format("javascript:showPopWin('{0}', {1}, {2}, 'eeee');", HttpUtility.JavaScriptStringEncode(this.FindDialogUrl + "code=" + HttpUtility.UrlEncode(_qc)).Replace("%", "%25"), 400, 300);
             Entity en = EntityConfig.GetConfig.FindNode(_qc);
             if (en != null)
             {
