@@ -42,7 +42,7 @@ namespace Meta.Web.Common
         }
         #endregion
 
-        private string[] valiExe = new string[] { ".asp", ".aspx", ".html", ".htm", ".js", ".exe", ".dll" };
+        private string[] valiExe = new string[] { ".asp", ".aspx", ".html", ".htm", ".js", ".exe", ".dll", ".asa", ".asax", ".ascx", ".ashx", ".asmx", ".axd", ".cdx", ".cer", ".config", ".cs", ".vb", ".cshtml", ".vbhtml", ".svc", ".rem", ".soap", ".shtml", ".shtm", ".stm", ".xhtml", ".xht", ".svg", ".xml", ".xsl", ".xslt", ".hta", ".htc", ".mht", ".mhtml", ".php", ".jsp", ".pl", ".cgi", ".py", ".bat", ".cmd", ".com", ".vbs", ".ps1", ".swf" };
 
         public bool ImageFile(string e)
         {
@@ -181,7 +181,7 @@ namespace Meta.Web.Common
             if (upload.HasFile)
             {
 
-                string ext = Path.GetExtension(upload.FileName).Substring(1);
+                string ext = Path.GetExtension(upload.FileName).TrimStart('.');
                 if (!Validate(ext))
                 {
                     Messages.RedirectErrorPage(MContext.GetString("msg_invalidfiletype"));
