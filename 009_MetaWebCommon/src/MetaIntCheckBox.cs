@@ -29,7 +29,7 @@ namespace Meta.Web.Common
                 {
                     v = Convert.ChangeType(v, typeof(int));
                 }
-                this.Checked = ((int)v == 1 ? 1 : 0) == 1 ? true : false;
+                this.Checked = (v != null && !(v is DBNull) && Convert.ToInt32(v) == 1) ? true : false;
             }
         }
         #endregion
