@@ -6,9 +6,9 @@ namespace Meta.Web.Common
     {
         public static void CUD(object o, string code, ObjectAction action)
         {
-            // Every create, update or delete first clears cached entries that match "code.", and
-            // only then writes.
-            MCache.RemoveByPattern("code.");
+            // Every create, update or delete first clears cached entries that match the entity
+            // code followed by "-", and only then writes.
+            MCache.RemoveByPattern(code + "-");
 
             Type objtype = EntityConfig.GetConfig.FindNode(code).GetAssemblyType();
 
