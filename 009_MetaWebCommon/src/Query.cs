@@ -173,8 +173,8 @@ namespace Meta.Web.Common
             {
                 qstring += "-" + name + ":" + QeryString[name];
             }
-            return string.Format("{0}-{1}-{2}-{3}-{4}{5}", this.QueryCode, this.PageIndex, this.PageSize,
-                this.StartDate, this.EndDate, qstring);
+            return string.Format("{0}-{1}-{2}-{3}-{4}-{5}{6}", this.QueryCode, this.PageIndex, this.PageSize,
+                this.StartDate, this.EndDate, this.SortOrder, qstring);
         }
     }
 }
