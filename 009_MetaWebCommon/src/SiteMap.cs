@@ -11,7 +11,6 @@ namespace Meta.Web.Common
 {
     public class SiteMap : MapPathbar
     {
-        private static string _text;
         public static NameValueCollection MapNodes
         {
             get
@@ -41,7 +40,7 @@ namespace Meta.Web.Common
 
         public static void SetText(string text)
         {
-            _text = text;
+            MContext.Current["SiteMapText"] = text;
         }
 
         public static void AddNode(string node, string url)
@@ -69,13 +68,14 @@ namespace Meta.Web.Common
             {
                 return;
             }
-            if (string.IsNullOrEmpty(_text))
+            string text = MContext.Current["SiteMapText"] as string;
+            if (string.IsNullOrEmpty(text))
             {     
                this.Text = MContext.GetString("location");
             }
             else
             {
-                this.Text = _text;
+                this.Text = text;
             }        
             if (!this.DesignMode)
             {
