@@ -31,11 +31,17 @@ namespace Meta.Web.Common
 
             string[] names = null;
             names = new string[] { MContext.GetString("state_notset"), MContext.GetString("state_allow"), MContext.GetString("state_deny") };
+            string selected = this.SelectedValue;
+            this.Items.Clear();
             for (int i = 0; i < states.Length; i++)
             {
                 ApproveState state = states[i];
                 ListItem item = new ListItem(names[i], ((int)state).ToString());
                 this.Items.Add(item);
+            }
+            if (this.Items.FindByValue(selected) != null)
+            {
+                this.SelectedValue = selected;
             }
         }
         #endregion
