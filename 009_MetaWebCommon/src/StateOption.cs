@@ -17,6 +17,7 @@ namespace Meta.Web.Common
             // View state is still empty at that point, so Allow reads false and Deny starts
             // selected.
             CreateChildControls();
+            ChildControlsCreated = true;
         }
 
         RadioButtonList CheckList;
@@ -58,18 +59,16 @@ namespace Meta.Web.Common
                 }
                 return false;
             }
-            // Setters only mark an item as selected and never clear the others. The getters test
-            // items 0, 1 and 2 in order, so an earlier item wins when several are marked.
             set
             {
                 ViewState["Allow"] = value;
                 if (value)
                 {
-                    CheckList.Items[0].Selected = true;
+                    CheckList.SelectedIndex = 0;
                 }
                 else
                 {
-                    CheckList.Items[1].Selected = true;
+                    CheckList.SelectedIndex = 1;
                 }
             }
         }
@@ -94,13 +93,13 @@ namespace Meta.Web.Common
                 switch (value)
                 {
                     case ApproveState.Allow:
-                        CheckList.Items[0].Selected = true;
+                        CheckList.SelectedIndex = 0;
                         break;
                     case ApproveState.Deny:
-                        CheckList.Items[1].Selected = true;
+                        CheckList.SelectedIndex = 1;
                         break;
                     case ApproveState.NotSet:
-                        CheckList.Items[2].Selected = true;
+                        CheckList.SelectedIndex = 2;
                         break;
                     default:
                         break;
@@ -128,13 +127,13 @@ namespace Meta.Web.Common
                 switch (value)
                 {
                     case Security.AccessControlEntry.Allow:
-                        CheckList.Items[0].Selected = true;
+                        CheckList.SelectedIndex = 0;
                         break;
                     case Security.AccessControlEntry.Deny:
-                        CheckList.Items[1].Selected = true;
+                        CheckList.SelectedIndex = 1;
                         break;
                     case Security.AccessControlEntry.NotSet:
-                        CheckList.Items[2].Selected = true;
+                        CheckList.SelectedIndex = 2;
                         break;
                     default:
                         break;
