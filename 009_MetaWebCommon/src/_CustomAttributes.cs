@@ -49,11 +49,12 @@ namespace Meta.Web.Common
 
         public static void FieldAccess(_AttributeItem field, ObjectAction action)
         {
-            MCache.RemoveByPattern(string.Format("fields-{0}.", field.SortId));
+            MCache.RemoveByPattern(string.Format("^fields-{0}(-|$)", field.SortId));
             if (action == ObjectAction.Create)
                 field.AttributeField = GetDataField(field.SortId);
 
             CommonDataProvider.Instance().FieldAccess(field, action);
+            MCache.RemoveByPattern(string.Format("^fields-{0}(-|$)", field.SortId));
         }
 
 
