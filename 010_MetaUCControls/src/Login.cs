@@ -59,7 +59,7 @@ namespace Meta.UC.Controls
                             IPassport ipr = p.GetAssembly;
                             if (ipr != null)
                             {
-                                if (flag)
+                                if (!flag)
                                 {
                                     if (p.Type == type)
                                     {
