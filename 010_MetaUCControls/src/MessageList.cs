@@ -58,6 +58,11 @@ namespace Meta.UC.Controls
                 objSet = MessageAccess.GetSendMessages(user.UserId, 1, 100);
             }
 
+            if (objSet == null)
+            {
+                return;
+            }
+
             if (!string.IsNullOrEmpty(this.ToatlControl))
             {
                 Literal litToatl = this.Parent.FindControl(this.ToatlControl) as Literal;
