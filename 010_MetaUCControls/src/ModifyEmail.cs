@@ -52,8 +52,9 @@ namespace Meta.UC.Controls
         {
             if ( !validateCode.IsMatch())
                 Web.Messages.RedirectErrorPage(MContext.GetString("reg_valicodeinvalid"));
-            if (Users.ValidateUser(txtName.Text, txtPassword.Text) )
+            if (Users.ValidateUser(context.UserName, txtPassword.Text) )
             {
+                Page.Session["___emailverified"] = context.UserName;
                 panValidate.Visible =false;
                 panEmail.Visible = true;
             }
@@ -63,6 +64,12 @@ namespace Meta.UC.Controls
 
         void btOK_Click(object sender, EventArgs e)
         {
+            if (!object.Equals(Page.Session["___emailverified"], context.UserName))
+            {
+                Messages.RedirectErrorPage(MContext.GetString("err_passwordinvalid"));
+                return;
+            }
+            Page.Session.Remove("___emailverified");
             Users.ChangeProperty(context.UserName,"email" ,txtEmail.Text);
             context.Redirect( Meta.Urls.GetUrl("space"));
         }
