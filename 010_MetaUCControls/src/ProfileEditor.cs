@@ -23,7 +23,7 @@ namespace Meta.UC.Controls
 
             Meta.Web.CurrentContext context = MContext.Current;
             int userid = context.GetIntFromQueryString("userid");
-            if (userid == -1)
+            if (userid == -1 || (userid != MContext.Current.User.UserId && !Validator.Validate()))
                 userid = MContext.Current.User.UserId;
 
             Profile profile = ProfileAccess.GetProfile(userid);
