@@ -47,7 +47,12 @@ namespace Meta.UC.Controls
 
             HyperLink hLink = this.FindControl("homepage") as HyperLink;
             if(hLink!=null){
-                hLink.NavigateUrl = hLink.Text;
+                Uri homeUri;
+                if (Uri.TryCreate(hLink.Text.Trim(), UriKind.Absolute, out homeUri)
+                    && (homeUri.Scheme == Uri.UriSchemeHttp || homeUri.Scheme == Uri.UriSchemeHttps))
+                {
+                    hLink.NavigateUrl = homeUri.AbsoluteUri;
+                }
             }
 
             MetaLiteral litBirthdate = this.FindControl("Birthdate") as MetaLiteral;
