@@ -74,6 +74,11 @@ namespace Meta.UC.Controls
                 return;
             }
 
+            if (txtNew.Text != txtRnew.Text)
+            {
+                Messages.ShowDialog("两次输入的密码不一致");
+                return;
+            }
             changeUser.ChangePassword(changeUser.UserName, txtNew.Text);
             Page.Response.Redirect(Urls.GetUrl("space"));
         }

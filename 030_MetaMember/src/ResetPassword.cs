@@ -70,6 +70,11 @@ namespace Meta.Member
                     ResourceLoader.GetString("Username", " Wrong")
 				);
             }
+            if (txtNew.Text != txtRnew.Text)
+            {
+                PageHelper.ShowDialog("两次输入的密码不一致", this);
+                return;
+            }
             Meta.Passport.Users.ChangePassword(changeUser.UserName, txtNew.Text);
             Session.Remove(verifyKey);
             PageHelper.RedirectMessagePage(ResourceLoader.GetString("Success"),
