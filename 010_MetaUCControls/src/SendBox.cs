@@ -57,6 +57,8 @@ namespace Meta.UC.Controls
             message.FromUserId = context.User.UserId;
 
             User u = Users.GetUser(txtUser.Text);
+            if (u == null)
+                return;
            
                 MessageAccess.Send(message, new int[] { u.UserId });
           
