@@ -42,9 +42,14 @@ namespace Meta.UC.Controls
                 user = MContext.Current.User;
             }
 
+            if(user==null)
+            {
+                base.Render(writer);
+                return;
+            }
             Profile profile =ProfileAccess.GetProfile(user.UserId);
             Literal title = this.FindControl("title") as Literal;
-            title.Text = user.UserName + " <em>" + user.NickName + "</em>";
+            title.Text = user.UserName + " <em>" + HttpUtility.HtmlEncode(user.NickName) + "</em>";
 
             base.Render(writer);
         }
@@ -72,6 +77,11 @@ namespace Meta.UC.Controls
                 user = MContext.Current.User;
             }
 
+            if (user == null)
+            {
+                base.Render(writer);
+                return;
+            }
             Profile profile = ProfileAccess.GetProfile(user.UserId);
            
 
@@ -88,7 +98,7 @@ namespace Meta.UC.Controls
             StringBuilder sb=new StringBuilder();
 
 
-            if(currentUserId>-1)
+            if(currentUserId>-1 && user.UserId!=currentUserId)
             {
                 sb.Append("<li><a href=\"javascript:showPopWin('" + this.ResolveUrl(Urls.FormatUrl("sendbox",user.UserId)) + "', 500, 336, 'eeee');\">发短消息</a></li>");
 
