@@ -41,7 +41,7 @@ namespace Meta.UC.Controls
                 User user = Users.GetUser(userId);
                 if (user != null)
                 {
-                    litUserName.Text = user.UserName+"["+user.NickName+"]";
+                    litUserName.Text = System.Web.HttpUtility.HtmlEncode(user.UserName+"["+user.NickName+"]");
                 }
             }
             var roles=Roles.GetRolesForUser(userId);
