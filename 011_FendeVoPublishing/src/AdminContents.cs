@@ -253,6 +253,8 @@ namespace FendeVo.Publishing
         /// </summary>
         void Digest_Click(object sender, EventArgs e)
         {
+            Validator.Check(ConsolePermissions.AllowContent);
+
             for (int i = 0; i < gridView.Rows.Count; i++)
             {
 
@@ -307,12 +309,13 @@ namespace FendeVo.Publishing
 
 
                         Content cms = Contents.GetContent(typeCode, id);
+                        Channel itemChannel = ChannelManager.GetChannel(cms.ChannelId);
                         if (channel == null)
                         {
-                            channel = ChannelManager.GetChannel(cms.ChannelId);
+                            channel = itemChannel;
                         }
 
-                        BuildHtml.BuildContent(cms, channel);
+                        BuildHtml.BuildContent(cms, itemChannel);
 
                     }
                 }

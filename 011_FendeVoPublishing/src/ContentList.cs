@@ -210,11 +210,12 @@ namespace FendeVo.Publishing
                     {
                         Guid contentId = new Guid(gridView.DataKeys[i].Value.ToString());
                         Content content = Contents.GetContent(typeCode, contentId);
+                        Meta.Portal.Channels.Channel itemChannel = Meta.Portal.Channels.ChannelManager.GetChannel(content.ChannelId);
                         if (channel == null)
                         {
-                            channel = Meta.Portal.Channels.ChannelManager.GetChannel(content.ChannelId);
+                            channel = itemChannel;
                         }
-                        BuildHtml.BuildContent(content, channel);
+                        BuildHtml.BuildContent(content, itemChannel);
                     }
                 }
                 if (buildlist.Checked && channel != null)
