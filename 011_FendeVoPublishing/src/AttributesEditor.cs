@@ -277,7 +277,7 @@ namespace FendeVo.Publishing
         public void Update()
         {
             // With no fields there is nothing to store, so no record is created.
-            if (fields.Count == 0)
+            if (fields == null || fields.Count == 0)
             {
                 return;
             }
