@@ -264,7 +264,7 @@ namespace FendeVo.Publishing
                 url = ResolveUrl(url);
                  // Opens the channel page in a new browser window through a script written into
                  // the response.
-                 this.Page.Response.Write("<script type='text/javascript'>window.open('" + url + "')</script>");
+                 this.Page.Response.Write("<script type='text/javascript'>window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(url) + "')</script>");
             }
             // Rebinds after every command so the grid reflects the current parentId.
             GridDataBind();
