@@ -72,6 +72,7 @@ namespace FendeVo.Publishing
                 while (_parentId > -1)
                 {
                     Meta.Portal.Channels.Channel channel = Meta.Portal.Channels.ChannelManager.GetChannel(_parentId);
+                    if (channel == null) break;
                     urls.Add(channel.ChannelName, Urls.GetUrl("build") + "?parentid=" + _parentId);
                     _parentId = channel.ParentId;
                 }

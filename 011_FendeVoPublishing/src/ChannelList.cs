@@ -63,6 +63,7 @@ namespace FendeVo.Publishing
                 while (id > -1)
                 {
                     Channel c = ChannelManager.GetChannel(id);
+                    if (c == null) break;
                     parents.Add(c.ChannelName, Web.Configuration.Urls.GetUrl("channellist") + "?parentid=" + id);
                     id = c.ParentId;
                 }
@@ -146,7 +147,7 @@ namespace FendeVo.Publishing
                 url = ResolveUrl(url);
                 // Opens the channel in a new browser window through a script written into the
                 // response.
-                this.Page.Response.Write("<script type='text/javascript'>window.open('" + url + "')</script>");
+                this.Page.Response.Write("<script type='text/javascript'>window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(url) + "')</script>");
             }
             else if (e.CommandName == "edit")
             {
