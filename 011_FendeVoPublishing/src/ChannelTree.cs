@@ -106,12 +106,17 @@ namespace FendeVo.Publishing
             }
         }
 
-        protected override void Render(HtmlTextWriter writer)
+        protected override void OnPreRender(EventArgs e)
         {
-            // -1 is passed as the root id. The tree is added during Render, so base.Render writes
-            // it, but it takes no part in earlier page events.
+            // -1 is passed as the root id. The tree is added during PreRender, so it takes part
+            // in that step and base.Render writes it.
             TreeView tree = CreateTree(-1);
             Controls.Add(tree);
+            base.OnPreRender(e);
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
             base.Render(writer);
         }
     }

@@ -122,11 +122,11 @@ namespace FendeVo.Publishing
             }
         }
 
-        protected override void Render(HtmlTextWriter writer)
+        protected override void OnPreRender(System.EventArgs e)
         {
             TreeView tree = CreateTree(-1);
             Controls.Add(tree);
-            base.Render(writer);
+            base.OnPreRender(e);
         }
     }
 }
