@@ -55,10 +55,10 @@ namespace FendeVo.Publishing
             if (!string.IsNullOrEmpty(fileName) && !IsRelativeName(fileName)) {
                 return;
             }
-            string fullpath = MContext.Current.MapPath("~/" + fileName + ".config");
+            string fullpath = MContext.Current.MapPath(AppSettings.ConfigPath + fileName + ".config");
             FileStream fs = System.IO.File.Open(fullpath, FileMode.Create);
             //保存文本文件 				
-            byte[] b = System.Text.Encoding.Default.GetBytes(txtEditor.Text);
+            byte[] b = System.Text.Encoding.UTF8.GetBytes(txtEditor.Text);
             fs.Write(b, 0, b.Length);
             fs.Close();
  
