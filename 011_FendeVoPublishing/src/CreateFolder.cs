@@ -36,7 +36,7 @@ namespace FendeVo.Publishing
 
 		private void btOK_Click(object sender, EventArgs e)
 		{
-			if(name.Text=="")
+			if(name.Text=="" || name.Text=="." || name.Text==".." || name.Text.IndexOfAny(System.IO.Path.GetInvalidFileNameChars())>=0)
 			{
 				return;
 			}
