@@ -119,8 +119,13 @@ namespace FendeVo.Publishing
 
                 GridDataBind();
             }
-            catch
+            catch (System.Threading.ThreadAbortException)
             {
+                throw;
+            }
+            catch (Exception exp)
+            {
+                Messages.RedirectErrorPage(exp);
             }
         }
 

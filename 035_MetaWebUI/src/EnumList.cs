@@ -112,8 +112,6 @@ namespace Meta.Web.UI
                 item.Code = txtCode.Text;
                 item.EnumType = this.typeCode;
                 item.ParentId = this.parentId;
-                // Any failure here is swallowed, so a rejected insert leaves the grid unchanged
-                // and reports nothing.
                 DataHelper.Execute(item, ActionType.Insert);
 
                 txtCode.Text = "";
@@ -124,7 +122,10 @@ namespace Meta.Web.UI
 
                 this.GridDataBind();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                PageHelper.RedirectErrorPage(ex);
+            }
         }
 
         private void gridView_RowDataBound(object sender, GridViewRowEventArgs e)
