@@ -81,6 +81,10 @@ namespace FendeVo.Publishing
             {
                 case "delete":
                     EnumType item = Meta.Web.Common.Enumerations.GetEnumType(code);
+                    if (item == null)
+                    {
+                        break;
+                    }
                     // Types flagged System are never deleted; the user gets the "system_reserved"
                     // message with the code filled in.
                     if (!item.System)
