@@ -23,7 +23,7 @@ namespace FendeVo.Publishing
             
             string r = this.Context.Request.QueryString ["ret"];
             
-            if (string.IsNullOrEmpty(r)) { r = "/"; }
+            if (string.IsNullOrEmpty(r) || !r.StartsWith("/") || r.StartsWith("//") || r.StartsWith("/\\")) { r = "/"; }
             PassportConfiguration conf =  PassportConfiguration.GetConfig ;
             if (conf.Enable)
             {
@@ -43,11 +43,8 @@ namespace FendeVo.Publishing
                         IPassport pp = p.GetAssembly;
                         if (pp != null)
                         {
-                            if (isSet)
+                            if (isSet || p.Type == type)
                             {
-                                if (p.Type == type) {
-                                    isSet = true;
-                                }
                                 pp.Set(PassportKey.Logout , MContext.Current.UserName , "", 0, out r1);
                             }
  
@@ -61,7 +58,7 @@ namespace FendeVo.Publishing
           
             this.Context.Cache.Remove(System.Web.Security.FormsAuthentication.FormsCookieName);
             
-            this.Context.Response.Write("<script type ='text/javascript'>  window.location.href ='" + r +"'</script>");
+            this.Context.Response.Write("<script type ='text/javascript'>  window.location.href ='" + System.Web.HttpUtility.JavaScriptStringEncode(r) +"'</script>");
         }
 
             

@@ -54,7 +54,9 @@ namespace FendeVo.Controls
             }
             else
             {
-                base.Page.Response.Write("<script>iframe:parent.window.location.href='" + base.Page.Request["ret"] + "';</script>");
+                string r = base.Page.Request["ret"] ?? "";
+                if (!r.StartsWith("/") || r.StartsWith("//") || r.StartsWith("/\\")) { r = ""; }
+                base.Page.Response.Write("<script>iframe:parent.window.location.href='" + System.Web.HttpUtility.JavaScriptStringEncode(r) + "';</script>");
             }
         }
 
