@@ -102,8 +102,8 @@ namespace FendeVo.Publishing
 				up.Enabled=false;
 			}
 
-			Upload.Attributes.Add("onclick","window.showModalDialog('../utility/modalpage.aspx?src=UploadFilesa.aspx?path=/"+CurrentFilesFolder.Value+"/|f=1','','dialogWidth=360px;dialogHeight=120px;status=No;resizable=No;scroll=No')");
-			CreateFolder.Attributes.Add("onclick","window.showModalDialog('../utility/modalpage.aspx?src=CreateFolder.aspx?path=/"+CurrentFilesFolder.Value+"/','','dialogWidth=360px;dialogHeight=120px;status=No;resizable=No;scroll=No')");
+			Upload.Attributes.Add("onclick","window.showModalDialog('../utility/modalpage.aspx?src=UploadFilesa.aspx?path=/"+HttpUtility.JavaScriptStringEncode(CurrentFilesFolder.Value)+"/|f=1','','dialogWidth=360px;dialogHeight=120px;status=No;resizable=No;scroll=No')");
+			CreateFolder.Attributes.Add("onclick","window.showModalDialog('../utility/modalpage.aspx?src=CreateFolder.aspx?path=/"+HttpUtility.JavaScriptStringEncode(CurrentFilesFolder.Value)+"/','','dialogWidth=360px;dialogHeight=120px;status=No;resizable=No;scroll=No')");
 			
 			if(!this.Page.IsPostBack)
 			{
@@ -347,13 +347,13 @@ namespace FendeVo.Publishing
 			string smapp=System.Web.HttpContext.Current.Request.PhysicalApplicationPath;
 			
 			string imagepathname;
-			if(Page.Request.ApplicationPath.EndsWith("//"))
+			if(Page.Request.ApplicationPath.EndsWith("/"))
 			{
 				imagepathname=Page.Request.ApplicationPath;
 			}
 			else
 			{
-				imagepathname=Page.Request.ApplicationPath+"//";	
+				imagepathname=Page.Request.ApplicationPath+"/";	
 			}
 			GalleryPanel.Controls.Clear();
 
