@@ -33,6 +33,8 @@ namespace FendeVo.Publishing
 			ok = FindControl("ok") as Button;
 			cancel = FindControl("cancel") as Button;
 			name = MContext.Current.QueryString["name"];
+			if(name != null && Array.IndexOf(name.Replace('\\','/').Split('/'), "..") >= 0)
+				throw new System.Web.HttpException(400, "Invalid file name.");
 			ok.Click += new EventHandler(ok_Click);
 			cancel.Click += new EventHandler(cancel_Click);
 			txtEdit.Value = IncludeControl.GetStringFromFile(name,"gb2312");
