@@ -52,9 +52,9 @@ namespace FendeVo.Publishing
 
         protected override void SaveData()
         {
-            // Saving requires ChannelAdmin, a different permission from the HtmlAdmin check made
+            // Saving requires HtmlAdmin, the same permission as the check made
             // on load.
-            Validator.Check(PermissionAccess.Admin, ConsolePermissions.ChannelAdmin);
+            Validator.Check(PermissionAccess.Admin, ConsolePermissions.HtmlAdmin);
             base.SaveData();
             // editMode, set in CreateObject, selects Edit or Create.
             SidepageManager.Access((Sidepage)DataSource, editMode ? Operate.Edit : Operate.Create);
