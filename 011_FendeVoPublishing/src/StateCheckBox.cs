@@ -21,11 +21,16 @@ namespace FendeVo.Publishing
         {
             get
             {
-                // Checked yields Approved. Unchecked yields the last assigned state, or the enum's
-                // default if none was set. Setting Value never changes Checked.
+                // Checked yields Approved. Unchecked yields the last assigned state other than Approved,
+                // or the enum's default if none was set. Setting Value checks the box only for Approved.
                 return this.Checked ? Web.Common.ApproveState.Approved : state;
             }
-            set { state = (Web.Common.ApproveState)value; }
+            set
+            {
+                Web.Common.ApproveState newState = (Web.Common.ApproveState)value;
+                this.Checked = newState == Web.Common.ApproveState.Approved;
+                if (!this.Checked) state = newState;
+            }
         }
 
         #endregion

@@ -42,7 +42,8 @@ namespace Meta.Web.UI
             }
             set
             {
-                this.State = (Data.ApproveState)value;
+                this.Checked = (Data.ApproveState)value == Data.ApproveState.Deleted;
+                if (!this.Checked) this.State = (Data.ApproveState)value;
             }
         }
         #endregion
