@@ -114,7 +114,7 @@ namespace Meta.Web.UI
                     p += "<tr><td width='60px'>" + tp.Title + "</td><td width='80px'><input type=text id='" + tp.Name + "' value='" + tp.DefaultValue + "'></input></td><td><div class='help'>" + tp.Description + "</div></td></tr>";
                 }
             }
-            TagParam tm = (tml as IDesgin).DefaulParam;
+            TagParam tm = tml is IDesgin ? (tml as IDesgin).DefaulParam : new TagParam();
             string titleDefault = string.IsNullOrEmpty(tm.Title) ? "" : tm.Title;
             string desDefault = string.IsNullOrEmpty(tm.Description) ? "" : tm.Description;
             string defaultValue = string.IsNullOrEmpty(tm.DefaultValue) ? "" : tm.DefaultValue;
