@@ -45,13 +45,13 @@ namespace FendeVo.Publishing
                 }  
                             
             }
-            TagParam defaultParam =  ((IDesgin)inter).DefaulParam;
+            TagParam defaultParam = inter is IDesgin ? ((IDesgin)inter).DefaulParam : default(TagParam);
 
-            string defaultTit = string.IsNullOrEmpty(defaultParam.Title) ? "内容" : defaultParam.Title;
+            string defaultTit = (object)defaultParam == null || string.IsNullOrEmpty(defaultParam.Title) ? "内容" : defaultParam.Title;
 
-            string defaultDe = string.IsNullOrEmpty(defaultParam.Description) ? "设置标签默认属性,请参考标签说明文档" : defaultParam.Description;
+            string defaultDe = (object)defaultParam == null || string.IsNullOrEmpty(defaultParam.Description) ? "设置标签默认属性,请参考标签说明文档" : defaultParam.Description;
 
-            string defaultValue = string.IsNullOrEmpty(defaultParam.DefaultValue) ? "" : defaultParam.DefaultValue;
+            string defaultValue = (object)defaultParam == null || string.IsNullOrEmpty(defaultParam.DefaultValue) ? "" : defaultParam.DefaultValue;
 
             con += "<tr><td width='60px' valign='top'><b>" + defaultTit + ":</b></td><td colspan=2>" + defaultDe + "</td></tr>";
 
@@ -60,8 +60,8 @@ namespace FendeVo.Publishing
             con += "</table>";
             
             con = html.Replace("[p]", con);
-            con = con.Replace("[tagName]", tagName);
-            con = con.Replace("[ftb]", readFrom);
+            con = con.Replace("[tagName]", HttpUtility.JavaScriptStringEncode(tagName));
+            con = con.Replace("[ftb]", HttpUtility.JavaScriptStringEncode(readFrom));
             con = con.Replace("[tit]", tit);
             con = con.Replace("[des]", desc);
              
