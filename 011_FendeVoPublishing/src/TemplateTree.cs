@@ -90,8 +90,11 @@ namespace FendeVo.Publishing
 
         protected override void Render(HtmlTextWriter writer)
         {
-            // The tree is rebuilt from the enums on every render.
-            TreeView tree = CreateTree();
+            // The tree is rebuilt from the enums on a first load; a postback renders the stored
+            // tree, whose node RaisePostBackEvent has toggled.
+            TreeView tree = Page.IsPostBack ? this.Context.Session[Template_Tree_Key] as TreeView : null;
+            if (tree == null) tree = CreateTree();
+            this.Context.Session[Template_Tree_Key] = tree;
             Controls.Add(tree);
             base.Render(writer);
         }
@@ -102,7 +105,7 @@ namespace FendeVo.Publishing
         {
             TreeView tree = this.Context.Session[Template_Tree_Key] as TreeView;
             // The argument is the ValuePath written into the postback link by FillTree.
-            TreeNode node = tree.FindNode(eventArgument);
+            TreeNode node = tree == null ? null : tree.FindNode(eventArgument);
             if (node != null)
             {
                 node.ToggleExpandState();
