@@ -287,7 +287,7 @@ namespace Meta.Contents {
 			Channel a=cn;
 			// The path runs root first. Parents without a code are skipped, and a missing parent
 			// ends the walk without adding anything.
-			while(a.ParentId>-1) {
+			while(a!=null&&a.ParentId>-1) {
 				a=GetChannel(a.ParentId);
 				if(a!=null&&(!string.IsNullOrEmpty(a.ChannelCode)))
 					paths.Add(a.ChannelCode);

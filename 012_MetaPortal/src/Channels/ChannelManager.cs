@@ -320,7 +320,7 @@ namespace Meta.Portal.Channels
             List<string> s = new List<string>();
             s.Add(cn.ChannelCode);
             Channel channel = cn;
-            while (channel.ParentId > -1)
+            while (channel != null && channel.ParentId > -1)
             {
                 channel = GetChannel(channel.ParentId);
                 if (channel != null)
