@@ -210,14 +210,23 @@ namespace Meta.Portal.Tags
             if (t.GetInterface("IListSource") != null)
             {
                 IListSource ls = (IListSource)o;
-                // For a list collection, the source itself is read as an IList and its first
-                // element is used. An empty collection throws.
+                // For a list collection, the list from GetList is read and its first member list
+                // is used. An empty collection throws.
                 if (ls.ContainsListCollection)
                 {
-                    System.Collections.IList cis = (System.Collections.IList)ls;
+                    System.Collections.IList cis = ls.GetList();
                     if (cis.Count == 0)
                     {
                         throw new Exception("datasource is null");
+                    }
+                    ITypedList tl = cis as ITypedList;
+                    if (tl != null)
+                    {
+                        PropertyDescriptorCollection pds = tl.GetItemProperties(new PropertyDescriptor[0]);
+                        if (pds != null && pds.Count > 0)
+                        {
+                            return (System.Collections.IList)pds[0].GetValue(cis[0]);
+                        }
                     }
                     return (System.Collections.IList)(cis[0]);
                 }

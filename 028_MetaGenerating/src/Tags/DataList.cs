@@ -96,10 +96,13 @@ namespace Meta.Generating.Tags
                 IListSource s = o as IListSource;
                 if (s.ContainsListCollection)
                 {
-                    IList tables = (IList)s;
+                    IList tables = s.GetList();
                     if (tables.Count == 0)
                         throw new Exception("datasource is null");
 
+                    ITypedList tl = tables as ITypedList;
+                    if (tl != null)
+                        return (IList)tl.GetItemProperties(new PropertyDescriptor[0])[0].GetValue(tables[0]);
                     return (IList)tables[0];
                 }
 
