@@ -120,10 +120,15 @@ namespace Meta.Portal.Tags
 				if (list.ContainsListCollection)
 				{
 					//取出第一个列表
-					IList ilist = (IList)list;
+					IList ilist = list.GetList();
 					if (ilist.Count == 0)
 					{
 						throw new Exception("datasource is null");
+					}
+					System.ComponentModel.ITypedList tl = ilist as System.ComponentModel.ITypedList;
+					if (tl != null)
+					{
+						return (IList)tl.GetItemProperties(new System.ComponentModel.PropertyDescriptor[0])[0].GetValue(ilist[0]);
 					}
 					return (IList)ilist[0];
 				}

@@ -81,13 +81,16 @@ namespace Meta.Generating.Tags
                 if (t.GetInterface("IListSource") != null)
                 {
                     IListSource ls = (IListSource)o;
-                    // When the source holds a collection of lists, the source itself is read as a
-                    // list and its first entry is the item list. An empty one throws.
+                    // When the source holds a collection of lists, the list from GetList is read and
+                    // its first member list is the item list. An empty one throws.
                     if (ls.ContainsListCollection)
                     {
-                        IList list = (IList)ls;
+                        IList list = ls.GetList();
                         if (list.Count == 0)
                             throw new Exception("datasource is null");
+                        ITypedList tl = list as ITypedList;
+                        if (tl != null)
+                            return (IList)tl.GetItemProperties(new PropertyDescriptor[0])[0].GetValue(list[0]);
                         return (IList)list[0];
                     }
                     return ls.GetList();
