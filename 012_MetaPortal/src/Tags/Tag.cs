@@ -123,9 +123,9 @@ namespace Meta.Portal.Tags
         public string Render()
         {
             string s = ToHtmlText();
-            foreach (string key in innerTags.Keys)
+            for (int k = innerTags.Count - 1; k >= 0; k--)
             {
-                s = s.Replace(key, innerTags[key]);
+                s = s.Replace(innerTags.GetKey(k), innerTags[k]);
             }
             // True only when ClearTag took out at least one nested tag. Otherwise the text is
             // returned without a second parse.
