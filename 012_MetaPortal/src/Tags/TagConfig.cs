@@ -120,11 +120,11 @@ namespace Meta.Portal.Tags
             xmlDocument.Load(path);
             XmlNode root = xmlDocument.SelectSingleNode("root");
             // Only the first node with a matching TagPrefix is removed. The break also stops the
-            // loop before it would go on over a list that has just changed. Every child of root
-            // must carry a TagPrefix attribute, or this line throws.
+            // loop before it would go on over a list that has just changed. Comments are skipped;
+            // every other child of root must carry a TagPrefix attribute, or this line throws.
             foreach (XmlNode node in root.ChildNodes)
             {
-                if (node.Attributes["TagPrefix"].Value == tagPrefix)
+                if (node.NodeType != XmlNodeType.Comment && node.Attributes["TagPrefix"].Value == tagPrefix)
                 {
                     root.RemoveChild(node);
                     break;

@@ -112,7 +112,7 @@ namespace Meta.Generating.Tags
             XmlNode root = doc.SelectSingleNode("root");
             foreach (XmlNode node in root.ChildNodes)
             {
-                if (node.Attributes["TagPrefix"].Value == tagPrefix)
+                if (node.NodeType != XmlNodeType.Comment && node.Attributes["TagPrefix"].Value == tagPrefix)
                 {
                     root.RemoveChild(node);
                     break;
