@@ -187,9 +187,23 @@ namespace Meta.Portal
         /// </summary>
         public virtual string Parse(IInterpretCreater[] creaters)
         {
-            foreach (IInterpretCreater creater in creaters)
+            string original = _tempLateText;
+            bool top = topTemplate;
+            int n = 0;
+            try
             {
-                this.Parse(creater);
+                foreach (IInterpretCreater creater in creaters)
+                {
+                    //只在最后一次解析时写入版权、视图状态和脚本
+                    topTemplate = top && ++n == creaters.Length;
+                    this.Parse(creater);
+                    _tempLateText = tempLateText;
+                }
+            }
+            finally
+            {
+                _tempLateText = original;
+                topTemplate = top;
             }
             return tempLateText;
         }
