@@ -91,8 +91,8 @@ namespace Meta.Portal
 							}
 							else
 							{
-								// The provider receives the whole alternative, not only this part.
-								tempStr = VariableProvider.Instance().GetVariableValue(var, param);
+								// The provider receives only this part.
+								tempStr = VariableProvider.Instance().GetVariableValue(v, param);
 								if (!string.IsNullOrEmpty(tempStr))
 								{
 									vaule += tempStr;
