@@ -26,7 +26,7 @@ namespace Meta.Portal
             sb.Append("\n");
             foreach (string key in this.Keys)
             {
-                sb.Append(string.Format("<input id=\"{0}\" type=\"hidden\" value=\"{1}\" />", key, this[key]));
+                sb.Append(string.Format("<input id=\"{0}\" type=\"hidden\" value=\"{1}\" />", key, System.Net.WebUtility.HtmlEncode(this[key])));
                 sb.Append("\n");
             }
 

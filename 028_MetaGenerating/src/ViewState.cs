@@ -33,7 +33,7 @@ namespace Meta.Generating
 			
 			foreach (string key in Keys)
 			{
-				sb.AppendLine(string.Format("<input id=\"{0}\" name=\"{0}\" type=\"hidden\" value=\"{1}\" />",key,base[key]));
+				sb.AppendLine(string.Format("<input id=\"{0}\" name=\"{0}\" type=\"hidden\" value=\"{1}\" />",key,System.Net.WebUtility.HtmlEncode(base[key])));
 			}
 			
 			return sb.ToString();
