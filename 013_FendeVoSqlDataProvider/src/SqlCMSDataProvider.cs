@@ -339,7 +339,7 @@ namespace FendeVo.SqlDataProvider
                 }
                 if (specialId > -1)
                 {
-                    where += "or specialId=" + specialId;
+                    where = " state = " + (int)ApproveState.Allow + " and ( " + (tag.Length > 0 ? tag + " or " : "") + " specialId=" + specialId + " ) ";
                 }
                 where += SqlHelper.GetSqlOrder(orderSort);
                 ObjectSet objSet = new ObjectSet();
