@@ -34,6 +34,7 @@ namespace FendeVo.SqlDataProvider
             {
                 while (item.Parent > -1) {
                     item = GetItem(item.Parent);
+                    if (item == null) { break; }
                     items.Add(item.Id.ToString());
                 }
                 items.Add("-1");
@@ -264,7 +265,10 @@ namespace FendeVo.SqlDataProvider
 
                     }
                     string update = " update cms_Attributes set {0} where contentid='{1}' ";
-                    msh.Execute(string.Format(update, sql, att.ContentId));
+                    if (sql.Length > 0)
+                    {
+                        msh.Execute(string.Format(update, sql, att.ContentId));
+                    }
                 }
             }
         }
