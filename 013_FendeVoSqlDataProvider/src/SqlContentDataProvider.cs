@@ -393,7 +393,7 @@ namespace FendeVo.SqlDataProvider
                     wheres.Add("( subject like '%" + SqlHelper.EscapeString(keyWord) + "%')");
                 wheres.Add("getdate()<=ExpiryDate");
                 //条件为大于小于 2007-12-12
-                wheres.Add(" Price >" +minPrice+" AND Price<"+maxPrice);
+                wheres.Add(" Price >" +minPrice.ToString(CultureInfo.InvariantCulture)+" AND Price<"+maxPrice.ToString(CultureInfo.InvariantCulture));
                 wheres.Add("state=" + 1);
 
                 string where = string.Join(" and ", wheres.ToArray());
