@@ -264,6 +264,15 @@ namespace FendeVo.SqlDataProvider
         {
             using (DataProvider dal = new DataProvider("cms_Users"))
             {
+                object password;
+                using (SqlCommand cmd = dal.Command("select password from cms_Users where username = @p0", username))
+                {
+                    password = cmd.ExecuteScalar();
+                }
+                if (password == null || oldPassword != password.ToString())
+                {
+                    return false;
+                }
                 return ChangePassword(username, newPassword);
             }
         }
@@ -495,15 +504,21 @@ namespace FendeVo.SqlDataProvider
             using (DataProvider dal = new DataProvider("cms_messages"))
             {
                 SqlDataReader dr = dal.GetDataReader(pageSize, pageIndex, where, ref total, "postdate desc");
+                sets.TotalCount = total;
+                List<object> ids = new List<object>();
+                List<string> marks = new List<string>();
                 while (dr.Read())
                 {
                     sets.List.Add((Message)ObjectConverter.FillObject(dr, typeof(Message), false));
+                    ids.Add(dr["id"]);
+                    marks.Add("@p" + ids.Count);
                 }
                 dr.Close();
 
-                if (state == 0)
+                if (state == 0 && ids.Count > 0)
                 {
-                    dal.Update(where, "state", 1);
+                    ids.Insert(0, 1);
+                    dal.Update(where + " and id in (" + string.Join(",", marks.ToArray()) + ")", "state", ids.ToArray());
                 }
 
             }
@@ -519,6 +534,7 @@ namespace FendeVo.SqlDataProvider
             using (DataProvider dal = new DataProvider("cms_messages"))
             {
                 SqlDataReader dr = dal.GetDataReader(pageSize, pageIndex, where, ref total, "postdate desc");
+                sets.TotalCount = total;
                 while (dr.Read())
                 {
                     sets.List.Add((Message)ObjectConverter.FillObject(dr, typeof(Message), false));
