@@ -53,18 +53,18 @@ namespace Meta.Web.Guestbook
             if (user == null) user = Users.GetAnonymousUser();
 
 
-                username.Text = user.NickName;
+                username.Text = HttpUtility.HtmlEncode(user.NickName);
                 date.Text = book.CreateDate.ToString();
-                name.Text = book.Name;
+                name.Text = HttpUtility.HtmlEncode(book.Name);
                 sex.Text = book.Sex ? MContext.GetString("cpt_man") : MContext.GetString("cpt_woman");			
-                contact.Text = book.Contact;
-                email.Text = book.Email;
-                ipaddr.Text = book.IPAddress;
+                contact.Text = HttpUtility.HtmlEncode(book.Contact);
+                email.Text = HttpUtility.HtmlEncode(book.Email);
+                ipaddr.Text = HttpUtility.HtmlEncode(book.IPAddress);
                 EnumItem em = Enumerations.GetEnumItem(book.GuestbookType);
                 gtype.Text = em == null ? "" : em.Text;
                 display.Text = book.Display ? MContext.GetString("true") : MContext.GetString("false");
-                subject.Text = book.Subject;
-                content.Text = book.Content;
+                subject.Text = HttpUtility.HtmlEncode(book.Subject);
+                content.Text = HttpUtility.HtmlEncode(book.Content);
                 txtReply.Text = book.Reply;
 			
 			btclose.Click += new EventHandler(btCancel_Click);
