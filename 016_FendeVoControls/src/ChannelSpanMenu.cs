@@ -25,6 +25,10 @@ namespace FendeVo.Controls
                 {
                     channel = ChannelManager.GetChannel(channel.ParentId);
                 }
+                if (channel == null)
+                {
+                    return;
+                }
                 channels = channel.Childs;
             }
             else

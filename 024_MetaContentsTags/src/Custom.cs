@@ -643,11 +643,11 @@ namespace Meta.Contents.Tags {
                 cid = Template.Attributes.GetInt("channelid");
             }
             Channel c = Channels.GetChannel(cid);
+            while (c != null && c.ParentId > -1) {
+                c = Channels.GetChannel(c.ParentId);
+            }
             if (c == null) {
                 return new List<Channel>();
-            }
-            while (c.ParentId > -1) {
-                c = Channels.GetChannel(c.ParentId);
             }
 
             int v = Attributes.GetInt("v", 0);

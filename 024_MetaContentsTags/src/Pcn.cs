@@ -39,9 +39,9 @@ namespace Meta.Contents.Tags
             {
                 bool isTop = this.Attributes.GetBool("top");
                 tp = Channels.GetChannel(cn.ParentId);
-                if (isTop && tp.ParentId > -1)
+                if (isTop && tp != null && tp.ParentId > -1)
                 {
-                    while (tp.ParentId > -1)
+                    while (tp != null && tp.ParentId > -1)
                     {
                         tp = Channels.GetChannel(tp.ParentId);
                     }
