@@ -39,7 +39,7 @@ namespace FendeVo.Controls
 					channel = ChannelManager.GetChannel(channel.ParentId);
 				}
 
-				channels = channel.Childs;
+				channels = channel==null ? ChannelManager.GetChannels(this.ParentID) : channel.Childs;
 			}
 			else
 			{
