@@ -69,12 +69,14 @@ namespace FendeVo.Controls
             if (this.txtBody.Text == "")
             {
                 Messages.ShowDialog("请填写内容!");
+                return;
             }
             Guid guidFromQueryString = this.context.GetGuidFromQueryString("contextid");
             Comment model = new Comment();
             model.ContentId = guidFromQueryString;
             model.Dateline = DateTime.Now;
             model.Subject = "";
+            model.Content = this.Page.Server.HtmlEncode(this.txtBody.Text);
             model.UserIP = this.context.IPAddress;
             model.UserName = (this.ckAnon.Checked || !this.context.IsAuthenticated) ? "匿名" : this.context.User.NickName;
             Comments.Access(model, ObjectAction.Create);
