@@ -23,7 +23,7 @@ namespace FendeVo.Controls
                 comment.ContentId = new Guid(req["contentid"]);
                 comment.Dateline = DateTime.Now;
                 comment.ContentType = req["contenttype"];
-                comment.Content = req["body"];
+                comment.Content = HttpUtility.HtmlEncode(req["body"]);
                 comment.UserIP = req.UserHostAddress;
                 comment.UserName = req["ano"] == "1" || !ctx.IsAuthenticated ? "匿名" : ctx.User.NickName;
                 comment.Subject = req["subject"];
