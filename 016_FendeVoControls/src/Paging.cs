@@ -303,7 +303,7 @@ namespace FendeVo.Controls
         {
             get
             {
-                return this._pageCount;
+                return ((this.TotalData - 1) / this.PageSize) + 1;
             }
         }
 
