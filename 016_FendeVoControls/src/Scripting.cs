@@ -39,7 +39,7 @@ namespace FendeVo.Controls
                         Content content = GetContent();
                         if (content != null)
                         {
-                            this.Text = "document.write('" + content.TotalView.ToString() + "');";
+                            this.Text += "document.write('" + content.TotalView.ToString() + "');";
                         }
                     }
                     else if (key == "totalreply")
@@ -47,7 +47,7 @@ namespace FendeVo.Controls
                         Content content = GetContent();
                         if (content != null)
                         {
-                            this.Text = "document.write('" + content.TotalReply.ToString() + "');";
+                            this.Text += "document.write('" + content.TotalReply.ToString() + "');";
                         }
                     }
                     else if (key == "tag")
