@@ -40,7 +40,7 @@ namespace FendeVo.Controls
                         content = Contents.GetContent(str5, num2);
                         if (content == null)
                         {
-                            this.Text = str5 + " " + num2.ToString();
+                            this.Text = HttpUtility.HtmlEncode(str5) + " " + num2.ToString();
                         }
                         else
                         {
@@ -61,18 +61,18 @@ namespace FendeVo.Controls
                         }
                         catch
                         {
-                            this.Text = "contenttype=" + text;
+                            this.Text = "contenttype=" + HttpUtility.HtmlEncode(text);
                         }
                     }
                     else if (str3 == "currentuser")
                     {
                         if (MContext.Current.IsAuthenticated)
                         {
-                            this.Text = string.Format(MContext.Current.Context.Request["y"], MContext.Current.UserName);
+                            this.Text = HttpUtility.HtmlEncode(string.Format(MContext.Current.Context.Request["y"], MContext.Current.UserName));
                         }
                         else
                         {
-                            this.Text = MContext.Current.Context.Request["n"];
+                            this.Text = HttpUtility.HtmlEncode(MContext.Current.Context.Request["n"]);
                         }
                     }
                     else if (str3 == "statistic")
