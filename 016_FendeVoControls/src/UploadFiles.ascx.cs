@@ -24,7 +24,7 @@ namespace FendeVo.Controls
 		FileUpload fileUpload;
 		Button btOK;
 		string path;
-		private string[] valiExe = {".asp",".aspx",".html",".htm",".js",".exe",".dll" };	
+		private string[] valiExe = {".asp",".aspx",".html",".htm",".js",".exe",".dll",".ashx",".asmx",".ascx",".axd",".svc",".soap",".rem",".xamlx",".config",".cshtml",".vbhtml",".master",".asa",".asax",".cer",".cdx",".shtml",".shtm",".stm",".xhtml",".svg",".svgz",".xml",".xsl",".xslt",".hta",".vbs",".wsf",".bat",".cmd",".com",".php",".jsp",".cgi",".pl" };	
 		string acceptedFileTypes;
 		public UploadFilesA():base()
 		{
@@ -127,7 +127,7 @@ namespace FendeVo.Controls
 		{
 			if(upload.HasFile)
 			{
-				string ext = System.IO.Path.GetExtension(upload.FileName).Substring(1);
+				string ext = System.IO.Path.GetExtension(upload.FileName).TrimStart('.');
 				if(!Validate(ext))
 				{
 					//invalid file

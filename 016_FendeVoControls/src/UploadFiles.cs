@@ -17,7 +17,7 @@ namespace FendeVo.Controls
         private Button btOK;
         private FileUpload fileUpload;
         private string path;
-        private string[] valiExe = new string[] { ".asp", ".aspx", ".html", ".htm", ".js", ".exe", ".dll" };
+        private string[] valiExe = new string[] { ".asp", ".aspx", ".html", ".htm", ".js", ".exe", ".dll", ".ashx", ".asmx", ".ascx", ".axd", ".svc", ".soap", ".rem", ".xamlx", ".config", ".cshtml", ".vbhtml", ".master", ".asa", ".asax", ".cer", ".cdx", ".shtml", ".shtm", ".stm", ".xhtml", ".svg", ".svgz", ".xml", ".xsl", ".xslt", ".hta", ".vbs", ".wsf", ".bat", ".cmd", ".com", ".php", ".jsp", ".cgi", ".pl" };
 
         public UploadFiles()
         {
