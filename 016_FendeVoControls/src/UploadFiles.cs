@@ -8,6 +8,7 @@ namespace FendeVo.Controls
     using System;
     using System.Drawing;
     using System.IO;
+    using System.Web;
     using System.Web.UI;
     using System.Web.UI.WebControls;
 
@@ -57,11 +58,11 @@ namespace FendeVo.Controls
                 string message = this.Upload(this.fileUpload, path);
                 string str2 = MContext.Current.QueryString["t"];
                 string str3 = MContext.Current.QueryString["e"];
-                if (string.IsNullOrEmpty(str2))
+                if (string.IsNullOrEmpty(str2) || !System.Text.RegularExpressions.Regex.IsMatch(str2, "^[A-Za-z0-9_.-]+$"))
                 {
                     str2 = "0";
                 }
-                base.Page.Response.Write("<script>javascript:window.parent.__modalsetvalue('" + str3 + "','" + message + "'," + str2 + "); parent.hidePopWin(false);</script>");
+                base.Page.Response.Write("<script>javascript:window.parent.__modalsetvalue('" + HttpUtility.JavaScriptStringEncode(str3) + "','" + HttpUtility.JavaScriptStringEncode(message) + "'," + str2 + "); parent.hidePopWin(false);</script>");
             }
         }
 
@@ -135,7 +136,7 @@ namespace FendeVo.Controls
         {
             if (upload.HasFile)
             {
-                string fileName = Path.GetExtension(upload.FileName).Substring(1);
+                string fileName = Path.GetExtension(upload.FileName).TrimStart('.');
                 if (this.Validate(fileName))
                 {
                     string str = Path.GetFileName(upload.FileName);
@@ -149,6 +150,11 @@ namespace FendeVo.Controls
                         }
                         else
                         {
+                            if (!this.Validate(Path.GetExtension(str3.TrimEnd(new char[] { '.', ' ' })).TrimStart('.')))
+                            {
+                                Messages.RedirectErrorPage(MContext.GetString("msg_invalidfiletype"));
+                                return "";
+                            }
                             str = str3;
                         }
                     }

@@ -67,7 +67,7 @@ namespace FendeVo.Controls
 
         protected override string SaveFile(System.Web.HttpPostedFile pf, string fileName)
         {
-            string ext = Path.GetExtension(fileName).Substring(1);
+            string ext = Path.GetExtension(fileName).TrimStart('.');
             if (Validate(ext))
             {
                 
