@@ -13,7 +13,7 @@ namespace FendeVo.Controls
 {
     public class UploadFilesB : ExtendFileUpload
     {
-        string[] valiExe = new string[] { ".asp", ".aspx", ".html", ".htm", ".js", ".exe", ".dll" };
+        string[] valiExe = new string[] { ".asp", ".aspx", ".html", ".htm", ".js", ".exe", ".dll", ".ashx", ".asmx", ".asax", ".ascx", ".asa", ".axd", ".cer", ".cdx", ".config", ".cshtml", ".vbhtml", ".master", ".svc", ".soap", ".rem", ".shtml", ".shtm", ".stm", ".xhtml", ".svg", ".php", ".jsp", ".cs", ".vb", ".bat", ".cmd", ".ps1", ".vbs" };
         private string acceptedFileTypes;
         protected override void OnSaved()
         {
