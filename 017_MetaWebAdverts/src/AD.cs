@@ -115,7 +115,7 @@ window.setInterval('[function]()',1)
                     fmt.Add("lastScrollY", clientid + "_Y");
                     fmt.Add("id", clientid);
                     fmt.Add("function", clientid + "_float");
-                    Template.Script.RegisterScript("Floater_Script", fmt.Format(script));
+                    Template.Script.RegisterScript("Floater_Script_" + clientid, fmt.Format(script));
 
                     string html = "<div id=\"" + clientid + "\" style=\"z-index:99;position:absolute;";
                     // Offsets of -1 are left out. Left wins over right, which defaults to 0.
