@@ -18,8 +18,14 @@ namespace Meta.Web.Adverts
         {
             // Cache entries are removed before the write so that the next read reloads from the
             // provider.
+            string name = advert.Name;
+            if (string.IsNullOrEmpty(name))
+            {
+                Advert stored = GetAdvert(advert.AdvertId);
+                if (stored != null) name = stored.Name;
+            }
             MCache.Remove(string.Format("advert-{0}", advert.AdvertId));
-            MCache.Remove("advert-N:" + advert.Name);
+            MCache.Remove("advert-N:" + name);
             MCache.RemoveByPattern("adverts.");
 
             return AdvertDataProvider.Instance().Access(advert, action);
