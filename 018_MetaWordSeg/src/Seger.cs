@@ -14,6 +14,7 @@ namespace Meta.WordSeg
         //词典树，类static
         private static Hashtable chartable = new Hashtable();
         private static bool DictLoaded = false;
+        private static readonly object dictLock = new object();
         //统计词典加载时间
         private static double dictLoad = 0;
         public double DictLoadTime
@@ -39,12 +40,15 @@ namespace Meta.WordSeg
         #region 建立词典树
         private void LoadDict()
         {
-            if (DictLoaded)
-                return;
+            lock (dictLock)
+            {
+                if (DictLoaded)
+                    return;
 
-            BuidDictTree();
+                BuidDictTree();
 
-            DictLoaded = true;
+                DictLoaded = true;
+            }
         }
 
         private void BuidDictTree()
