@@ -64,7 +64,8 @@ namespace Meta
 		{
 			Configuration webConfig = WebConfigurationManager.OpenWebConfiguration("~");
 			KeyValueConfigurationElement set = webConfig.AppSettings.Settings[key];
-			set.Value = val;
+			if (set == null) webConfig.AppSettings.Settings.Add(key, val);
+			else set.Value = val;
 			webConfig.Save();
 			MCache.Remove("MCACHE_CONFIG_APPSETTINGS");
 		}
