@@ -54,7 +54,9 @@ namespace Meta.Diagnostics
 			// For cmd, end of input ends the shell. Without this close, WaitForExit would not
 			// return.
 			this._writer.Close();
+			string output = this._reader.ReadToEnd();
 			this._process.WaitForExit();
+			this._reader = new StreamReader(new MemoryStream(this._reader.CurrentEncoding.GetBytes(output)), this._reader.CurrentEncoding);
 			return this._reader;
 		}
 
