@@ -161,15 +161,17 @@ namespace  Meta.Diagnostics
 		}
 
 		/// <summary>
-		/// The path is cut at the first dot after position 0 and reformatted. The stored field is
+		/// The path is cut at the first dot of its file name, after position 0, and reformatted. The stored field is
 		/// overwritten, so later reads return the cut value. For example, "logs/trace.log" becomes
 		/// "logs/trace".
 		/// </summary>
 		public static string TracingTraceFile {
 			get {
-				if(tracingTraceFile.IndexOf('.')>0)
+				int sep = tracingTraceFile.LastIndexOfAny(new char[]{'/','\\'});
+				int dot = tracingTraceFile.IndexOf('.', sep+1);
+				if(dot>0)
 				{
-					tracingTraceFile = tracingTraceFile.Substring(0,tracingTraceFile.IndexOf('.'));
+					tracingTraceFile = tracingTraceFile.Substring(0,dot);
 					tracingTraceFile= Locations.Fomat(tracingTraceFile);
 				}
 				return tracingTraceFile;
