@@ -8,13 +8,13 @@ namespace Meta.Diagnostics{
 		/// </summary>
 		public const string Counter_Per_ProcessorTime="% Processor Time";
 		public const string Counter_Per_UserTime="% User Time";
-		public const string Counter_PrivilegedTime="Privileged Time";
+		public const string Counter_PrivilegedTime="% Privileged Time";
 		public const string Counter_Interrupts = "Interrupts/sec";
 		public const string Counter_Per_DPC="% DPC Time";
 		public const string Counter_Per_Interrupt = "% Interrupt Time";
 		public const string Counter_DPCs = "DPCs Queued/sec";
 		public const string Counter_DPCRate = "DPC Rate";
-		public const string Counter_Idle = "Idle Time";
+		public const string Counter_Idle = "% Idle Time";
 		public const string Countert_Per_C1 ="% C1 Time";
 		public const string Counter_Per_C2 ="% C2 Time";
 		public const string Counter_Per_C3 ="% C3 Time";
