@@ -174,10 +174,10 @@ namespace Meta
 			CustomErrorsSection customError = (CustomErrorsSection)WebConfigurationManager.GetWebApplicationSection("system.web/customErrors");
 			
 			string errMEssage="";
-			// When custom errors are On, the full exception text is shown; otherwise only the
+			// When custom errors are Off, the full exception text is shown; otherwise only the
 			// first line of an MException, either the error itself or its inner exception, or a
 			// generic resource message.
-			if(customError.Mode==CustomErrorsMode.On)
+			if(customError.Mode==CustomErrorsMode.Off)
 				errMEssage=HttpUtility.HtmlEncode(context.Server.GetLastError().ToString()).Replace("\n","<br>");
 			else
 			{
