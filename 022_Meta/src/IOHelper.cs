@@ -203,10 +203,12 @@ namespace Meta
 
             WebRequest wReq = WebRequest.Create(url);
             wReq.Timeout = 20000;
-            WebResponse wResp = wReq.GetResponse();
-            Stream s = wResp.GetResponseStream();
-            StreamReader sr = new StreamReader(s);
-            return sr.ReadToEnd();
+            using (WebResponse wResp = wReq.GetResponse())
+            using (Stream s = wResp.GetResponseStream())
+            using (StreamReader sr = new StreamReader(s))
+            {
+                return sr.ReadToEnd();
+            }
         }
 
         /// <summary>
