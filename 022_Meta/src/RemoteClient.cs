@@ -34,6 +34,7 @@ namespace Meta{
 				}
 
 				objUrls.Add("RemoteServer",rootUrl + "/RemoteServer.rem");
+				logined = true;
 			} catch ( Exception ex){
 				throw ex;
 			}
