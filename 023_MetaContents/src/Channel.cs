@@ -279,7 +279,7 @@ namespace Meta.Contents
                 }
                 // The parent's template is copied into this section the first time it is read, so
                 // later changes to the parent are not seen here.
-                if (string.IsNullOrEmpty(contentTemplate) && ParentId > -1)
+                if (string.IsNullOrEmpty(contentTemplate) && ParentId > 0)
                 {
                     Channel ch = Channels.GetChannel(ParentId);
                     contentTemplate = ch.ContentTemplate;
@@ -370,7 +370,7 @@ namespace Meta.Contents
             // For an address ending in "/", the page name is added to get a file to rewrite.
             if (temp=url.EndsWith("/"))
             {
-                containerPage += this.channelPage;
+                containerPage += this.ChannelPage;
             }
 
             if (containerPage.EndsWith(".aspx", StringComparison.OrdinalIgnoreCase))

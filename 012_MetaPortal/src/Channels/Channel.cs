@@ -181,7 +181,7 @@ namespace Meta.Portal.Channels
         {
             get
             {
-                if (string.IsNullOrEmpty(contentTemplate) && ParentId > -1)
+                if (string.IsNullOrEmpty(contentTemplate) && ParentId > 0)
                 {
                     Channel ch = ChannelManager.GetChannel(ParentId);
                     contentTemplate = ch.ContentTemplate;
