@@ -66,8 +66,8 @@ namespace Meta.Contents
         private string contentPath;
         /// <summary>
         /// When unset, the path is built as the channel path, then the codes of the parents walking
-        /// upward, then this Code. The parent codes therefore come out in reverse order from the
-        /// nearest parent outward.
+        /// upward, then this Code. The parent codes are placed outermost first, ending with the
+        /// nearest parent.
         /// </summary>
         public string ContentPath
         {
@@ -77,12 +77,13 @@ namespace Meta.Contents
                     contentPath = Channels.ChannelPath(Channel);
 
                     ChildContent parent = GetParent;
+                    string parentPath = "";
                     while (parent != null)
                     {
-                        contentPath += "/" + parent.Code;
+                        parentPath = "/" + parent.Code + parentPath;
                         parent = parent.GetParent;
                     }
-                    contentPath += "/" + Code;
+                    contentPath += parentPath + "/" + Code;
                 }
                 return contentPath;
             }
