@@ -379,8 +379,8 @@ namespace Meta.Contents
                 if (autoDes && string.IsNullOrEmpty(this.description))
                     this.description = HtmlEncode(GetDescription());
                 // Runs of whitespace collapse to one space. A null description with
-                // AutoDescription off would make Regex.Replace throw here.
-                return Regex.Replace(description, @"\s+", " ").Replace("\r", "").Trim();
+                // AutoDescription off is read as an empty string.
+                return Regex.Replace(description ?? "", @"\s+", " ").Replace("\r", "").Trim();
             }
             set { this.description = value; }
         }
@@ -892,7 +892,7 @@ namespace Meta.Contents
         public string Re(string num, string value)
         {
             // recommends is a '|' separated list of recommendation numbers.
-            if (StringHelper.InArray(num, recommends.Split('|'), true))
+            if (!string.IsNullOrEmpty(recommends) && StringHelper.InArray(num, recommends.Split('|'), true))
                 return value;
             return "";
         }
