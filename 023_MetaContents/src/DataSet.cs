@@ -149,6 +149,7 @@ namespace Meta.Contents
 
         public IEnumerator GetEnumerator()
         {
+            this.Reset();
             return this;
         }
 
