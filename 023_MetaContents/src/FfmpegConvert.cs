@@ -11,8 +11,8 @@ namespace Meta.Contents
     {
         #region IFlvConvert 成员
         /// <summary>
-        /// Returns true once ffmpeg is started, not when conversion finishes; the process is not
-        /// awaited or checked.
+        /// Returns true once the ffmpeg conversion has exited; its exit code is not
+        /// checked.
         /// </summary>
         public bool Convert(string srcfile, string size)
         {
@@ -37,10 +37,12 @@ namespace Meta.Contents
 
                 ProcessStartInfo start = new ProcessStartInfo(ffmpeg, cmd);
 
-                Process.Start(start);
+                using (Process process = Process.Start(start))
+                {
+                    process.WaitForExit();
+                }
 
-                // Runs at once, possibly before the flv file exists, since the conversion above is
-                // still running.
+                // Runs after the conversion above has exited, so the flv file has been written.
                 CreateTumbnail(targetfile, size);
 
                 return true;
