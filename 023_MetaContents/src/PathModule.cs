@@ -147,11 +147,11 @@ namespace Meta.Contents
             #endregion
 
             #region 路由路径
-            if (path.StartsWith(appPath))
+            if (path.StartsWith(appPath, StringComparison.OrdinalIgnoreCase))
             {
                 // Only a bare file name directly under the application root maps to a same-named
                 // template. Deeper or unknown paths go to the home page, ~/index.aspx.
-                if (path.Substring(appPath.Length).IndexOf("/") == -1)
+                if (path.Substring(appPath.Length).TrimStart('/').IndexOf("/") == -1)
                 {
                     string temp = Meta.Generating.TemplateHelper.GetTemplatePath;
                     if (File.Exists(MContext.MapPath(temp + Path.GetFileName(path))))
