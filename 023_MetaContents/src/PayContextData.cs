@@ -15,7 +15,7 @@ namespace Meta.Contents {
         /// </summary>
         private static Hashtable Pays {
             get {
-                pays = (HttpContext.Current.Session[key] as Hashtable);
+                Hashtable pays = (HttpContext.Current.Session[key] as Hashtable);
                 if (pays == null) {
                     pays = new Hashtable();
                     HttpContext.Current.Session[key] = pays;
@@ -23,8 +23,6 @@ namespace Meta.Contents {
                 return pays;
             }
         }
-
-        private static Hashtable pays;
 
         public static object Get(string no) {
             return Pays[no];
