@@ -85,7 +85,8 @@ namespace Meta.Contents
         {
            // The lookup is by order id, so an existing record for that order is reused and only
            // its paid flag changes; type and amount of the first call are kept.
-           PayLog l=DataHelper.Get(EntityCode,orderId) as PayLog;
+           List<object> logs=GetLogs(orderId);
+           PayLog l=(logs!=null&&logs.Count>0)?logs[0] as PayLog:null;
            if(l!=null){
               l.Paid=p;
               DataHelper.Access(EntityCode,l,ActionType.Update);
