@@ -29,11 +29,10 @@ namespace Meta.Contents
         {
             get
             {
-                // An empty id is filled on first read with a random number from 10 to 19 and kept,
-                // so two unsaved instances may get the same id.
+                // An empty id is filled on first read with a new unique identifier and kept.
                 if (string.IsNullOrEmpty(id))
                 {
-                    id = new System.Random().Next(10, 20).ToString();
+                    id = System.Guid.NewGuid().ToString("N");
                 }
                 return id;
             }
