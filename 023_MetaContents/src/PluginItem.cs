@@ -180,9 +180,8 @@ namespace Meta.Contents
         /// <returns></returns>
         public override int  GetHashCode()
         {
-            // The hash comes from object identity, so two equal items usually hash differently and
-            // hashed lookups by Code will not find a match.
-            return base.GetHashCode();
+            // The hash comes from Code, so items that are equal by Code hash alike.
+            return Code == null ? 0 : Code.GetHashCode();
         }
 
         /// <summary>
