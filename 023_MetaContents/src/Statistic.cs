@@ -151,8 +151,8 @@ namespace Meta.Contents
             if (sts == null)
             {
                 sts = new List<IStatistic>();
-                // Holds the Statistic object itself, which Instance updates again later because it
-                // returns the same cached object.
+                // Holds the Statistic object at index 0, which is replaced with the current Instance
+                // each time the list is requested.
                 sts.Add(Instance);
                 sts.Add(new ContentStatistic());
 
@@ -182,6 +182,7 @@ namespace Meta.Contents
 
                 MCache.Insert(cnk, sts);
             }
+            sts[0] = Instance;
             return sts;
         }
     }
