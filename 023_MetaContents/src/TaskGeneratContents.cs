@@ -38,9 +38,9 @@ namespace Meta.Contents
             int workerThreads = SiteConfig.GetConfig().WorkerThreads;
             foreach (Channel cn in channels)
             {
-                progress = "生成栏目" + cn.ChannelName + "页面...";
                 if (cn != null)
                 {
+                    progress = "生成栏目" + cn.ChannelName + "页面...";
                     if (cn.ContentType < 0)
                     {
                         Log.WriteError(DateTime.Now + " 生成栏目[" + cn.ChannelName + "] 内容时,无法识别内容类型,被忽略!");

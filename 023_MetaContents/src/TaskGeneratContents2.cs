@@ -40,10 +40,10 @@ namespace Meta.Contents
         {
             foreach (Channel cn in channels)
             {
-                // cn is dereferenced here before the null check below.
-                progress = "生成栏目" + cn.ChannelName + "页面...";
+                // cn is dereferenced only after the null check.
                 if (cn != null)
                 {
+                    progress = "生成栏目" + cn.ChannelName + "页面...";
                     if (cn.ContentType < 0)
                     {
                         Log.WriteError(DateTime.Now + " 生成栏目[" + cn.ChannelName + "] 内容时,无法识别内容类型,被忽略!");
@@ -51,8 +51,8 @@ namespace Meta.Contents
                     else
                     {
                         // pageSize is reused as the DivRem remainder. For example, a top of 45
-                        // gives count 2 with remainder 5, so pages are 20 then 5 wide. This makes
-                        // the last page fetch only the remainder.
+                        // gives count 2 with remainder 5, so the last page keeps 5 items. This makes
+                        // the last page use only the remainder.
                         int pageSize = 20;
                         // A top below 1 means "all", capped at one million items.
                         int total = topcount < 1 ? 1000000 : topcount;
@@ -70,12 +70,15 @@ namespace Meta.Contents
                                 {
                                     s = pageSize;
                                 }
-                                // Page i+1 with size s. For a short last page, asking page 3 with
-                                // size 5 does not give items 41-45 when earlier pages used size
-                                // 20.
-                                ObjectSet os = Accessor.GetContents(ContentConfig.GetCode(cn.ContentType), -1, cn.ChannelId, "", start, end, i + 1, s, new SortOrder());
+                                // Page i+1 with size 20, of which only the first s items are used.
+                                ObjectSet os = Accessor.GetContents(ContentConfig.GetCode(cn.ContentType), -1, cn.ChannelId, "", start, end, i + 1, 20, new SortOrder());
+                                int n = 0;
                                 foreach (Content item in os.List)
                                 {
+                                    if (n++ >= s)
+                                    {
+                                        break;
+                                    }
                                     try
                                     {
                                         var cnt = item.Channel;
