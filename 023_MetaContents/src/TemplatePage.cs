@@ -183,16 +183,16 @@ namespace Meta.Contents
             //先把页面写成文件
             System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(GeneratConfig.GetConfig().Charset);
             
-            // Create truncates any existing file; write errors are swallowed, so a partial or
-            // empty file can remain.
+            Byte[] buffer = encoding.GetBytes(this.Content);
+
+            // Create truncates any existing file; write errors are passed on to the caller.
             FileStream fs = File.Open(path, FileMode.Create);
 
             try
             {
-                Byte[] buffer = encoding.GetBytes(this.Content);
                 fs.Write(buffer, 0, buffer.Length);
             }
-            catch { }
+            catch { throw; }
             finally
             {
                 fs.Close();
