@@ -9,9 +9,9 @@ namespace Meta.Contents {
 		public void CreateUrl(string loc,DateTime lastmod,ChangefreqType changefreq,double priority) {
 			Url item=new Url();
 			item.Changefreq=changefreq.ToString();
-			// Escapes XML special characters by hand; "&" must be replaced first so that later
-			// entities are not escaped twice.
-			item.Loc=Transact(loc);
+			// XML special characters are escaped by the serializer, so the location is stored
+			// as given.
+			item.Loc=loc;
 			item.Priority=priority.ToString();
 			item.Lastmod=DateTimeToW3C(lastmod);
 			this.Add(item);
