@@ -108,7 +108,7 @@ namespace Meta.Contents
 			rd.UserId= userId ;
 			rd.ScoreAction = ScoreAction.Exchange ;
 			rd.ScoreValue = ns ;
-			rd.Name = c.Name;
+			rd.Name = b.Name;
 			rd.Comment = comment;
 			Scores.Record( rd );
 			
