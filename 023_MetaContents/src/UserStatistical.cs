@@ -168,13 +168,12 @@ namespace Meta.Contents
 
         public static UserStatistical ToCount(int userID, string contentType, int channelid)
         {
-            // Cache key omits contentType, so calls differing only by content type share one
-            // cached result.
-            UserStatistical insm = MCache.Get("MCACHE_USERSTATISTICAL-" + userID + "-" + channelid) as UserStatistical;
+            // Cache key includes contentType, so each content type gets its own cached result.
+            UserStatistical insm = MCache.Get("MCACHE_USERSTATISTICAL-" + userID + "-" + channelid + "-" + contentType) as UserStatistical;
             if (insm == null)
             {
                 insm = ContentDataProvider.Instance().ToCountOfUser(userID, contentType, channelid, DateTime.MinValue);
-                MCache.Insert("MCACHE_USERSTATISTICAL-" + userID + "-" + channelid, insm);
+                MCache.Insert("MCACHE_USERSTATISTICAL-" + userID + "-" + channelid + "-" + contentType, insm);
             }
             // User is reassigned on every call, including cache hits, so the cached object always
             // carries the current user record.
@@ -184,12 +183,12 @@ namespace Meta.Contents
 
         public static UserStatistical ToCount(int userID, string contentType, int channelid, DateTime start)
         {
-            // Start date is part of the key, so each distinct start gets its own cached entry.
-            UserStatistical insm = MCache.Get("MCACHE_USERSTATISTICAL-" + userID + "-" + channelid + "-" + start) as UserStatistical;
+            // Content type and start date are part of the key, so each distinct pair gets its own cached entry.
+            UserStatistical insm = MCache.Get("MCACHE_USERSTATISTICAL-" + userID + "-" + channelid + "-" + contentType + "-" + start) as UserStatistical;
             if (insm == null)
             {
                 insm = ContentDataProvider.Instance().ToCountOfUser(userID, contentType, channelid, start);
-                MCache.Insert("MCACHE_USERSTATISTICAL-" + userID + "-" + channelid + "-" + start, insm);
+                MCache.Insert("MCACHE_USERSTATISTICAL-" + userID + "-" + channelid + "-" + contentType + "-" + start, insm);
             }
             insm.User = Users.GetUser(userID);
             return insm;
