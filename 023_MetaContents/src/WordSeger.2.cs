@@ -35,10 +35,16 @@ namespace Meta.Contents
             }
         }
 
+        static readonly object dictLock = new object();
+
         internal static void LoadDict(){
-            if (!DictLoaded && !DictLoading)
+            lock (dictLock)
             {
-                new Thread(BuidDictTree).Start();
+                if (!DictLoaded && !DictLoading)
+                {
+                    DictLoading = true;
+                    new Thread(BuidDictTree).Start();
+                }
             }
         }
 
@@ -77,8 +83,12 @@ namespace Meta.Contents
             sr.Close();
             sr.Dispose();
             dictLoad = (double)(DateTime.Now.Ticks - start) / 10000000;
-            DictLoaded = true;
-            DictLoading = false;
+            lock (dictLock)
+            {
+                DictLoaded = true;
+                DictLoading = false;
+                Monitor.PulseAll(dictLock);
+            }
         }
 
         /// <summary>
@@ -90,6 +100,13 @@ namespace Meta.Contents
         public static string[] SegText(string text,out double segTime )
         {
             LoadDict();
+            lock (dictLock)
+            {
+                while (!DictLoaded && DictLoading)
+                {
+                    Monitor.Wait(dictLock);
+                }
+            }
             long start = DateTime.Now.Ticks;
 
             string ResultText = "";
@@ -189,7 +206,7 @@ namespace Meta.Contents
                 }
                 System.Globalization.NumberFormatInfo nfi = new System.Globalization.NumberFormatInfo();
                  nfi = new System.Globalization.CultureInfo("en-US", false).NumberFormat;  
-                return decimal.Parse(price.ToString("N",nfi));
+                return decimal.Parse(price.ToString("N",nfi), nfi);
             }
         }
         public decimal Price

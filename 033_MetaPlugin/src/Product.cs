@@ -37,7 +37,7 @@ namespace Meta.Plugin
                 numberFormatInfo = new CultureInfo("en-US", false).NumberFormat;
                 // Formats with two decimals in en-US form and parses back, e.g. 12.345 gives
                 // "12.35" and 12.35.
-                return Decimal.Parse(price.ToString("N", numberFormatInfo));
+                return Decimal.Parse(price.ToString("N", numberFormatInfo), numberFormatInfo);
             }
         }
 
