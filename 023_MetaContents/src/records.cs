@@ -112,6 +112,7 @@ namespace Meta.Contents
                     HttpContext.Current.Response.AppendCookie(cookie);
                 }
 
+                cookie.Expires = DateTime.Now.AddYears(50);
                 HttpContext.Current.Items[key] = cookie;
             }
 
