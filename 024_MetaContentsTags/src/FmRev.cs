@@ -44,13 +44,13 @@ namespace Meta.Contents.Tags
             {
                 Content content = Accessor.GetContent(request["type"], TypeParse.ToInt(request["id"])); ;
                 if(content==null)
-                    return "<script>window.location.href='" + System.Web.HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('出错!');</script>";
+                    return "<script>window.location.href='" + GetReferrer() + "';alert('出错!');</script>";
                 if (!content.Allowreply)
-                    return "<script>window.location.href='" + System.Web.HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('该内容被编辑设为不允许评论!');</script>";
+                    return "<script>window.location.href='" + GetReferrer() + "';alert('该内容被编辑设为不允许评论!');</script>";
                 //用户验证
                 int cid = content.ChannelId > Channels.ContentChannelFactor ? content.ChannelId - Channels.ContentChannelFactor : content.ChannelId;
                 if (!Permissions.Validate(cid, PermissionType.Reply))
-                    return "<script>window.location.href='" + System.Web.HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('你没有权限评论此内容!');</script>";
+                    return "<script>window.location.href='" + GetReferrer() + "';alert('你没有权限评论此内容!');</script>";
 
                 Comment cmt = new Comment();
                 cmt.ContentId = content.ContentId;
@@ -66,12 +66,17 @@ namespace Meta.Contents.Tags
                 cmt.Poll = request["poll"];
                 cmt.UserName = user.NickName;
                 Comments.Access(cmt, ActionType.Add);                
-                return "<script>window.location.href='" + System.Web.HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('评论已提交！');</script>";
+                return "<script>window.location.href='" + GetReferrer() + "';alert('评论已提交！');</script>";
             }
             catch (Exception ex)
             {
-                return "<script>window.location.href='" + System.Web.HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('" + ex.Message + "!');</script>";
+                return "<script>window.location.href='" + GetReferrer() + "';alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "!');</script>";
             }
+        }
+        private static string GetReferrer()
+        {
+            Uri referrer = System.Web.HttpContext.Current.Request.UrlReferrer;
+            return referrer == null ? "" : HttpUtility.JavaScriptStringEncode(referrer.ToString());
         }
         private void SetEmUrl(ref string data)
         {

@@ -646,9 +646,9 @@ namespace Meta.Contents.Tags
             }
             catch (Exception exception)
             {
-                return this.GetBack(exception.Message);
+                return this.GetBack(HttpUtility.JavaScriptStringEncode(exception.Message));
             }
-            return ("<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('提交成功，感谢你的参与！');</script>");
+            return ("<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('提交成功，感谢你的参与！');</script>");
         }
 
         protected override string GetPostPage()
@@ -658,7 +658,7 @@ namespace Meta.Contents.Tags
 
         private string GetResult(string s)
         {
-            return ("<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('" + s + "');</script>");
+            return ("<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('" + s + "');</script>");
         }
 
         private string GetBack(string s)
@@ -918,9 +918,9 @@ namespace Meta.Contents.Tags
             }
             catch (Exception exception)
             {
-                return this.GetBack(exception.Message);
+                return this.GetBack(HttpUtility.JavaScriptStringEncode(exception.Message));
             }
-            return ("<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('提交成功，感谢你的参与！');</script>");
+            return ("<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('提交成功，感谢你的参与！');</script>");
         }
 
         protected override string GetPostPage()
@@ -930,7 +930,7 @@ namespace Meta.Contents.Tags
 
         private string GetResult(string s)
         {
-            return ("<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('" + s + "');</script>");
+            return ("<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('" + s + "');</script>");
         }
 
         private string GetBack(string s)

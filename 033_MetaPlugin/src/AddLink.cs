@@ -33,15 +33,15 @@ namespace Meta.Plugin
                 o.Enable = false;
                 if (string.IsNullOrEmpty(o.Title) || string.IsNullOrEmpty(o.Url))
                 {
-                    return "<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('必须填写网站名称和地址!');</script>";
+                    return "<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('必须填写网站名称和地址!');</script>";
                 }
                 LinkAccess.Access(o, ActionType.Add);
             }
             catch (Exception ex)
             {
-                return "<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('" + ex.Message + "!');</script>";
+                return "<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "!');</script>";
             }
-            return "<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('提交成功！');</script>";
+            return "<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('提交成功！');</script>";
         }
     }
 }

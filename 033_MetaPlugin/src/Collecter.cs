@@ -827,7 +827,7 @@ namespace Meta.Plugin
 			EnumType et = Dictionarys.GetDDType("msggroup");
 
 			if (!Permissions.Validate(et.ID + 20000, TypeParse.ToInt(request["gid"]))) {
-				return "<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('你所在的用户组没有权限发留言!');</script>";
+				return "<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('你所在的用户组没有权限发留言!');</script>";
 			}
 
 			try {
@@ -875,11 +875,11 @@ namespace Meta.Plugin
 				msg.Fields = SerializationHelper.FormatTextProperty(nvc);
 				MessageAccess.Access(msg, ActionType.Insert);
 			} catch (Exception ex) {
-				string result = "<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('" + ex.Message + "!');</script>";
+				string result = "<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "!');</script>";
 				return result;
 			}
 
-			return "<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('提交成功，感谢你的参与！');</script>";
+			return "<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('提交成功，感谢你的参与！');</script>";
 		}
 		/// <summary>
 		/// 文件上传

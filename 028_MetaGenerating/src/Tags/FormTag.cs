@@ -42,7 +42,7 @@ namespace Meta.Generating.Tags
 
 		protected string GetResultScript(string s)
 		{
-			return "<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString()
+			return "<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString())
 				+ "';alert('" + s + "');</script>";
 		}
 

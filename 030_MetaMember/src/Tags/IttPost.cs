@@ -33,7 +33,7 @@ namespace Meta.Member.Tags
 
         private string GetResult(string s)
         {
-            return "<script>window.location.href='" + System.Web.HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('" + s + "');</script>";
+            return "<script>window.location.href='" + System.Web.HttpUtility.JavaScriptStringEncode(System.Web.HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('" + s + "');</script>";
         }
 
         private string GetBack(string s)
@@ -120,7 +120,7 @@ namespace Meta.Member.Tags
             }
             catch (Exception ex)
             {
-                return GetBack(ex.Message);
+                return GetBack(System.Web.HttpUtility.JavaScriptStringEncode(ex.Message));
             }
             
 
@@ -128,7 +128,7 @@ namespace Meta.Member.Tags
 
             if (string.IsNullOrEmpty(call))
             {
-                return "<script>window.location.href='" + System.Web.HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('提交成功！');</script>";
+                return "<script>window.location.href='" + System.Web.HttpUtility.JavaScriptStringEncode(System.Web.HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('提交成功！');</script>";
             }
             else
             {

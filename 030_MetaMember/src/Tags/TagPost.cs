@@ -72,10 +72,10 @@ namespace Meta.Member.Tags
             }
             catch (Exception ex)
             {
-                return GetBackScript(ex.Message);
+                return GetBackScript(HttpUtility.JavaScriptStringEncode(ex.Message));
             }
 
-            return "<script>window.location.href='" + HttpContext.Current.Request.UrlReferrer.ToString() + "';alert('提交成功,感谢您的参与！');</script>";
+            return "<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('提交成功,感谢您的参与！');</script>";
 
         }
     }
