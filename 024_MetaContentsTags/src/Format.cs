@@ -40,7 +40,15 @@ namespace Meta.Contents.Tags
 
             if (rType != null)
             {
-                object o = Convert.ChangeType(text, rType);
+                object o;
+                try
+                {
+                    o = Convert.ChangeType(text, rType);
+                }
+                catch (FormatException)
+                {
+                    return text;
+                }
                 if (o != null)
                 {
                     if (!string.IsNullOrEmpty(format))
