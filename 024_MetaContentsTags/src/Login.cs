@@ -27,6 +27,7 @@ namespace Meta.Contents.Tags
 
         public override string GetCallbackResult(HttpRequest request)
         {
+            Uri referrer = HttpContext.Current.Request.UrlReferrer ?? HttpContext.Current.Request.Url;
             try
             {
                 string username = request["username"];
@@ -38,15 +39,15 @@ namespace Meta.Contents.Tags
                     User user = Users.GetUser(username);
                     if (user.State == 1)
                     {
-                        UrlParams params2 = new UrlParams(HttpContext.Current.Request.UrlReferrer.Query);
+                        UrlParams params2 = new UrlParams(referrer.Query);
                         string str2 = params2["ret"];
                         if (str2 == null)
                         {
-                            str2 = HttpContext.Current.Request.UrlReferrer.ToString();
+                            str2 = referrer.ToString();
                         }
                         else
                         {
-                            str2 = GetReturnUrl(str2, HttpContext.Current.Request.UrlReferrer, HttpContext.Current.Request.Url);
+                            str2 = GetReturnUrl(str2, referrer, HttpContext.Current.Request.Url);
                         }
                         Meta.Passport.Authentication.SetAuthCookie(Users.GetUser(username), expire);
                         return ("<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(str2) + "';</script>");
@@ -64,12 +65,12 @@ namespace Meta.Contents.Tags
                 {
                     text2 = "登录失败：用户名或密码错误!";
                 }
-                string str3 = HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString());
+                string str3 = HttpUtility.JavaScriptStringEncode(referrer.ToString());
                 return (string.Concat(new object[] { "<script>window.location.href='", str3, " ';alert('", text2, "');</script>" }));
             }
             catch (Exception exception)
             {
-                return ("<script>alert('运行错误：" + HttpUtility.JavaScriptStringEncode(exception.Message) + "!');window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';</script>");
+                return ("<script>alert('运行错误：" + HttpUtility.JavaScriptStringEncode(exception.Message) + "!');window.location.href='" + HttpUtility.JavaScriptStringEncode(referrer.ToString()) + "';</script>");
             }
         }
 
