@@ -23,7 +23,16 @@ namespace Meta.Contents.Tags
             int channelId = this.Template.Attributes.GetInt("channelId");
             // Only a template channel id of exactly -1 falls back to the tag's cid.
             if (channelId == -1) channelId = base.Attributes.GetInt("cid");
-            PluginItem item = ContentConfig.GetConfig().Get(this.Attributes["type"]);
+            string type = Attributes["type"];
+            if (string.IsNullOrEmpty(type))
+            {
+                int t = Template.Attributes.GetInt("type");
+                type = ContentConfig.GetCode(t);
+            }
+            // The content type comes from the tag, then the template's type code, and finally
+            // "proto".
+            if (string.IsNullOrEmpty(type)) type = "proto";
+            PluginItem item = ContentConfig.GetConfig().Get(type);
             // An unknown type returns null, not an empty array.
             if (item == null) return null;
             List<Channel> cs = Channels.GetChannels(channelId, item.ID, DisplayStyle.Node);
@@ -51,15 +60,6 @@ namespace Meta.Contents.Tags
                 }
             }
 
-            string type = Attributes["type"];
-            if (string.IsNullOrEmpty(type))
-            {
-                int t = Template.Attributes.GetInt("type");
-                type = ContentConfig.GetCode(t);
-            }
-            // The content type comes from the tag, then the template's type code, and finally
-            // "proto".
-            if (string.IsNullOrEmpty(type)) type = "proto";
             for (int i = 0; i < cs.Count; i++)
             {
                 object[] objs = new object[2];
