@@ -72,6 +72,7 @@ namespace Meta.Contents.Tags
                     si.Subject = sq.FormatResult(si.Subject, fString);
                     si.Description = sq.FormatResult(si.Description, fString);
                     Content content = Accessor.GetContent(si.ContentType, si.ContentId);
+                    if (content == null) continue;
                     if (content.AllowExtend)
                     {
                         content.LoadExtendData();

@@ -95,6 +95,7 @@ namespace Meta.Member.Tags
                             si.Subject = sq.FormatResult(si.Subject, word);
                             si.Description = sq.FormatResult(si.Description, word);
                             Content item = Accessor.GetContent(si.ContentType, si.ContentId);
+                            if (item == null) continue;
                             if (item.AllowExtend)
                             {
                                 item.LoadExtendData();
