@@ -47,7 +47,7 @@ namespace Meta.Contents.Tags
                     sd = DateTime.Now.AddDays(1 - DateTime.Now.Day).Date;
                     break;
                 case "w":
-                    sd = DateTime.Now.AddDays(1 - (int)(DateTime.Now.DayOfWeek)).Date;
+                    sd = DateTime.Now.AddDays(-(((int)(DateTime.Now.DayOfWeek) + 6) % 7)).Date;
                     break;
                 default:
                     break;
