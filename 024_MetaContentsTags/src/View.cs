@@ -148,6 +148,7 @@ namespace Meta.Contents.Tags
                                 his = content.Id + "," + his;
                             }
                             hist.Values[content.ContentType] = his;
+                            hist.Expires = DateTime.Now.AddDays(30);
                         }
                         HttpContext.Current.Response.AppendCookie(hist);
                     }
