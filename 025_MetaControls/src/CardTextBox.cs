@@ -72,7 +72,7 @@ namespace Meta.Controls
             base.AddAttributesToRender(writer);
             // Every key press schedules another setenable call, but only the first call to find
             // the box still enabled disables it and fires the callback.
-            writer.AddAttribute("onkeypress", "setTimeout('setenable(\\'" + this.UniqueID + "\\')'," + this.TimeOut + ")");
+            writer.AddAttribute("onkeypress", "setTimeout('setenable(\\'" + this.ClientID + "\\')'," + this.TimeOut + ")");
             // Pasting is blocked so that input has to come from key presses, the only thing that
             // starts the lock timer.
             writer.AddAttribute("onpaste", "return false");
