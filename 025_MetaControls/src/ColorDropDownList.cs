@@ -55,6 +55,14 @@ namespace Meta.Controls
             {
                 this.DataBind();
             }
+            else
+            {
+                foreach (ListItem li in Items)
+                {
+                    if (li.Value != "")
+                        li.Attributes.CssStyle["background-color"] = li.Value;
+                }
+            }
         }
 
         public override void DataBind()
