@@ -42,7 +42,7 @@ namespace Meta.Controls
                 }
             }
             jsb.AppendLine("</script>");
-            Page.ClientScript.RegisterStartupScript(GetType(), "_contextmenupanel", jsb.ToString());
+            Page.ClientScript.RegisterStartupScript(GetType(), "_contextmenupanel_" + ClientID, jsb.ToString());
         }
     }
 }
