@@ -97,7 +97,7 @@ namespace Meta.Controls {
 			contents.Append(@"<li><input type='file' name='File'></li>");
 			contents.Append(@"</ul>");
 			contents.Append(@"<p style='text-align:center'>");
-			contents.Append("<button id='add' onclick='__addfile(\"" + ClientID + @"_files"")'>增加</button>&nbsp;");
+			contents.Append("<button type='button' id='add' onclick='__addfile(\"" + ClientID + @"_files"")'>增加</button>&nbsp;");
 			writer.Write(contents);
 
 			base.RenderContents(writer);
