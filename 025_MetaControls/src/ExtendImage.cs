@@ -172,16 +172,19 @@ namespace Meta.Controls
             }
             // Width, height and the nowrap style are added before the image tag is opened, so they
             // land on the img or embed element and not on the div.
-            if (ImageWidth != System.Web.UI.WebControls.Unit.Empty)
+            if (ImageUrl != string.Empty && ImageWidth != System.Web.UI.WebControls.Unit.Empty)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Width, ImageWidth.ToString());
             }
 
-            if (ImageHeight != System.Web.UI.WebControls.Unit.Empty)
+            if (ImageUrl != string.Empty && ImageHeight != System.Web.UI.WebControls.Unit.Empty)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Height, ImageHeight.ToString());
             }
-            writer.AddStyleAttribute("white-space", "nowrap");
+            if (ImageUrl != string.Empty)
+            {
+                writer.AddStyleAttribute("white-space", "nowrap");
+            }
             if (ImageUrl != string.Empty)
             {
                 // The extension check uses the original ImageUrl, so ".SWF" and ".swf" both give
