@@ -99,13 +99,14 @@ namespace Meta.Controls
                 // With no expression set, any non-empty value passes.
                 if (!string.IsNullOrEmpty(this.ValidationExpression))
                 {
-                    return Regex.IsMatch(controlToValidateValue, this.ValidationExpression);
+                    Match m = Regex.Match(controlToValidateValue, this.ValidationExpression);
+                    return m.Success && m.Index == 0 && m.Length == controlToValidateValue.Length;
                 }
                 return true;
             }
             catch
             {
-                return true;
+                return false;
             }
         }
 

@@ -4,7 +4,9 @@ var _FieldValidator = {
     EvaluateIsValid: function (val) {
         var value = document.getElementById(val.controltovalidate).value;
         if (value == '') return false;
-        return !val.validationexp || new RegExp(val.validationexp).test(value);
+        if (!val.validationexp) return true;
+        var m = new RegExp(val.validationexp).exec(value);
+        return m != null && m[0] == value;
     }
 };
 // Mono 的校验脚本按名称在表单对象上查找 evaluationfunction
