@@ -55,7 +55,10 @@ namespace Meta.Controls
                 Control ctrl = Parent.FindControl(ControlID);
                 // On change, the browser copies this list's selected value into the value of the
                 // target element.
-                Attributes.Add("onchange", "document.getElementById('" + ctrl.ClientID + "').value=this.value");
+                if (ctrl != null)
+                {
+                    Attributes.Add("onchange", "document.getElementById('" + ctrl.ClientID + "').value=this.value");
+                }
             }
             base.OnPreRender(e);
         }
