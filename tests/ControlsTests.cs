@@ -251,7 +251,7 @@ namespace Meta.Tests
                 string html = site.Get("chrome.aspx");
                 Assert.Contains("<a id=\"help\" class=\"helpicon\">&nbsp;</a>", html);
                 Assert.Contains("menulayer.create('menulayer helplayer');\nmenulayer.set('help','Name of the site','');\nmenulayer.set('menu','menu text','click',shown);", html.Replace("\r", ""));
-                Assert.Contains("<a  href =/index.aspx>Home</a> > <a >Page 3</a>", html);
+                Assert.Contains("<a  href =\"/index.aspx\">Home</a> > <a >Page 3</a>", html);
                 Assert.Contains("<b>included</b>", html);
                 string src = HttpUtility.HtmlDecode(Regex.Match(html, "src=\"/WebResource.axd\\?([^\"]*)\"", RegexOptions.RightToLeft).Groups[1].Value);
                 Assert.Contains("var menulayer", site.Get("WebResource.axd", src));

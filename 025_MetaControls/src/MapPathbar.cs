@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.ComponentModel;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Drawing.Design;
@@ -61,14 +62,13 @@ namespace Meta.Controls
                 if (!string.IsNullOrEmpty(li.Value))
                 {
                     string hrefPath = this.ResolveUrl(li.Value) as string;
-                    // Attribute values are written without quotes, so a value containing spaces or
-                    // markup is split or changes the tag.
-                    htmlText += " href =" + hrefPath;
+                    // Attribute values are written quoted and encoded.
+                    htmlText += " href =\"" + HttpUtility.HtmlAttributeEncode(hrefPath) + "\"";
                 }
                 foreach (string sKey in li.Attributes.Keys)
                 {
                     string sValue = li.Attributes[sKey] as string;
-                    htmlText += " " + sKey + "=" + sValue;
+                    htmlText += " " + sKey + "=\"" + HttpUtility.HtmlAttributeEncode(sValue) + "\"";
                 }
                 htmlText += ">" + li.Text + "</a>";
                 lst.Add(htmlText);
