@@ -155,7 +155,7 @@ namespace Meta.Controls {
             }
             v.AppendLine("</script>");
 
-            Page.ClientScript.RegisterStartupScript(GetType(), "menulayer_init", v.ToString());
+            Page.ClientScript.RegisterStartupScript(typeof(Menulayer), "menulayer_init", v.ToString());
         }
     }
 }
