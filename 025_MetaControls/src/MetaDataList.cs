@@ -55,12 +55,12 @@ namespace Meta.Controls
                 System.ComponentModel.IListSource source = (System.ComponentModel.IListSource)dataSrc;
                 if (source.ContainsListCollection)
                 {
-                    System.Collections.IList al = (System.Collections.IList)source;
+                    System.Collections.IList al = source.GetList();
                     if (al.Count == 0)
                     {
                         throw new Exception("datasource is null");
                     }
-                    return (IList)al[0];
+                    return (IList)((ITypedList)al).GetItemProperties(new PropertyDescriptor[0])[0].GetValue(al[0]);
                 }
                 else
                     return source.GetList();
