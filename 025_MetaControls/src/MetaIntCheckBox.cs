@@ -30,9 +30,9 @@ namespace Meta.Controls
 				// Enum values are converted to their underlying int first, because unboxing an
 				// enum straight to int throws.
 				if (value is Enum) v = Convert.ChangeType(v, typeof(int));
-				// Only exactly 1 checks the box; 0, 2 or -1 all clear it, and a non-int non-enum
-				// value throws on the cast.
-				this.Checked = (int)v == 1 ? true : false;
+				// Only exactly 1 checks the box; 0, 2 or -1 all clear it, and a value that
+				// cannot be converted to an int throws.
+				this.Checked = Convert.ToInt32(v) == 1 ? true : false;
 			}
 		}
 
