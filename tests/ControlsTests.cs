@@ -321,7 +321,7 @@ namespace Meta.Tests
         [Fact]
         public void NameValueEditorChangesAddsAndRemovesPairsByCallback()
         {
-            ICallbackEventHandler editor = new NameValueControl();
+            ICallbackEventHandler editor = new NameValueControl { ID = "nv" };
             editor.RaiseCallbackEvent("p=u&s={[a][1]}{[b][2]}&i=2&k=c&v=9");
             Assert.EndsWith("######{[a][1]}{[c][9]}", editor.GetCallbackResult());
             editor.RaiseCallbackEvent("p=a&s={[a][1]}");
@@ -329,7 +329,7 @@ namespace Meta.Tests
             editor.RaiseCallbackEvent("p=d&s={[a][1]}{[b][2]}&i=1&k=a&v=1");
             string result = editor.GetCallbackResult();
             Assert.EndsWith("######{[b][2]}", result);
-            Assert.Contains("id='n1' value=\"b\"", result);
+            Assert.Contains("id='nv_n1' value=\"b\"", result);
         }
 
         [Fact]

@@ -23,17 +23,17 @@ namespace Meta.Controls
         }
         private static string script = @"
 <script type ='text/javascript'> 
- function handlePost(p,i){
+ function handlePost[id](p,i){
       var src=document.getElementById('[id]').value;
-      var flag='p='+p+'&s='+src;      
+      var flag='p='+p+'&s='+encodeURIComponent(src);      
       if (p!='a'){       
-         var key=document.getElementById('n'+i).value;
-         var val=document.getElementById('c'+i).value;
-         flag += '&i='+i+'&k='+key+'&v='+val;
+         var key=document.getElementById('[id]_n'+i).value;
+         var val=document.getElementById('[id]_c'+i).value;
+         flag += '&i='+i+'&k='+encodeURIComponent(key)+'&v='+encodeURIComponent(val);
        }       
       [DoCallback];  
  }
- function namevalueGet(args,context){
+ function namevalueGet[id](args,context){
      var a = args.split('######');
      document.getElementById('[id]_v').innerHTML = a[0];
      document.getElementById('[id]').value = a[1];
@@ -77,16 +77,16 @@ namespace Meta.Controls
             str.AppendLine("<table width='100%' cellpadding='0' cellspacing='0' border='0'>");
             str.AppendLine(" <tr style='background-color:#f0f0f0'>");
             str.AppendLine("  <td width='160px'></td><td></td>");
-            str.AppendLine("  <td width='60px' align='center'><a href='javascript:handlePost(\"a\"," + p.ToString() + ")'>增加</a></td>");
+            str.AppendLine("  <td width='60px' align='center'><a href='javascript:handlePost" + this.ClientID + "(\"a\"," + p.ToString() + ")'>增加</a></td>");
             str.AppendLine("  </tr>");
 
             foreach (Property pro in pros)
             {
                 str.AppendLine("  <tr>");
-                str.AppendLine("    <td><input type='text' onchange='handlePost(\"u\"," + p.ToString() + ")' id='n" + p + "' value=\"" + HttpUtility.HtmlEncode(pro.Name) + "\"/></td>");
-                str.AppendLine("    <td><input type='text' onchange='handlePost(\"u\"," + p.ToString() + ")'"
-                    + " style='width:98%' id='c" + p + "'  value=\"" + HttpUtility.HtmlEncode(pro.Value) + "\"/></td>");
-                str.AppendLine("    <td width='60px' align='center'><a href='javascript:handlePost(\"d\"," + p.ToString() + ")'>删除</a></td>");
+                str.AppendLine("    <td><input type='text' onchange='handlePost" + this.ClientID + "(\"u\"," + p.ToString() + ")' id='" + this.ClientID + "_n" + p + "' value=\"" + HttpUtility.HtmlEncode(pro.Name) + "\"/></td>");
+                str.AppendLine("    <td><input type='text' onchange='handlePost" + this.ClientID + "(\"u\"," + p.ToString() + ")'"
+                    + " style='width:98%' id='" + this.ClientID + "_c" + p + "'  value=\"" + HttpUtility.HtmlEncode(pro.Value) + "\"/></td>");
+                str.AppendLine("    <td width='60px' align='center'><a href='javascript:handlePost" + this.ClientID + "(\"d\"," + p.ToString() + ")'>删除</a></td>");
                 str.AppendLine("  </tr>");
                 p++;
             }
@@ -97,11 +97,11 @@ namespace Meta.Controls
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            if (!this.Page.ClientScript.IsClientScriptBlockRegistered(this.GetType().FullName))
+            if (!this.Page.ClientScript.IsClientScriptBlockRegistered(this.GetType(), this.GetType().FullName + this.ClientID))
             {
                 this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(),
-                    this.GetType().FullName, script.Replace("[id]", this.ClientID)
-                    .Replace("[DoCallback]", this.Page.ClientScript.GetCallbackEventReference(this, "flag", "namevalueGet", null)));
+                    this.GetType().FullName + this.ClientID, script.Replace("[id]", this.ClientID)
+                    .Replace("[DoCallback]", this.Page.ClientScript.GetCallbackEventReference(this, "flag", "namevalueGet" + this.ClientID, null)));
             }
         }
 
@@ -158,7 +158,7 @@ namespace Meta.Controls
                 string[] p = item.Split('=');
                 if (p.Length > 1)
                 {
-                    args.Add(p[0], p[1]);
+                    args[p[0]] = Uri.UnescapeDataString(p[1]);
                 }
             }
             return args;
