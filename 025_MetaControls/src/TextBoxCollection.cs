@@ -52,13 +52,13 @@ namespace Meta.Controls
             foreach (string str in arr)
             {
                 sb.Append("  <tr>");
-                sb.Append("    <td><input type='text' style='width:98%' onchange='_handlePost(\"u\"," + ix.ToString() + ")' id='x" + ix + "' value='" + HttpUtility.HtmlEncode(str) + "'/></td>");
-                sb.Append("    <td width='60px' align='center'><a href='javascript:_handlePost(\"d\"," + ix.ToString() + ")'>删除</a></td>");
+                sb.Append("    <td><input type='text' style='width:98%' onchange='_handlePost_" + ClientID + "(\"u\"," + ix.ToString() + ")' id='" + ClientID + "_x" + ix + "' value='" + HttpUtility.HtmlEncode(str) + "'/></td>");
+                sb.Append("    <td width='60px' align='center'><a href='javascript:_handlePost_" + ClientID + "(\"d\"," + ix.ToString() + ")'>删除</a></td>");
                 sb.Append("  </tr>");
                 ix++;
             }
             // The add link carries the next free number, but the client script ignores it for "a".
-            sb.AppendLine("<tr><td colspan='2'><a href='javascript:_handlePost(\"a\"," + ix.ToString() + ")'>增加</a></td></tr>");
+            sb.AppendLine("<tr><td colspan='2'><a href='javascript:_handlePost_" + ClientID + "(\"a\"," + ix.ToString() + ")'>增加</a></td></tr>");
             sb.AppendLine("</table>");
             return sb.ToString();
         }
@@ -66,27 +66,27 @@ namespace Meta.Controls
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            // The script block is registered once per control type, and the [id] placeholders use
-            // this instance's ClientID, so only the first instance on a page is wired up.
-            if (!this.Page.ClientScript.IsClientScriptBlockRegistered(GetType().FullName))
+            // The script block is registered once per control instance, and the [id] placeholders use
+            // this instance's ClientID, so each instance on a page is wired up separately.
+            if (!this.Page.ClientScript.IsClientScriptBlockRegistered(GetType(), GetType().FullName + ClientID))
             {
-                Page.ClientScript.RegisterClientScriptBlock(GetType(), GetType().FullName, script.Replace("[id]", ClientID)
-                    .Replace("[DoCallback]", Page.ClientScript.GetCallbackEventReference(this, "flag", "textboxGet", null)));
+                Page.ClientScript.RegisterClientScriptBlock(GetType(), GetType().FullName + ClientID, script.Replace("[id]", ClientID)
+                    .Replace("[DoCallback]", Page.ClientScript.GetCallbackEventReference(this, "flag", "textboxGet_" + ClientID, null)));
             }
         }
 
         static string script = @"
 <script type ='text/javascript'> 
- function _handlePost(p,i){
+ function _handlePost_[id](p,i){
       var src=document.getElementById('[id]').value;
-      var flag='p='+p+'&s='+src;      
+      var flag='p='+p+'&s='+encodeURIComponent(src);      
       if (p!='a'){       
-         var val=document.getElementById('x'+i).value;      
-         flag += '&i='+i+'&v='+val;
+         var val=document.getElementById('[id]_x'+i).value;      
+         flag += '&i='+i+'&v='+encodeURIComponent(val);
        }       
       [DoCallback];  
  }
- function textboxGet(args,context){
+ function textboxGet_[id](args,context){
      var a = args.split('######');
      document.getElementById('[id]_v').innerHTML = a[0];
      document.getElementById('[id]').value = a[1];
@@ -140,7 +140,7 @@ namespace Meta.Controls
                 string[] arr = str.Split('=');
                 if (arr.Length > 1)
                 {
-                    ht.Add(arr[0], arr[1]);
+                    ht.Add(arr[0], HttpUtility.UrlDecode(arr[1]));
                 }
             }
             return ht;
