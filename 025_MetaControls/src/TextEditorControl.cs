@@ -219,9 +219,17 @@ namespace Meta.Controls
 
 		protected virtual void ResetCommand(object sender, EventArgs e)
 		{
-			// Adds a second set of rows with the same IDs as those built on load, and on a
-			// postback the new boxes are left empty.
-			LoadData();
+			// Puts the object's values back into the boxes that were built on load.
+			object o = DataSource;
+			foreach (PropertyInfo p in o.GetType().GetProperties())
+			{
+				TextBox box = FindControl(p.Name) as TextBox;
+				if (box != null)
+				{
+					object value = p.GetValue(o, null);
+					box.Text = value != null ? value.ToString() : "";
+				}
+			}
 		}
 
 		protected virtual void DeleteCommand(object sender, EventArgs e)
