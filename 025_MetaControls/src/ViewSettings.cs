@@ -91,7 +91,7 @@ namespace Meta.Controls
                 {
                     str.AppendLine("on('" + Control + "','click',function(){" + Page.ClientScript.GetCallbackEventReference(this, this.SettingId, this.Callback, null) + "})");
                 }
-                str.AppendLine(this.Callback + "('" + value + "');");
+                str.AppendLine(this.Callback + "('" + System.Web.HttpUtility.JavaScriptStringEncode(value) + "');");
                 str.AppendLine("</script>");
                 Page.ClientScript.RegisterStartupScript(this.GetType(), this.UniqueID, str.ToString());
             }
