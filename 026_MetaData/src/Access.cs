@@ -220,9 +220,9 @@ namespace Meta.Data
             }
 
             //回收数据的数量
-            string fromSql2 = fromSql.ToLower();
+            string fromSql2 = fromSql;
             int ndx = -1;
-            if ((ndx = fromSql2.IndexOf("order by")) > 0)
+            if ((ndx = fromSql2.IndexOf("order by", StringComparison.OrdinalIgnoreCase)) > 0)
             {
                 fromSql2 = fromSql2.Substring(0, ndx);
             }
@@ -345,9 +345,8 @@ namespace Meta.Data
                 {
                     fromSql2 += " where " + sqlText;
                 }
-                fromSql2 = fromSql2.ToLower();
                 int ndx = -1;
-                if ((ndx = fromSql2.IndexOf("order by")) > 0)
+                if ((ndx = fromSql2.IndexOf("order by", StringComparison.OrdinalIgnoreCase)) > 0)
                 {
                     fromSql2 = fromSql2.Substring(0, ndx);
                 }
@@ -435,9 +434,9 @@ namespace Meta.Data
 
             if (!string.IsNullOrEmpty(sqlText))
             {
-                sqlText = sqlText.Trim().ToLower();
+                sqlText = sqlText.Trim();
                 string sqlSearchKeyColumnAndDelTbl = @"^order\s+by";
-                Regex reWhere = new Regex(sqlSearchKeyColumnAndDelTbl);
+                Regex reWhere = new Regex(sqlSearchKeyColumnAndDelTbl, RegexOptions.IgnoreCase);
                 if (reWhere.IsMatch(sqlText.Trim()))
                 {
                     sqlCommand += " " + sqlText;
@@ -782,8 +781,8 @@ namespace Meta.Data
                 var newWhere = whereString;
                 if (!string.IsNullOrEmpty(newWhere))
                 {
-                    newWhere = newWhere.ToLower().Trim();
-                    if (newWhere.IndexOf("where") != 0)
+                    newWhere = newWhere.Trim();
+                    if (newWhere.IndexOf("where", StringComparison.OrdinalIgnoreCase) != 0)
                     {
                         newWhere = "where " + newWhere;
                     }

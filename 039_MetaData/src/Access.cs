@@ -324,13 +324,13 @@ namespace Meta.Data
             ts.Add(_tableName + " a1", "");
             ts.Add(_sqltables);
             ts.Remove(_tableName);
-            string Sql = "select top " + e + " " + fldsText.Replace(_tableName, "a1") + " from " + ts.ToSqlText().Replace(_tableName + ".", "a1.")+ searchText.ToLower().Replace(_tableName.ToLower() + ".", "a1.");
+            string Sql = "select top " + e + " " + fldsText.Replace(_tableName, "a1") + " from " + ts.ToSqlText().Replace(_tableName + ".", "a1.")+ Regex.Replace(searchText, Regex.Escape(_tableName + "."), "a1.", RegexOptions.IgnoreCase);
 
             ts = new SqlTables();
             ts.Add(_tableName + " a2", "");
             ts.Add(_sqltables);
             ts.Remove(_tableName);
-            string Sql2 = "select top " + s + " " + fldsText.Replace(_tableName, "a2") + " from " + ts.ToSqlText().Replace(_tableName + ".", "a2.")+ searchText.ToLower().Replace(_tableName.ToLower() + ".", "a2.");
+            string Sql2 = "select top " + s + " " + fldsText.Replace(_tableName, "a2") + " from " + ts.ToSqlText().Replace(_tableName + ".", "a2.")+ Regex.Replace(searchText, Regex.Escape(_tableName + "."), "a2.", RegexOptions.IgnoreCase);
 
             string cmd;
             if (pageIndex != 1)
@@ -370,7 +370,7 @@ namespace Meta.Data
                 {
                     cmd = tb;
                 }
-                string sql = cmd.ToLower();
+                string sql = cmd;
 
                 using (OleDbCommand cmand = new OleDbCommand("select count(*) from " + sql, conn))
                 {
@@ -499,9 +499,9 @@ namespace Meta.Data
 
             if (!string.IsNullOrEmpty(query.SqlString))
             {
-                query.SqlString = query.SqlString.Trim().ToLower();
+                query.SqlString = query.SqlString.Trim();
                 string isOrderSql = "^order\\s+by";
-                Regex regex = new Regex(isOrderSql);
+                Regex regex = new Regex(isOrderSql, RegexOptions.IgnoreCase);
 
                 if (regex.IsMatch(query.SqlString.Trim()))
                 {
@@ -902,8 +902,8 @@ namespace Meta.Data
                 string searchText = sqlQ.SqlString;
                 if (!string.IsNullOrEmpty(searchText))
                 {
-                    searchText = searchText.ToLower().Trim();
-                    if (searchText.IndexOf("where") != 0)
+                    searchText = searchText.Trim();
+                    if (searchText.IndexOf("where", StringComparison.OrdinalIgnoreCase) != 0)
                     {
                         searchText = "where " + searchText;
                     }
