@@ -202,6 +202,8 @@ namespace Meta.Data
                     }
 
                     tempPkString += valpar.Name + " " + valpar.DbType + "";
+                    if (valpar.DbType == SqlDbType.Char || valpar.DbType == SqlDbType.NChar || valpar.DbType == SqlDbType.VarChar || valpar.DbType == SqlDbType.NVarChar)
+                        tempPkString += "(" + valpar.Size + ")";
                     pkSqlString += valpar.Name;
                     pkJoinString += valpar.TableName + "." + valpar.Name;
                     wherePK += valpar.TableName + "." + valpar.Name + "= #PageIndex." + valpar.Name;

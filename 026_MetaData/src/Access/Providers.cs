@@ -377,6 +377,8 @@ namespace Meta.Data.Access
 						ks+=" and ";
 					}
 					f+=field.Name+" "+field.DbType.ToString();
+					if(field.DbType==SqlDbType.Char || field.DbType==SqlDbType.NChar || field.DbType==SqlDbType.VarChar || field.DbType==SqlDbType.NVarChar)
+						f+="("+field.Size.ToString()+")";
 					fin+=field.Name;
 					orcol+=field.TableName+"."+field.Name;
 					ks+=field.TableName+"."+field.Name+"= #PageIndex."+field.Name;
@@ -390,9 +392,7 @@ namespace Meta.Data.Access
 			if(order!=null && order!=string.Empty)
                 cmdText+=" order by "+order;
 				
-			this.Join("#PageIndex ",new string[]{ks});
-
-			sql=GetSelectSql();
+			sql=GetSelectSql()+" inner join #PageIndex on "+ks;
 
 			pageSql=
 			@"           
