@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 
@@ -124,17 +125,19 @@ namespace Meta.Data
                 using (SqlCommand command = new SqlCommand(sql, dataConnection))
                 {
                     SqlDataReader reader = command.ExecuteReader();
-                    // Values are joined with commas and split again. For example, rows "a" and "b"
-                    // give "a,b,", which is trimmed to "a,b" and becomes {"a", "b"}.
+                    // Each row's value becomes one element. For example, rows "a" and "b"
+                    // become {"a", "b"}, even when a value itself contains a comma.
                     string temp = "";
+                    List<string> values = new List<string>();
                     while (reader.Read())
                     {
                         temp = temp + reader.GetValue(0).ToString() + ",";
+                        values.Add(reader.GetValue(0).ToString());
                     }
                     if (temp.Length > 0)
                     {
                         temp = temp.Substring(0, temp.Length - 1);
-                        retval = temp.Split(',');
+                        retval = values.ToArray();
                     }
                     else
                     {
@@ -277,18 +280,18 @@ namespace Meta.Data
                 case SqlDbType.NText:
                     return "NText";
                 case SqlDbType.NVarChar:
-                    return "TEXT (" + size.ToString() + ")";
+                    return "NVARCHAR (" + size.ToString() + ")";
                 case SqlDbType.VarChar:
-                    return "TEXT (" + size.ToString() + ")";
+                    return "VARCHAR (" + size.ToString() + ")";
                 case SqlDbType.Bit:
                     return "BIT";
                 case SqlDbType.DateTime:
                     return "DATETIME";
                 case SqlDbType.UniqueIdentifier:
-                    return "GUID";
-                // Any type not listed above maps to LONG.
+                    return "UNIQUEIDENTIFIER";
+                // Any type not listed above maps to its enum name, such as INT or DECIMAL.
                 default:
-                    return "LONG";
+                    return type.ToString().ToUpper();
             }
         }
 

@@ -1,6 +1,7 @@
 namespace Meta.Data.Access
 {
     using System;
+    using System.Collections.Generic;
     using System.Data;
     using System.Data.SqlClient;
 
@@ -94,9 +95,8 @@ namespace Meta.Data.Access
         }
 
         /// <summary>
-        /// Values from the first column are joined with commas and then split again, so a value
-        /// that itself contains a comma comes back as several entries. No rows gives an empty
-        /// array.
+        /// Each value from the first column becomes one entry, even when it contains a comma. No
+        /// rows gives an empty array.
         /// </summary>
         public string[] ExecuteArray(string sql)
         {
@@ -105,18 +105,12 @@ namespace Meta.Data.Access
             try
             {
                 SqlDataReader dr = dataCommand.ExecuteReader();
-                string result = "";
+                List<string> result = new List<string>();
                 while (dr.Read())
                 {
-                    result += dr.GetValue(0).ToString() + ",";
+                    result.Add(dr.GetValue(0).ToString());
                 }
-                if (result.Length > 0)
-                {
-                    result = result.Substring(0, result.Length - 1);
-                    return result.Split(',');
-                }
-                else
-                    return new string[0];
+                return result.ToArray();
             }
             catch (Exception e)
             {
