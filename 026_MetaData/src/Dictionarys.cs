@@ -287,6 +287,7 @@ namespace Meta.Data
 				while (nitem.ParentId != -1)
 				{
 					nitem = GetDDItem(nitem.ParentId);
+					if (nitem == null) break;
 					list.Add(nitem);
 				}
 
