@@ -87,7 +87,7 @@ namespace Meta.Web.Common
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (Code ?? "").GetHashCode();
         }
 
         /// <summary>

@@ -80,7 +80,7 @@ namespace Meta.Data
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (this.Code ?? "").GetHashCode();
             
         }
 
