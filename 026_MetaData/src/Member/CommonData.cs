@@ -58,6 +58,8 @@ namespace Meta.Data.Member {
 		/// <param name="context">流上下文</param>
 		protected CommonData(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
+			if(this.Tables.Count>0)
+				_Table=this.Tables[0];
 		}
 		#endregion
 
