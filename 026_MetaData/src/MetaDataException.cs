@@ -17,6 +17,7 @@ namespace Meta.Data
         public MetaDataException(string msg, Exception inner)
             : base(msg, inner)
         { 
+            this.message = msg;
         
         }
 
