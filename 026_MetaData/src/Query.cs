@@ -76,7 +76,7 @@ namespace Meta.Data
             Match m = expRegex.Match(qs);
             while (m.Success)
             {
-                AddParam(m.Groups["name"].Value, m.Groups["val"].Value, m.Groups["com"].Value, m.Groups["lj"].Value == "or" ? LogicalOperator.Or : LogicalOperator.And);
+                AddParam(m.Groups["name"].Value, m.Groups["val"].Value, m.Groups["com"].Value, string.Equals(m.Groups["lj"].Value, "or", StringComparison.OrdinalIgnoreCase) ? LogicalOperator.Or : LogicalOperator.And);
                 m = m.NextMatch();
             }
         }
