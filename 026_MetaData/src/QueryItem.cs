@@ -89,13 +89,13 @@ namespace Meta.Data
             {
                 foreach (QueryItem item in items)
                 {
-                    result += item.ToExpression();
+                    result += (items.IndexOf(item) == 0 ? (item.Logical == LogicalOperator.And ? " and " : " or ") : "") + item.ToExpression();
                 }
                 result = "(" + result + ")";
             }
             if (_parent.IndexOf(this) > 0)
             {
-                if (this.Logical == LogicalOperator.AND)
+                if (this.Logical == LogicalOperator.And)
                 {
                     result = " and " + result;
                 }
