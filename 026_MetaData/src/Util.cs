@@ -49,7 +49,7 @@ namespace Meta.Data
 				case 106:
 					return SqlDbType.Decimal;
 				case 108:
-					return SqlDbType.Float;
+					return SqlDbType.Decimal;
 				case 122:
 					return SqlDbType.SmallMoney;
 				case 127:
@@ -105,7 +105,7 @@ namespace Meta.Data
 				case SqlDbType.Float:
 					return typeof(double);
 				case SqlDbType.Variant:
-					return typeof(Byte[]);
+					return typeof(object);
 				case SqlDbType.NText:
 					return typeof(string);
 				case SqlDbType.Bit:
@@ -113,7 +113,7 @@ namespace Meta.Data
 				case SqlDbType.Decimal:
 					return typeof(decimal);
 				case SqlDbType.SmallMoney:
-					return typeof(System.Double);
+					return typeof(decimal);
 				case SqlDbType.BigInt:
 					return typeof(long);
 				case SqlDbType.VarBinary:
@@ -125,7 +125,7 @@ namespace Meta.Data
 				case SqlDbType.Char:
 					return typeof(string);
 				case SqlDbType.Timestamp:
-					return typeof(TimeSpan);
+					return typeof(Byte[]);
 				case SqlDbType.NVarChar:
 					return typeof(string);
 				case SqlDbType.NChar:
