@@ -765,9 +765,9 @@ namespace Meta.Data
                 for (int i = 0; i < exts.Length; i++)
                 {
                     QueryItem item = exts[i];
-                    if (item.Compare.IndexOf(">") + item.Compare.IndexOf("<") > -1)
+                    if (item.Compare.IndexOf(">") > -1 || item.Compare.IndexOf("<") > -1)
                     {
-                        filter.Add("CAST(" + item.Field + ",float)" + item.Compare + TypeParse.ToFloat(item.Value, 0f));
+                        filter.Add("CAST(" + item.Field + " AS float)" + item.Compare + TypeParse.ToFloat(item.Value, 0f));
                     }
                     else
                     {
@@ -1065,7 +1065,7 @@ namespace Meta.Data
                         filter.Add(ownwer);
                     }
                 }
-                if (filter.Count == 1)
+                if (ownwer.Length == 0)
                 {
                     filter.Add("ownerId='" + content.ContentId + "'");
                 }
@@ -2072,11 +2072,13 @@ namespace Meta.Data
             List<ContentVisit> list = new List<ContentVisit>();
             DateTime start = new DateTime(year,month,day<1?1:day);
             DateTime end = day < 1 ? start.AddMonths(1) : start.AddDays(1);
-            string sql = "visitdate between '{0}' and '{1}'";
+            string sql = "contentid=@contentid and visitdate between '{0}' and '{1}'";
             sql = string.Format(sql,start,end);
+            SqlQuery query = new SqlQuery(sql);
+            query.SqlParams.Add(new SqlParameter("@contentid", contentid));
             using (SqlHelper helper = new SqlHelper(DataHelper.Tableprefix + "ContentVisit"))
             {
-                using (SqlDataReader reader = helper.GetDataReader(new SqlQuery(sql)))
+                using (SqlDataReader reader = helper.GetDataReader(query))
                 {
                     ODConvert.FillCollection(reader, typeof(ContentVisit), list);
                 }

@@ -492,9 +492,9 @@ namespace Meta.Data
                 foreach (var info in exts)
                 {
 
-                    if (info.Compare.IndexOf(">") + info.Compare.IndexOf("<") > -1)
+                    if (info.Compare.IndexOf(">") > -1 || info.Compare.IndexOf("<") > -1)
                     {
-                        wheres.Add("CAST(" + info.Field + ",float)" + info.Compare + Utils.ToFloat(info.Value, 0));
+                        wheres.Add("CDbl(" + info.Field + ")" + info.Compare + Utils.ToFloat(info.Value, 0));
                     }
                     else
                         wheres.Add(info.ToExpression());
