@@ -89,6 +89,7 @@ namespace Meta.Tests
             Assert.Contains("输入的邮箱不正确", b.Submit("txtUsername", "bea", "txtEmial", "other@example.com", "btEmail", "send"));
             b.Submit("txtUsername", "bea", "txtEmial", "bea@example.com", "btEmail", "send");
             b.Get(Regex.Match(Mails("bea").Single(m => m.Contains("rspw.aspx")), @"member/rspw\.aspx\?verifystr=[\w-]+").Value);
+            Assert.DoesNotContain("Set Passowrd Success", b.Submit("txtUser", "bea", "txtNew", "newpass1", "txtRnew", "newpass2", "btOk", "ok"));
             Assert.Contains("Set Passowrd Success", b.Submit("txtUser", "bea", "txtNew", "newpass1", "txtRnew", "newpass1", "btOk", "ok"));
             Assert.Contains("window.location.href=", site.LogIn(b, "bea", "newpass1"));
         }
