@@ -29,6 +29,16 @@ namespace Meta.Tests
         {
             return new List<Item> { new Item { Name = "a" }, new Item { Name = "b" }, new Item { Name = "c" } };
         }
+
+        public System.Data.DataSet Table()
+        {
+            System.Data.DataSet ds = new System.Data.DataSet();
+            System.Data.DataTable table = ds.Tables.Add("items");
+            table.Columns.Add("Name");
+            table.Rows.Add("a");
+            table.Rows.Add("b");
+            return ds;
+        }
     }
 
     /// <summary>
@@ -105,6 +115,13 @@ namespace Meta.Tests
             });
             Assert.Contains("<ul><li>1.a</li><li>2.b</li></ul>", html);
             Assert.Contains("<a href='/list.html'>1</a><a href='javascript:void(0);'><font color='#ff0000'>2</font></a><a href='/list-3.html'>3</a>", html);
+        }
+
+        [Fact]
+        public void ListTagRepeatsItsFormatOverTheFirstTableOfADataSet()
+        {
+            string html = Render("<ul><meta:DataList Provider=\"Meta.Tests.Catalog, Meta.Tests\" Method=\"Table\"><li>{Name}</li></meta:DataList></ul>");
+            Assert.Contains("<ul><li>a</li><li>b</li></ul>", html);
         }
 
         [Fact]
