@@ -449,5 +449,16 @@ namespace Meta.Tests
             UserScore score = Scores.GetScore(userId);
             Assert.Equal(new[] { 0, 2 }, new[] { score.Extend1, score.Extend2 });
         }
+
+        [Fact]
+        public void ExchangeRecordsTheCreditUnderTheTargetScore()
+        {
+            int userId = Scorer("changer", ",1,2", true);
+            Scoreset.GetConfig().Items[0].Exchange = "金币";
+            Scoreset.GetConfig().Items.Add(new Score { ExtendName = "Extend2", Name = "金币" });
+            UserScoreset.ScoreExchange(userId, "积分", 4, "exchange");
+            ObjectSet records = Scores.GetScoreRecords(userId, ScoreAction.Exchange, DateTime.MinValue, DateTime.MinValue, 1, 10);
+            Assert.Equal(new[] { "积分", "金币" }, records.List.Select(r => ((ScoreRecord)r).Name).OrderBy(n => n, StringComparer.Ordinal));
+        }
     }
 }
