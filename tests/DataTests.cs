@@ -100,5 +100,17 @@ namespace Meta.Tests
             Assert.Equal("Asia/China", Dictionarys.GetPathString(china, true, "/"));
             Assert.Equal(new[] { asia.Id, china.Id }, Dictionarys.GetChildIds(asia.Id));
         }
+
+        [Fact]
+        public void PathOfAnItemWhoseParentWasDeletedStartsAtTheItem()
+        {
+            // The dictionary list deletes an item and leaves its children.
+            DataHelper.Execute(new EnumItem { Code = "Europe", EnumType = "region" }, ActionType.Create);
+            EnumItem europe = Dictionarys.GetDDItem("Europe")[0];
+            DataHelper.Execute(new EnumItem { Code = "France", EnumType = "region", ParentId = europe.Id }, ActionType.Create);
+            DataHelper.Execute(europe, ActionType.Delete);
+
+            Assert.Equal("France", Dictionarys.GetPathString(Dictionarys.GetDDItem("France")[0], true, "/"));
+        }
     }
 }
