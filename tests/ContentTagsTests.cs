@@ -86,6 +86,17 @@ namespace Meta.Tests
             Assert.Contains("[World;Hello;]2[Hello]Hello", html);
         }
 
+        [Fact]
+        public void AttachListCountsTheContentsOwnAttachmentsOfTheUser()
+        {
+            Story first = Add("First"), second = Add("Second");
+            foreach (Story owner in new[] { first, second })
+            {
+                Accessor.Access(new Meta.Plugin.Ask { ContentId = Guid.NewGuid(), Subject = "on " + owner.Subject, OwnerId = owner.ContentId, ChannelId = local.ChannelId, UserId = 1, State = ApproveState.Approved, Dateline = DateTime.Now }, ActionType.Add);
+            }
+            Assert.Contains("[1]", Render("[<cms:Alist type=\"ask\" gid=\"" + first.ContentId + "\" uid=\"1\">{TotalCount}</cms:Alist>]"));
+        }
+
         /// <summary>
         /// Asks tag.ashx of a copy of the site, on the same database and with "art" as here, from a page.
         /// </summary>
