@@ -377,6 +377,10 @@ namespace Meta.Tests
         {
             Channel cn = Channels.ChannelAltering(new Channel { ChannelName = "tagged", ContentType = 1000 }, ActionType.Add);
             Indexed(cn, "体育新闻", "");
+            // Emptying a channel leaves its articles in the index; the search skips them.
+            Channel emptied = Channels.ChannelAltering(new Channel { ChannelName = "emptied", ContentType = 1000 }, ActionType.Add);
+            Indexed(emptied, "体育快讯", "");
+            Accessor.SetContents("art", emptied.ChannelId, 0);
             string folder = "~/templets/s" + Guid.NewGuid().ToString("N") + "/";
             Directory.CreateDirectory(MContext.MapPath(folder));
             try
