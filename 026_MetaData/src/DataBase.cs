@@ -126,25 +126,14 @@ namespace Meta.Data
                 {
                     SqlDataReader reader = command.ExecuteReader();
                     // Each row's value becomes one element. For example, rows "a" and "b"
-                    // become {"a", "b"}, even when a value itself contains a comma.
-                    string temp = "";
+                    // become {"a", "b"}, even when a value itself contains a comma. When there are
+                    // no rows, the result is an empty array.
                     List<string> values = new List<string>();
                     while (reader.Read())
                     {
-                        temp = temp + reader.GetValue(0).ToString() + ",";
                         values.Add(reader.GetValue(0).ToString());
                     }
-                    if (temp.Length > 0)
-                    {
-                        temp = temp.Substring(0, temp.Length - 1);
-                        retval = values.ToArray();
-                    }
-                    else
-                    {
-                        // When there are no rows, the result is an empty array rather than a
-                        // one-element array holding "".
-                        retval = new string[0];
-                    }
+                    retval = values.ToArray();
                 }
             }
             catch (Exception ex)
