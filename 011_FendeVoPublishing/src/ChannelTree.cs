@@ -114,10 +114,5 @@ namespace FendeVo.Publishing
             Controls.Add(tree);
             base.OnPreRender(e);
         }
-
-        protected override void Render(HtmlTextWriter writer)
-        {
-            base.Render(writer);
-        }
     }
 }
