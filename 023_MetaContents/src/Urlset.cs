@@ -30,13 +30,6 @@ namespace Meta.Contents {
 				SerializationHelper.Save(this,MContext.MapPath("~/sitemap_baidu.xml"));
 			} catch { }
 		}
-		private string Transact(string str) {
-			return str.Replace("&","&amp;")
-				.Replace("'","&apos;")
-				.Replace("\"","&quot;")
-				.Replace(">","&gt;")
-				.Replace("<","&lt;");
-		}
 		private string DateTimeToW3C(DateTime dtime) {
 			// W3C date format with the server's UTC offset, e.g. 2000-01-02T03:04:05+08:00.
 			return dtime.ToString("yyyy-MM-ddTHH:mm:sszzzz");
