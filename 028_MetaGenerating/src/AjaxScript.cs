@@ -21,6 +21,7 @@ namespace Meta.Generating
 			{
 				track.Method = "__Startup_" + index.ToString();
 				index++;
+				tracks.Add(track);
 				return;
 			}
 
