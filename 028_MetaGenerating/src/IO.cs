@@ -117,10 +117,10 @@ namespace Meta.Generating
 			string filename = path.Replace('{', '[').Replace('}', ']');
 
 			filename = format.Format(filename);
-			filename = path.Replace('[', '{').Replace(']', '}');
+			filename = filename.Replace('[', '{').Replace(']', '}');
 			string f = @"\{(?<value>.*?)\}";
 			filename = Regex.Replace(
-				path,
+				filename,
 				f,
 				new MatchEvaluator(Replace),
 				RegexOptions.Multiline | RegexOptions.IgnoreCase | RegexOptions.Singleline);
