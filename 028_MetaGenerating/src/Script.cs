@@ -93,7 +93,7 @@ namespace Meta.Generating
 				if (b)
 				{
 					keys += ",";
-					data += data;
+					data += "&";
 				}
 				else
 					b = true;
