@@ -86,7 +86,7 @@ namespace Meta.Generating
 				{
 					context.Response.Write(method + "('"
 						+ HttpUtility.JavaScriptStringEncode(args) + "','"
-						+ DynamicCreater.Generat(context.Request).Replace("\r", "<br/>").Replace("\n", "")
+						+ HttpUtility.JavaScriptStringEncode(DynamicCreater.Generat(context.Request).Replace("\r", "<br/>").Replace("\n", ""))
 						+ "')");
 				}
 
