@@ -35,7 +35,9 @@ namespace Meta.Generating.Tags
 				end = strs.Length;
 			}
 
-            int total = (end - start) / step;
+            int total = (end - start + step - (step > 0 ? 1 : -1)) / step;
+            if (total < 0)
+                total = 0;
 
             ForItem[] items = new ForItem[total];
 
