@@ -171,7 +171,7 @@ namespace Meta.Generating.Tags
                 list=GetList("",args);
             }
 
-            string jsCode = "lormetia_fun:response('" + GetHtmlText(list) + "','" + sid + "','" + parentId + "','"+args+"')";
+            string jsCode = "lormetia_fun:response('" + HttpUtility.JavaScriptStringEncode(GetHtmlText(list)) + "','" + HttpUtility.JavaScriptStringEncode(sid) + "','" + HttpUtility.JavaScriptStringEncode(parentId) + "','" + HttpUtility.JavaScriptStringEncode(args) + "')";
             return jsCode;
         }
 
