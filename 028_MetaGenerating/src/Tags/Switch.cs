@@ -20,17 +20,19 @@ namespace Meta.Generating.Tags
         {
             string dv = "";
             string name="";
+            string dn = "";
             for (Match m = Meta.Generating.Tags.Attributes.subRegex.Match(_innerText); m.Success; m = m.NextMatch())
             {     
                 name = m.Groups["name"].Value;
                 if (name.Equals("default", StringComparison.CurrentCultureIgnoreCase))
                 {
                     dv= m.Groups["value"].Value;
+                    dn = name;
                 }
             }
             if (!string.IsNullOrEmpty(dv))
             {
-                _innerText = _innerText.Replace(string.Format("<{0}>{1}</{0}>", name, dv), "");
+                _innerText = _innerText.Replace(string.Format("<{0}>{1}</{0}>", dn, dv), "");
             }
             if (!string.IsNullOrEmpty(_innerText))
             {
