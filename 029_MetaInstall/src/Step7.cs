@@ -26,6 +26,10 @@ var array = new Array('安装数据库','创建管理员账户','更新配置','
 function progress(args,context){  
    var bar = document.getElementById('bar');   
    var msg = document.getElementById('msg');
+   if (args != '1') {
+       msg.innerHTML = args;
+       return;
+   }
    flag += 1;        
    msg.innerHTML= array[flag];
    bar.style.width=(flag*25)+'%'
