@@ -51,8 +51,10 @@ namespace Meta.Member
             int pageIndex, int pageSize)
         {
             string key = etype + "-o-" + oid;
-            ObjectSet os = MCache.Get(key) as ObjectSet;
-            if (os == null)
+            string pk = pageIndex + "-" + pageSize;
+            Dictionary<string, ObjectSet> pages = MCache.Get(key) as Dictionary<string, ObjectSet>;
+            ObjectSet os = null;
+            if (pages == null || !pages.TryGetValue(pk, out os))
             {
                 Query q = new Query(etype);
                 q.PageIndex = pageIndex;
@@ -60,7 +62,9 @@ namespace Meta.Member
                 q.AddParam("ownerid", oid);
                 q.AddSort(" id desc");
                 os = DataHelper.GetList(q);
-                MCache.Insert(key, os);
+                pages = pages == null ? new Dictionary<string, ObjectSet>() : new Dictionary<string, ObjectSet>(pages);
+                pages[pk] = os;
+                MCache.Insert(key, pages);
             }
             return os;
         }
@@ -72,8 +76,10 @@ namespace Meta.Member
             int pageIndex, int pageSize)
         {
             string key = etype + "-u-" + uid;
-            ObjectSet os = MCache.Get(key) as ObjectSet;
-            if (os == null)
+            string pk = pageIndex + "-" + pageSize;
+            Dictionary<string, ObjectSet> pages = MCache.Get(key) as Dictionary<string, ObjectSet>;
+            ObjectSet os = null;
+            if (pages == null || !pages.TryGetValue(pk, out os))
             {
                 Query q = new Query(etype);
                 q.PageIndex = pageIndex;
@@ -81,7 +87,9 @@ namespace Meta.Member
                 q.AddParam("userid", uid);
                 q.AddSort(" id desc");
                 os = DataHelper.GetList(q);
-                MCache.Insert(key, os);
+                pages = pages == null ? new Dictionary<string, ObjectSet>() : new Dictionary<string, ObjectSet>(pages);
+                pages[pk] = os;
+                MCache.Insert(key, pages);
             }
             return os;
         }
