@@ -51,7 +51,7 @@ namespace Meta.Member
 		//验证手机，规则
 		private bool ValiMob(string num,ref string msg)
 		{
-			int time = TypeParse.ToInt(CookieHelper.GetCookie(bindingKey),0);
+			int time = TypeParse.ToInt(this.Session[bindingKey + "_count"] as string, 0);
 			bool v = time < 6;//每次尝试只有6次机会
 			if (v)
 			{
@@ -112,9 +112,11 @@ namespace Meta.Member
 				rng.GetBytes(bytes);
 			}
 			string code = (100000 + (int)(BitConverter.ToUInt32(bytes, 0) % 899999)).ToString();
-			int cout = TypeParse.ToInt(CookieHelper.GetCookie(bindingKey), 0) + 1;
+			int cout = TypeParse.ToInt(this.Session[bindingKey + "_count"] as string, 0) + 1;
 			MobCode rtn = new MobCode(code);
 			this.Session[bindingKey] = rtn;
+			this.Session[bindingKey + "_mob"] = mob.Text;
+			this.Session[bindingKey + "_count"] = cout.ToString();
 			CookieHelper.WriteCookie(bindingKey, cout.ToString(), 30);
 			return new MobCode(code);
 		}
@@ -122,10 +124,11 @@ namespace Meta.Member
 		void ok_Click(object sender, EventArgs e)
 		{
 			MobCode c = Session[bindingKey] as MobCode;
-			if (c!=null&&c.Code == code.Text)
+			string num = Session[bindingKey + "_mob"] as string;
+			if (c!=null&&num!=null&&c.Code == code.Text)
 			{
 				//绑定成功
-				m.Mob = mob.Text;
+				m.Mob = num;
 				ProfileAccess.Access(m, Data.ActionType.Update);
 				mym.Text = m.Mob;
 
