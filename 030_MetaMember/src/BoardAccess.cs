@@ -27,7 +27,18 @@ namespace Meta.Member
         public static ObjectSet GetBoardsByOwnerId(int oid, int pageIndex, int pageSize)
         {
             string cacheKey = string.Format("Boards-{0}", oid);
-            ObjectSet os = MCache.Get(cacheKey) as ObjectSet;
+            string pageKey = string.Format("{0}-{1}", pageIndex, pageSize);
+            Dictionary<string, ObjectSet> pages = MCache.Get(cacheKey) as Dictionary<string, ObjectSet>;
+            if (pages == null)
+            {
+                pages = new Dictionary<string, ObjectSet>();
+                MCache.Insert(cacheKey, pages);
+            }
+            ObjectSet os;
+            lock (pages)
+            {
+                pages.TryGetValue(pageKey, out os);
+            }
             if (os == null)
             {
                 Query q = new Query(Board.EntityCode);
@@ -36,7 +47,10 @@ namespace Meta.Member
                 q.AddParam("ownerid", oid);
                 q.AddSort(" id desc");
                 os = DataHelper.GetList(q);
-                MCache.Insert(cacheKey, os);
+                lock (pages)
+                {
+                    pages[pageKey] = os;
+                }
             }
             return os;
         }
