@@ -37,7 +37,7 @@ namespace Meta.Member
 					return;
 				}
 
-				litBody.Text = b.Body;
+				litBody.Text = HttpUtility.HtmlEncode(b.Body);
 				btOk.Click += new EventHandler(btOk_Click);
 				// Prefill only on first load so a posted reply is not overwritten by the stored
 				// one.
