@@ -132,8 +132,9 @@ namespace Meta.Member
             {
                 string url = MContext.RawPath;
                 url += "?t="+ pulg.ID;
+                url += "&c=" + chId;
                 url += "&s=" + ((int)state).ToString();
-                url += "&w=" + txtKey.Text;
+                url += "&w=" + HttpUtility.UrlEncode(txtKey.Text);
                 Page.Response.Redirect(url);
             }
 
