@@ -22,7 +22,7 @@ namespace Meta.Member.Controls
 
         protected override object CreateObject()
         {
-            if (!this.Page.IsPostBack)
+            if (!this.Page.IsPostBack && Page.Request.UrlReferrer != null)
                 ViewState["returl"] = Page.Request.UrlReferrer.AbsoluteUri;
 
             editMode = false;
