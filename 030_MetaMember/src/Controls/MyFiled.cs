@@ -91,7 +91,7 @@ namespace Meta.Member.Controls
                         PageHelper.RedirectErrorPage(this.GetLang("you do not have permission to operate"), RedirectUrl);
                     }
                 }
-                if (c.State != ApproveState.Deny && c.UserId != Users.CurrentUser.UserId)
+                if (c.UserId != Users.CurrentUser.UserId)
                 {
                     if (!Meta.Web.UI.Validator.Validate(cid, 6))
                     {
@@ -136,6 +136,10 @@ namespace Meta.Member.Controls
             }
             
             RedirectUrl = MContext.GetQueryString("ret");
+            if (!string.IsNullOrEmpty(RedirectUrl) && !IsLocalUrl(RedirectUrl))
+            {
+                RedirectUrl = null;
+            }
             if (string.IsNullOrEmpty(RedirectUrl))
             {
                 object r = this.ViewState["refurl"];
@@ -146,6 +150,16 @@ namespace Meta.Member.Controls
                 RedirectUrl = RedirectUrl.Replace("^", "&");
             }
             return c;
+        }
+        private static bool IsLocalUrl(string url)
+        {
+            string u = url.Trim();
+            if (u.StartsWith("//") || u.StartsWith("\\") || u.StartsWith("/\\") || u.IndexOfAny(new char[] { '\t', '\r', '\n' }) >= 0)
+            {
+                return false;
+            }
+            Uri abs;
+            return u.StartsWith("/") || !Uri.TryCreate(u, UriKind.Absolute, out abs);
         }
         protected override void Update(object data)
         {
