@@ -61,6 +61,9 @@ namespace Meta.Member.Controls
 
             RedirectUrl = MContext.GetQueryString("ret");
 
+            if (!string.IsNullOrEmpty(RedirectUrl) && !IsLocalUrl(RedirectUrl.Replace("^", "&")))
+                RedirectUrl = null;
+
             if (string.IsNullOrEmpty(RedirectUrl))
             {
                 object ru = this.ViewState["returl"];
@@ -97,6 +100,17 @@ namespace Meta.Member.Controls
             ProfileAccess.Access(member, editMode ? ActionType.Update : ActionType.Append);
 
             PageHelper.ShowDialog("设置成功！", this.Page);
+        }
+
+        private bool IsLocalUrl(string url)
+        {
+            Uri u;
+            if (!url.StartsWith("/") && Uri.TryCreate(url, UriKind.Absolute, out u))
+                return (u.Scheme == Uri.UriSchemeHttp || u.Scheme == Uri.UriSchemeHttps)
+                    && string.Equals(u.Host, Page.Request.Url.Host, StringComparison.OrdinalIgnoreCase);
+            url = url.Trim();
+            return !url.StartsWith("//") && !url.StartsWith("/\\") && !url.StartsWith("\\")
+                && url.IndexOfAny(new char[] { '\t', '\r', '\n' }) < 0;
         }
 
 
