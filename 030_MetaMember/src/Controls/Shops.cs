@@ -37,6 +37,8 @@ namespace Meta.Member.Controls
            foreach (Authorize auth in list)
            {
                Shop shop = Accessor.GetContent("shop", auth.TypeId) as Shop;
+               if (shop == null)
+                   continue;
                HyperLink lnk = new HyperLink();
                lnk.Text = shop.Subject;
                lnk.NavigateUrl = this.Page.ClientScript.GetPostBackClientHyperlink(this, shop.Id.ToString());
