@@ -26,7 +26,7 @@ namespace Meta.Member
                 double Price = TypeParse.ToFloat(context.Session[money],0);
                 if (Price < 0)
                     return false;
-                string tradeNo = DateTime.Now.ToString("HHmmss") + Users.CurrentUser.UserId.ToString("00000000");
+                string tradeNo = DateTime.Now.ToString("yyyyMMddHHmmss") + Users.CurrentUser.UserId.ToString("00000000");
                 PayContextData.Set(tradeNo, Price);
                 PayContextData.Set("refurl", context.Request.Url.PathAndQuery);
                 context.Session[money] = null;
@@ -65,7 +65,7 @@ namespace Meta.Member
                     PayLog.Log(1, 1, (decimal)money, status == 1 ? true : false);
                     if (status == 1)
                     {
-                        int uid = TypeParse.ToInt(outtradeno.Substring(6));
+                        int uid = TypeParse.ToInt(outtradeno.Substring(14));
                         Users.Prepaid(uid, (decimal)money, 1, "充值");
                     }
                     else

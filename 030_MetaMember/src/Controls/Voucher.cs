@@ -59,7 +59,7 @@ namespace Meta.Member.Controls
                     return;
                 }
 
-                string TradeNo = DateTime.Now.ToString("HHmmss") + Meta.Passport.Users.CurrentUser.UserId.ToString("00000000");
+                string TradeNo = DateTime.Now.ToString("yyyyMMddHHmmss") + Meta.Passport.Users.CurrentUser.UserId.ToString("00000000");
 
                 PayContextData.Set(TradeNo, n);
 
