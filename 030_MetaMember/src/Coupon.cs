@@ -122,13 +122,14 @@ namespace Meta.Member
                 try {
                     //绘制图片
                     if (!String.IsNullOrEmpty(ImageUrl)) {
-                        Image newLogo = Image.FromFile(MContext.MapPath(ImageUrl));
+                        using (Image newLogo = Image.FromFile(MContext.MapPath(ImageUrl))) {
                         // The logo is scaled to a height of 40 and keeps its aspect ratio. A
                         // 100x80 logo gives nsfh=2 and a width of 50, drawn at x=(206-50)/2=78.
                         float nsfh = newLogo.Height / 40f;
                         int cheight = (int)(newLogo.Width / nsfh);
                        
                         g.DrawImage(newLogo, new Rectangle((206 - cheight) / 2, 30, cheight, 40), new Rectangle(0, 0, newLogo.Width, newLogo.Height), GraphicsUnit.Pixel);
+                        }
                     }
                 } catch (Exception err) {
                     // A bad or missing logo file is only logged, and the coupon is still drawn
@@ -168,6 +169,8 @@ namespace Meta.Member
                 ms = new MemoryStream();
                 // The output is a BMP stream.
                 imgb.Save(ms,System.Drawing.Imaging.ImageFormat.Bmp);
+                g.Dispose();
+                imgb.Dispose();
             }
             return ms;
         }
