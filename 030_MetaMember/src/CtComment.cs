@@ -41,7 +41,13 @@ namespace Meta.Member
             string ret = MContext.GetQueryString("ret");
             if (!string.IsNullOrEmpty(ret))
             {
-                Page.Response.Redirect(ret.Replace("^", "&"));
+                string url = ret.Replace("^", "&").Trim();
+                int end = url.IndexOfAny(new char[] { '/', '?', '#' });
+                if (!url.Replace('\\', '/').StartsWith("//") && url.IndexOfAny(new char[] { '\t', '\r', '\n' }) < 0
+                    && (end < 0 ? url : url.Substring(0, end)).IndexOf(':') < 0)
+                {
+                    Page.Response.Redirect(url);
+                }
             }
         }
 
