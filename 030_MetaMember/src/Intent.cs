@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.Net;
 
 using Meta.Data;
 using Meta.Contents;
@@ -88,7 +89,7 @@ namespace Meta.Member
                 string html = "";
                 foreach(string key in opts.Keys)
                 {
-                    html += "<tr><th>" + key + "</th><td>" + opts[key] + "</td></tr>";
+                    html += "<tr><th>" + WebUtility.HtmlEncode(key) + "</th><td>" + WebUtility.HtmlEncode(opts[key]) + "</td></tr>";
                 }
                 return html;
             } 
