@@ -221,7 +221,7 @@ namespace Meta.Member
             string em = match.Groups["em"].Value;
             if (!string.IsNullOrEmpty(em))
             {
-                return "<img src='" + Urls.ResolveUrl(SiteConfig.GetConfig().SmiliesPath) + em + ".gif'/>";
+                return "<img src=\"" + Urls.ResolveUrl(SiteConfig.GetConfig().SmiliesPath) + HttpUtility.HtmlAttributeEncode(em) + ".gif\"/>";
             }
             return "";
         }
