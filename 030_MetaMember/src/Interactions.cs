@@ -36,7 +36,18 @@ namespace Meta.Member
         public static ObjectSet GetDataByOwnerId(string etype,int oid,int pageIndex,int pageSize)
         {
             string ck = etype + "-o-" + oid;
-            ObjectSet os = MCache.Get(ck) as ObjectSet;
+            string pk = pageIndex + "-" + pageSize;
+            Dictionary<string, ObjectSet> pages = MCache.Get(ck) as Dictionary<string, ObjectSet>;
+            if (pages == null)
+            {
+                pages = new Dictionary<string, ObjectSet>();
+                MCache.Insert(ck, pages);
+            }
+            ObjectSet os;
+            lock (pages)
+            {
+                pages.TryGetValue(pk, out os);
+            }
             if (os == null)
             {
                 Query q = new Query(etype);
@@ -45,7 +56,10 @@ namespace Meta.Member
                 q.AddParam("ownerid", oid);
                 q.AddSort(" id desc");
                 os = DataHelper.GetList(q);
-                MCache.Insert(ck, os);
+                lock (pages)
+                {
+                    pages[pk] = os;
+                }
             }
             return os;
         }
@@ -55,7 +69,18 @@ namespace Meta.Member
         public static ObjectSet GetDataByUserId(string etype, int uid, int pageIndex, int pageSize)
         {
             string ck = etype + "-u-" + uid;
-            ObjectSet os = MCache.Get(ck) as ObjectSet;
+            string pk = pageIndex + "-" + pageSize;
+            Dictionary<string, ObjectSet> pages = MCache.Get(ck) as Dictionary<string, ObjectSet>;
+            if (pages == null)
+            {
+                pages = new Dictionary<string, ObjectSet>();
+                MCache.Insert(ck, pages);
+            }
+            ObjectSet os;
+            lock (pages)
+            {
+                pages.TryGetValue(pk, out os);
+            }
             if (os == null)
             {
                 Query q = new Query(etype);
@@ -64,7 +89,10 @@ namespace Meta.Member
                 q.AddParam("userid", uid);
                 q.AddSort(" id desc");
                 os = DataHelper.GetList(q);
-                MCache.Insert(ck, os);
+                lock (pages)
+                {
+                    pages[pk] = os;
+                }
             }
             return os;
         }
