@@ -69,7 +69,8 @@ namespace Meta.Member
             Uri uri;
             if (string.IsNullOrEmpty(url)
                 || !Uri.TryCreate(Request.Url, url, out uri)
-                || (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps))
+                || (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)
+                || !string.Equals(uri.Host, Request.Url.Host, StringComparison.OrdinalIgnoreCase))
                 url = App.Path;
             return HttpUtility.JavaScriptStringEncode(url);
         }
@@ -118,7 +119,7 @@ namespace Meta.Member
                 Dictionary<string, string> dic = new Dictionary<string, string>();
                 dic.Add("password", password.Text);
                 dic.Add("expires", autotime.ToString());
-                string sycode = Syn.SetSyn("login", username.Text, dic);
+                string sycode = Syn.SetSyn("login", userName, dic);
                 sycode += "<script type='text/javascript'>window.location.href='"+ScriptUrl(GetUrl())+"'</script>";
                 Page.ClientScript.RegisterStartupScript(this.GetType(),"loginsyn",sycode);
                 iptv.Visible = false;
