@@ -76,6 +76,9 @@ namespace Meta.Member
             if (string.IsNullOrEmpty(url))
                 return false;
 
+            if (url.Replace('\\', '/').StartsWith("//"))
+                return false;
+
             int end = url.IndexOfAny(new char[] { '/', '?', '#' });
             string head = end < 0 ? url : url.Substring(0, end);
             if (head.IndexOf(':') < 0)
