@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using Meta.Passport;
 using Meta.Contents;
 using Meta.Data;
@@ -184,7 +185,7 @@ namespace Meta.Member
 		{
 			get
 			{
-				string nick = this.Name;
+				string nick = HttpUtility.HtmlEncode(this.Name);
 				if ((TitleStyle & TitleStyle.Bold) == TitleStyle.Bold)
 				{
 					nick = "<b>"+nick+"</b>";
@@ -203,7 +204,7 @@ namespace Meta.Member
 				}
 				if(!string.IsNullOrEmpty(Color))
 				{
-					nick = "<font color='"+Color+"'>"+nick+"</font>";
+					nick = "<font color=\""+HttpUtility.HtmlEncode(Color)+"\">"+nick+"</font>";
 				}
 				return nick;
 			}
