@@ -163,10 +163,10 @@ namespace Meta.Member
                 Member m = e.Row.DataItem as Member;
 
                 Meta.Passport.User user = Meta.Passport.Users.GetUser(m.UserId);
-                e.Row.Cells[1].Text = user.UserName;
-                e.Row.Cells[2].Text = user.Email;
-                e.Row.Cells[3].Text = m.Mob;
-                e.Row.Cells[5].Text = m["f_region"];
+                e.Row.Cells[1].Text = HttpUtility.HtmlEncode(user.UserName);
+                e.Row.Cells[2].Text = HttpUtility.HtmlEncode(user.Email);
+                e.Row.Cells[3].Text = HttpUtility.HtmlEncode(m.Mob);
+                e.Row.Cells[5].Text = HttpUtility.HtmlEncode(m["f_region"]);
 
                 //查询推荐分类
 
