@@ -175,9 +175,9 @@ namespace Meta.Member
             {
                 if (!read)
                 {
-                    return "<b>" + this.subject + "</b>";
+                    return "<b>" + HttpUtility.HtmlEncode(this.subject) + "</b>";
                 }
-                return subject;
+                return HttpUtility.HtmlEncode(subject);
             }
         }
 
