@@ -65,6 +65,7 @@ namespace Meta.Member
                     PayLog.Log(1, 1, (decimal)money, status == 1 ? true : false);
                     if (status == 1)
                     {
+                        PayContextData.Set(outtradeno, 0d);
                         int uid = TypeParse.ToInt(outtradeno.Substring(14));
                         Users.Prepaid(uid, (decimal)money, 1, "充值");
                     }
