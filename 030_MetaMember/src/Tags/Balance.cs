@@ -1,4 +1,5 @@
 using System.Web;
+using System.Text.RegularExpressions;
 using Meta;
 using Meta.Passport;
 using Meta.Generating.Tags;
@@ -41,9 +42,11 @@ namespace Meta.Member.Tags
                 format +="0.00";
             string result = Users.Balance(Users.CurrentUser.UserId).ToString(format);
             if(string.IsNullOrEmpty(callname))
-                return "document.write('"+result+"');";
+                return "document.write('"+HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(result))+"');";
+            else if(!Regex.IsMatch(callname, @"^[A-Za-z_$][\w$]*(\.[A-Za-z_$][\w$]*)*$"))
+                return "";
             else
-                return callname +"('"+result+"')";
+                return callname +"('"+HttpUtility.JavaScriptStringEncode(result)+"')";
         }
     }
 }
