@@ -5,6 +5,7 @@ using Meta.Contents;
 using Meta.Data;
 using Meta.Diagnostics;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 namespace Meta.Member.Tags
 {
@@ -56,7 +57,12 @@ namespace Meta.Member.Tags
         protected override object CreateObject(DynamicQuery query, ref string errMsg)
         {
             int type = TypeParse.ToInt(query.Get("t"));
-            pageUrlFormat = "javascript:" + query["fun"];
+            string fun = query["fun"];
+            if (fun == null || !Regex.IsMatch(fun, @"^dosearch\w*\(\{0\}\)\z"))
+            {
+                fun = "dosearch" + ID + "({0})";
+            }
+            pageUrlFormat = "javascript:" + fun;
 
             int ps = TypeParse.ToInt(query.CurrentRequest["s"], 50);
             pageIndex = TypeParse.ToInt(query.CurrentRequest["p"], 1);
