@@ -67,6 +67,7 @@ namespace Meta.Member.Tags
                         value = user.UserId + "," + value;
                     }
                     cookie.Value = value;
+                    cookie.Expires = DateTime.Now.AddDays(30);
                 }
                 HttpContext.Current.Response.AppendCookie(cookie);
 
