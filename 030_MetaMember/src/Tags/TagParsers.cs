@@ -256,9 +256,11 @@ namespace Meta.Member{
 		private static bool IsWebUrl(string url){
 			Uri uri;
 			if(Uri.TryCreate(url.Trim(),UriKind.Absolute,out uri)){
-				return uri.Scheme==Uri.UriSchemeHttp || uri.Scheme==Uri.UriSchemeHttps;
+				return (uri.Scheme==Uri.UriSchemeHttp || uri.Scheme==Uri.UriSchemeHttps)
+					&& string.Equals(uri.Host,HttpContext.Current.Request.Url.Host,StringComparison.OrdinalIgnoreCase);
 			}
 			string path = Regex.Replace(url,@"[\s\x00-\x1f]","");
+			if(path.Replace('\\','/').StartsWith("//")){return false;}
 			int colon = path.IndexOf(':');
 			int end = path.IndexOfAny(new char[]{'/','?','#'});
 			return colon<0 || (end>=0 && colon>end);
