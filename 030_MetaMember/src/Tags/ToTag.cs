@@ -78,7 +78,7 @@ namespace Meta.Member.Tags
                 tag.Grade = TypeParse.ToInt(request["g"]);
                 string body=request["b"];
                 SetEmUrl(ref body);
-                tag.Body = body;
+                tag.Body = HttpUtility.HtmlEncode(body);
                 Interactions.Access(Tagged.EntityCode,tag,Data.ActionType.New);
                 string backcall = request["call"];
                 return "lormetia_fun:alert('评论已提交！');"+backcall + ";";
