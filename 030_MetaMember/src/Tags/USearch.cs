@@ -92,7 +92,12 @@ namespace Meta.Member.Tags
                 }
             }
 
-            ObjectSet objs = ProfileAccess.Search(qs.ToString(), pageIndex, PageSize);
+            List<string> conds = new List<string>();
+            foreach (QueryItem qi in qs)
+            {
+                conds.Add(qi.Field + " " + qi.Compare + " " + qi.Value);
+            }
+            ObjectSet objs = ProfileAccess.Search(string.Join(" AND ", conds.ToArray()), pageIndex, PageSize);
             pageCount = (objs.TotalCount - 1) / PageSize + 1;
             totalCount = objs.TotalCount;
             return objs.List;
