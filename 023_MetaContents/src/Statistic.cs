@@ -130,12 +130,15 @@ namespace Meta.Contents
             var olns = Meta.Passport.UsersTracking.UsersOnline();
             st.Onlines = olns.Count;
             st.Registed = 0;
-            foreach (var key in olns.Keys)
+            lock (olns.SyncRoot)
             {
-                var on = olns[key] as Meta.Passport.UserOnline;
-                // Entries that are not UserOnline are counted as anonymous, since Anonymity is the
-                // remainder.
-                if (on != null && on.Registed) st.Registed++;
+                foreach (var key in olns.Keys)
+                {
+                    var on = olns[key] as Meta.Passport.UserOnline;
+                    // Entries that are not UserOnline are counted as anonymous, since Anonymity is the
+                    // remainder.
+                    if (on != null && on.Registed) st.Registed++;
+                }
             }
             st.Anonymity = st.Onlines - st.Registed;
 

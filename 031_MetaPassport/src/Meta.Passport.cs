@@ -453,7 +453,10 @@ namespace Meta.Passport
                         UserOnline ol = ht[k] as UserOnline;
                         if (ol.Time.AddMinutes(OnlineCachExpiration) < System.DateTime.Now)
                         {
-                            users.Remove(k);
+                            lock (users.SyncRoot)
+                            {
+                                users.Remove(k);
+                            }
                         }
                     }
                     ht = null;
@@ -813,11 +816,14 @@ namespace Meta.Passport
         public static bool IsOnline(string userName)
         {
             Hashtable users = UsersTracking.UsersOnline();
-            foreach (UserOnline ul in users.Values)
+            lock (users.SyncRoot)
             {
-                if (ul.UserName == userName)
+                foreach (UserOnline ul in users.Values)
                 {
-                    return true;
+                    if (ul.UserName == userName)
+                    {
+                        return true;
+                    }
                 }
             }
             return false;
@@ -1025,6 +1031,8 @@ namespace Meta.Passport
             string hashTicket = FormsAuthentication.Encrypt(ticket);
             HttpCookie cookie = new HttpCookie(FormsAuthentication.FormsCookieName, hashTicket);
             cookie.Expires = DateTime.Now.AddSeconds(seconds);
+            cookie.HttpOnly = true;
+            cookie.Secure = FormsAuthentication.RequireSSL;
             HttpContext.Current.Response.Cookies.Add(cookie);
         }
     }

@@ -18,9 +18,12 @@ namespace Meta.Web.UI
             Hashtable list = UsersTracking.UsersOnline();
 
             List<object> values = new List<object>();
-            foreach (object o in list.Values)
+            lock (list.SyncRoot)
             {
-                values.Add(o);
+                foreach (object o in list.Values)
+                {
+                    values.Add(o);
+                }
             }
 
 
