@@ -147,11 +147,23 @@ function get_update(args,context){
             else if (eventArgument == "3")
             {
                 progress = "检查脚本...";
-                up = new PatchInstaller(GetSoft);
+                Meta.Platform.ComponentModel.Patch soft = GetSoft;
+                PatchInstaller installer = new PatchInstaller(soft);
+                up = installer;
                 up.UpdateProgressChanged += new UpdateProgressChangedEventHandler(up_UpdateProgressChanged);
-                Thread UpdateThread = new Thread(new ThreadStart(up.Update));
+                Thread UpdateThread = new Thread(new ThreadStart(delegate
+                {
+                    try
+                    {
+                        installer.Update();
+                        MetaConfig.SetValue("appsettings", "patchnum", soft.Code);
+                    }
+                    catch
+                    {
+                        //更新失败已由 PatchInstaller 记入日志
+                    }
+                }));
                 UpdateThread.Start();
-                MetaConfig.SetValue("appsettings", "patchnum", GetSoft.Code);
             }
             else if (eventArgument == "4")
             {
