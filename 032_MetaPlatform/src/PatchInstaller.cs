@@ -108,9 +108,11 @@ namespace Meta.Platform
                     sqlScript.Execute();
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                Meta.Diagnostics.Log.WriteErrorX(e.ToString());
                 OnUpdateProgressChanged(-1, UpdateCompleted);
+                throw;
             }
             #endregion
 

@@ -191,10 +191,6 @@ function get_update(args,context){
         void up_UpdateProgressChanged(int progressPercentage, string message)
         {
             progress = message;
-            if (message == PatchInstaller.UpdateCompleted)
-            {
-                AppSoft.Install(GetPatch.Code);
-            }
         }
 
         #region ICallbackEventHandler 成员
@@ -238,7 +234,18 @@ function get_update(args,context){
                 progress = "检查脚本...";
                 up = new PatchInstaller(soft);
                 up.UpdateProgressChanged += new UpdateProgressChangedEventHandler(up_UpdateProgressChanged);
-                Thread UpdateThread = new Thread(new ThreadStart(up.Update));
+                Thread UpdateThread = new Thread(new ThreadStart(delegate
+                {
+                    try
+                    {
+                        up.Update();
+                        AppSoft.Install(soft.Code);
+                    }
+                    catch
+                    {
+                        //更新失败已由 PatchInstaller 记入日志
+                    }
+                }));
                 UpdateThread.Start();
             }
             else if (flag == "4")
