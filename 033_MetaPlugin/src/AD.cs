@@ -69,9 +69,9 @@ namespace Meta.Plugin
                 }
             }else
                 return "";
-            // Line breaks are removed so the markup fits on one JavaScript line; quotes inside it
-            // are not escaped.
-            return "document.write(\"" + result.Replace("\r", "").Replace("\n", "") + "\")";
+            // Line breaks are removed so the markup fits on one JavaScript line; backslashes and
+            // double quotes inside it are escaped.
+            return "document.write(\"" + result.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "").Replace("\n", "") + "\")";
         }
     }
 }
