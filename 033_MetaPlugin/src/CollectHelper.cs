@@ -47,9 +47,12 @@ namespace Meta.Plugin
                     string currpath = refurl.Replace("/" + Path.GetFileName(refurl), "");
                     while (value.StartsWith("../"))
                     {
-                        // Each leading "../" drops one path segment; more "../" segments than the
-                        // path holds leave no "/" to find, and Substring then throws.
-                        currpath = currpath.Substring(0, currpath.LastIndexOf("/"));
+                        // Each leading "../" drops one path segment; extra "../" segments stop
+                        // at the site root.
+                        int root = currpath.IndexOf("://");
+                        int cut = currpath.LastIndexOf("/");
+                        if (cut >= 0 && (root < 0 || cut > root + 2))
+                            currpath = currpath.Substring(0, cut);
                         value = value.Substring(3);
                     }
                     value = currpath + "/" + value;
