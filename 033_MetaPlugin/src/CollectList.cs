@@ -83,7 +83,7 @@ namespace Meta.Plugin
             CollectItem coll = CollectAccess.GetCollect(id);
             if (e.CommandName == "_copy")
             {
-                // The copy leaves out ReplaceType and Id, so a new record gets inserted with the
+                // The copy leaves out Id, so a new record gets inserted with the
                 // name suffixed "_copy".
                 CollectItem c = new CollectItem();
                 c.ChannelIds = coll.ChannelIds;
@@ -95,6 +95,7 @@ namespace Meta.Plugin
                 c.ContentPatterns = coll.ContentPatterns;
                 c.Pattern = coll.Pattern;
                 c.Source = coll.Source;
+                c.ReplaceType = coll.ReplaceType;
                 c.Name = coll.Name + "_copy";
 
                 CollectAccess.Access(c, ActionType.Insert);
