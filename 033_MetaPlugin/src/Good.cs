@@ -77,6 +77,7 @@ namespace Meta.Plugin
             set
             {
                 images = value;
+                IntiArray();
                 SetImages();
             }
         }
@@ -142,7 +143,7 @@ namespace Meta.Plugin
             commentArray = _c.ToArray();
         }
         /// <summary>
-        /// Built on first read and then kept. A later change to Images does not rebuild it.
+        /// Built on first read and then kept. Setting Images rebuilds it.
         /// </summary>
         public string[] ImageArray
         {
