@@ -245,12 +245,11 @@ namespace Meta.Plugin
                             // when a page was read. It is replaced with the count once any url
                             // survives.
                             msg = html;//读到了，也不一定有效，要看匹配了几项
-                            // index is still its default value here during the first build,
-                            // because it is only set after the loop. The key read is therefore the
-                            // same for every level.
-                            if (!string.IsNullOrEmpty(Settings["lrange" + index]))
+                            // The range key is taken from the current level number, so each level
+                            // can have its own range.
+                            if (!string.IsNullOrEmpty(Settings["lrange" + (i - 1)]))
                             {
-                                string zo = Settings["lrange" + index];
+                                string zo = Settings["lrange" + (i - 1)];
                                 string[] zos = zo.Split(new string[] { " -- " }, StringSplitOptions.None);
                                 string zo1 = zos[0];
                                 string zo2 = "";
@@ -290,10 +289,9 @@ namespace Meta.Plugin
                     }
                 }
             }
-            // Here the value "1" starts at the front, but Read moves forward only when "order" is
-            // "asc". Read therefore walks backwards from the first index and stops after one item
-            // unless "order" is "asc".
-            if (!string.IsNullOrEmpty(Settings["order"]) && Settings["order"].ToLower() == "1")
+            // Read moves forward only when "order" is "asc", so that value starts at the front;
+            // otherwise Read walks backwards from the last url.
+            if (!string.IsNullOrEmpty(Settings["order"]) && Settings["order"].ToLower() == "asc")
             {
                 index = 0;
             }
