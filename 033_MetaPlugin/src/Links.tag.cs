@@ -57,8 +57,9 @@ namespace Meta.Plugin
                     ObjectSet os = LinkAccess.GetLinks(gid, 1, pagei, pagesize);
                     foreach (object o in os.List)
                     {
-                        if (items.Count > pagesize)
+                        if (items.Count >= pagesize)
                         {
+                            DynamicCreater.AddTrack(this, Template, "link_traffic", "?ref='+document.referrer+'");
                             return items;
                         }
 
