@@ -31,8 +31,8 @@ namespace Meta.Plugin
 
         public static ObjectSet GetMessages(int groupId,int display,int state,string word, int pageIndex, int pageSize, string sortOrder)
         {
-            string key = string.Format("message-{0}-{1}-{2}-{3}-{4}-{5}",
-                groupId,display,word,pageSize, pageIndex, sortOrder);
+            string key = string.Format("message-{0}-{1}-{2}-{3}-{4}-{5}-{6}",
+                groupId,display,state,word,pageSize, pageIndex, sortOrder);
             ObjectSet os = MCache.Get(key) as ObjectSet;
             Query q = null;
             if (os == null)
