@@ -669,7 +669,7 @@ namespace Meta.Plugin
 		/// <summary>
 		/// 图片地址
 		/// </summary>
-		private static string imgRegexp = "<img(?<Attributes1>[\\s\\S]*?)src=(?<hhh>['\"\"]?)(?<picture>[^\\[^>]*?[gif|jpg|jpeg|bmp|bmp])\\2(?<Attributes2>[\\s\\S]*?)>";
+		private static string imgRegexp = "<img(?<Attributes1>[\\s\\S]*?)src=(?<hhh>['\"\"]?)(?<picture>[^\\[^>]*?\\.(?:gif|jpg|jpeg|jpe|png|bmp))\\2(?<Attributes2>[\\s\\S]*?)>";
 
 		private string LocalImages(string s)
 		{
@@ -692,7 +692,17 @@ namespace Meta.Plugin
 			HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse();
 			Stream stream = httpResponse.GetResponseStream();
 
-			System.Drawing.Image img = System.Drawing.Image.FromStream(stream);
+			System.Drawing.Image img;
+			try
+			{
+				img = System.Drawing.Image.FromStream(stream);
+			}
+			catch
+			{
+				httpResponse.Close();
+				stream.Close();
+				throw;
+			}
 			//相对坐标
 			if (!string.IsNullOrEmpty(this.collect["pic"]))
 			{
@@ -724,9 +734,6 @@ namespace Meta.Plugin
 
 			Watermarks.DoWatermark(img);
 
-			httpResponse.Close();
-			stream.Close();
-
 			string urlpath = SiteConfig.GetConfig().UploadfilesPath;
 			if (!urlpath.EndsWith("/"))
 				urlpath += "/";
@@ -738,6 +745,8 @@ namespace Meta.Plugin
 
 			img.Save(Path.Combine(dirpath, fileName));
 			img.Dispose();
+			httpResponse.Close();
+			stream.Close();
 			return match.Value.Replace(url, Urls.ResolveUrl(urlpath + "/" + fileName));
 		}
 		/// <summary>

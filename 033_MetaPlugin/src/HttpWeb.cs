@@ -47,7 +47,7 @@ namespace Meta.Plugin
 
         // A port may follow the host (a site served on another port than 80).
         static string urlexp = "^http(s)?://([\\w-]+\\.)+[\\w-]+(:\\d+)?(/[\\w- ./?%&=,|]*)?$";
-        static string imgsrc = @"<img(?<Attributes1>[\s\S]*?)src=(?<hhh>['""""]?)(?<url>[^\[^>]*?[gif|jpg|jpeg|bmp|bmp])\2(?<Attributes2>[\s\S]*?)>";
+        static string imgsrc = @"<img(?<Attributes1>[\s\S]*?)src=(?<hhh>['""""]?)(?<url>[^\[^>]*?\.(?:gif|jpg|jpeg|jpe|png|bmp))\2(?<Attributes2>[\s\S]*?)>";
         static string ahref = @"<a(?<Attributes1>[\s\S]*?)href=(?<hhh>['""""]?)(?<url>[^\[^>]*?)\2(?<Attributes2>[\s\S]*?)>";
 
         private void SetAbsoluteUrl(ref string data)

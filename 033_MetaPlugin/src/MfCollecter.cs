@@ -431,7 +431,7 @@ namespace Meta.Plugin
         #endregion
 
         #region 本地化图片
-        private static string imgRegexp = "<img(?<Attributes1>[\\s\\S]*?)src=(?<hhh>['\"\"]?)(?<picture>[^\\[^>]*?[gif|jpg|jpeg|bmp|bmp])\\2(?<Attributes2>[\\s\\S]*?)>";
+        private static string imgRegexp = "<img(?<Attributes1>[\\s\\S]*?)src=(?<hhh>['\"\"]?)(?<picture>[^\\[^>]*?\\.(?:gif|jpg|jpeg|jpe|png|bmp))\\2(?<Attributes2>[\\s\\S]*?)>";
 
         private string LocalImages(string s)
         {
@@ -452,7 +452,17 @@ namespace Meta.Plugin
             hwReq.Method = "GET";
             HttpWebResponse hwRes = (HttpWebResponse)hwReq.GetResponse();
             Stream resStm = hwRes.GetResponseStream();
-            Image image = Image.FromStream(resStm);
+            Image image;
+            try
+            {
+                image = Image.FromStream(resStm);
+            }
+            catch
+            {
+                hwRes.Close();
+                resStm.Close();
+                throw;
+            }
 
             if (!string.IsNullOrEmpty(defaultValues["pic"]))
             {
@@ -493,8 +503,6 @@ namespace Meta.Plugin
                 objGraphics.DrawImage(image, new Rectangle(0, 0, objImage.Width, objImage.Height), new Rectangle(left, top, objImage.Width, objImage.Height), System.Drawing.GraphicsUnit.Pixel);
                 image = (Bitmap)objImage;
             }
-            hwRes.Close();
-            resStm.Close();
 
             string uploadDir = SiteConfig.GetConfig().UploadfilesPath;
             if (!uploadDir.EndsWith("/")) uploadDir += "/";
@@ -510,6 +518,8 @@ namespace Meta.Plugin
             else
                 image.Save(Path.Combine(dirPath, strImageFilename), ImageFormat.Png);
             image.Dispose();
+            hwRes.Close();
+            resStm.Close();
 
             return match.Value.Replace(src, Urls.ResolveUrl(uploadDir + "/" + strImageFilename));
         }
