@@ -119,9 +119,11 @@ namespace Meta.Plugin
                 Template.Attributes["description"] = content.Description;
                 Template.Attributes["keywords"] = content.Tags;
                 Template.Attributes["subject"] = content.Subject;
-                // Relies on channel being resolved earlier; a null channel makes this throw and
-                // the method returns null.
-                Template.Attributes["channelname"] = channel.ChannelName;
+                // Falls back to the content's own channel when none was resolved earlier.
+                if (channel == null)
+                    channel = content.Channel;
+                if (channel != null)
+                    Template.Attributes["channelname"] = channel.ChannelName;
                 return content;
             }
             catch
