@@ -334,7 +334,7 @@ namespace Meta.Plugin
 
         public bool SetOriginalValue(string filed, ref string value)
         {
-            string regexstr2 = "<img(?<Attributes1>[\\s\\S]*?)src=(?<hhh>['\"\"]?)(?<picture>[^\\[^>]*?[gif|jpg|jpeg|bmp|bmp])\\2(?<Attributes2>[\\s\\S]*?)>";
+            string regexstr2 = "<img(?<Attributes1>[\\s\\S]*?)src=(?<hhh>['\"\"]?)(?<picture>[^\\[^>]*?\\.(?:gif|jpg|jpeg|jpe|png|bmp))\\2(?<Attributes2>[\\s\\S]*?)>";
             if (filed == "images")
             {
                 //提取图片字段
