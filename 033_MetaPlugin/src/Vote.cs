@@ -56,7 +56,7 @@ namespace Meta.Plugin
             string[] r = str.Split(new char[] { '|', ',' }, StringSplitOptions.RemoveEmptyEntries);
             int[] re = new int[Option.Length];
 
-            for (int i = 0; i < r.Length; i++)
+            for (int i = 0; i < r.Length && i < re.Length; i++)
             {
                 re[i] = TypeParse.ToInt(r[i], 0);
             }
