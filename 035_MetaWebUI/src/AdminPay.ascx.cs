@@ -146,7 +146,7 @@ namespace Meta.Web.UI
 
             hlf = new HyperLinkField();
             hlf.DataNavigateUrlFields = new string[] { "id" };
-            // This format string has no {0}, so the "id" field does not appear in the URL.
+            // The "configeditor" URL ends in "name={0}", so the "id" field names the payment.
             hlf.DataNavigateUrlFormatString = Urls.GetUrl("configeditor") + "&t=pay&ret=adminpay";
             hlf.Text =GetLang("config");
             hlf.ItemStyle.Width = 30;
