@@ -47,7 +47,7 @@ namespace Meta.Web.UI
         {
             try
             {
-                string host = GetDomain(url);
+                string host = GetDomain(domain);
                 url = "http://www.baidu.com/s?tn=baiduadv&q6=" + host;
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
                 WebResponse res = req.GetResponse();
