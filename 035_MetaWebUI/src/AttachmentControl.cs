@@ -174,9 +174,9 @@ namespace Meta.Web.UI
             StringBuilder sb = new StringBuilder();
 
             sb.AppendLine("<script type=\"text/javascript\">");
-            sb.AppendLine("     var swfu;");
+            sb.AppendLine("     var swfu" + ID + ";");
             sb.AppendLine("     on(window,'onload',function () {");
-            sb.AppendLine("     swfu = new SWFUpload({");
+            sb.AppendLine("     swfu" + ID + " = new SWFUpload({");
             sb.AppendLine("     upload_url: \"" + Urls.ResolveUrl("~/a.ashx") + "\",");
             sb.AppendLine("     post_params : {");
             // The session id is posted with each upload because the Flash uploader does not send
@@ -188,7 +188,7 @@ namespace Meta.Web.UI
             sb.AppendLine(ps);
             sb.AppendLine("      },");
             // 2097152 bytes is 2 MB, which is the uploader's per-file size limit.
-            sb.AppendLine("      file_size_limit:\"2097152\",");
+            sb.AppendLine("      file_size_limit:\"2097152 B\",");
             sb.AppendLine("      file_types:\"*." + FileTypes.Replace(",", ";*.") + "\",");
             sb.AppendLine("      file_types_description : \"Image Files\",");
             sb.AppendLine("      file_upload_limit:\"0\",");
@@ -224,7 +224,7 @@ namespace Meta.Web.UI
             sb.AppendLine("  document.getElementById('" + ValueControl.ClientID + "').value=id;");
             // After an upload succeeds, later uploads from the same page post the new id so they
             // replace this attachment.
-            sb.AppendLine("  swfu.addPostParam('attid',id);");
+            sb.AppendLine("  swfu" + ID + ".addPostParam('attid',id);");
             sb.AppendLine("  document.getElementById('" + fileName.ClientID + "').innerHTML='<a href=\"a.ashx?d='+id+'\" target=\"_blank\">'+id+'</a>'");
             sb.AppendLine("}");
             sb.AppendLine("</script>");
