@@ -25,7 +25,7 @@ namespace Meta.Web.UI
         private static string script = @"
 <script type ='text/javascript'> 
  function imagesPost[iid](p,i,v){
-       var flag = 'p='+p+'&i='+i+'&d='+v+'&v='+document.getElementById('[v]').value; 
+       var flag = 'p='+p+'&i='+i+'&d='+encodeURIComponent(v)+'&v='+document.getElementById('[v]').value; 
        [DoCallback];  
  }
  function imagesGet[iid](args,context){ 
@@ -238,9 +238,9 @@ namespace Meta.Web.UI
         {
             base.OnPreRender(e);
 
-            if (!Page.ClientScript.IsClientScriptBlockRegistered(GetType().FullName))
+            if (!Page.ClientScript.IsClientScriptBlockRegistered(GetType(), GetType().FullName + this.ID))
             {
-                Page.ClientScript.RegisterClientScriptBlock(GetType(), GetType().FullName, script.Replace("[v]", ValueControl.ClientID).Replace("[id]", this.ClientID).Replace("[iid]", this.ID).Replace("[DoCallback]",
+                Page.ClientScript.RegisterClientScriptBlock(GetType(), GetType().FullName + this.ID, script.Replace("[v]", ValueControl.ClientID).Replace("[id]", this.ClientID).Replace("[iid]", this.ID).Replace("[DoCallback]",
                     Page.ClientScript.GetCallbackEventReference(this, "flag", "imagesGet" + this.ID, null)));
             }
 
@@ -371,7 +371,7 @@ namespace Meta.Web.UI
                 string[] ds = kv.Split('=');
                 if (ds.Length > 1)
                 {
-                    arr.Add(ds[0], ds[1]);
+                    arr.Add(ds[0], HttpUtility.UrlDecode(ds[1]));
                 }
             }
             return arr;
