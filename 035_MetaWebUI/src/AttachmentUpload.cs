@@ -193,7 +193,7 @@ namespace Meta.Web.UI
         private static string script = @"
 <script type ='text/javascript'> 
  function imagesPost[iid](p,i,v){
-       var flag = 'p='+p+'&i='+i+'&d='+v+'&v='+document.getElementById('[v]').value; 
+       var flag = 'p='+p+'&i='+i+'&d='+encodeURIComponent(v)+'&v='+document.getElementById('[v]').value; 
        [DoCallback];  
  }
  function imagesGet[iid](args,context){ 
@@ -206,9 +206,9 @@ namespace Meta.Web.UI
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            if (!Page.ClientScript.IsClientScriptBlockRegistered(GetType().FullName))
+            if (!Page.ClientScript.IsClientScriptBlockRegistered(GetType(), GetType().FullName + this.ClientID))
             {
-                Page.ClientScript.RegisterClientScriptBlock(GetType(), GetType().FullName, script.Replace("[v]", ValueControl.ClientID).Replace("[iid]", ID).Replace("[id]", this.ClientID).Replace("[DoCallback]", Page.ClientScript.GetCallbackEventReference(this, "flag", "imagesGet" + this.ID, null)));
+                Page.ClientScript.RegisterClientScriptBlock(GetType(), GetType().FullName + this.ClientID, script.Replace("[v]", ValueControl.ClientID).Replace("[iid]", ID).Replace("[id]", this.ClientID).Replace("[DoCallback]", Page.ClientScript.GetCallbackEventReference(this, "flag", "imagesGet" + this.ID, null)));
             }
 
             Register();
@@ -343,7 +343,7 @@ function fileuploadSuccess[id](id){
                 {
                     string[] nv = s.Split('=');
                     if (nv.Length > 1)
-                        ht.Add(nv[0], nv[1]);
+                        ht.Add(nv[0], HttpUtility.UrlDecode(nv[1]));
                 }
             }
             return ht;
