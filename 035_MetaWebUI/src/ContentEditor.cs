@@ -36,10 +36,6 @@ namespace Meta.Web.UI
             cid = MContext.GetIntFromQueryString("cid");
             cn = Channels.GetChannel(cid);
 
-            // Attachments created while this editor runs are assigned the channel id as their
-            // owner.
-            Global.Messaging += new EventHandler(Global_Messaging);
-             
             if (cn == null)
             {
                 PageHelper.RedirectErrorPage(GetLang("Invalid channel id"));
@@ -75,6 +71,10 @@ namespace Meta.Web.UI
             }
 
             typeCode = pulg.Code;
+
+            // Attachments created while this editor runs are assigned the channel id as their
+            // owner.
+            Global.Messaging += new EventHandler(Global_Messaging);
 
             // For prototype types a channel-specific control is looked up by walking up the parent
             // chain, e.g. control "Form" in channel 12 under 3 tries Form12.ascx, then Form3.ascx,
@@ -119,6 +119,24 @@ namespace Meta.Web.UI
             {
                 this.FileUrl = UIUtils.ResolveControlUrl("plugin/" + pulg.GetEntity().Control + ".ascx");
             }
+        }
+
+        protected override void OnUnload(EventArgs e)
+        {
+            Global.Messaging -= new EventHandler(Global_Messaging);
+            base.OnUnload(e);
+        }
+
+        private static bool IsLocalUrl(string url)
+        {
+            string u = url.Trim().Replace('\\', '/');
+            if (u.StartsWith("//"))
+            {
+                return false;
+            }
+            int colon = u.IndexOf(':');
+            int stop = u.IndexOfAny(new char[] { '/', '?', '#' });
+            return colon < 0 || (stop >= 0 && stop < colon);
         }
 
         void Global_Messaging(object sender, EventArgs e)
@@ -303,6 +321,11 @@ namespace Meta.Web.UI
             }
 
             this.RedirectUrl = MContext.GetQueryString("ret");
+
+            if (!string.IsNullOrEmpty(this.RedirectUrl) && !IsLocalUrl(this.RedirectUrl))
+            {
+                this.RedirectUrl = null;
+            }
 
             if (string.IsNullOrEmpty(this.RedirectUrl))
             {
