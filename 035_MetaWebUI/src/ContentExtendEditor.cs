@@ -38,6 +38,7 @@ namespace Meta.Web.UI
             // No stored extension means a new object, tied to the content by setting its ContentId
             // property through reflection.
             data = Accessor.GetExtendContent(this.typeCode, this.id) as BaseObject;
+            this.editMode = (null != data);
             if (null == data)
             {
                 data = this.entity.CreateInstance() as BaseObject;
@@ -68,8 +69,8 @@ namespace Meta.Web.UI
                     base.RedirectUrl = obj2.ToString();
                 }
             }
-            // The permission check runs only on first load and only shows a dialog; it does not
-            // stop the method from returning data.
+            // The permission check here runs only on first load and only shows a dialog; it does not
+            // stop the method from returning data. Update repeats the check before saving.
             if (!this.Page.IsPostBack && !data.Valiadate())
             {
                 DivDialog.ShowDialog(this.GetLang("You do not have permission to operate"));
@@ -95,9 +96,9 @@ namespace Meta.Web.UI
         {
             BaseObject obj2 = data as BaseObject;
 
-            if (obj2.Update())
+            if (obj2.Valiadate() && obj2.Update())
             {
-                // editMode is always false here, so every successful save is reported as Add.
+                // editMode is true when the extension already existed, so its save is reported as Update.
                 DataHelper.Execute(this.typeCode, obj2, this.editMode ? ActionType.Update : ActionType.Add);
 
             }
