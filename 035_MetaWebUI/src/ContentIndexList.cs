@@ -54,11 +54,11 @@ namespace Meta.Web.UI
             this.state = MContext.GetIntFromQueryString("s") > -1;
             this.specialId = MContext.GetIntFromQueryString("sid");
             Special special = this.specialId > 0 ? Specials.GetSpecial(specialId) : null;
-            // A missing topic only shows a dialog; execution continues and later reads
-            // special.SpecialName.
+            // A missing topic shows a dialog and stops attaching the child controls.
             if (null == special)
             {
                 DivDialog.ShowDialog(this.GetLang("data not exist"));
+                return;
             }
             this.begindate = this.FindControl("begindate") as Meta.Controls.DropDownCalendar;
             this.enddate = this.FindControl("enddate") as Meta.Controls.DropDownCalendar;
