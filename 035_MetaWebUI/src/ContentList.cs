@@ -410,7 +410,7 @@ namespace Meta.Web.UI
                 script.AppendLine("<script type='text/javascript'>");
                 script.AppendLine("function popback(e,v){ ");
                 script.AppendLine("  if (e=='1')");
-                script.AppendLine("     window.location.href ='"+ResolveUrl(Urls.FormatUrl("contentedit", "'+v+'"))+"&ret="+Page.Request.Url.PathAndQuery.Replace("&","^") + "';");
+                script.AppendLine("     window.location.href ='"+ResolveUrl(Urls.FormatUrl("contentedit", "'+v+'"))+"&ret="+HttpUtility.JavaScriptStringEncode(Page.Request.Url.PathAndQuery.Replace("&","^")) + "';");
                 script.AppendLine("  else{");
                 script.AppendLine("     var ev =e+':'+v;");
                 script.AppendLine("     __doPostBack('" + this.UniqueID + "',ev);");
@@ -1074,11 +1074,11 @@ namespace Meta.Web.UI
                 foreach (var flow in flows)
                 {
                     apphtm += "<tr><td>" + flow.CreateTime.ToString()
-                        + "</td><td>" + flow.User.UserName
+                        + "</td><td>" + HttpUtility.HtmlEncode(flow.User.UserName)
                         + "</td><td style='color:#ff6600'>" + ((flow.Approved) ? "√" : " ×") + "</td></tr> ";
                     if (!string.IsNullOrEmpty(flow.Comments))
                     {
-                        apphtm += "<tr><td colspan='3'><p>" + flow.Comments + "</p></td></tr>";
+                        apphtm += "<tr><td colspan='3'><p>" + HttpUtility.HtmlEncode(flow.Comments) + "</p></td></tr>";
                     }
                 }
                 apphtm+="</table>";
