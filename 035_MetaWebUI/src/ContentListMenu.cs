@@ -66,7 +66,11 @@ namespace Meta.Web.UI
                     {
                         string flagstr = flag.ToString().Substring(2);
                         Guid gid = new Guid(args[0]);
-                        if (flagstr=="0")
+                        if (!CanRecommend(flagstr))
+                        {
+                            DivDialog.ShowDialog(Page, "没权限推荐");
+                        }
+                        else if (flagstr=="0")
                         {
                             Accessor.PropertiesUpdate(args[2], gid, "recommends", "");
                         }
@@ -134,6 +138,21 @@ namespace Meta.Web.UI
                 CreateMenuItem("审核拒绝", 6).RenderControl(writer);
                 writer.Write("</div>");
             }
+        }
+
+        private bool CanRecommend(string flagstr)
+        {
+            Channel channel = Channels.GetChannel(MContext.GetIntFromQueryString("c"));
+            string code = (channel != null && !string.IsNullOrEmpty(channel.GetRemType)) ? channel.GetRemType : "recom";
+            EnumType dct = Dictionarys.GetDDType(code);
+            if (flagstr != "0")
+                return Meta.Passport.Permissions.Validate(dct.ID + 20000, TypeParse.ToInt(flagstr));
+            foreach (var item in Dictionarys.GetDDEnums(code))
+            {
+                if (!Meta.Passport.Permissions.Validate(dct.ID + 20000, item.Id))
+                    return false;
+            }
+            return true;
         }
 
         private void State(string[] args)
