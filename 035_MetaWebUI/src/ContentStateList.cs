@@ -92,6 +92,10 @@ namespace Meta.Web.UI
 
         protected override void OnItemCommand(RepeaterCommandEventArgs e)
         {
+            if (content == null || !Permissions.Validate(content.ChannelId, 6))
+            {
+                return;
+            }
             base.OnItemCommand(e);
 
             CheckBox chk = e.Item.FindControl("check") as CheckBox;
@@ -142,8 +146,9 @@ namespace Meta.Web.UI
                 }
             }
 
-            // Rebinding reflects the change, but the checks read `content` as it was loaded this
-            // request.
+            // Rebinding reflects the change; `content` is reloaded so the checks read the updated
+            // item.
+            content = Accessor.GetContent(MContext.GetQueryString("t"), MContext.GetGuidFromQueryString("id"));
             this.InitDataBind();
         }
 
