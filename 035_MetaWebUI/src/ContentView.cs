@@ -50,7 +50,7 @@ namespace Meta.Web.UI
                 thc.Width = 100;
                 tr.Cells.Add(thc);
                 TableCell td = new TableCell();
-                td.Text = temp == null ? "" : temp.ToString();
+                td.Text = temp == null ? "" : System.Web.HttpUtility.HtmlEncode(temp.ToString());
                 tr.Cells.Add(td);
                 this.Controls.Add(tr);
             }
@@ -66,7 +66,7 @@ namespace Meta.Web.UI
                     tr1.Cells.Add(thc1);
                     TableCell td1 = new TableCell();
                     object temp1 = extrow[var.FieldName];
-                    td1.Text = temp1 == null ? "" : temp1.ToString();
+                    td1.Text = temp1 == null ? "" : System.Web.HttpUtility.HtmlEncode(temp1.ToString());
                     tr1.Cells.Add(td1);
                     this.Controls.Add(tr1);
                 }
