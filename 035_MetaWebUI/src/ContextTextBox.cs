@@ -71,9 +71,10 @@ namespace Meta.Web.UI
 
         private string script = @"
 <script type='text/javascript'> 
+ var ctxTextBoxIds = ['[id]','[id2]'];
  function popback(v,t){      
-     var et = document.getElementById('[id]'); 
-     var ev = document.getElementById('[id2]');
+     var et = document.getElementById(ctxTextBoxIds[0]); 
+     var ev = document.getElementById(ctxTextBoxIds[1]);
      et.value=t;
      ev.value=v;  
      [hide]
@@ -137,7 +138,8 @@ namespace Meta.Web.UI
                 // The query is added with "?", so a DlgPageUrl that already has a query would
                 // break.
                 url = url + "?t=" + contentType;
-                link.NavigateUrl = "javascript:" + DivDialog.GetDialogScript(url, this.DlgWidth, this.DlgHeight);
+                link.NavigateUrl = "javascript:ctxTextBoxIds=['" + this.ClientID + "','" + this.txtValue.ClientID + "'];"
+                    + DivDialog.GetDialogScript(url, this.DlgWidth, this.DlgHeight);
             }
 
             link.RenderControl(writer);
@@ -153,8 +155,8 @@ namespace Meta.Web.UI
                 DivDialog.RegistDialogScript(Page);
             }
 
-            // The script block is registered once per page under one key, so a second instance on
-            // the page reuses the first's element ids.
+            // The script block is registered once per page under one key; each instance's link sets
+            // the element ids that the callback fills.
             if (!this.Page.ClientScript.IsClientScriptBlockRegistered("ContextTextBox"))
             {
                 // When the control does not register the dialog scripts, the callback also closes
