@@ -94,9 +94,9 @@ namespace Meta.Web.UI
                 DataValueField = "id";
                 base.DataBind();
 
-                // Preselects the first option so the list always posts a value when it has
-                // entries.
-                if (Items.Count > 0)
+                // Preselects the first option, when nothing is selected yet, so the list always
+                // posts a value when it has entries.
+                if (Items.Count > 0 && SelectedIndex < 0)
                 {
                     Items[0].Selected = true;
                 }
