@@ -53,6 +53,7 @@ namespace Meta.Web.UI
                 if (data == null)
                 {
                     DivDialog.ShowDialog(GetLang("Data not exist"));
+                    return null;
                 }
             }
             else
@@ -130,6 +131,11 @@ namespace Meta.Web.UI
         protected override void Update(object data)
         {
             BaseObject t = data as BaseObject;
+            if (!t.Valiadate())
+            {
+                DivDialog.ShowDialog(GetLang("You do not have permission to operate"));
+                return;
+            }
             // The record is saved only when its own Update returns true.
             if (t.Update())
             {
