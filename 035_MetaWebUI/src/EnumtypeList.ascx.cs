@@ -135,8 +135,8 @@ namespace Meta.Web.UI
             gridView.Columns.Add(hlf);
 
             BoundField bf = new BoundField();
-            // Names are rendered without HTML encoding.
-            bf.HtmlEncode = false;
+            // Names are rendered with HTML encoding.
+            bf.HtmlEncode = true;
             bf.DataField = "name";
             bf.HeaderText = GetLang("Name");
             bf.ItemStyle.Width = 160;
