@@ -78,6 +78,7 @@ namespace Meta.Web.UI
                 {
                     view = new MetaTextBox();
                     view.ID = field.FieldName;
+                    hf2value = view as IValue;
                 }
 
                 if (!string.IsNullOrEmpty(field.InputParam) && hf2value != null)
