@@ -178,7 +178,7 @@ namespace Meta.Web.UI
                 PropertyAttribute att = PropertyAttribute.GetAttInfo(pi);
                 if (att.View) {
                     BoundField field = new BoundField();
-                    field.HtmlEncode = false;
+                    field.HtmlEncode = true;
                     field.HeaderText = string.IsNullOrEmpty(att.Caption) ? pi.Name : att.Caption;
                     field.DataField = pi.Name;
 
