@@ -234,7 +234,7 @@ namespace Meta.Web.UI
                 sb.AppendLine("<script type='text/javascript'>");
                 sb.AppendLine("function popback(e,v){ ");
                 sb.AppendLine("  if (e=='1')");
-                sb.AppendLine("     window.location.href ='" + ResolveUrl(Urls.FormatUrl("contentedit", "'+v+'")) + "&ret=" + Page.Request.Url.PathAndQuery.Replace("&", "^") + "';");
+                sb.AppendLine("     window.location.href ='" + ResolveUrl(Urls.FormatUrl("contentedit", "'+v+'")) + "&ret=" + System.Web.HttpUtility.JavaScriptStringEncode(Page.Request.Url.PathAndQuery.Replace("&", "^")) + "';");
                 sb.AppendLine("  else{");
                 sb.AppendLine("     __doPostBack('" + this.UniqueID + "',v);");
                 sb.AppendLine("   }");
@@ -555,9 +555,9 @@ namespace Meta.Web.UI
                 apphtm = "<table width=100% cellpadding='0' cellspacing='0'>";
                 foreach (AppflowData data in list)
                 {
-                    apphtm += "<tr><td>" + data.CreateTime + "</td><td>" + data.User.UserName + "</td><td style='color:#ff6600'>" + (data.Approved ? "√" : " ×") + "</td></tr> ";
+                    apphtm += "<tr><td>" + data.CreateTime + "</td><td>" + System.Web.HttpUtility.HtmlEncode(data.User.UserName) + "</td><td style='color:#ff6600'>" + (data.Approved ? "√" : " ×") + "</td></tr> ";
                     if (!string.IsNullOrEmpty(data.Comments))
-                        apphtm += "<tr><td colspan='3'><p>" + data.Comments + "</p></td></tr>";
+                        apphtm += "<tr><td colspan='3'><p>" + System.Web.HttpUtility.HtmlEncode(data.Comments) + "</p></td></tr>";
                 }
                 apphtm += "</table>";
             }
