@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Meta.Contents;
@@ -20,7 +21,7 @@ namespace Meta.Web.UI
 
             foreach (ShortcutMenu menu in smenus)
             {
-                writer.Write("<li><a href='" + ResolveUrl(menu.Url) + "'>" + menu.Caption + "</a></li>");
+                writer.Write("<li><a href='" + HttpUtility.HtmlEncode(ResolveUrl(menu.Url)) + "'>" + HttpUtility.HtmlEncode(menu.Caption) + "</a></li>");
             }
 
             writer.Write("</ul>");
