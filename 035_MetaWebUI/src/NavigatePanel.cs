@@ -194,7 +194,7 @@ namespace Meta.Web.UI
                 //我的内容
                 foreach (PluginItem item in list)
                 {
-                    if (item.Enabled && Validator.PostInType(item.ID) && item.Visible)
+                    if (item != null && item.Enabled && Validator.PostInType(item.ID) && item.Visible)
                     {
                         builder.AppendLine(CreateItem(C("My") + ResourceLoader.Replace(item.Name),
                             this.ResolveUrl(Urls.FormatUrl("mycontents", item.ID, 1))));
