@@ -75,10 +75,11 @@ namespace Meta.Web.UI
             typelist.SelectedIndexChanged += new EventHandler(typelist_SelectedIndexChanged);
             if (!Page.IsPostBack)
             {
-                ViewState["ret"] = Page.Request.UrlReferrer.ToString();
+                if (Page.Request.UrlReferrer != null)
+                    ViewState["ret"] = Page.Request.UrlReferrer.ToString();
                 ListBind();
             }
-            SiteMap.AddNode(content.ChannelName, ViewState["ret"].ToString());
+            SiteMap.AddNode(content.ChannelName, Convert.ToString(ViewState["ret"]));
             SiteMap.AddNode(content.Subject);
         }
 
