@@ -57,7 +57,8 @@ namespace Meta.Web.UI
 
             // Keeps the drop-down on the role taken from the query string, so "show" and "ok" act
             // on the role whose grid is shown.
-            rolelist.SelectedValue = roleid.ToString();
+            if (roleid > -1)
+                rolelist.SelectedValue = roleid.ToString();
             // Items are bound on every request, postbacks included, so the grid rows exist when
             // ok_Click walks list.Items.
             if (roleid > -1)
