@@ -34,7 +34,7 @@ namespace Meta.Web.UI
                     int t = TypeParse.ToInt(args[1]);
                     if (t > -1)
                     {
-                        MContext.Redirect(Urls.FormatUrl("contentedit", pageId) + "&gid=" + args[2]);
+                        MContext.Redirect(Urls.FormatUrl("contentedit", Channels.GetSidepage(pageId).ChannelId) + "&gid=" + args[2]);
                     }
                     else
                     {
