@@ -29,6 +29,7 @@ namespace Meta.Web.UI
                 if (o == null)
                 {
                     DivDialog.ShowDialog(GetLang("Data not exist"));
+                    return null;
                 }
                 DropDownList ct = this.FindControl("contenttype") as DropDownList;
                 ct.Enabled = false;
