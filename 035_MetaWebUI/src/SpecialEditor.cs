@@ -41,6 +41,7 @@ namespace Meta.Web.UI
                 if (s == null)
                 {
                    DivDialog.ShowDialog(this.GetLang("Data not exist"));
+                   return null;
                 }
                 Literal content = this.FindControl("content") as Literal;
                 if (s.ParentId > -1)
