@@ -79,7 +79,7 @@ namespace Meta.Web.UI
                 SiteMap.AddNode(GetLang("Manage", " special"), Urls.GetUrl("speciallist"));
                 object o = ViewState["returl"];
                 links.Text = "<li><a href='" + ResolveUrl(Urls.GetUrl("specialeditor")) + "?pid=" + parentId + "'>" + GetLang("New", " class") + "</a></li>";
-                links.Text += "<li><a href='" + (o != null ? o.ToString() : ResolveUrl(Urls.GetUrl("speciallist"))) + "'>" + GetLang("up") + "</a></li>";
+                links.Text += "<li><a href='" + (o != null ? HttpUtility.HtmlAttributeEncode(o.ToString()) : ResolveUrl(Urls.GetUrl("speciallist"))) + "'>" + GetLang("up") + "</a></li>";
                 Special special = Specials.GetSpecial(parentId);
                 if (special != null)
                 {
