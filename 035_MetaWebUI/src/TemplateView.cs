@@ -56,7 +56,7 @@ namespace Meta.Web.UI
             if (string.IsNullOrEmpty(src))
             {
                 string type = Page.Request["t"];
-                if (string.IsNullOrEmpty(type))
+                if (string.IsNullOrEmpty(type) || type.Contains(".."))
                 {
                     return;
                 }
