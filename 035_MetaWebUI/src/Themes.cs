@@ -126,12 +126,15 @@ namespace Meta.Web.UI
         {
             try
             {
+                if (code.Text.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0 || code.Text.Trim('.').Length == 0)
+                {
+                    DivDialog.ShowDialog(GetLang("Name") + ": " + System.Web.HttpUtility.JavaScriptStringEncode(code.Text));
+                    return;
+                }
+
                 EnumItem enumitem = new EnumItem();
                 enumitem.Code = code.Text;
                 enumitem.EnumType = "theme";
-                DataHelper.Execute(enumitem, ActionType.Create);
-                code.Text = "";
-                MCache.Remove("enum-" + enumitem.EnumType);
 
                 string path = MContext.MapPath("~/templets/" + enumitem.Code);
                 if (!System.IO.Directory.Exists(path))
@@ -139,10 +142,15 @@ namespace Meta.Web.UI
                     System.IO.Directory.CreateDirectory(path);
                 }
 
+                DataHelper.Execute(enumitem, ActionType.Create);
+                code.Text = "";
+                MCache.Remove("enum-" + enumitem.EnumType);
+
                 GridDataBind();
             }
-            catch
+            catch (Exception ex)
             {
+                DivDialog.ShowDialog(ex.Message);
             }
         }
 
