@@ -17,7 +17,7 @@ namespace Meta.Web.UI
         private static string script = @"
 <script type ='text/javascript'> 
  function imagesPost[iid](p,i,v){
-       var flag = 'p='+p+'&i='+i+'&d='+v+'&v='+document.getElementById('[v]').value; 
+       var flag = 'p='+p+'&i='+i+'&d='+encodeURIComponent(v)+'&v='+document.getElementById('[v]').value; 
        [DoCallback];  
  }
  function imagesGet[iid](args,context){ 
@@ -180,7 +180,7 @@ namespace Meta.Web.UI
                 sb.AppendLine("<div style='width:" + (ImageWidth + 2) + "px;margin:4px;float:left;'>");
                 sb.AppendLine("<table width='100%' cellpadding='0' cellspacing='0' border='0'>");
                 sb.AppendLine("    <tr><td><img src='t.ashx?src=" + img.FullName + "&s=2&w=" + ImageWidth + "&h=" + ImageHeight + "' style='border:1px solid #eee'/></td></tr>");
-                sb.AppendLine("    <tr><td style='height:50px'><textarea id='c" + img.Id + "' style='width:" + ImageWidth + "px;height:50px;border:0;background:#F2F9FC;overflow: auto' onchange='imagesPost" + this.ID + "(\"u\"," + img.Id + ",document.getElementById(\"c" + img.Id + "\").value)'>" + img.Description + "</textarea></td></tr>");
+                sb.AppendLine("    <tr><td style='height:50px'><textarea id='c" + img.Id + "' style='width:" + ImageWidth + "px;height:50px;border:0;background:#F2F9FC;overflow: auto' onchange='imagesPost" + this.ID + "(\"u\"," + img.Id + ",document.getElementById(\"c" + img.Id + "\").value)'>" + System.Web.HttpUtility.HtmlEncode(img.Description) + "</textarea></td></tr>");
                 sb.AppendLine("    <tr><td style='height:26px;text-align:center'>");
                 sb.AppendLine("      <a href='javascript:imagesPost" + this.ID + "(\"d\"," + img.Id + ",document.getElementById(\"c" + img.Id + "\").value)'>删除</a>&nbsp;&nbsp;");
                 sb.AppendLine("      <a href='javascript:imagesPost" + this.ID + "(\"p\"," + img.Id + ",document.getElementById(\"c" + img.Id + "\").value)'>&lt;&lt;</a>&nbsp;&nbsp;");
@@ -203,10 +203,10 @@ namespace Meta.Web.UI
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            if (!Page.ClientScript.IsClientScriptBlockRegistered(this.GetType().FullName))
+            if (!Page.ClientScript.IsClientScriptBlockRegistered(this.GetType(), this.GetType().FullName + this.ID))
             {
                 //状态变更脚本 postback发送参数，返回的结果在javascript方法imagesGet中处理
-                Page.ClientScript.RegisterClientScriptBlock(this.GetType(), this.GetType().FullName, script.Replace("[v]", ValueControl.ClientID).Replace("[id]", this.ClientID).Replace("[iid]", this.ID).Replace("[DoCallback]", Page.ClientScript.GetCallbackEventReference(this, "flag", "imagesGet" + this.ID, null)));
+                Page.ClientScript.RegisterClientScriptBlock(this.GetType(), this.GetType().FullName + this.ID, script.Replace("[v]", ValueControl.ClientID).Replace("[id]", this.ClientID).Replace("[iid]", this.ID).Replace("[DoCallback]", Page.ClientScript.GetCallbackEventReference(this, "flag", "imagesGet" + this.ID, null)));
             }
             Register();
             //上传初始化脚本
@@ -346,7 +346,7 @@ namespace Meta.Web.UI
                 string[] pair = s.Split('=');
                 if (pair.Length > 1)
                 {
-                    ht.Add(pair[0], pair[1]);
+                    ht.Add(pair[0], System.Web.HttpUtility.UrlDecode(pair[1]));
                 }
             }
             return ht;
