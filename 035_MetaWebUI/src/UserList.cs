@@ -414,7 +414,7 @@ namespace Meta.Web.UI
 						if(!m)
 						{
 							var grp = UserGroups.GetGroup(user.GroupId);
-							if(grp.GroupType==UserGroupType.Admin) continue;
+							if(grp!=null && grp.GroupType==UserGroupType.Admin) continue;
 						}
 						Users.ChangeProperty(user,"groupid",gId);
 						// Passing null drops the user's current roles before the new group's roles
