@@ -64,7 +64,10 @@ namespace Meta.Web.UI
                     SiteMap.AddNode(urls.Keys[i], urls[i]);
                 }
             }
-            SiteMap.AddNode(channel.ChannelName);
+            if (channel != null)
+            {
+                SiteMap.AddNode(channel.ChannelName);
+            }
         }
 
         private void btBack_Click(object sender, EventArgs e)
