@@ -9,13 +9,6 @@ namespace Meta.Web.UI
 	/// </summary>
 	public class ContentPath
 	{
-		private static readonly ContentPath paths;
-
-		static ContentPath()
-		{
-			paths = new ContentPath();
-		}
-
 		private string key = "___CONTEXTPATH";
 		private Hashtable urls;
 
@@ -39,7 +32,7 @@ namespace Meta.Web.UI
 
 		public static ContentPath Instance()
 		{
-			return paths;
+			return new ContentPath();
 		}
 
 		public string this[Guid id]
