@@ -296,7 +296,7 @@ function app(c)
             string fileType = FileName.Substring(FileName.LastIndexOf(".") + 1, FileName.Length - FileName.LastIndexOf(".") - 1);
             for (int i = 0; i < AcceptedFileTypes.Length; i++)
             {
-                if (fileType == AcceptedFileTypes[i])
+                if (string.Equals(fileType, AcceptedFileTypes[i], StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
                 }
@@ -397,7 +397,7 @@ function app(c)
                         p.CssClass = "fileholder";
                         p.Attributes["unselectable"] = "on";
                         p.Attributes["onclick"] = "divClick(this,'" + path.Substring(path.LastIndexOf(Path.DirectorySeparatorChar) + 1) + "');";
-                        p.Attributes["ondblclick"] = "window.location.href='" + Page.Request.Url.AbsolutePath + "?c=" + Page.Request["c"] + "&cif=" + path.Replace(rootPath, "").Replace("\\", "\\\\") + "';";
+                        p.Attributes["ondblclick"] = "window.location.href='" + Page.Request.Url.AbsolutePath + "?c=" + HttpUtility.JavaScriptStringEncode(Page.Request["c"]) + "&cif=" + path.Replace(rootPath, "").Replace("\\", "\\\\") + "';";
                         p.Controls.Add(Folder);
                         Panel cont = new Panel();
                         cont.CssClass = "filespacer";
@@ -483,7 +483,7 @@ function app(c)
                             Panel p = new Panel();
                             p.CssClass = "fileholder";
                             p.Attributes["onclick"] = "divClick(this,'" + fileName + "');";
-                            p.Attributes["ondblclick"] = "app('" + Page.Request["c"] + "')";
+                            p.Attributes["ondblclick"] = "app('" + HttpUtility.JavaScriptStringEncode(Page.Request["c"]) + "')";
                             p.Controls.Add(Thumbnail);
                             Panel cont = new Panel();
                             cont.CssClass = "filespacer";
