@@ -154,7 +154,7 @@ namespace Meta.Web.UI
             }
            </script>";
 
-                Page.ClientScript.RegisterClientScriptBlock(GetType(), this.GetType().FullName, popback.Replace("[post]", Page.ClientScript.GetPostBackEventReference(this, "v")));
+                Page.ClientScript.RegisterClientScriptBlock(GetType(), this.GetType().FullName, popback.Replace("[post]", Page.ClientScript.GetPostBackEventReference(this, "[arg]").Replace("'[arg]'", "v")));
             }
 
 		}
