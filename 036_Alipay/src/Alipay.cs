@@ -154,7 +154,7 @@ namespace Alipay
 
             for (int i = 0; i < Sortedstr.Length; i++)
             {
-                Url.Append(Sortedstr[i].Split(sentSign)[0] + "=" + HttpUtility.UrlEncode(Sortedstr[i].Split(sentSign)[1]) +
+                Url.Append(Sortedstr[i].Split(sentSign, 2)[0] + "=" + HttpUtility.UrlEncode(Sortedstr[i].Split(sentSign, 2)[1]) +
                            "&");
             }
 
@@ -176,16 +176,18 @@ namespace Alipay
             {
                 var HttpWReq = (HttpWebRequest)WebRequest.Create(a_strUrl);
                 HttpWReq.Timeout = timeout;
-                var HttpWResp = (HttpWebResponse)HttpWReq.GetResponse();
-                Stream myStream = HttpWResp.GetResponseStream();
-                var sr = new StreamReader(myStream, Encoding.Default);
-                var strBuilder = new StringBuilder();
-                while (-1 != sr.Peek())
+                using (var HttpWResp = (HttpWebResponse)HttpWReq.GetResponse())
+                using (Stream myStream = HttpWResp.GetResponseStream())
+                using (var sr = new StreamReader(myStream, Encoding.Default))
                 {
-                    strBuilder.Append(sr.ReadLine());
-                }
+                    var strBuilder = new StringBuilder();
+                    while (-1 != sr.Peek())
+                    {
+                        strBuilder.Append(sr.ReadLine());
+                    }
 
-                strResult = strBuilder.ToString();
+                    strResult = strBuilder.ToString();
+                }
             }
             catch (Exception exp)
             {
