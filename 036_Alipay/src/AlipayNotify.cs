@@ -41,13 +41,13 @@ namespace Alipay
             {
                 if (Request.Form[Sortedstr[i]] != "" && Sortedstr[i] != "sign" && Sortedstr[i] != "sign_type")
                 {
-                    if (i == Sortedstr.Length - 1)
+                    if (message == "")
                     {
                         message += Sortedstr[i] + "=" + Request.Form[Sortedstr[i]];
                     }
                     else
                     {
-                        message += Sortedstr[i] + "=" + Request.Form[Sortedstr[i]] + "&";
+                        message += "&" + Sortedstr[i] + "=" + Request.Form[Sortedstr[i]];
                     }
                 }
 
