@@ -43,13 +43,13 @@ namespace Alipay
         {
             if (Request.QueryString[Sortedstr[i]] != "" && Sortedstr[i] != "sign" && Sortedstr[i] != "sign_type")
             {
-                if (i == Sortedstr.Length - 1)
+                if (message.Length == 0)
                 {
                     message.Append(Sortedstr[i] + "=" + Request.QueryString[Sortedstr[i]]);
                 }
                 else
                 {
-                    message.Append(Sortedstr[i] + "=" + Request.QueryString[Sortedstr[i]] + "&");
+                    message.Append("&" + Sortedstr[i] + "=" + Request.QueryString[Sortedstr[i]]);
                 }
             }
         }
