@@ -80,7 +80,7 @@ namespace Meta.Contents.Services
 			Hashtable ht = new Hashtable();
 			foreach (AsyncTask t in AsyncTaskRuntime.Instance().CurrentTasks.Values)
 			{
-				if (!t.IsAlive)
+				if (t.IsAlive)
 				{
 					ht.Add(t.ID, new object[] { t.Name, t.TaskProgress(), t.StartedTime });
 				}
@@ -93,7 +93,7 @@ namespace Meta.Contents.Services
 		public void StopTask(string id)
 		{
 			AsyncTask t = AsyncTaskRuntime.Instance().CurrentTasks[id]as AsyncTask;
-			if (t != null && !t.IsAlive)
+			if (t != null && t.IsAlive)
 			{
 				t.Stop();
 			}
@@ -215,7 +215,7 @@ namespace Meta.Contents.Services
 					}
 				}
 			}
-			catch { }
+			catch { throw; }
 		}
 		/// <summary>
 		/// 获取文件流
@@ -253,6 +253,7 @@ namespace Meta.Contents.Services
 		/// </summary>
 		public void Zip(string filePath)
 		{
+			if (!Permissions.Validate(9002, 3, CurrentUser)) return;
 			string fp=MContext.MapPath(filePath);
 			string fd = fp + ".zip";
 			if (System.IO.File.Exists(fd))
