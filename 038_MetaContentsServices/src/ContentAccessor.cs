@@ -328,6 +328,7 @@ namespace Meta.Contents.Services
 			else
 			{
 				att.FileName = file;
+				att.FilePath = dir;
 				Attachments.AttAccess(att, ActionType.Update);
 				return id;
 			}
@@ -339,6 +340,8 @@ namespace Meta.Contents.Services
 		{
 			string path = SiteConfig.GetConfig().UploadfilesPath;
 			string exp = Path.GetExtension(filename);
+			if (!StringHelper.InArray(exp.TrimStart('.'), new string[] { "jpg", "jpeg", "jpe", "gif", "png" }, true))
+				throw new System.ApplicationException("不允许的文件类型");
 			string sdir = DateTime.Now.ToString("yyyyMM");
 			string dir = sdir + "/" + System.DateTime.Now.ToFileTime() + "." + exp;
 			if (!System.IO.Directory.Exists(MContext.MapPath(path + "/" + sdir)))
