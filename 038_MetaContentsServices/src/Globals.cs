@@ -138,8 +138,14 @@ namespace Meta.Contents.Services
 				ICSharpCode.SharpZipLib.Zip.ZipEntry entry;
 				string rootDir = fileDir;
 				string temp = " ";
+				string baseDir = System.IO.Path.GetFullPath(fileDir).TrimEnd('\\', '/') + "\\";
 				while ((entry = s.GetNextEntry()) != null)
 				{
+					//只解压位于解压路径之内的条目
+					if (!System.IO.Path.GetFullPath(System.IO.Path.Combine(fileDir, entry.Name)).StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+					{
+						continue;
+					}
 					temp = System.IO.Path.GetDirectoryName(entry.Name);
 					if (temp.IndexOf("\\") >= 0)
 					{
@@ -153,16 +159,16 @@ namespace Meta.Contents.Services
 					//获取根文件
 					string tempFile = System.IO.Path.GetFileName(entry.Name);
 
-					if (tempDir != " ")//如果 tempDir 文件夹名 不为空,则进一步判断是不是存在该文件夹,不存在则在当前目录下创建一个tempDir的文件夹
+					if (tempDir != "")//如果 tempDir 文件夹名 不为空,则进一步判断是不是存在该文件夹,不存在则在当前目录下创建一个tempDir的文件夹
 					{
 						//在当前目录下创建文件夹 
-						if (!System.IO.Directory.Exists(fileDir + "\\" + tempDir))
+						rootDir = fileDir + "\\" + tempDir;//在当前目录下创建一个压缩文件内第一个文件夹名称一样的文件夹
+						if (!System.IO.Directory.Exists(rootDir))
 						{
-							rootDir = fileDir + "\\" + tempDir;//在当前目录下创建一个压缩文件内第一个文件夹名称一样的文件夹
 							System.IO.Directory.CreateDirectory(rootDir);
 						}
 					}
-					else if (tempDir == " " && tempFile != "")//如果 tempDir 文件夹名为空,说明该文件为根目录下的文件
+					else if (tempDir == "" && tempFile != "")//如果 tempDir 文件夹名为空,说明该文件为根目录下的文件
 					{
 						rootDir = fileDir;//根目录即要解压到的指定目录 
 						rootFile = tempFile;
