@@ -374,6 +374,7 @@ namespace Meta.Data
 
                 using (OleDbCommand cmand = new OleDbCommand("select count(*) from " + sql, conn))
                 {
+                    query.AddToOleDbCommand(cmand);
                     conn.Open();
                     int cnt = int.Parse(cmand.ExecuteScalar().ToString());
                     conn.Close();
@@ -404,6 +405,7 @@ namespace Meta.Data
         public OleDbDataReader GetDataReader(int pageSize, int pageIndex,SqlQuery query,out int count, params string[] orderSort)
         {
             SqlQuery q = query;
+            string sqlString = query.SqlString;
             if (orderSort != null && orderSort.Length > 0)
             {
                 q.SqlString += " order by " + String.Join(",", orderSort);
@@ -412,6 +414,7 @@ namespace Meta.Data
             OleDbParameter PageCount;
             using (OleDbCommand oleDbCmd = GetPageCommand(pageSize, pageIndex, q,out PageCount))
             {
+                q.SqlString = sqlString;
 
                 if (_dataConnection.State == ConnectionState.Closed)
                 {
@@ -669,6 +672,10 @@ namespace Meta.Data
                                   || field.DataType == OleDbType.Numeric
                                   || field.DataType == OleDbType.TinyInt)
                                         val = 0;
+                                    else if (field.DataType == OleDbType.Date
+                                  || field.DataType == OleDbType.DBDate
+                                  || field.DataType == OleDbType.DBTimeStamp)
+                                        val = DBNull.Value;
                                     else
 
                                         val = string.Empty;
@@ -728,6 +735,7 @@ namespace Meta.Data
                 string setText = "";
                 string searchText = "";
                 int i = 0;
+                List<OleDbParameter> keyParams = new List<OleDbParameter>();
                 foreach (SqlColumnInfo field in _sqlcolumns)
                 {
                     if (fieldValues.Length > i && fieldValues[i] != null)
@@ -738,7 +746,10 @@ namespace Meta.Data
                         {
                             OleDbParameter param = new OleDbParameter("@" + field.Name, field.DataType, field.Precision, field.Name);
                             param.Value = fieldValues[i];
-                            paramCollection.Add(param);
+                            if (field.IsKey || field.IsIdentity)
+                                keyParams.Add(param);
+                            else
+                                paramCollection.Add(param);
                         }
                         #endregion
                         #region PK
@@ -798,6 +809,10 @@ namespace Meta.Data
                     }
                     i++;
                 }
+                foreach (OleDbParameter keyParam in keyParams)
+                {
+                    paramCollection.Add(keyParam);
+                }
                 if (searchText.Length == 0)
                 {
                     throw new System.Exception("not find pk ");
@@ -852,7 +867,7 @@ namespace Meta.Data
                         object val = fieldValues[BeginFrom];
 
                         #region Value Type
-                        if (val.GetType() == typeof(string))
+                        if (val != null && val.GetType() == typeof(string))
                         {
                             OleDbParameter param = new OleDbParameter("@" + field.Name, field.DataType, field.Precision, field.Name);
                             param.Value = fieldValues[BeginFrom];
@@ -865,7 +880,11 @@ namespace Meta.Data
                             setText += ",";
                         }
 
-                        if (val.GetType() == typeof(string))
+                        if (val == null)
+                        {
+                            setText += field.Name + " = null";
+                        }
+                        else if (val.GetType() == typeof(string))
                         {
                             setText += field.Name + " =@" + field.Name;
                         }
