@@ -283,8 +283,9 @@ namespace Meta.Data
 
                 if (!string.IsNullOrEmpty(username))
                 {
-                    q.Add("(username like '%@username%' or nickName like '%@username%')");
-                    query.SqlParams.Add(new OleDbParameter("@username", username));
+                    q.Add("(username like @username or nickName like @nickname)");
+                    query.SqlParams.Add(new OleDbParameter("@username", "%" + username + "%"));
+                    query.SqlParams.Add(new OleDbParameter("@nickname", "%" + username + "%"));
                 }
                 query.SqlString = string.Join(" and ", q.ToArray());
                 #endregion
