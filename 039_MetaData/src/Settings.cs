@@ -26,7 +26,7 @@ namespace Meta.Data
         }
         private static string _appPath;
 
-        static readonly Regex expRegex = new Regex("\\s*source\\s*=\\s*(?<op>['\"\"]?)(?<source>.+?)\\1", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+        static readonly Regex expRegex = new Regex("\\s*source\\s*=\\s*(?<op>['\"\"]?)(?<source>.+?)\\k<op>(?=\\s*(;|$))", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
         /// <summary>
         /// 获取数据库连接字符串
         /// </summary>
@@ -53,7 +53,8 @@ namespace Meta.Data
         static string SetPath(Match match)
         {
             var source = (string)match.Groups["source"].Value;
-            return match.Value.Replace(source, MContext.MapPath(source));
+            var start = match.Groups["source"].Index - match.Index;
+            return match.Value.Substring(0, start) + MContext.MapPath(source) + match.Value.Substring(start + source.Length);
         }
 
         /// <summary>
