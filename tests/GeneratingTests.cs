@@ -162,6 +162,12 @@ namespace Meta.Tests
                 Assert.Contains("<p class=\\\"x\\\">part</p>", host.Get("tag.ashx", query, "http://localhost/index.html"));
                 // A request that comes from no page gets nothing.
                 Assert.Equal("", host.Get("tag.ashx", query, null));
+                // Called by name, the content goes in a script string: its apostrophe is escaped.
+                File.WriteAllText(Path.Combine(site.Root, "templets", "default", "it.htm"), "it's");
+                string called = host.Get("tag.ashx", query.Replace("tag=js", "tag=fun&fun=show&args=a").Replace("part.htm", "it.htm"), "http://localhost/index.html");
+                Assert.StartsWith("show('a','", called);
+                Assert.Contains("it\\u0027s", called);
+                Assert.DoesNotContain("it's", called);
             }
         }
 
@@ -180,6 +186,10 @@ namespace Meta.Tests
             string text = "<meta:Switch value=\"{0}\"><meta:Case value=\"a\">A</meta:Case><meta:Case value=\"b\">B</meta:Case><default>D</default></meta:Switch>";
             Assert.Contains("\nB<!--", Render(string.Format(text, "b")));
             Assert.Contains("\nD<!--", Render(string.Format(text, "z")));
+            // A default before a case that holds markup.
+            text = "<meta:Switch value=\"{0}\"><default>D</default><meta:Case value=\"b\"><b>B</b></meta:Case></meta:Switch>";
+            Assert.Contains("\n<b>B</b><!--", Render(string.Format(text, "b")));
+            Assert.Contains("\nD<!--", Render(string.Format(text, "z")));
         }
 
         [Fact]
@@ -187,6 +197,12 @@ namespace Meta.Tests
         {
             string html = Render("<meta:NoSuchTag a=\"1\"/><x:Other>o</x:Other>[<META:for end=\"3\">{Key}</META:for>][<meta:For start=\"1\" end=\"4\">{Key}</meta:For>]<meta:Include src=\"nosuch.htm\" Visible=\"false\"/>");
             Assert.Contains("\n<meta:NoSuchTag a=\"1\"/><x:Other>o</x:Other>[012][123]<!--", html);
+        }
+
+        [Fact]
+        public void ForTagCountsByItsStepUpToTheEnd()
+        {
+            Assert.Contains("\n[0369][]<!--", Render("[<meta:For end=\"10\" step=\"3\">{Key}</meta:For>][<meta:For start=\"5\" end=\"2\">{Key}</meta:For>]"));
         }
 
         [Fact]
