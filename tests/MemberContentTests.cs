@@ -51,11 +51,16 @@ namespace Meta.Tests
             Assert.DoesNotContain("<option value=\"1\">", ann.Page);
             Assert.Contains("/space-app-content.aspx?cid=" + cid, ann.Submit("selector", cid, "ok", "ok"));
 
-            ann.Get("space-app-content.aspx?cid=" + cid);
+            ann.Get("space-app-content.aspx?cid=" + cid + "&ret=%2fmember%2fmycons.aspx%3ft%3d1000");
             ann.Submit("Subject", "My first post", "Body", "hello", "ok", "ok");
+            Assert.Equal("/member/mycons.aspx?t=1000", ann.Location);
             Assert.Equal(1, Convert.ToInt32(site.Scalar("select State from meta_article where Subject='My first post'")));
             Assert.Equal(site.Scalar("select UserId from meta_users where UserName='ann'"), site.Scalar("select UserId from meta_article where Subject='My first post'"));
             Assert.Contains("My first post", ann.Get("member/mycons.aspx?t=1000&c=" + cid + "&s=1"));
+            // A search keeps to the channel shown.
+            ann.Submit("txtKey", "first post", "btSearch", "search");
+            Assert.Equal("/member/mycons.aspx?t=1000&c=" + cid + "&s=1&w=first+post", ann.Location);
+            ann.Get(ann.Location);
             // An item waiting for approval is deleted only with the channel's delete permission, which members lack here.
             Assert.Contains("you do not have permission to operate:posts:My first post", ann.Submit("gridView$ctl02$check", "on", "btDelete", "delete"));
             Assert.Equal(1, Convert.ToInt32(site.Scalar("select count(*) from meta_article where Subject='My first post'")));

@@ -52,7 +52,9 @@ namespace Meta.Tests
             sue.Get("space-app-shopv.aspx");
             Assert.Contains(">tom</label>", sue.Submit("txtUser", "tom", "add", "add"));
             Assert.Contains("用户不合法", sue.Submit("txtUser", "nobody", "add", "add"));
-            tom.Get("space-app-shops.aspx");
+            // A grant left over from a deleted shop is passed over.
+            site.Scalar("insert into meta_authorize (TypeId, OwnerId, UserId, TypeCode) values (0, " + site.UserId("sue") + ", " + site.UserId("tom") + ", 'shop')");
+            Assert.Contains("Sue Shop", tom.Get("space-app-shops.aspx"));
             Assert.Equal(new[] { "0|/space-app-shop.aspx" }, tom.Callbacks(shop.ToString()));
             tom.Get("member/boardreply.aspx?cid=" + comment);
             tom.Submit("txtBody", "thanks", "btOk", "ok");

@@ -79,5 +79,15 @@ namespace Meta.Tests
             Assert.Equal("work", FriendAccess.GetFriend(1, 2).GroupName);
             Assert.Equal(2, GroupAccess.GetGroups(1, GroupType.Friend).Count);
         }
+
+        [Fact]
+        public void AnOwnersBoardMessagesAreReadPageByPage()
+        {
+            for (int i = 1; i <= 3; i++)
+                BoardAccess.Access(new Board { OwnerId = 7, UserId = 1, UserName = "ann", Body = "message " + i }, ActionType.Add);
+            // Newest first, two a page: the second page holds the first message alone, though the first page was read before.
+            Assert.Equal(2, BoardAccess.GetBoardsByOwnerId(7, 1, 2).List.Count);
+            Assert.Equal("message 1", ((Board)Assert.Single(BoardAccess.GetBoardsByOwnerId(7, 2, 2).List)).Body);
+        }
     }
 }
