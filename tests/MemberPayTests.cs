@@ -66,6 +66,8 @@ namespace Meta.Tests
             b.Get("api/alipay_return.aspx?" + paid);
             Assert.Equal("/member/space-app-voucher.aspx?tradeno=" + trade, b.Location);
             Assert.Equal(50m, Balance("payer"));
+            b.Get("api/alipay_return.aspx?" + paid);
+            Assert.Equal(50m, Balance("payer"));
             Assert.Equal("success", b.Send("api/alipay_notify.aspx", paid));
         }
 

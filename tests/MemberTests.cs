@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Meta.Contents;
@@ -81,13 +82,17 @@ namespace Meta.Tests
         }
 
         [Fact]
-        public void AnOwnersBoardMessagesAreReadPageByPage()
+        public void AnOwnersBoardMessagesAndReviewsAreReadPageByPage()
         {
             for (int i = 1; i <= 3; i++)
                 BoardAccess.Access(new Board { OwnerId = 7, UserId = 1, UserName = "ann", Body = "message " + i }, ActionType.Add);
             // Newest first, two a page: the second page holds the first message alone, though the first page was read before.
             Assert.Equal(2, BoardAccess.GetBoardsByOwnerId(7, 1, 2).List.Count);
             Assert.Equal("message 1", ((Board)Assert.Single(BoardAccess.GetBoardsByOwnerId(7, 2, 2).List)).Body);
+            foreach (string body in new[] { "first", "second", "third" })
+                Interactions.Access(Tagged.EntityCode, new Tagged { OwnerId = 7, UserId = 1, UserName = "ann", Body = body }, ActionType.Add);
+            Assert.Equal(new[] { "third", "second" }, Interactions.GetDataByOwnerId(Tagged.EntityCode, 7, 1, 2).List.Cast<Tagged>().Select(t => t.Body));
+            Assert.Equal(new[] { "first" }, Interactions.GetDataByOwnerId(Tagged.EntityCode, 7, 2, 2).List.Cast<Tagged>().Select(t => t.Body));
         }
     }
 }
