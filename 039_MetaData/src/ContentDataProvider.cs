@@ -772,7 +772,7 @@ namespace Meta.Data
         {
             using (SqlHelper helper = new SqlHelper(SqlHelper.GetTableNameByCode(contentType)))
             {
-                helper.Update("contentId='" + contentId + "'", string.Join(",", properties), value);
+                helper.Update("contentId={" + contentId + "}", string.Join(",", properties), value);
             }
         }
 
@@ -1639,7 +1639,9 @@ public override void SpecialAltering(Contents.Special sp, ActionType action)
     {
         using (SqlDatabaseHelper helper = new SqlDatabaseHelper())
         {
-            string sql = "delete from {0}specialIndexs where specialid={1} or specialid in ( select specialid from {0}specials where parentid={1})\r\n                                   delete from {0}specials where specialid={1} or parentid={1}";
+            string sql = "delete from {0}specialIndexs where specialid={1} or specialid in ( select specialid from {0}specials where parentid={1})";
+            helper.Execute(string.Format(sql, DataHelper.Tableprefix, sp.SpecialId));
+            sql = "delete from {0}specials where specialid={1} or parentid={1}";
             helper.Execute(string.Format(sql, DataHelper.Tableprefix, sp.SpecialId));
         }
     }
