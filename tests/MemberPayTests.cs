@@ -117,6 +117,17 @@ namespace Meta.Tests
             Assert.Equal("success", b.Send("api/paynotify.aspx?type=2", paid[1]));
         }
 
+        [Fact]
+        public void AReturnAndANotifyWhoseLastFieldIsEmptyAreVerified()
+        {
+            // Empty fields are left out of the signature; here the last one in name order.
+            Browser b = site.Register("nocoupon");
+            string[] paid = PaidTopUp(b, 10);
+            b.Get("api/alipay_return.aspx?" + paid[1] + "&use_coupon=");
+            Assert.Equal("/member/space-app-voucher.aspx?tradeno=" + paid[0], b.Location);
+            Assert.Equal("success", b.Send("api/alipay_notify.aspx", paid[1] + "&use_coupon="));
+        }
+
         /// <summary>
         /// A top-up on the member's page through the gateway stand-in, set paid by the test: the trade number and the
         /// gateway's signed return query.
