@@ -74,6 +74,11 @@ namespace Meta.Tests
             Assert.Contains("[first][<b>Buy</b>;Sell;]", page);
             string script = Regex.Match(page, "<script  src='/(tag.ashx[^']*)'").Groups[1].Value;
             Assert.Equal("document.write(\"<a href='http://shop.example/' target='_blank'><b>Buy</b></a>\")", browser.Send(script, null));
+            // Double quotes in an advert are escaped in the script's string.
+            int side = Group("adgroup", "side");
+            site.Scalar("insert into meta_ads (Name, GroupId, Content, NavigateUrl, Enable) values ('quoted', " + side + ", '<i title=\"x\">Sale</i>', '', 1)");
+            page = Template(browser, "vt_show.htm", "<plugin:AD gid=\"" + side + "\"/>");
+            Assert.Equal("document.write(\"<i title=\\\"x\\\">Sale</i>\")", browser.Send(Regex.Match(page, "<script  src='/(tag.ashx[^']*)'").Groups[1].Value, null));
         }
 
         [Fact]

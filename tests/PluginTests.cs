@@ -105,6 +105,10 @@ namespace Meta.Tests
             vote.Voting("101");
             Assert.Equal("3|0|1", vote.Results);
             Assert.Equal(new[] { 75, 0, 25 }, vote.Items.Select(item => item.Per));
+            // Results of options since removed are left out.
+            vote = new Vote { Options = "a|b", Results = "4|1|3" };
+            vote.Voting("01");
+            Assert.Equal("4|2", vote.Results);
         }
 
         [Fact]
@@ -146,6 +150,16 @@ namespace Meta.Tests
                 Article story = (Article)Assert.Single(Accessor.GetContents("art", "Story 2"));
                 Assert.Equal(new object[] { cn.ChannelId, "Text" }, new object[] { story.ChannelId, story.Body });
                 Assert.Single(Accessor.GetContents("art", "Story 1"));
+
+                // With the order "asc" the listed pages are read from the first on.
+                HttpWeb web = new HttpWeb { Listing = server.Url + "list.html", Pattern = "<a href=\"(?<href>[^\"]+)\">" };
+                web.Settings["order"] = "asc";
+                string page = "", read = "";
+                while (web.Read(ref page))
+                    read += page.Substring(4, 7) + ";";
+                Assert.Equal("Story 1;Story 2;", read);
+                // A link up from a page at the site's root stays on the site.
+                Assert.Equal(server.Url + "a1.html", CollectHelper.AbsoluteUrl(server.Url + "list.html", "../a1.html"));
             }
         }
     }
