@@ -170,6 +170,7 @@ namespace Meta.Tests
             browser.Submit("states$ctl00$check", "on", "states$ctl00$hour", "5", "states$ctl00$btset", "设置");
             Assert.Equal(1, Id("select SortOrder from meta_article where id=1"));
             Assert.Equal(5, Id("select Hours from meta_contentstate where ContentId='" + welcome + "'"));
+            Assert.Matches("name=\"states\\$ctl00\\$check\"[^>]*checked", browser.Page);
 
             // W16: the search lists the vote channel's votes; its welcome vote is related to the article.
             Guid vote = (Guid)site.Scalar("select ContentId from meta_vote");
@@ -230,6 +231,7 @@ namespace Meta.Tests
             Assert.Contains("target=\"_blank\">欢迎使用UECMS</a>", browser.Page);
             browser.Submit("gridView$ctl02$check", "on", "delete", "删除");
             Assert.Equal(0, Id("select count(*) from meta_specialIndexs where SpecialId=" + day));
+            Assert.Contains("data not exist", browser.Get("admin/specialindexs.aspx?sid=999"));
         }
 
         [Fact]

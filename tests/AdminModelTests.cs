@@ -66,6 +66,23 @@ namespace Meta.Tests
             Assert.Equal("/admin/extendlist.aspx?id=" + model, browser.Location);
             Assert.Equal("color", site.Scalar("select FieldName from meta_ExtendField where DataType = " + model));
             Assert.Contains("颜色", browser.Get("admin/extendlist.aspx?id=" + model));
+
+            // A second field, in a column of its own: an article's value of it shows again in its edit form.
+            browser.Get("admin/dbfields.aspx");
+            browser.Submit("txtName", "seats", "txtLength", "100", "create", "添加");
+            browser.Get("admin/field.aspx?eid=" + model);
+            browser.Submit("ExtendName", "座位", "InputType", "TextBox", "ok", "确定");
+            browser.Get("admin/channeleditor.aspx");
+            browser.Submit("ChannelName", "Cars", "ChannelCode", "cars", "ContentType", "1000", "ok", "确定");
+            site.Scalar("update meta_channels set ExtendId = " + model + " where ChannelCode = 'cars'");
+            // Saving another channel clears the cached channels, so Cars is read with its model.
+            browser.Get("admin/channeleditor.aspx");
+            browser.Submit("ChannelName", "Vans", "ChannelCode", "vans", "ContentType", "1000", "ok", "确定");
+            int cars = Int("select ChannelId from meta_channels where ChannelCode = 'cars'");
+            browser.Get("admin/contentedit.aspx?cid=" + cars);
+            browser.Submit("Subject", "Roadster", "editor$skin$seats", "2", "ok", "发布");
+            Guid gid = (Guid)site.Scalar("select ContentId from meta_article where Subject = 'Roadster'");
+            Assert.Contains("value=\"2\" name=\"editor$skin$seats\"", browser.Get("admin/contentedit.aspx?cid=" + cars + "&gid=" + gid));
         }
 
         [Fact]
@@ -86,6 +103,8 @@ namespace Meta.Tests
             browser.Submit("__EVENTTARGET", "list$skin$gridView", "__EVENTARGUMENT", "Delete$0");
             Assert.Equal(0, Int("select count(*) from meta_roles where RoleName = 'Auditor'"));
             Assert.Contains("userroles.aspx?id=1&amp;o=1", browser.Get("admin/usergroup.aspx?t=ug"));
+            // A record that is not there is told, not failed on.
+            Assert.Contains("Data not exist", browser.Get("admin/editor.aspx?t=ro&id=999"));
         }
 
         [Fact]
