@@ -186,6 +186,19 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void EditorsOpenWithoutAReferrerAndTellOfAMissingEntry()
+        {
+            Browser browser = site.AdminBrowser();
+            Guid welcome = (Guid)site.Scalar("select ContentId from meta_article where id=1");
+            // Shown again as a typed address: no referrer.
+            browser.Get("admin/relate.aspx?gid=" + welcome + "&t=art");
+            Assert.Contains("typelist", browser.Get());
+            Assert.DoesNotContain("系统错误", browser.Page);
+            foreach (string missing in new[] { "specialeditor.aspx?sid=9999", "sidepageeditor.aspx?sid=9999", "channelparams.aspx?cid=9999" })
+                Assert.DoesNotContain("系统错误", browser.Get("admin/" + missing));
+        }
+
+        [Fact]
         public void AdministratorManagesSinglePagesAndTheirContent()
         {
             Browser browser = site.AdminBrowser();
@@ -297,12 +310,17 @@ namespace Meta.Tests
             string folder = Path.Combine(site.Site.Root, "upload");
             Directory.CreateDirectory(folder);
             using (var bitmap = new System.Drawing.Bitmap(20, 10))
+            {
                 bitmap.Save(Path.Combine(folder, "red.png"), System.Drawing.Imaging.ImageFormat.Png);
+                bitmap.Save(Path.Combine(folder, "Photo.PNG"), System.Drawing.Imaging.ImageFormat.Png);
+            }
 
             Browser browser = site.AdminBrowser();
             string page = browser.Get("admin/images.aspx?cif=upload&c=editor_skin_TitleImage");
             Assert.Contains("<img src=\"/upload/red.png\" unselectable=\"on\" width=\"20\" height=\"10\"", page);
             Assert.Contains("ondblclick=\"app(&#39;editor_skin_TitleImage&#39;)\"", page);
+            // An extension in upper case is an image too.
+            Assert.Contains("<img src=\"/upload/Photo.PNG\"", page);
             // W15: the page defines what its images call: a click selects, a double click fills the form's field.
             Assert.Contains("function divClick(e,name)", page);
             Assert.Contains("document.getElementById('selectFile').value=name", page);
