@@ -50,23 +50,7 @@ namespace Meta.Member
         public static ObjectSet GetDataByOwnerId(string etype, int oid,
             int pageIndex, int pageSize)
         {
-            string key = etype + "-o-" + oid;
-            string pk = pageIndex + "-" + pageSize;
-            Dictionary<string, ObjectSet> pages = MCache.Get(key) as Dictionary<string, ObjectSet>;
-            ObjectSet os = null;
-            if (pages == null || !pages.TryGetValue(pk, out os))
-            {
-                Query q = new Query(etype);
-                q.PageIndex = pageIndex;
-                q.PageSize = pageSize;
-                q.AddParam("ownerid", oid);
-                q.AddSort(" id desc");
-                os = DataHelper.GetList(q);
-                pages = pages == null ? new Dictionary<string, ObjectSet>() : new Dictionary<string, ObjectSet>(pages);
-                pages[pk] = os;
-                MCache.Insert(key, pages);
-            }
-            return os;
+            return Interactions.GetPage(etype + "-o-" + oid, etype, "ownerid", oid, pageIndex, pageSize);
         }
 
         /// <summary>
@@ -75,23 +59,7 @@ namespace Meta.Member
         public static ObjectSet GetDataByUserId(string etype, int uid,
             int pageIndex, int pageSize)
         {
-            string key = etype + "-u-" + uid;
-            string pk = pageIndex + "-" + pageSize;
-            Dictionary<string, ObjectSet> pages = MCache.Get(key) as Dictionary<string, ObjectSet>;
-            ObjectSet os = null;
-            if (pages == null || !pages.TryGetValue(pk, out os))
-            {
-                Query q = new Query(etype);
-                q.PageIndex = pageIndex;
-                q.PageSize = pageSize;
-                q.AddParam("userid", uid);
-                q.AddSort(" id desc");
-                os = DataHelper.GetList(q);
-                pages = pages == null ? new Dictionary<string, ObjectSet>() : new Dictionary<string, ObjectSet>(pages);
-                pages[pk] = os;
-                MCache.Insert(key, pages);
-            }
-            return os;
+            return Interactions.GetPage(etype + "-u-" + uid, etype, "userid", uid, pageIndex, pageSize);
         }
 		
 		public static ObjectSet GetDataByOwnerId(string etype, int oid, NameValueCollection param, int pageIndex, int pageSize)

@@ -26,33 +26,7 @@ namespace Meta.Member
 
         public static ObjectSet GetBoardsByOwnerId(int oid, int pageIndex, int pageSize)
         {
-            string cacheKey = string.Format("Boards-{0}", oid);
-            string pageKey = string.Format("{0}-{1}", pageIndex, pageSize);
-            Dictionary<string, ObjectSet> pages = MCache.Get(cacheKey) as Dictionary<string, ObjectSet>;
-            if (pages == null)
-            {
-                pages = new Dictionary<string, ObjectSet>();
-                MCache.Insert(cacheKey, pages);
-            }
-            ObjectSet os;
-            lock (pages)
-            {
-                pages.TryGetValue(pageKey, out os);
-            }
-            if (os == null)
-            {
-                Query q = new Query(Board.EntityCode);
-                q.PageIndex = pageIndex;
-                q.PageSize = pageSize;
-                q.AddParam("ownerid", oid);
-                q.AddSort(" id desc");
-                os = DataHelper.GetList(q);
-                lock (pages)
-                {
-                    pages[pageKey] = os;
-                }
-            }
-            return os;
+            return Interactions.GetPage(string.Format("Boards-{0}", oid), Board.EntityCode, "ownerid", oid, pageIndex, pageSize);
         }
     }
 }

@@ -35,64 +35,35 @@ namespace Meta.Member
         /// </summary>
         public static ObjectSet GetDataByOwnerId(string etype,int oid,int pageIndex,int pageSize)
         {
-            string ck = etype + "-o-" + oid;
-            string pk = pageIndex + "-" + pageSize;
-            Dictionary<string, ObjectSet> pages = MCache.Get(ck) as Dictionary<string, ObjectSet>;
-            if (pages == null)
-            {
-                pages = new Dictionary<string, ObjectSet>();
-                MCache.Insert(ck, pages);
-            }
-            ObjectSet os;
-            lock (pages)
-            {
-                pages.TryGetValue(pk, out os);
-            }
-            if (os == null)
-            {
-                Query q = new Query(etype);
-                q.PageIndex = pageIndex;
-                q.PageSize = pageSize;
-                q.AddParam("ownerid", oid);
-                q.AddSort(" id desc");
-                os = DataHelper.GetList(q);
-                lock (pages)
-                {
-                    pages[pk] = os;
-                }
-            }
-            return os;
+            return GetPage(etype + "-o-" + oid, etype, "ownerid", oid, pageIndex, pageSize);
         }
         /// <summary>
         /// 根据记录创建者获取交互行为记录
         /// </summary>
         public static ObjectSet GetDataByUserId(string etype, int uid, int pageIndex, int pageSize)
         {
-            string ck = etype + "-u-" + uid;
+            return GetPage(etype + "-u-" + uid, etype, "userid", uid, pageIndex, pageSize);
+        }
+
+        /// <summary>
+        /// 按页缓存: 键下存放已读过的各页(按页码和页大小), 移除该键即清除所有页
+        /// </summary>
+        internal static ObjectSet GetPage(string key, string etype, string field, int id, int pageIndex, int pageSize)
+        {
             string pk = pageIndex + "-" + pageSize;
-            Dictionary<string, ObjectSet> pages = MCache.Get(ck) as Dictionary<string, ObjectSet>;
-            if (pages == null)
-            {
-                pages = new Dictionary<string, ObjectSet>();
-                MCache.Insert(ck, pages);
-            }
-            ObjectSet os;
-            lock (pages)
-            {
-                pages.TryGetValue(pk, out os);
-            }
-            if (os == null)
+            Dictionary<string, ObjectSet> pages = MCache.Get(key) as Dictionary<string, ObjectSet>;
+            ObjectSet os = null;
+            if (pages == null || !pages.TryGetValue(pk, out os))
             {
                 Query q = new Query(etype);
                 q.PageIndex = pageIndex;
                 q.PageSize = pageSize;
-                q.AddParam("userid", uid);
+                q.AddParam(field, id);
                 q.AddSort(" id desc");
                 os = DataHelper.GetList(q);
-                lock (pages)
-                {
-                    pages[pk] = os;
-                }
+                pages = pages == null ? new Dictionary<string, ObjectSet>() : new Dictionary<string, ObjectSet>(pages);
+                pages[pk] = os;
+                MCache.Insert(key, pages);
             }
             return os;
         }
