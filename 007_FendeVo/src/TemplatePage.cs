@@ -233,10 +233,6 @@ namespace FendeVo
             {
                 fs.Write(data, 0, data.Length);
             }
-            catch
-            {
-                throw;
-            }
             finally
             {
                 // Closed in finally so the handle is released whether or not the write succeeds.

@@ -192,7 +192,6 @@ namespace Meta.Contents
             {
                 fs.Write(buffer, 0, buffer.Length);
             }
-            catch { throw; }
             finally
             {
                 fs.Close();

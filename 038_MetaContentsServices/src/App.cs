@@ -198,24 +198,20 @@ namespace Meta.Contents.Services
 		public void SetFile(string fileName,byte[] stream)
 		{
 			if (!Permissions.Validate(9002, 3, CurrentUser)) return;
-			try
+			string rfp=MContext.MapPath(fileName);
+			if (stream != null)
 			{
-				string rfp=MContext.MapPath(fileName);
-				if (stream != null)
+				System.IO.FileStream s = System.IO.File.Create(rfp);
+				s.Write(stream, 0, stream.Length);
+				s.Close();
+			}
+			else
+			{
+				if (System.IO.File.Exists(rfp))
 				{
-					System.IO.FileStream s = System.IO.File.Create(rfp);
-					s.Write(stream, 0, stream.Length);
-					s.Close();
-				}
-				else
-				{
-					if (System.IO.File.Exists(rfp))
-					{
-						System.IO.File.Delete(rfp);
-					}
+					System.IO.File.Delete(rfp);
 				}
 			}
-			catch { throw; }
 		}
 		/// <summary>
 		/// 获取文件流
