@@ -132,13 +132,12 @@ namespace FendeVo.Publishing
                 }
             }
 
-            IDesgin designer = ch as IDesgin;
-            TagParam defaultTag = designer != null ? designer.DefaulParam : default(TagParam);
+            TagParam defaultTag = (ch is IDesgin ? ((IDesgin)ch).DefaulParam : null) ?? new TagParam();
 
-            string tit = (designer == null || string.IsNullOrEmpty(defaultTag.Title)) ? "内容" : defaultTag.Title;
-            string tips = (designer == null || string.IsNullOrEmpty(defaultTag.Description)) ? "设置标签默认属性,请参考标签说明文档" : defaultTag.Description;
+            string tit = string.IsNullOrEmpty(defaultTag.Title) ? "内容" : defaultTag.Title;
+            string tips = string.IsNullOrEmpty(defaultTag.Description) ? "设置标签默认属性,请参考标签说明文档" : defaultTag.Description;
 
-            string def = (designer == null || string.IsNullOrEmpty(defaultTag.DefaultValue)) ? "" : defaultTag.DefaultValue;
+            string def = string.IsNullOrEmpty(defaultTag.DefaultValue) ? "" : defaultTag.DefaultValue;
             p += "<tr><td width='60px' valign='top'><b>" + tit + ":</b></td><td colspan=2>" + tips + "</td></tr>";
             p += "<tr><td width='60px' valign='top'></td><td colspan=2><textarea id='_default' rows='6' cols='46'>" + def + "</textarea></td></tr>";
 

@@ -45,13 +45,13 @@ namespace FendeVo.Publishing
                 }  
                             
             }
-            TagParam defaultParam = inter is IDesgin ? ((IDesgin)inter).DefaulParam : default(TagParam);
+            TagParam defaultParam = (inter is IDesgin ? ((IDesgin)inter).DefaulParam : null) ?? new TagParam();
 
-            string defaultTit = (object)defaultParam == null || string.IsNullOrEmpty(defaultParam.Title) ? "内容" : defaultParam.Title;
+            string defaultTit = string.IsNullOrEmpty(defaultParam.Title) ? "内容" : defaultParam.Title;
 
-            string defaultDe = (object)defaultParam == null || string.IsNullOrEmpty(defaultParam.Description) ? "设置标签默认属性,请参考标签说明文档" : defaultParam.Description;
+            string defaultDe = string.IsNullOrEmpty(defaultParam.Description) ? "设置标签默认属性,请参考标签说明文档" : defaultParam.Description;
 
-            string defaultValue = (object)defaultParam == null || string.IsNullOrEmpty(defaultParam.DefaultValue) ? "" : defaultParam.DefaultValue;
+            string defaultValue = string.IsNullOrEmpty(defaultParam.DefaultValue) ? "" : defaultParam.DefaultValue;
 
             con += "<tr><td width='60px' valign='top'><b>" + defaultTit + ":</b></td><td colspan=2>" + defaultDe + "</td></tr>";
 
