@@ -29,15 +29,15 @@ namespace Meta
         public static object GetAssemblie(string key)
         {
             if (string.IsNullOrEmpty(key)) return null;
-            object obj = instances[key];
-            if (obj == null)
+            object instance = instances[key];
+            if (instance == null)
             {
                 Type type = GetAssemblieType(key);
                 if (type == null) return null;
-                obj = Activator.CreateInstance(type);
-                instances[key] = obj;
+                instance = Activator.CreateInstance(type);
+                instances[key] = instance;
             }
-            return obj;
+            return instance;
         }
     }
 }

@@ -39,12 +39,12 @@ namespace Meta
         {
             try
             {
-                object obj = Assemblies.GetAssemblie(typeKey);
-                if (obj == null)
+                object instance = Assemblies.GetAssemblie(typeKey);
+                if (instance == null)
                 {
                     return null;
                 }
-                return obj.GetType().InvokeMember(method, BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, obj, args);
+                return instance.GetType().InvokeMember(method, BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, instance, args);
             }
             catch (Exception ex)
             {
