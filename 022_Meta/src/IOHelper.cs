@@ -100,8 +100,7 @@ namespace Meta
             {
                 throw new ArgumentNullException("filename", "isn't find " + filename);
             }
-            StringBuilder sb = new StringBuilder(Encoding.Default.GetString(path));
-            return sb;
+            return new StringBuilder(Encoding.Default.GetString(path));
         } 
         #endregion
         /// <summary>

@@ -47,8 +47,7 @@ namespace Meta
 			XmlSerializer ser = SerializationHelper.GetXmlSerializer(typeof(T));
 			try
 			{
-				T o = (T)ser.Deserialize(new MemoryStream(buffer));
-				return o;
+				return (T)ser.Deserialize(new MemoryStream(buffer));
 			}
 			catch(Exception err)
 			{
