@@ -858,8 +858,7 @@ namespace Meta.Contents
             object obj = Get(pn);
             if (obj != null)
             {
-                List<Attachment> atts = Attachments.GetAttachments(obj.ToString().Split(','));
-                return atts;
+                return Attachments.GetAttachments(obj.ToString().Split(','));
             }
             return new List<Attachment>();
         }

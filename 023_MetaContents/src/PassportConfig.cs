@@ -34,8 +34,7 @@ namespace Meta.Contents {
 		}
 
 		public static PassportConfig GetConfig() {
-			PassportConfig pc=ConfigManager.GetConfig("passport.config",typeof(PassportConfig)) as PassportConfig;
-			return pc;
+			return ConfigManager.GetConfig("passport.config",typeof(PassportConfig)) as PassportConfig;
 		}
 
 		public string GetConfigfile() {

@@ -127,8 +127,7 @@ namespace Meta.Contents
                    PageHelper.RedirectErrorPage("type is null");
                }
                // The "as" cast yields null when the type loads but does not implement IPayment.
-               IPayment p= System.Activator.CreateInstance(objtype) as IPayment;
-               return p;
+               return System.Activator.CreateInstance(objtype) as IPayment;
             }
         }
         /// <summary>

@@ -191,8 +191,7 @@ namespace Meta.Contents
         public Entity GetEntity()
         {
             // Returns null when no entity is configured under this Code.
-            Entity entity = EntityConfig.GetConfig().FindNode(Code);
-            return entity;
+            return EntityConfig.GetConfig().FindNode(Code);
         }
         /// <summary>
         /// 获得类型

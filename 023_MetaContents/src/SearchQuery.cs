@@ -190,8 +190,7 @@ namespace Meta.Contents
             // wrapped only when it does not.
             if (!SegWord || text.IndexOf(QueryText) > -1)
             {
-                string result = text.Replace(QueryText, string.Format(format, QueryText));
-                return result;
+                return text.Replace(QueryText, string.Format(format, QueryText));
             }
             else
             {

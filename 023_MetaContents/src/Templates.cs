@@ -54,8 +54,7 @@ namespace Meta.Contents
 
         public static List<TemplatePage> GetTemplatePages(int themeId, bool childs)
         {
-            List<TemplatePage> list = ContentDataProvider.Instance().GetTemplatePages(themeId, childs);
-            return list;
+            return ContentDataProvider.Instance().GetTemplatePages(themeId, childs);
         }
 
         /// <summary>
