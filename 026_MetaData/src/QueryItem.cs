@@ -114,8 +114,7 @@ namespace Meta.Data
             {
                 t = " " + t + " ";
             }
-            string result = _field + t + this.Value;
-            return result;
+            return _field + t + this.Value;
         }
 
 
