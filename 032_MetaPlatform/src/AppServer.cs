@@ -40,8 +40,7 @@ namespace Meta.Platform
                     wp = (HttpWebResponse)ws.GetResponse();
                     Stream sw = wp.GetResponseStream();
                     XmlSerializer serializer = new XmlSerializer(typeof(Patch));
-                    Patch p = serializer.Deserialize(sw) as Patch;
-                    return p;
+                    return serializer.Deserialize(sw) as Patch;
                 }
                 catch
                 {

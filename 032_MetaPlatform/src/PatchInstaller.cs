@@ -210,8 +210,7 @@ namespace Meta.Platform
             {
                 fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 XmlSerializer ser = new XmlSerializer(type);
-                object obj = ser.Deserialize(fs);
-                return obj;
+                return ser.Deserialize(fs);
             }
             finally
             {
