@@ -219,8 +219,7 @@ namespace Meta.Contents.Services
 		public byte[] GetFileStarem(string fileName)
 		{
 			if (!Permissions.Validate(9002, 3, CurrentUser)) return null;
-			byte[] fileContent = System.IO.File.ReadAllBytes(MContext.MapPath(fileName));
-			return fileContent;
+			return System.IO.File.ReadAllBytes(MContext.MapPath(fileName));
 		}
 		/// <summary>
 		/// 文件夹操作

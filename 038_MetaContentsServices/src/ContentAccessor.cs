@@ -276,8 +276,7 @@ namespace Meta.Contents.Services
 			if (att != null)
 			{
 				byte[] fileContent = System.IO.File.ReadAllBytes(MContext.MapPath(att.FullName));
-				MemoryStream s = new MemoryStream(fileContent);
-				return s;
+				return new MemoryStream(fileContent);
 			}
 			return null;
 		}

@@ -17,8 +17,7 @@ namespace Meta.Contents.Services
             }
             try
             {
-                object result = TypeHelper.InvokeMethd(typeKey,method, args);
-                return result;
+                return TypeHelper.InvokeMethd(typeKey,method, args);
             }
             catch (Exception e)
             {
