@@ -45,8 +45,8 @@ namespace Meta.Contents {
 		/// </summary>
 		public static List<Channel> GetChannels() {
 			string patten="MCACHE_CHANNELS";
-			object obj=MCache.Get(patten);
-			List<Channel> list=obj as List<Channel>;
+			object cached=MCache.Get(patten);
+			List<Channel> list=cached as List<Channel>;
 			if(list==null) {
 				list=Meta.Contents.ContentDataProvider.Instance().GetChannels();
 				foreach(Channel item in list) {

@@ -833,10 +833,10 @@ namespace Meta.Contents
         /// <returns></returns>
         public List<EnumItem> Enums(string pn)
         {
-            object obj = Get(pn);
-            if (obj != null)
+            object fieldValue = Get(pn);
+            if (fieldValue != null)
             {
-                string[] es = obj.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] es = fieldValue.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 List<EnumItem> ls = new List<EnumItem>();
                 foreach (string s in es)
                 {
@@ -855,10 +855,10 @@ namespace Meta.Contents
         /// <returns></returns>
         public List<Attachment> Atts(string pn)
         {
-            object obj = Get(pn);
-            if (obj != null)
+            object fieldValue = Get(pn);
+            if (fieldValue != null)
             {
-                return Attachments.GetAttachments(obj.ToString().Split(','));
+                return Attachments.GetAttachments(fieldValue.ToString().Split(','));
             }
             return new List<Attachment>();
         }
@@ -869,10 +869,10 @@ namespace Meta.Contents
         /// <returns></returns>
         public string AttFile(string pn)
         {
-            object obj = Get(pn);
-            if (obj != null)
+            object fieldValue = Get(pn);
+            if (fieldValue != null)
             {
-                int attId = TypeParse.ToInt(obj.ToString());
+                int attId = TypeParse.ToInt(fieldValue.ToString());
                 if (attId > 0)
                 {
                     Attachment att = Attachments.GetAttachment(attId);
@@ -912,10 +912,10 @@ namespace Meta.Contents
         /// <returns></returns>
         public Attachment Att(string pn)
         {
-            object obj = Get(pn);
-            if (obj != null)
+            object fieldValue = Get(pn);
+            if (fieldValue != null)
             {
-                int attId = TypeParse.ToInt(obj.ToString());
+                int attId = TypeParse.ToInt(fieldValue.ToString());
                 if (attId > 0)
                 {
                     Attachment att = Attachments.GetAttachment(attId);

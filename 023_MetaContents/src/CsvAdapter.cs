@@ -110,8 +110,8 @@ namespace Meta.Contents
 			List<string> list=new List<string>();
 			for(int i=0;i<row.Count;i++)
 			{
-				object obj=row[i];
-				string str=obj==null?"":obj.ToString();
+				object cell=row[i];
+				string str=cell==null?"":cell.ToString();
 				// Every field is quoted and inner quotes are doubled, and null becomes an empty
 				// string.
 				list.Add("\""+str.Replace("\"","\"\"")+"\"");

@@ -127,10 +127,10 @@ namespace Meta.Contents
                 {
                     // Also reached when a property exists but the value is null; the null check
                     // then skips it.
-                    BaseObject obj = o as BaseObject;
-                    if (obj != null && value != null)
+                    BaseObject baseObject = o as BaseObject;
+                    if (baseObject != null && value != null)
                     {
-                        obj[header[i]] = value.ToString();
+                        baseObject[header[i]] = value.ToString();
                     }
                 }
             }

@@ -74,13 +74,13 @@ namespace Meta.Contents
             // not positive are dropped, so that gives ids 3 and 7.
             string[] alist = aids.Split(',');
             List<int> iid = new List<int>();
-            int num;
+            int id;
             foreach (string aid in alist)
             {
-                  num=TypeParse.ToInt(aid,-1);
-                  if (num > 0)
+                  id=TypeParse.ToInt(aid,-1);
+                  if (id > 0)
                   {
-                      iid.Add(num);
+                      iid.Add(id);
                   }
             }
             int i = 0;

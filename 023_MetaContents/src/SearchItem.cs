@@ -27,9 +27,9 @@ namespace Meta.Contents {
 			get {
 				if(ContentData!=null) {
 					ObjectAgent agent=new ObjectAgent(ContentData);
-					object obj=agent[name];
-					if(obj!=null)
-						return obj.ToString();
+					object value=agent[name];
+					if(value!=null)
+						return value.ToString();
 					return "";
 				}
 				return base[name];

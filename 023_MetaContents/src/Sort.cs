@@ -69,9 +69,9 @@ namespace Meta.Contents
                 if (Owner != null)
                 {
                     ObjectAgent reflect = new ObjectAgent(Owner);
-                    object obj = reflect[name];
-                    if (obj != null)
-                    { return obj.ToString(); }
+                    object value = reflect[name];
+                    if (value != null)
+                    { return value.ToString(); }
 
                     return "";
                 }
