@@ -39,10 +39,10 @@ namespace Meta.Contents
                     {
                         // The item's own channel is looked up, since a listed item may belong to
                         // another channel.
-                        var ch2 = Channels.GetChannel(item.ChannelId);
+                        var itemChannel = Channels.GetChannel(item.ChannelId);
                         try
                         {
-                            GeneratHtml.GeneratContent(item, ch2);
+                            GeneratHtml.GeneratContent(item, itemChannel);
                         }
                         catch (Exception ex)
                         {

@@ -196,12 +196,12 @@ namespace Meta.Contents
             get
             {
                 List<object> chs = Childs;
-                List<IChannel> chs2 = new List<IChannel>();
+                List<IChannel> childChannels = new List<IChannel>();
                 foreach (Special c in chs)
                 {
-                    chs2.Add(c);
+                    childChannels.Add(c);
                 }
-                return chs2;
+                return childChannels;
             }
         }
 

@@ -54,13 +54,13 @@ namespace Meta.Contents
                 cookierecords = "";
             }
 
-            string[] array = cookierecords.Split(',');
+            string[] storedRecords = cookierecords.Split(',');
             //追掉重复
             foreach (string record in records)
             {
                 // Duplicates within the new records themselves are not checked against each other,
                 // only against the original cookie.
-                if (!string.IsNullOrEmpty(record) && !StringHelper.InArray(record, array, false))
+                if (!string.IsNullOrEmpty(record) && !StringHelper.InArray(record, storedRecords, false))
                 {
                     if (cookierecords.Length > 0)
                     {
@@ -72,14 +72,14 @@ namespace Meta.Contents
             }
 
             // For example 11 stored words keep the first 10, dropping the oldest.
-            string[] records2 = cookierecords.Split(',');
+            string[] mergedRecords = cookierecords.Split(',');
 
-            if (records2.Length > 10)
+            if (mergedRecords.Length > 10)
             {
                 string[] newrecords = new string[10];
                 for (int i = 0; i < 10; i++)
                 {
-                    newrecords[i] = records2[i];
+                    newrecords[i] = mergedRecords[i];
                 }
 
                 cookie.Values[type.ToString()] = HttpContext.Current.Server.UrlEncode(string.Join(",", newrecords));
