@@ -74,7 +74,7 @@ namespace Meta.Data
                 }
                 providers[name] = provider;
             }
-            return (object)provider;
+            return provider;
         }
 
 
