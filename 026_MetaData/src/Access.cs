@@ -222,11 +222,11 @@ namespace Meta.Data
             }
 
             //回收数据的数量
-            string fromSql2 = fromSql;
+            string countFromSql = fromSql;
             int ndx = -1;
-            if ((ndx = fromSql2.IndexOf("order by", StringComparison.OrdinalIgnoreCase)) > 0)
+            if ((ndx = countFromSql.IndexOf("order by", StringComparison.OrdinalIgnoreCase)) > 0)
             {
-                fromSql2 = fromSql2.Substring(0, ndx);
+                countFromSql = countFromSql.Substring(0, ndx);
             }
 
             Join("#PageIndex", wherePK);
@@ -257,7 +257,7 @@ namespace Meta.Data
            
            END ";
 
-            string protoString = string.Format(textEntry, tempPkString, pkSqlString, pkJoinString, fromSql, GetSelectSql(), fromSql2);
+            string protoString = string.Format(textEntry, tempPkString, pkSqlString, pkJoinString, fromSql, GetSelectSql(), countFromSql);
 
             SqlCommand prototypeCmd = new SqlCommand(protoString, dataConnection);
             prototypeCmd.Parameters.Add("@PageSize", SqlDbType.Int).Value = pageSize;
@@ -342,18 +342,18 @@ namespace Meta.Data
         {
             using (SqlConnection conn = new SqlConnection(Settings.ConnectionString))
             {
-                string fromSql2 = _tableName + _tables.ToSqlText();
+                string countFromSql = _tableName + _tables.ToSqlText();
                 if (!string.IsNullOrEmpty(sqlText))
                 {
-                    fromSql2 += " where " + sqlText;
+                    countFromSql += " where " + sqlText;
                 }
                 int ndx = -1;
-                if ((ndx = fromSql2.IndexOf("order by", StringComparison.OrdinalIgnoreCase)) > 0)
+                if ((ndx = countFromSql.IndexOf("order by", StringComparison.OrdinalIgnoreCase)) > 0)
                 {
-                    fromSql2 = fromSql2.Substring(0, ndx);
+                    countFromSql = countFromSql.Substring(0, ndx);
                 }
 
-                using (SqlCommand countCmd = new SqlCommand("select count(*) from " + fromSql2, conn))
+                using (SqlCommand countCmd = new SqlCommand("select count(*) from " + countFromSql, conn))
                 {
                     conn.Open();
                     int rcdsCount = int.Parse((countCmd.ExecuteScalar()).ToString());

@@ -163,12 +163,12 @@ namespace Meta.Data
                 using (SqlCommand command = new SqlCommand(sql, dataConnection))
                 {
                     command.Parameters.AddWithValue("@name", (object)tableName ?? DBNull.Value);
-                    object flag = command.ExecuteScalar();
+                    object foundName = command.ExecuteScalar();
                     // A null tableName is sent as DBNull, so nothing matches and the method
                     // returns false before ToLower is reached.
-                    if (flag != null)
+                    if (foundName != null)
                     {
-                        return flag.ToString().ToLower() == tableName.ToLower();
+                        return foundName.ToString().ToLower() == tableName.ToLower();
                     }
                     else
                     {
