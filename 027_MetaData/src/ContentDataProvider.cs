@@ -1513,8 +1513,8 @@ namespace Meta.Data
                     {
                         statistic.TodayOnlines = TypeParse.ToInt(reader["TotalOnlines"], 0);
                         statistic.TodyContents = TypeParse.ToInt(reader["TotaContents"], 0);
-                        object obj = reader["LastRegister"];
-                        statistic.NewUsername = obj == null ? "" : obj.ToString();
+                        object lastRegister = reader["LastRegister"];
+                        statistic.NewUsername = lastRegister == null ? "" : lastRegister.ToString();
                     }
                     reader.Close();
                 }
@@ -1523,12 +1523,12 @@ namespace Meta.Data
                 {
                     if (reader.Read())
                     {
-                        object obj = reader["TotalOnlines"];
-                        statistic.TotalOnlines = TypeParse.ToInt(obj, 0);
-                        obj = reader["TotaContents"];
-                        statistic.TotalContents = TypeParse.ToInt(obj, 0);
-                        obj = reader["TotalUsers"];
-                        statistic.TotalUsers =TypeParse.ToInt(obj, 0);
+                        object total = reader["TotalOnlines"];
+                        statistic.TotalOnlines = TypeParse.ToInt(total, 0);
+                        total = reader["TotaContents"];
+                        statistic.TotalContents = TypeParse.ToInt(total, 0);
+                        total = reader["TotalUsers"];
+                        statistic.TotalUsers =TypeParse.ToInt(total, 0);
                     }
                     reader.Close();
                 }
