@@ -54,9 +54,9 @@ namespace Meta.Platform.CodeAnalysis
             Assembly assembly = result.CompiledAssembly;
             Type[] types = assembly.GetTypes();
             Type t = assembly.GetType(Path.GetFileNameWithoutExtension(fileName), true, true);
-            object obj = Activator.CreateInstance(t);
+            object instance = Activator.CreateInstance(t);
             MethodInfo m = t.GetMethod("Main");
-            m.Invoke(obj, new object[0]);   
+            m.Invoke(instance, new object[0]);   
         }
     }
 }

@@ -29,14 +29,14 @@ namespace Meta.Platform.ComponentModel
        /// <returns></returns>
        public static int Install(string code)
        {
-           AppSoft obj = GetAppSoft(code);
-           if (obj != null)
+           AppSoft app = GetAppSoft(code);
+           if (app != null)
            {
-               DataHelper.Access(obj,ActionType.Delete);
+               DataHelper.Access(app,ActionType.Delete);
            }
-           obj = new AppSoft();
-           obj.Code = code;
-           return DataHelper.Access(obj);
+           app = new AppSoft();
+           app.Code = code;
+           return DataHelper.Access(app);
        }
        /// <summary>
        /// 获取指定的AppSoft

@@ -202,12 +202,12 @@ function get_update(args,context){
 
         public void RaiseCallbackEvent(string eventArgument)
         {
-            string flag = eventArgument[0].ToString();
+            string step = eventArgument[0].ToString();
             string code = eventArgument.Length > 1 ? eventArgument.Substring(1) : "";
             if( code != "") patch = AppServer.GetPatch(code);
             Patch soft=GetPatch;       
 
-            if (flag == "0")
+            if (step == "0")
             {
                 
                 if (!string.IsNullOrEmpty(soft.DownUrl))
@@ -223,13 +223,13 @@ function get_update(args,context){
                     progress = PatchInstaller.DownloadCompleted;                   
                 }
             }
-            else if (flag == "2")
+            else if (step == "2")
             {
                 progress = PatchInstaller.CopyFileCompleted;
                 up = new PatchInstaller(soft);               
                 up.CopyFiles();
             }
-            else if (flag == "3")
+            else if (step == "3")
             {
                 progress = "检查脚本...";
                 up = new PatchInstaller(soft);
@@ -248,7 +248,7 @@ function get_update(args,context){
                 }));
                 UpdateThread.Start();
             }
-            else if (flag == "4")
+            else if (step == "4")
             {
                 progress = PatchInstaller.UpdateCompleted;
             }
