@@ -285,8 +285,8 @@ namespace Meta.Watching
             {
                 // The collection lives in the shared cache under a fixed key, so every FileWatcher
                 // instance reads and adds to the same set of announced changes.
-                object obj=MCache.Get("FileWatcher_Notifys");
-                ChangeInfoCollection notifys=obj as ChangeInfoCollection;
+                object cached=MCache.Get("FileWatcher_Notifys");
+                ChangeInfoCollection notifys=cached as ChangeInfoCollection;
                 if(notifys==null)
                 {
                     notifys = new ChangeInfoCollection();
@@ -330,8 +330,8 @@ namespace Meta.Watching
             get{
                 // Like the announced changes, the queue is shared through the cache under a fixed
                 // key, so all instances enqueue into and drain the same queue.
-                object obj=MCache.Get("FileWatcher_Queue");
-                NotifyQueue queue=obj as NotifyQueue;
+                object cached=MCache.Get("FileWatcher_Queue");
+                NotifyQueue queue=cached as NotifyQueue;
 
                 if(queue==null)
                 {
