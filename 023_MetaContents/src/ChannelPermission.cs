@@ -12,7 +12,7 @@ namespace Meta.Contents
         {
             // Fixed ID for this permission group; it must stay unique among IPluginType
             // implementations.
-            get { return 9001; }
+            get { return PermissionDefine.ChannelAdmin; }
         }
 
         public string PermissionName

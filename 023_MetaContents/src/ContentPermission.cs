@@ -74,7 +74,7 @@ namespace Meta.Contents
         public int PermissionId
         {
             // A fixed permission id, also used by other checks, so it must not change.
-            get { return 9003; }
+            get { return PermissionDefine.ContentAdmin; }
         }
 
         public string PermissionName

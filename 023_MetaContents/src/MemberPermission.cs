@@ -5,7 +5,7 @@ namespace Meta.Contents {
 		/// <summary>
 		/// Fixed permission id; it must not clash with the ids of other plugin permissions.
 		/// </summary>
-		public int PermissionId { get { return 9004; } }
+		public int PermissionId { get { return PermissionDefine.MemberAdmin; } }
 
 		public string PermissionName { get { return "$User$Manage"; } }
 

@@ -13,7 +13,7 @@ namespace Meta.Contents
         public int PermissionId
         {
             // Fixed permission id for site administration; must match wherever this id is checked.
-            get { return 9002; }
+            get { return PermissionDefine.SystemAdmin; }
         }
 
         /// <summary>

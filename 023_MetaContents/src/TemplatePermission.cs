@@ -15,7 +15,7 @@ namespace Meta.Contents
         {
             get
             {
-                return 9005;
+                return PermissionDefine.TemplateAdmin;
             }
         }
 

@@ -48,7 +48,7 @@ namespace Meta.Contents
         /// </summary>
         public override bool Valiadate()
         {
-            return Permissions.Validate(9004, 1);
+            return Permissions.Validate(PermissionDefine.MemberAdmin, MemberPermissionType.UserAdmin);
         }
 
         public override bool Update()
