@@ -23,11 +23,11 @@ namespace Meta.Contents.Services
 			{
 				 cd=new ChannelData();
 				 this.Copy(c, cd);
-				if (Permissions.Validate(cd.ChannelId, 6, user))
+				if (Permissions.Validate(cd.ChannelId, ContentPermissionType.Admin, user))
 				{
 					cd.Perm = 2;//管理
 				}
-				else if (Permissions.Validate(cd.ChannelId, 3, user))
+				else if (Permissions.Validate(cd.ChannelId, ContentPermissionType.Add, user))
 				{
 					cd.Perm = 1;//录入
 				}
@@ -117,7 +117,7 @@ namespace Meta.Contents.Services
 		/// </summary>
 		public Hashtable GetSiteConfig()
 		{
-			if (!Permissions.Validate(9002, 1, CurrentUser)) return null;
+			if (!Permissions.Validate(PermissionDefine.SystemAdmin, SystemPermissionType.ConfigAdmin, CurrentUser)) return null;
 			SiteConfig config = SiteConfig.GetConfig();
 			System.Reflection.PropertyInfo[] ps = config.GetType().GetProperties();
 			Hashtable ht = new Hashtable();
@@ -139,7 +139,7 @@ namespace Meta.Contents.Services
 		/// </summary>
 		public void SetSiteConfig(Hashtable cfg)
 		{
-			if (!Permissions.Validate(9002, 1, CurrentUser)) return;
+			if (!Permissions.Validate(PermissionDefine.SystemAdmin, SystemPermissionType.ConfigAdmin, CurrentUser)) return;
 			SiteConfig config = SiteConfig.GetConfig();
 			Type t = typeof(SiteConfig);
 			System.Reflection.PropertyInfo[] ps = t.GetProperties();
@@ -186,7 +186,7 @@ namespace Meta.Contents.Services
 		/// </summary>
 		public object[] GeFileInfo(string path)
 		{
-			if (!Permissions.Validate(9002, 3, CurrentUser)) return null;
+			if (!Permissions.Validate(PermissionDefine.SystemAdmin, SystemPermissionType.DataAdmin, CurrentUser)) return null;
 			string rpath = MContext.MapPath(path);
 			string[] dirs=	System.IO.Directory.GetDirectories(rpath);
 			string[] files = System.IO.Directory.GetFiles(rpath);
@@ -197,7 +197,7 @@ namespace Meta.Contents.Services
 		/// </summary>
 		public void SetFile(string fileName,byte[] stream)
 		{
-			if (!Permissions.Validate(9002, 3, CurrentUser)) return;
+			if (!Permissions.Validate(PermissionDefine.SystemAdmin, SystemPermissionType.DataAdmin, CurrentUser)) return;
 			string rfp=MContext.MapPath(fileName);
 			if (stream != null)
 			{
@@ -218,7 +218,7 @@ namespace Meta.Contents.Services
 		/// </summary>
 		public byte[] GetFileStarem(string fileName)
 		{
-			if (!Permissions.Validate(9002, 3, CurrentUser)) return null;
+			if (!Permissions.Validate(PermissionDefine.SystemAdmin, SystemPermissionType.DataAdmin, CurrentUser)) return null;
 			return System.IO.File.ReadAllBytes(MContext.MapPath(fileName));
 		}
 		/// <summary>
@@ -226,7 +226,7 @@ namespace Meta.Contents.Services
 		/// </summary>
 		public void SetFolder(string path,bool create)
 		{
-			if (!Permissions.Validate(9002, 3, CurrentUser)) return;
+			if (!Permissions.Validate(PermissionDefine.SystemAdmin, SystemPermissionType.DataAdmin, CurrentUser)) return;
 			path = MContext.MapPath(path);
 			if (create)
 			{
@@ -248,7 +248,7 @@ namespace Meta.Contents.Services
 		/// </summary>
 		public void Zip(string filePath)
 		{
-			if (!Permissions.Validate(9002, 3, CurrentUser)) return;
+			if (!Permissions.Validate(PermissionDefine.SystemAdmin, SystemPermissionType.DataAdmin, CurrentUser)) return;
 			string fp=MContext.MapPath(filePath);
 			string fd = fp + ".zip";
 			if (System.IO.File.Exists(fd))

@@ -76,7 +76,7 @@ namespace Meta.Contents.Services
 		public void DelComments(int[] ids)
 		{
 			User user = CurrentUser;
-			if (Permissions.Validate(9001, 5, user))
+			if (Permissions.Validate(PermissionDefine.ChannelAdmin, 5, user))
 			{
 				Comment c;
 				foreach (int id in ids)
@@ -376,7 +376,7 @@ namespace Meta.Contents.Services
 		public void Generate(int[] cnsbyIndex, int[] cnsbyCts, bool include,int topnew,DateTime s,DateTime e,bool index)
 		{
 			User user = CurrentUser;
-			if (Permissions.Validate(9001, 4, user))
+			if (Permissions.Validate(PermissionDefine.ChannelAdmin, 4, user))
 			{
 				if (index)
 				{

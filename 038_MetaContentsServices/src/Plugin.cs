@@ -15,7 +15,7 @@ namespace Meta.Contents.Services
 			string word, int pageIndex, int pageSize)
 		{
 			EnumType et=Dictionarys.GetDDType("msggroup");
-			if (Permissions.Validate(et.ID+20000, groupId, CurrentUser))
+			if (Permissions.Validate(et.ID+PermissionDefine.EnumFactor, groupId, CurrentUser))
 			{
 				ObjectSet os = Meta.Plugin.MessageAccess.GetMessages(groupId, display, state,
 					word, pageIndex, pageSize, "");
@@ -38,7 +38,7 @@ namespace Meta.Contents.Services
 		public void SetMsg(MsgData data,bool up)
 		{
 			EnumType et = Dictionarys.GetDDType("msggroup");
-			if (Permissions.Validate(et.ID + 20000, data.GroupId, CurrentUser))
+			if (Permissions.Validate(et.ID + PermissionDefine.EnumFactor, data.GroupId, CurrentUser))
 			{
 				Message n = new Message();
 				this.Copy(data, n);

@@ -20,7 +20,7 @@ namespace Meta.Contents.Services
 		{
 			Meta.Data.EnumType et = Dictionarys.GetDDType(typecode);
 			if (et != null)
-				return Meta.Passport.Permissions.Validate(et.ID + 20000, eid, CurrentUser);
+				return Meta.Passport.Permissions.Validate(et.ID + PermissionDefine.EnumFactor, eid, CurrentUser);
 			return false;
 		}
 	}
