@@ -101,7 +101,7 @@ namespace Meta.Contents.Services
 			Content c;
 			foreach (ContentData d in data)
 			{
-				if (Permissions.Validate(d.ChannelId, 6, user))
+				if (Permissions.Validate(d.ChannelId, ContentPermissionType.Admin, user))
 				{					
 					c = conf.Get(type).CreateInstance() as Content;
 					c.Id = d.Id;
@@ -125,7 +125,7 @@ namespace Meta.Contents.Services
 			Content old;
 			foreach (ContentData d in data)
 			{
-				if (Permissions.Validate(d.ChannelId, 6, user))
+				if (Permissions.Validate(d.ChannelId, ContentPermissionType.Admin, user))
 				{
 					old = Accessor.GetContent(code,d.ContentId);
 					contents.Add(old);
@@ -143,7 +143,7 @@ namespace Meta.Contents.Services
 			string code = ContentConfig.GetCode(type);			
 			foreach (ContentData d in data)
 			{
-				if (Permissions.Validate(d.ChannelId, 6, user))
+				if (Permissions.Validate(d.ChannelId, ContentPermissionType.Admin, user))
 				{
 					Accessor.AppedRecommends(code, d.ContentId,res);					
 				}
@@ -159,7 +159,7 @@ namespace Meta.Contents.Services
 			Content c;
 			foreach (ContentData d in data)
 			{
-				if (Permissions.Validate(d.ChannelId, 6, user))
+				if (Permissions.Validate(d.ChannelId, ContentPermissionType.Admin, user))
 				{
 					c = Accessor.GetContent(code, d.ContentId);
 					Accessor.PropertiesUpdate(code, c.ContentId, new string[] { "dateline","SortOrder" }, new object[] { DateTime.Now, c.SortOrder+1 });					
@@ -258,7 +258,7 @@ namespace Meta.Contents.Services
 			string code = ContentConfig.GetCode(type);
 			foreach (ContentData d in data)
 			{
-				if (Permissions.Validate(d.ChannelId, 6, user))
+				if (Permissions.Validate(d.ChannelId, ContentPermissionType.Admin, user))
 				{
 					Accessor.GetContent(code, d.ContentId);
 					Accessor.PropertiesUpdate(code, d.ContentId, 
@@ -413,7 +413,7 @@ namespace Meta.Contents.Services
 			User user =CurrentUser;
 			List<int> rets=new List<int>();
 			Channel c= Channels.GetChannel(channelId);
-			if(c != null && Permissions.Validate(channelId, 6, user))
+			if(c != null && Permissions.Validate(channelId, ContentPermissionType.Admin, user))
 				rets.Add(c.ChannelId);
 			else
 			{
@@ -427,7 +427,7 @@ namespace Meta.Contents.Services
 			User user = CurrentUser;
 			foreach (Channel c in cns)
 			{
-				if (Permissions.Validate(c.ChannelId, 6, user))
+				if (Permissions.Validate(c.ChannelId, ContentPermissionType.Admin, user))
 					rets.Add(c.ChannelId);
 				else if (c.Childs.Count > 0)
 				{
