@@ -1516,8 +1516,8 @@ public override Meta.Contents.Statistic LoadStatisticData()
             {
                 result.TodayOnlines = Utils.ToInt(reader["TotalOnlines"], 0);
                 result.TodyContents = Utils.ToInt(reader["TotaContents"], 0);
-                object obj = reader["LastRegister"];
-                result.NewUsername = obj == null ? "" : obj.ToString();
+                object lastRegister = reader["LastRegister"];
+                result.NewUsername = lastRegister == null ? "" : lastRegister.ToString();
             }
             reader.Close();
         }
@@ -1526,12 +1526,12 @@ public override Meta.Contents.Statistic LoadStatisticData()
         {
             if (reader.Read())
             {
-                object obj = reader["TotalOnlines"];
-                result.TotalOnlines = Utils.ToInt(obj, 0);
-                obj = reader["TotaContents"];
-                result.TotalContents = Utils.ToInt(obj, 0);
-                obj = reader["TotalUsers"];
-                result.TotalUsers = Utils.ToInt(obj, 0);
+                object total = reader["TotalOnlines"];
+                result.TotalOnlines = Utils.ToInt(total, 0);
+                total = reader["TotaContents"];
+                result.TotalContents = Utils.ToInt(total, 0);
+                total = reader["TotalUsers"];
+                result.TotalUsers = Utils.ToInt(total, 0);
             }
             reader.Close();
         }
