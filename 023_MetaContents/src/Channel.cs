@@ -366,9 +366,9 @@ namespace Meta.Contents
         {
             string url = this.Url;
             string containerPage = url;
-            bool temp;
+            bool endsWithSlash;
             // For an address ending in "/", the page name is added to get a file to rewrite.
-            if (temp=url.EndsWith("/"))
+            if (endsWithSlash=url.EndsWith("/"))
             {
                 containerPage += this.ChannelPage;
             }
@@ -390,7 +390,7 @@ namespace Meta.Contents
                     return containerPage.Replace(fileName, newfilename);
                 }
                 else
-                    return url + sortid + "x" + adminid + "/" + (temp? "" : this.channelPage);
+                    return url + sortid + "x" + adminid + "/" + (endsWithSlash? "" : this.channelPage);
         }
         /// <summary>
         /// 获得频道地址，与 OriginalUrl不同在于，如果频道页是默认文档(index.html等)，此地址会省略文件名，而OriginalUrl获得的是完整的文件路径。不论绝对路径或相对路径。

@@ -200,12 +200,12 @@ namespace Meta.Contents
 
             // RemoveEmptyEntries shifts the positions after an empty slot, so entries are counted
             // only among non-empty values.
-            string[] temp = poll.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            if (idt >= temp.Length)
+            string[] pollValues = poll.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            if (idt >= pollValues.Length)
             {
                 return "0";
             }
-            return temp[idt];
+            return pollValues[idt];
         }
 
         private DateTime dateline = DateTime.Now;

@@ -149,11 +149,11 @@ namespace Meta.Contents {
             // An empty home template or page name falls back to index.html.
             if (string.IsNullOrEmpty(indextemplate))
                 indextemplate = "index.html";
-            string temp = Templates.GetTemplate(indextemplate, "");
+            string templatePath = Templates.GetTemplate(indextemplate, "");
             string home = config.HomePage;
             if (string.IsNullOrEmpty(home))
                 home = "index.html";
-            Generator.GeneratPage(temp, "~/" + home);
+            Generator.GeneratPage(templatePath, "~/" + home);
         }
 
 		/// <summary>

@@ -153,12 +153,12 @@ namespace Meta.Contents
                 // template. Deeper or unknown paths go to the home page, ~/index.aspx.
                 if (path.Substring(appPath.Length).TrimStart('/').IndexOf("/") == -1)
                 {
-                    string temp = Meta.Generating.TemplateHelper.GetTemplatePath;
-                    if (File.Exists(MContext.MapPath(temp + Path.GetFileName(path))))
+                    string templatePath = Meta.Generating.TemplateHelper.GetTemplatePath;
+                    if (File.Exists(MContext.MapPath(templatePath + Path.GetFileName(path))))
                     {
                         // The query string is appended again because it would otherwise be lost in
                         // the rewrite.
-                        context.RewritePath(temp + Path.GetFileName(path) + context.Request.Url.Query);
+                        context.RewritePath(templatePath + Path.GetFileName(path) + context.Request.Url.Query);
                     }
                     else
                     { 
