@@ -44,15 +44,15 @@ namespace Meta.Contents {
 		/// and can change these objects.
 		/// </summary>
 		public static List<Channel> GetChannels() {
-			string patten="MCACHE_CHANNELS";
-			object cached=MCache.Get(patten);
+			string cacheKey="MCACHE_CHANNELS";
+			object cached=MCache.Get(cacheKey);
 			List<Channel> list=cached as List<Channel>;
 			if(list==null) {
 				list=Meta.Contents.ContentDataProvider.Instance().GetChannels();
 				foreach(Channel item in list) {
 					item.LoadParams();
 				}
-				MCache.Insert(patten,list,720);
+				MCache.Insert(cacheKey,list,720);
 			}
 			return list;
 		}
