@@ -74,7 +74,7 @@ namespace Meta.Contents
                     // generation.
                     if (channel.GetType() == typeof(Channel))
                     {
-                        Channel cnnl = channel as Channel;
+                        Channel cnnl = channel;
                         // A single-page channel regenerates only its bound page's content.
                         if (cnnl.OnlyIndex &&
                             cnnl.PageId > -1)

@@ -785,7 +785,7 @@ namespace Meta.Contents
         public List<object> Relate(string pageSize)
         {
             if (relate == null)
-                relate = Accessor.GetContents(this.ContentType, this.ContentId, (int[])null, 0, 1, TypeParse.ToInt(pageSize, 100)).List;
+                relate = Accessor.GetContents(this.ContentType, this.ContentId, null, 0, 1, TypeParse.ToInt(pageSize, 100)).List;
             return relate;
         }
         /// <summary>

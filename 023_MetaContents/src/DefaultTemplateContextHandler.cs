@@ -115,7 +115,7 @@ namespace Meta.Contents
                 string key = definition.Substring(2);
 
                 // 指定栏目编号的定义
-                if (type[1].ToString() == ":" && TypeParse.ToInt((object)type[0]) > 0)
+                if (type[1].ToString() == ":" && TypeParse.ToInt(type[0]) > 0)
                 {
                     if (param["channelid"] == type[0].ToString())
                     {

@@ -36,7 +36,7 @@ namespace Meta.Contents
                     return null;
                 }
 
-                ObjectSet data = Accessor.GetContents(pluginItem.Code, channelId, ApproveState.Approval, 1, 20) as ObjectSet;
+                ObjectSet data = Accessor.GetContents(pluginItem.Code, channelId, ApproveState.Approval, 1, 20);
 
                 List<Content> list = new List<Content>();
                 foreach (object item in data.List)

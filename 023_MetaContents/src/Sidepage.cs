@@ -227,7 +227,7 @@ namespace Meta.Contents
             }
 
             // The fetched or created instance is also kept in the content field.
-            content = Accessor.GetContent(pi.Code, ContentId) as Content;
+            content = Accessor.GetContent(pi.Code, ContentId);
             if (content == null)
             {
                 // On first access with no stored content, a new approved content is created from

@@ -102,15 +102,15 @@ namespace Meta.Contents
                         }
                         else if (pi.PropertyType == typeof(double))
                         {
-                            new_Value = TypeParse.ToDouble(tempValue, (double)0);
+                            new_Value = TypeParse.ToDouble(tempValue, 0);
                         }
                         else if (pi.PropertyType == typeof(decimal))
                         {
-                            new_Value = TypeParse.ToDecimal(tempValue, (decimal)0);
+                            new_Value = TypeParse.ToDecimal(tempValue, 0);
                         }
                         else if (pi.PropertyType == typeof(float))
                         {
-                            new_Value = TypeParse.ToFloat(tempValue, (float)0);
+                            new_Value = TypeParse.ToFloat(tempValue, 0);
                         }
                         else
                         {

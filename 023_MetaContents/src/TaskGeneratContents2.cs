@@ -56,7 +56,7 @@ namespace Meta.Contents
                         int pageSize = 20;
                         // A top below 1 means "all", capped at one million items.
                         int total = topcount < 1 ? 1000000 : topcount;
-                        int count = (int)Math.DivRem(total, pageSize, out pageSize);
+                        int count = Math.DivRem(total, pageSize, out pageSize);
                         if (pageSize > 0)
                         {
                             count++;

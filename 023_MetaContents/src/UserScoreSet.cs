@@ -103,7 +103,7 @@ namespace Meta.Contents
 			rd.Comment = comment;
 			Scores.Record( rd );
 						
-			int ns = (int)((decimal)ext*c.Rate);			
+			int ns = (int)(ext*c.Rate);			
 			rd = new ScoreRecord();
 			rd.UserId= userId ;
 			rd.ScoreAction = ScoreAction.Exchange ;

@@ -262,7 +262,7 @@ namespace Meta.Contents
             {
                 Meta.Data.ObjectSet set = Meta.Contents.Accessor.GetAttachContents("bizp", Owner, userid, 1, 1, new Meta.Data.SortOrder());
                 if (set.HasData) { 
-                    BizPrice bz=((List<object>)set.List)[0] as BizPrice;
+                    BizPrice bz=set.List[0] as BizPrice;
                     if (bz.Price > this.Price)
                     {
                         this.trend = 1;

@@ -35,7 +35,7 @@ namespace Meta.Contents
                 if (ht == null && !DictLoading)
                 {
                     ht = LoadDict();
-                    MCache.Insert(cacheKey, ht, (int)300);
+                    MCache.Insert(cacheKey, ht, 300);
                 }
                 return ht;
             }
