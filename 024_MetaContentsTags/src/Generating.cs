@@ -81,35 +81,35 @@ namespace Meta.Contents.Tags
                 {
                     return "lormetia_msg:你没有权限评论此内容!";
                 }
-                Comment obj2 = new Comment
+                Comment comment = new Comment
                 {
                     ContentId = content.ContentId
                 };
                 string data = request["b"];
                 this.SetEmUrl(ref data);
-                obj2.Content = HttpUtility.HtmlEncode(HttpUtility.UrlDecode(data));
-                obj2.UserId = currentUser.UserId;
-                obj2.ContentType = content.ContentType;
-                obj2.Dateline = DateTime.Now;
-                obj2.UserIP = MContext.GetUserIP();
-                obj2.State = SiteConfig.GetConfig().CommentApprove ? 0 : 1;
-                obj2.Subject = content.Subject;
-                obj2.ParentId = TypeParse.ToInt(request["pid"]);
-                obj2.RefId = TypeParse.ToInt(request["rid"]);
-                obj2.GroupId = TypeParse.ToInt(request["group"]);
-                obj2.EmoticonId = TypeParse.ToInt(request["em"]);
-                obj2.Poll = request["poll"];
-                obj2.CommentType = TypeParse.ToInt(request["type"], 0);
-                obj2.UserName = currentUser.NickName;
-                string str = request["field"];
-                if (!string.IsNullOrEmpty(str))
+                comment.Content = HttpUtility.HtmlEncode(HttpUtility.UrlDecode(data));
+                comment.UserId = currentUser.UserId;
+                comment.ContentType = content.ContentType;
+                comment.Dateline = DateTime.Now;
+                comment.UserIP = MContext.GetUserIP();
+                comment.State = SiteConfig.GetConfig().CommentApprove ? 0 : 1;
+                comment.Subject = content.Subject;
+                comment.ParentId = TypeParse.ToInt(request["pid"]);
+                comment.RefId = TypeParse.ToInt(request["rid"]);
+                comment.GroupId = TypeParse.ToInt(request["group"]);
+                comment.EmoticonId = TypeParse.ToInt(request["em"]);
+                comment.Poll = request["poll"];
+                comment.CommentType = TypeParse.ToInt(request["type"], 0);
+                comment.UserName = currentUser.NickName;
+                string fields = request["field"];
+                if (!string.IsNullOrEmpty(fields))
                 {
-                    str = HttpUtility.HtmlEncode(HttpUtility.UrlDecode(str));
-                    obj2.Fields = str;
+                    fields = HttpUtility.HtmlEncode(HttpUtility.UrlDecode(fields));
+                    comment.Fields = fields;
                 }
-                string str2 = request["call"];
-                Comments.Access(obj2, Meta.Data.ActionType.Insert);
-                return ("lormetia_fun:" + str2 + ";");
+                string callback = request["call"];
+                Comments.Access(comment, Meta.Data.ActionType.Insert);
+                return ("lormetia_fun:" + callback + ";");
             }
             catch (Exception exception)
             {
@@ -119,59 +119,59 @@ namespace Meta.Contents.Tags
 
         protected override void Write(StringBuilder sb)
         {
-            string str = base.Attributes["user"];
-            string str2 = base.Attributes["pass"];
-            string str3 = base.Attributes["box"];
-            string str4 = base.Attributes["call"];
-            string str5 = base.Attributes["em"];
-            string str6 = base.Attributes["pl"];
-            string str7 = base.Attributes["group"];
-            string str8 = base.Attributes["field"];
-            string str9 = base.Attributes["prt"];
-            string str10 = base.Attributes["ref"];
-            int num = base.Attributes.GetInt("type", 0);
+            string userBox = base.Attributes["user"];
+            string passBox = base.Attributes["pass"];
+            string contentBox = base.Attributes["box"];
+            string callback = base.Attributes["call"];
+            string emoticonBox = base.Attributes["em"];
+            string pollBox = base.Attributes["pl"];
+            string groupBox = base.Attributes["group"];
+            string fieldBox = base.Attributes["field"];
+            string parentBox = base.Attributes["prt"];
+            string refBox = base.Attributes["ref"];
+            int commentType = base.Attributes.GetInt("type", 0);
             if (base.Attributes.GetBool("rg"))
             {
                 ((NameValueCollection) this.Template.ViewState)["__contentid"] = "";
                 ((NameValueCollection) this.Template.ViewState)["__contenttype"] = "";
                 this.Template.Script.RegisterBodyOnLoad("__setqvalue", "document.getElementById('__contentid').value=___GetQuery('id');\r\n                                document.getElementById('__contenttype').value=___GetQuery('t');");
             }
-            if (string.IsNullOrEmpty(str4))
+            if (string.IsNullOrEmpty(callback))
             {
-                str4 = "getclist(1)";
+                callback = "getclist(1)";
             }
-            sb.Append("data='&b='+escape(document.getElementById('" + str3 + "').innerHTML)+'&t='+document.getElementById('__contenttype').value+'&id='+document.getElementById('__contentid').value");
-            if (!string.IsNullOrEmpty(str5))
+            sb.Append("data='&b='+escape(document.getElementById('" + contentBox + "').innerHTML)+'&t='+document.getElementById('__contenttype').value+'&id='+document.getElementById('__contentid').value");
+            if (!string.IsNullOrEmpty(emoticonBox))
             {
-                sb.Append("+'&em='+document.getElementById('" + str5 + "').value");
+                sb.Append("+'&em='+document.getElementById('" + emoticonBox + "').value");
             }
-            if (!string.IsNullOrEmpty(str6))
+            if (!string.IsNullOrEmpty(pollBox))
             {
-                sb.Append("+'&poll='+document.getElementById('" + str6 + "').value");
+                sb.Append("+'&poll='+document.getElementById('" + pollBox + "').value");
             }
-            if (!string.IsNullOrEmpty(str8))
+            if (!string.IsNullOrEmpty(fieldBox))
             {
-                sb.Append("+'&field='+document.getElementById('" + str8 + "').value");
+                sb.Append("+'&field='+document.getElementById('" + fieldBox + "').value");
             }
-            if (!string.IsNullOrEmpty(str9))
+            if (!string.IsNullOrEmpty(parentBox))
             {
-                sb.Append("+'&pid='+document.getElementById('" + str9 + "').value");
+                sb.Append("+'&pid='+document.getElementById('" + parentBox + "').value");
             }
-            if (!string.IsNullOrEmpty(str10))
+            if (!string.IsNullOrEmpty(refBox))
             {
-                sb.Append("+'&rid='+document.getElementById('" + str10 + "').value");
+                sb.Append("+'&rid='+document.getElementById('" + refBox + "').value");
             }
-            if (!string.IsNullOrEmpty(str7))
+            if (!string.IsNullOrEmpty(groupBox))
             {
-                sb.Append("+'&group='+document.getElementById('" + str7 + "').value");
+                sb.Append("+'&group='+document.getElementById('" + groupBox + "').value");
             }
             sb.Append(";\n");
-            if (!string.IsNullOrEmpty(str))
+            if (!string.IsNullOrEmpty(userBox))
             {
-                sb.Append("data+='&u='+escape(document.getElementById('" + str + "').value)+'&p='+escape(document.getElementById('" + str2 + "').value);\n");
+                sb.Append("data+='&u='+escape(document.getElementById('" + userBox + "').value)+'&p='+escape(document.getElementById('" + passBox + "').value);\n");
             }
-            sb.Append("data+='&call=" + str4 + "';");
-            sb.Append("data+='&type=" + num + "';");
+            sb.Append("data+='&call=" + callback + "';");
+            sb.Append("data+='&type=" + commentType + "';");
         }
     }
 
@@ -191,7 +191,6 @@ namespace Meta.Contents.Tags
 
         public override string RenderContents()
         {
-            string str;
             string applicationPath;
             GeneratConfig config = GeneratConfig.GetConfig();
             if (config.AbsolutePath)
@@ -202,12 +201,12 @@ namespace Meta.Contents.Tags
             {
                 applicationPath = MContext.ApplicationPath + "/";
             }
-            string str2 = base.Attributes["win"];
-            string str3 = base.Attributes["min"];
-            string str4 = base.Attributes["clo"];
-            string str5 = base.Attributes["con"];
-            string str6 = (applicationPath == "/" ? "" : applicationPath) + ResourceLoader.GetWebResourceUrl(base.GetType(), "Meta.Contents.Tags.Resources.popad.js");
-            return ((str = _innerText + "<script  src='" + str6 + "' type='text/javascript'></script>") + "<script type='text/javascript'>popAD.init('" + str2 + "','" + str3 + "','" + str4 + "','" + str5 + "');</script>");
+            string winId = base.Attributes["win"];
+            string minId = base.Attributes["min"];
+            string closeId = base.Attributes["clo"];
+            string contentId = base.Attributes["con"];
+            string scriptUrl = (applicationPath == "/" ? "" : applicationPath) + ResourceLoader.GetWebResourceUrl(base.GetType(), "Meta.Contents.Tags.Resources.popad.js");
+            return ((_innerText + "<script  src='" + scriptUrl + "' type='text/javascript'></script>") + "<script type='text/javascript'>popAD.init('" + winId + "','" + minId + "','" + closeId + "','" + contentId + "');</script>");
         }
     }
 
@@ -235,17 +234,17 @@ namespace Meta.Contents.Tags
 
         protected override object CreateObject(DynamicQuery query, ref string errMsg)
         {
-            string str = query.Get("id");
+            string idList = query.Get("id");
             string code = query.CurrentRequest["t"];
-            int num = TypeParse.ToInt(query.Get("m"), 5);
+            int minCount = TypeParse.ToInt(query.Get("m"), 5);
             List<Content> list = new List<Content>();
             PluginItem t = ContentConfig.GetConfig().Get(code);
-            if (str.Length > 0)
+            if (idList.Length > 0)
             {
-                string[] strArray2 = str.Split(new char[] { ',' });
-                foreach (string str3 in strArray2)
+                string[] ids = idList.Split(new char[] { ',' });
+                foreach (string idText in ids)
                 {
-                    Content item = Accessor.GetContent(code, TypeParse.ToInt(str3));
+                    Content item = Accessor.GetContent(code, TypeParse.ToInt(idText));
                     if (item != null)
                     {
                         if (t.AllowExtend)
@@ -256,9 +255,9 @@ namespace Meta.Contents.Tags
                     }
                 }
             }
-            if (list.Count < num)
+            if (list.Count < minCount)
             {
-                while (list.Count < num)
+                while (list.Count < minCount)
                 {
                     list.Add(new Prototype());
                 }
@@ -328,19 +327,19 @@ namespace Meta.Contents.Tags
         protected override object GetProvider()
         {
             int id = base.Attributes.GetInt("sty", 0);
-            int num2 = base.Attributes.GetInt("pagesize");
-            if (num2 < 1)
+            int pageSize = base.Attributes.GetInt("pagesize");
+            if (pageSize < 1)
             {
-                num2 = 10;
+                pageSize = 10;
             }
-            bool flag = base.Attributes.GetBool("pagin");
-            int a = base.Attributes.GetInt("pagecount");
+            bool paginate = base.Attributes.GetBool("pagin");
+            int pageCount = base.Attributes.GetInt("pagecount");
             int pageIndex = base.Attributes.GetInt("pageindex");
             if (pageIndex < 1)
             {
                 pageIndex = 1;
             }
-            if (flag)
+            if (paginate)
             {
                 pageIndex = this.Template.PageIndex;
             }
@@ -363,25 +362,25 @@ namespace Meta.Contents.Tags
             {
                 return new string[0];
             }
-            Meta.Data.ObjectSet set = Accessor.GetContents(base.Attributes["type"], cid, values.ToArray(), id, pageIndex, num2);
+            Meta.Data.ObjectSet set = Accessor.GetContents(base.Attributes["type"], cid, values.ToArray(), id, pageIndex, pageSize);
             this.Template.Attributes["total"] = set.TotalCount.ToString();
-            if (flag)
+            if (paginate)
             {
-                int num5 = set.TotalCount / num2;
-                if ((set.TotalCount % num2) > 0)
+                int pageAll = set.TotalCount / pageSize;
+                if ((set.TotalCount % pageSize) > 0)
                 {
-                    num5++;
+                    pageAll++;
                 }
-                if ((a > 1) && (a > num5))
+                if ((pageCount > 1) && (pageCount > pageAll))
                 {
-                    a = num5;
+                    pageCount = pageAll;
                 }
-                this.Template.Attributes["pageall"] = num5.ToString();
-                if ((a > 1) && (a > this.Template.PageIndex))
+                this.Template.Attributes["pageall"] = pageAll.ToString();
+                if ((pageCount > 1) && (pageCount > this.Template.PageIndex))
                 {
                     this.Template.HasMorePages = true;
                 }
-                this.Template.Attributes["pagecount"] = a.ToString();
+                this.Template.Attributes["pagecount"] = pageCount.ToString();
                 if (this.Template.PageIndex > 100)
                 {
                     this.Template.HasMorePages = false;
@@ -404,21 +403,21 @@ namespace Meta.Contents.Tags
         protected override object GetProvider()
         {
             int sid = base.Attributes.GetInt("sid");
-            int num2 = base.Attributes.GetInt("pagesize");
+            int pageSize = base.Attributes.GetInt("pagesize");
             if (sid < 0)
             {
                 sid = this.Template.Attributes.GetInt("specialId");
             }
             if (sid > 0)
             {
-                return Specials.GetSpecials(sid, 1, num2).List;
+                return Specials.GetSpecials(sid, 1, pageSize).List;
             }
             int channelId = base.Attributes.GetInt("cid", -2);
             if (channelId == -2)
             {
                 channelId = this.Template.Attributes.GetInt("Channelid");
             }
-            Meta.Data.ObjectSet set = Specials.GetSpecials(channelId, DisplayStyle.Special, 1, num2);
+            Meta.Data.ObjectSet set = Specials.GetSpecials(channelId, DisplayStyle.Special, 1, pageSize);
             return set.List;
         }
     }
@@ -439,19 +438,19 @@ namespace Meta.Contents.Tags
 
         public override string GetCallbackResult(HttpRequest request)
         {
-            string str = request.QueryString["s"];
-            string str2 = request.QueryString["e"];
-            string str3 = request.QueryString["a"];
-            string str4 = request.QueryString["f"];
-            if (!string.IsNullOrEmpty(str4))
+            string date = request.QueryString["s"];
+            string target = request.QueryString["e"];
+            string args = request.QueryString["a"];
+            string fun = request.QueryString["f"];
+            if (!string.IsNullOrEmpty(fun))
             {
-                str2 = str4;
+                target = fun;
             }
             else
             {
-                str2 = "'" + str2 + "'";
+                target = "'" + target + "'";
             }
-            return string.Concat(new object[] { "Timer.track('", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "','", str, "',", str2, ",'", str3, "')" });
+            return string.Concat(new object[] { "Timer.track('", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "','", date, "',", target, ",'", args, "')" });
         }
 
         public override string RenderContents()
@@ -544,14 +543,14 @@ namespace Meta.Contents.Tags
 
         public override string GetCallbackResult(HttpRequest request)
         {
-            string str = request["channelid"];
+            string channelPath = request["channelid"];
             int channelID = TypeParse.ToInt(request["cid"]);
-            if (!string.IsNullOrEmpty(str))
+            if (!string.IsNullOrEmpty(channelPath))
             {
-                string[] strArray = str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                if (strArray.Length > 0)
+                string[] channelPathIds = channelPath.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                if (channelPathIds.Length > 0)
                 {
-                    channelID = TypeParse.ToInt(strArray[strArray.Length - 1]);
+                    channelID = TypeParse.ToInt(channelPathIds[channelPathIds.Length - 1]);
                 }
             }
             Meta.Contents.Channel channel = Channels.GetChannel(channelID);
@@ -588,14 +587,14 @@ namespace Meta.Contents.Tags
             }
             try
             {
-                foreach (PropertyInfo info2 in content.GetType().GetProperties())
+                foreach (PropertyInfo property in content.GetType().GetProperties())
                 {
-                    if (info2.CanWrite && (info2.Name.ToLower() != "channelid"))
+                    if (property.CanWrite && (property.Name.ToLower() != "channelid"))
                     {
-                        string s = request[info2.Name];
+                        string s = request[property.Name];
                         if (s != null)
                         {
-                            if (info2.PropertyType == typeof(bool))
+                            if (property.PropertyType == typeof(bool))
                             {
                                 if (s.ToLower() == "on")
                                 {
@@ -606,39 +605,39 @@ namespace Meta.Contents.Tags
                                     s = "False";
                                 }
                             }
-                            object obj2 = Convert.ChangeType(s, info2.PropertyType);
-                            if (obj2 != null)
+                            object value = Convert.ChangeType(s, property.PropertyType);
+                            if (value != null)
                             {
-                                info2.SetValue(content, obj2, null);
+                                property.SetValue(content, value, null);
                             }
                         }
                     }
                 }
-                int num2 = Accessor.Access(content, Meta.Data.ActionType.Insert);
+                int newId = Accessor.Access(content, Meta.Data.ActionType.Insert);
                 List<Meta.Data.ExtendField> fields = Meta.Data.DataExtend.GetFields(channel.ChannelId);
                 if (fields.Count > 0)
                 {
                     Meta.Data.ExtendRow row = new Meta.Data.ExtendRow();
                     row.DataType = channel.ChannelId;
-                    row.OwnerId = num2;
-                    foreach (Meta.Data.ExtendField field3 in fields)
+                    row.OwnerId = newId;
+                    foreach (Meta.Data.ExtendField field in fields)
                     {
-                        string str4 = request[field3.ExtendName];
-                        if (str4 == null)
+                        string fieldValue = request[field.ExtendName];
+                        if (fieldValue == null)
                         {
-                            str4 = request[field3.FieldName];
+                            fieldValue = request[field.FieldName];
                         }
-                        if (str4 != null)
+                        if (fieldValue != null)
                         {
-                            if (str4.ToLower() == "on")
+                            if (fieldValue.ToLower() == "on")
                             {
-                                str4 = "True";
+                                fieldValue = "True";
                             }
-                            else if (str4.ToLower() == "off")
+                            else if (fieldValue.ToLower() == "off")
                             {
-                                str4 = "False";
+                                fieldValue = "False";
                             }
-                            row[field3.FieldName] = str4;
+                            row[field.FieldName] = fieldValue;
                         }
                     }
                     Meta.Data.DataExtend.ExtendRowAction(row, Meta.Data.ActionType.Insert);
@@ -772,26 +771,26 @@ namespace Meta.Contents.Tags
 
         protected override string GetPostPage()
         {
-            string str = "";
-            string str2 = "";
+            string contentType = "";
+            string contentId = "";
             Content currentData = this.Template.CurrentData as Content;
             if ((currentData == null) || (currentData.ContentId == Guid.Empty))
             {
-                if (string.IsNullOrEmpty(str))
+                if (string.IsNullOrEmpty(contentType))
                 {
-                    str = "'+___GetQuery('t')+'";
+                    contentType = "'+___GetQuery('t')+'";
                 }
-                if (string.IsNullOrEmpty(str2))
+                if (string.IsNullOrEmpty(contentId))
                 {
-                    str2 = "'+___GetQuery('id')+'";
+                    contentId = "'+___GetQuery('id')+'";
                 }
             }
             else
             {
-                str = currentData.ContentType;
-                str2 = currentData.ContentId.ToString();
+                contentType = currentData.ContentType;
+                contentId = currentData.ContentId.ToString();
             }
-            return string.Concat(new object[] { base.GetPostPage(), "?p='+p+'&t=", str, "&id=", str2 });
+            return string.Concat(new object[] { base.GetPostPage(), "?p='+p+'&t=", contentType, "&id=", contentId });
         }
 
         protected override void SetAttributes()
@@ -822,14 +821,14 @@ namespace Meta.Contents.Tags
 
         public override string GetCallbackResult(HttpRequest request)
         {
-            string str = request["channelid"];
+            string channelPath = request["channelid"];
             int channelID = TypeParse.ToInt(request["cid"]);
-            if (!string.IsNullOrEmpty(str))
+            if (!string.IsNullOrEmpty(channelPath))
             {
-                string[] strArray = str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                if (strArray.Length > 0)
+                string[] channelPathIds = channelPath.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                if (channelPathIds.Length > 0)
                 {
-                    channelID = TypeParse.ToInt(strArray[strArray.Length - 1]);
+                    channelID = TypeParse.ToInt(channelPathIds[channelPathIds.Length - 1]);
                 }
             }
             Meta.Contents.Channel channel = Channels.GetChannel(channelID);
@@ -860,14 +859,14 @@ namespace Meta.Contents.Tags
             content.ChannelId = channelID;
             try
             {
-                foreach (PropertyInfo info2 in content.GetType().GetProperties())
+                foreach (PropertyInfo property in content.GetType().GetProperties())
                 {
-                    if (info2.CanWrite && (info2.Name.ToLower() != "channelid"))
+                    if (property.CanWrite && (property.Name.ToLower() != "channelid"))
                     {
-                        string s = request[info2.Name];
+                        string s = request[property.Name];
                         if (s != null)
                         {
-                            if (info2.PropertyType == typeof(bool))
+                            if (property.PropertyType == typeof(bool))
                             {
                                 if (s.ToLower() == "on")
                                 {
@@ -878,39 +877,39 @@ namespace Meta.Contents.Tags
                                     s = "False";
                                 }
                             }
-                            object obj2 = Convert.ChangeType(s, info2.PropertyType);
-                            if (obj2 != null)
+                            object value = Convert.ChangeType(s, property.PropertyType);
+                            if (value != null)
                             {
-                                info2.SetValue(content, obj2, null);
+                                property.SetValue(content, value, null);
                             }
                         }
                     }
                 }
-                int num2 = Accessor.Access(content, Meta.Data.ActionType.Insert);
+                int newId = Accessor.Access(content, Meta.Data.ActionType.Insert);
                 List<Meta.Data.ExtendField> fields = Meta.Data.DataExtend.GetFields(channel.ChannelId);
                 if (fields.Count > 0)
                 {
                     Meta.Data.ExtendRow row = new Meta.Data.ExtendRow();
                     row.DataType = channel.ChannelId;
-                    row.OwnerId = num2;
-                    foreach (Meta.Data.ExtendField field3 in fields)
+                    row.OwnerId = newId;
+                    foreach (Meta.Data.ExtendField field in fields)
                     {
-                        string str4 = request[field3.ExtendName];
-                        if (str4 == null)
+                        string fieldValue = request[field.ExtendName];
+                        if (fieldValue == null)
                         {
-                            str4 = request[field3.FieldName];
+                            fieldValue = request[field.FieldName];
                         }
-                        if (str4 != null)
+                        if (fieldValue != null)
                         {
-                            if (str4.ToLower() == "on")
+                            if (fieldValue.ToLower() == "on")
                             {
-                                str4 = "True";
+                                fieldValue = "True";
                             }
-                            else if (str4.ToLower() == "off")
+                            else if (fieldValue.ToLower() == "off")
                             {
-                                str4 = "False";
+                                fieldValue = "False";
                             }
-                            row[field3.FieldName] = str4;
+                            row[field.FieldName] = fieldValue;
                         }
                     }
                     Meta.Data.DataExtend.ExtendRowAction(row, Meta.Data.ActionType.Insert);

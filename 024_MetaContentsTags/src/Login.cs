@@ -33,40 +33,40 @@ namespace Meta.Contents.Tags
                 string username = request["username"];
                 string password = request["password"];
                 int expire = TypeParse.ToInt(request["expires"], 0x278d00);
-                string text2 = "";
+                string message = "";
                 if (Users.ValidateUser(username, password))
                 {
                     User user = Users.GetUser(username);
                     if (user.State == 1)
                     {
-                        UrlParams params2 = new UrlParams(referrer.Query);
-                        string str2 = params2["ret"];
-                        if (str2 == null)
+                        UrlParams query = new UrlParams(referrer.Query);
+                        string returnUrl = query["ret"];
+                        if (returnUrl == null)
                         {
-                            str2 = referrer.ToString();
+                            returnUrl = referrer.ToString();
                         }
                         else
                         {
-                            str2 = GetReturnUrl(str2, referrer, HttpContext.Current.Request.Url);
+                            returnUrl = GetReturnUrl(returnUrl, referrer, HttpContext.Current.Request.Url);
                         }
                         Meta.Passport.Authentication.SetAuthCookie(Users.GetUser(username), expire);
-                        return ("<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(str2) + "';</script>");
+                        return ("<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(returnUrl) + "';</script>");
                     }
                     if (user.State == 2)
                     {
-                        text2 = "账户未通过审核或被禁用！";
+                        message = "账户未通过审核或被禁用！";
                     }
                     else
                     {
-                        text2 = "等待管理员审核！";
+                        message = "等待管理员审核！";
                     }
                 }
                 else
                 {
-                    text2 = "登录失败：用户名或密码错误!";
+                    message = "登录失败：用户名或密码错误!";
                 }
-                string str3 = HttpUtility.JavaScriptStringEncode(referrer.ToString());
-                return (string.Concat(new object[] { "<script>window.location.href='", str3, " ';alert('", text2, "');</script>" }));
+                string referrerUrl = HttpUtility.JavaScriptStringEncode(referrer.ToString());
+                return (string.Concat(new object[] { "<script>window.location.href='", referrerUrl, " ';alert('", message, "');</script>" }));
             }
             catch (Exception exception)
             {

@@ -85,11 +85,11 @@ namespace Meta.Contents.Tags
                 cookie.Expires = DateTime.Now.AddDays(1);
                 HttpCookie user = HttpContext.Current.Request.Cookies["___CT_Vote"];
                 int index = TypeParse.ToInt(request["index"], -1);
-                bool flag = false;
+                bool hasVoted = false;
                 if (user != null)
                 {
                     string voteItem = user.Values["VoteItem"].ToString();
-                    flag = voteItem.IndexOf("<" + content.ContentId.ToString() + ">") > -1;
+                    hasVoted = voteItem.IndexOf("<" + content.ContentId.ToString() + ">") > -1;
                 }
 
                 if (index == -1)
@@ -101,11 +101,11 @@ namespace Meta.Contents.Tags
                     }
                     else
                     {
-                        return flag ? content : null;
+                        return hasVoted ? content : null;
                     }
                 }
 
-                if (flag)
+                if (hasVoted)
                 {
                     errMsg = "tip:你已投过票！";
                     return null;
