@@ -19,9 +19,9 @@ namespace Meta.Controls
         {
             get
             {
-                object obj = ViewState["NavigateUrl"];
-                if (obj != null)
-                    return (String)obj;
+                object value = ViewState["NavigateUrl"];
+                if (value != null)
+                    return (String)value;
                 else
                     return String.Empty;
             }
@@ -39,9 +39,9 @@ namespace Meta.Controls
         {
             get
             {
-                object obj = ViewState["Target"];
-                if (obj != null)
-                    return (String)obj;
+                object value = ViewState["Target"];
+                if (value != null)
+                    return (String)value;
                 else
                     return "_blank";
             }
@@ -62,10 +62,10 @@ namespace Meta.Controls
             get
             {
                 // Text is kept under the view state key "Value", not "Text".
-                object obj = ViewState["Value"];
-                if (obj != null)
+                object value = ViewState["Value"];
+                if (value != null)
                 {
-                    return (String)obj;
+                    return (String)value;
                 }
                 return "";
             }
@@ -84,10 +84,10 @@ namespace Meta.Controls
         {
             get
             {
-                object obj = ViewState["ImageUrl"];
-                if (obj != null)
+                object value = ViewState["ImageUrl"];
+                if (value != null)
                 {
-                    return (String)obj;
+                    return (String)value;
                 }
                 return String.Empty;
             }
@@ -106,10 +106,10 @@ namespace Meta.Controls
         {
             get
             {
-                object obj = ViewState["ImageWidth"];
-                if (obj != null)
+                object value = ViewState["ImageWidth"];
+                if (value != null)
                 {
-                    return (Unit)obj;
+                    return (Unit)value;
                 }
                 return Unit.Empty;
             }
@@ -128,10 +128,10 @@ namespace Meta.Controls
         {
             get
             {
-                object obj = ViewState["ImageHeight"];
-                if (obj != null)
+                object value = ViewState["ImageHeight"];
+                if (value != null)
                 {
-                    return (Unit)obj;
+                    return (Unit)value;
                 }
                 return Unit.Empty;
             }

@@ -19,10 +19,10 @@ namespace Meta.Controls
         {
             get
             {
-                object obj2 = this.ViewState["ValidationExpression"];
-                if (obj2 != null)
+                object value = this.ViewState["ValidationExpression"];
+                if (value != null)
                 {
-                    return (string)obj2;
+                    return (string)value;
                 }
                 else
                 {

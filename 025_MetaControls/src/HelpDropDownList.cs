@@ -32,10 +32,10 @@ namespace Meta.Controls
         {
             get
             {
-                object obj = ViewState["ControlID"];
-                if (obj != null)
+                object value = ViewState["ControlID"];
+                if (value != null)
                 {
-                    return (String)obj;
+                    return (String)value;
                 }
                 return "";
             }

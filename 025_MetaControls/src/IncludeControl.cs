@@ -22,10 +22,10 @@ namespace Meta.Controls
         {
             get
             {
-                object obj2 = this.ViewState["FileName"];
-                if (obj2 != null)
+                object value = this.ViewState["FileName"];
+                if (value != null)
                 {
-                    return (string)obj2;
+                    return (string)value;
                 }
                 else
                 {
@@ -43,10 +43,10 @@ namespace Meta.Controls
         {
             get
             {
-                object obj2 = this.ViewState["CodeName"];
-                if (obj2 != null)
+                object value = this.ViewState["CodeName"];
+                if (value != null)
                 {
-                    return (string)obj2;
+                    return (string)value;
                 }
                 else
                 {

@@ -105,10 +105,10 @@ namespace Meta.Controls
         {
             get
             {
-                object obj2 = this.ViewState["Body"];
-                if (obj2 != null)
+                object value = this.ViewState["Body"];
+                if (value != null)
                 {
-                    return (string)obj2;
+                    return (string)value;
                 }
                 else
                 {
@@ -128,10 +128,10 @@ namespace Meta.Controls
         {
             get
             {
-                object obj2 = this.ViewState["ImageUrl"];
-                if (obj2 != null)
+                object value = this.ViewState["ImageUrl"];
+                if (value != null)
                 {
-                    return (string)obj2;
+                    return (string)value;
                 }
                 else
                 {
@@ -151,10 +151,10 @@ namespace Meta.Controls
         {
             get
             {
-                object obj2 = this.ViewState["Separator"];
-                if (obj2 != null)
+                object value = this.ViewState["Separator"];
+                if (value != null)
                 {
-                    return (string)obj2;
+                    return (string)value;
                 }
                 else
                 {

@@ -96,8 +96,8 @@ namespace Meta.Controls
         protected override object SaveViewState()
         {
             // Slot 0 holds the node's own state; slot i+1 holds the value of child i as a string.
-            object[] obj = new object[Controls.Count + 1];
-            obj[0] = base.SaveViewState();
+            object[] state = new object[Controls.Count + 1];
+            state[0] = base.SaveViewState();
             for (int i = 0; i < Controls.Count; i++)
             {
                 IValue iv = Controls[i] as IValue;
@@ -106,9 +106,9 @@ namespace Meta.Controls
                 string value = iv == null ? "" : iv.Value.ToString();
                 // E.g. two children, a checked check box and a plain label, save as [base, "True",
                 // ""].
-                obj[i + 1] = value;
+                state[i + 1] = value;
             }
-            return obj;
+            return state;
         }
 
         protected override void LoadViewState(object savedState)
