@@ -48,7 +48,7 @@ namespace Meta.Generating.Tags
 		protected override string Export(DynamicQuery query)
 		{
 		    string errMsg = "";
-		    obj = CreateObject(query, ref errMsg);
+		    data = CreateObject(query, ref errMsg);
 			if (!string.IsNullOrEmpty(errMsg))
 				return "lormetia_fun:alert('" + errMsg + "')";
 			try
@@ -66,7 +66,7 @@ namespace Meta.Generating.Tags
 
 				SetDataList(dl);
 
-				dl.CurrentData = obj;
+				dl.CurrentData = data;
 
 				string ShowBody = dl.Render();
 
@@ -118,11 +118,11 @@ namespace Meta.Generating.Tags
 			return null;
 
 		}
-		object obj;
+		object data;
 
         public object GetObject()
         {
-            return obj;
+            return data;
         }
 	}
 

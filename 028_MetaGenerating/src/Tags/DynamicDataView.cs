@@ -8,7 +8,7 @@ namespace Meta.Generating.Tags
     /// </summary>
     public class DynamicDataView : DynamicTag, IObjectProvider
     {
-        private object obj;
+        private object data;
 
         public DynamicDataView() : base() { }
 
@@ -24,7 +24,7 @@ namespace Meta.Generating.Tags
         protected override string Export(DynamicQuery query)
         {
             string errMsg = "";
-            obj = CreateObject(query, ref errMsg);
+            data = CreateObject(query, ref errMsg);
             if (!string.IsNullOrEmpty(errMsg))
                 return "lormetia_fun:alert('" + errMsg + "')";
             try
@@ -48,7 +48,7 @@ namespace Meta.Generating.Tags
 
         public object GetObject()
         {
-            return obj;
+            return data;
         }
     }
 }

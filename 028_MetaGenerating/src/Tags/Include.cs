@@ -28,12 +28,12 @@ namespace Meta.Generating.Tags
                 cm.Add(k, Regions[k]);
             }
 
-            object obj = DynamicObjectBuilder.Build(cm);
-            this.CurrentData = obj;
+            object data = DynamicObjectBuilder.Build(cm);
+            this.CurrentData = data;
 
             innertext = Contexts.ReplaceForPrefix("#", innertext, this.Template);
             RenderChildren(ref innertext);
-            innertext = TypeFormatting.Format(obj, innertext);
+            innertext = TypeFormatting.Format(data, innertext);
 
             return innertext;
         }
