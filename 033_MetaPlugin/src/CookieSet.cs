@@ -12,7 +12,7 @@ namespace Meta.Plugin
         {
 
             private DropDownList sets = new DropDownList();
-            private TextBox text = new TextBox();
+            private TextBox textBox = new TextBox();
 
             /// <summary>
             /// [id] is replaced with the text box ClientID. Mode 2 shows the box for a file name,
@@ -36,7 +36,7 @@ function cookieset(v){
 </script>"; 
             protected override void CreateChildControls()
             {
-                text.Width = new Unit(200);
+                textBox.Width = new Unit(200);
 
                 sets.Items.Add(new ListItem("不使用", "0"));
                 sets.Items.Add(new ListItem("自动", "1"));
@@ -46,7 +46,7 @@ function cookieset(v){
 
                 this.Controls.Add(sets);
                 this.Controls.Add(new LiteralControl(" "));
-                this.Controls.Add(text);
+                this.Controls.Add(textBox);
             }
             protected override void OnPreRender(EventArgs e)
             {
@@ -55,7 +55,7 @@ function cookieset(v){
                 // gets its own text box id wired in.
                 if (!this.Page.ClientScript.IsClientScriptBlockRegistered("_______cookieset"))
                 {
-                    this.Page.ClientScript.RegisterClientScriptBlock(GetType(), "_______cookieset", script.Replace("[id]",text.ClientID));
+                    this.Page.ClientScript.RegisterClientScriptBlock(GetType(), "_______cookieset", script.Replace("[id]",textBox.ClientID));
                 }
 
             }
@@ -75,7 +75,7 @@ function cookieset(v){
             /// </summary>
             public object Value
             {
-                get { return text.Text; }
+                get { return textBox.Text; }
                 set 
                 {
                     // Child controls must exist before the list and the box are set.
@@ -84,7 +84,7 @@ function cookieset(v){
                     if (value != null)
                     {
                         string s = value.ToString();
-                        text.Text = s;
+                        textBox.Text = s;
                         if (s == "")
                             sets.SelectedIndex = 0;
                         else if (s == "get")
@@ -99,7 +99,7 @@ function cookieset(v){
                     // The box is hidden unless file mode is selected, matching what the client
                     // script does.
                     if (sets.SelectedIndex < 2)
-                        text.Style.Add("display","none");
+                        textBox.Style.Add("display","none");
                 }
             }
 

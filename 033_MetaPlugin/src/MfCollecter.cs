@@ -338,16 +338,16 @@ namespace Meta.Plugin
             }
         }
 
-        private void SetContentValue(object obj, string field, string value)
+        private void SetContentValue(object target, string field, string value)
         {
-            if (obj.GetType().ToString() == "System.Collections.Specialized.NameValueCollection")
+            if (target.GetType().ToString() == "System.Collections.Specialized.NameValueCollection")
             {
-                NameValueCollection nvc = obj as NameValueCollection;
+                NameValueCollection nvc = target as NameValueCollection;
                 nvc[field] = value;
                 return;
             }
 
-            ICollectContent cc = obj as ICollectContent;
+            ICollectContent cc = target as ICollectContent;
             if (cc != null && cc.SetOriginalValue(field, ref value))
             {
                 return;
@@ -364,7 +364,7 @@ namespace Meta.Plugin
                         ICollectPlugin plugin = Assemblies.GetAssemblie(name) as ICollectPlugin;
                         if (plugin != null)
                         {
-                            plugin.SetField(ref value, field, this.CurrentSrc, obj, null);
+                            plugin.SetField(ref value, field, this.CurrentSrc, target, null);
                         }
                     }
                 }
@@ -389,7 +389,7 @@ namespace Meta.Plugin
                     objValue = TypeParse.ToFloat(value, 0);
                 else
                     objValue = Convert.ChangeType(objValue, p.PropertyType);
-                p.SetValue(obj, objValue, null);
+                p.SetValue(target, objValue, null);
             }
 
         }

@@ -29,10 +29,10 @@ namespace Meta.Plugin
         {
             get
             {
-                object obj2 = this.ViewState["ImageUrl"];
-                if (obj2 != null)
+                object value = this.ViewState["ImageUrl"];
+                if (value != null)
                 {
-                    return (string)obj2;
+                    return (string)value;
                 }
                 return "";
             }
@@ -46,10 +46,10 @@ namespace Meta.Plugin
         {
             get
             {
-                object obj2 = this.ViewState["ImageHeight"];
-                if (obj2 != null)
+                object value = this.ViewState["ImageHeight"];
+                if (value != null)
                 {
-                    return (int)obj2;
+                    return (int)value;
                 }
                 return 6;
             }
@@ -66,10 +66,10 @@ namespace Meta.Plugin
         {
             get
             {
-                object obj2 = this.ViewState["UnitLength"];
-                if (obj2 != null)
+                object value = this.ViewState["UnitLength"];
+                if (value != null)
                 {
-                    return (int)obj2;
+                    return (int)value;
                 }
                 return 1;
             }
@@ -83,10 +83,10 @@ namespace Meta.Plugin
         {
             get
             {
-                object obj2 = this.ViewState["TitleWidth"];
-                if (obj2 != null)
+                object value = this.ViewState["TitleWidth"];
+                if (value != null)
                 {
-                    return (int)obj2;
+                    return (int)value;
                 }
                 return 160;
             }
@@ -100,10 +100,10 @@ namespace Meta.Plugin
         {
             get
             {
-                object obj2 = this.ViewState["PercentWidth"];
-                if (obj2 != null)
+                object value = this.ViewState["PercentWidth"];
+                if (value != null)
                 {
-                    return (int)obj2;
+                    return (int)value;
                 }
                 return 60;
             }
