@@ -35,27 +35,27 @@ namespace Meta.Plugin
 		{
 			add
 			{
-				System.EventHandler handler2;
+				System.EventHandler original;
 				System.EventHandler collected = this.collectedHandler;
 				do
 				{
-					handler2 = collected;
-					System.EventHandler handler3 = (System.EventHandler)System.Delegate.Combine(handler2, value);
-					collected = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this.collectedHandler, handler3, handler2);
+					original = collected;
+					System.EventHandler updated = (System.EventHandler)System.Delegate.Combine(original, value);
+					collected = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this.collectedHandler, updated, original);
 				}
-				while ((collected != handler2));
+				while ((collected != original));
 			}
 			remove
 			{
-				System.EventHandler handler2;
+				System.EventHandler original;
 				System.EventHandler collected = this.collectedHandler;
 				do
 				{
-					handler2 = collected;
-					System.EventHandler handler3 = (System.EventHandler)System.Delegate.Remove(handler2, value);
-					collected = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this.collectedHandler, handler3, handler2);
+					original = collected;
+					System.EventHandler updated = (System.EventHandler)System.Delegate.Remove(original, value);
+					collected = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this.collectedHandler, updated, original);
 				}
-				while ((collected != handler2));
+				while ((collected != original));
 			}
 		}
 

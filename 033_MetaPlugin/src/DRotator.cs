@@ -114,10 +114,10 @@ namespace Meta.Plugin
 			int srcId = -1;
 			// The source id comes from the "u" parameter of the referring page; with no referrer
 			// it stays -1.
-			Uri url1 = request.UrlReferrer;
-			if (url1 != null)
+			Uri referrer = request.UrlReferrer;
+			if (referrer != null)
 			{
-				UrlParams up = new UrlParams(url1.Query);
+				UrlParams up = new UrlParams(referrer.Query);
 				srcId = TypeParse.ToInt(up["u"]);
 			}
 			// Only articles with an image are asked for, first page, count items.
@@ -127,17 +127,16 @@ namespace Meta.Plugin
 			// given a doubled slash.
 			sb.Append("<script type=\"text/javascript\" src=\"" + (url == "/" ? "" : url) + ResourceLoader.GetWebResourceUrl(GetType(), "Meta.Plugin.Resources.rotator.js") + "\"></script>");
 			sb.Append("<script type=\"text/javascript\">\n");
-			StringBuilder sbuf = sb;
 			// Every value placed inside script quotes is JavaScript-encoded so titles or URLs with
 			// quotes cannot end the string.
-			sbuf.Append("var ro = ImageRotator.Init(" + w + "," + h + ",'" + HttpUtility.JavaScriptStringEncode(id) + "');\n");
+			sb.Append("var ro = ImageRotator.Init(" + w + "," + h + ",'" + HttpUtility.JavaScriptStringEncode(id) + "');\n");
 			foreach (Article a in objs.List)
 			{
 				// Images go through the t.ashx handler, scaled to the rotator's width and height.
 				string imgurl = url + "t.ashx?src=" + a.ImageUrl + "&s=2&w=" + w + "&h=" + h;
 				string title = StringHelper.UnicodeSubString(a.Subject, len, rep);
-				string url2 = a.PageUrlB;
-				sb.Append("ro.add('" + HttpUtility.JavaScriptStringEncode(title) + "','" + HttpUtility.JavaScriptStringEncode(imgurl) + "','" + HttpUtility.JavaScriptStringEncode(url2) + "');\n");
+				string pageUrl = a.PageUrlB;
+				sb.Append("ro.add('" + HttpUtility.JavaScriptStringEncode(title) + "','" + HttpUtility.JavaScriptStringEncode(imgurl) + "','" + HttpUtility.JavaScriptStringEncode(pageUrl) + "');\n");
 			}
 			sb.Append("ro.play();\n");
 			sb.Append("</script>\n");
