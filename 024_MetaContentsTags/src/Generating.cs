@@ -77,7 +77,7 @@ namespace Meta.Contents.Tags
                     return "lormetia_msg:该内容被编辑设为不允许评论!";
                 }
                 int id = (content.ChannelId > Channels.ContentChannelFactor) ? (content.ChannelId - Channels.ContentChannelFactor) : content.ChannelId;
-                if (!Permissions.Validate(id, 5))
+                if (!Permissions.Validate(id, ContentPermissionType.Reply))
                 {
                     return "lormetia_msg:你没有权限评论此内容!";
                 }
@@ -563,7 +563,7 @@ namespace Meta.Contents.Tags
             {
                 id -= Channels.ContentChannelFactor;
             }
-            if (!Permissions.Validate(id, 3))
+            if (!Permissions.Validate(id, ContentPermissionType.Add))
             {
                 return this.GetBack("你所在的用户组没有权限发表内容！");
             }
@@ -841,7 +841,7 @@ namespace Meta.Contents.Tags
             {
                 id -= Channels.ContentChannelFactor;
             }
-            if (!Permissions.Validate(id, 3))
+            if (!Permissions.Validate(id, ContentPermissionType.Add))
             {
                 return this.GetBack("你所在的用户组没有权限发表内容！");
             }
