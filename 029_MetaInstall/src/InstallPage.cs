@@ -91,9 +91,9 @@ namespace Meta.Install
             }
         }
          
-        private Step GetStepByNum(int num)
+        private Step GetStepByNum(int stepNumber)
         {
-            Type type = Type.GetType("Meta.Install.Step" + num);
+            Type type = Type.GetType("Meta.Install.Step" + stepNumber);
             if (type != null)
             {
                 return Activator.CreateInstance(type) as Step;
