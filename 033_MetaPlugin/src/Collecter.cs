@@ -384,7 +384,7 @@ namespace Meta.Plugin
 			if (channel.ContentType == this.collect.ContentType)
 				ct.ChannelId = channel.ChannelId;
 			else
-				ct.ChannelId = channel.ChannelId + (int)Channels.ContentChannelFactor;
+				ct.ChannelId = channel.ChannelId + Channels.ContentChannelFactor;
 
 			ct.AutoDescription = true;
 			ct.Dateline = DateTime.Now;

@@ -192,7 +192,7 @@ namespace Meta.Plugin
 
             // Checked only when "vp" is non-zero; the result is "get:" plus pf, the decoded pm
             // message, or "*" when neither is given.
-            if (vp != 0 && !StringHelper.InArray(para, add, true) && !Meta.Passport.Permissions.Validate(content.ChannelId, (int)Meta.Passport.AccessPermissions.Browse))
+            if (vp != 0 && !StringHelper.InArray(para, add, true) && !Meta.Passport.Permissions.Validate(content.ChannelId, Meta.Passport.AccessPermissions.Browse))
             {
                 string pf = request["pf"];
                 if (!string.IsNullOrEmpty(pf))
