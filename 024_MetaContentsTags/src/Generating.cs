@@ -132,8 +132,8 @@ namespace Meta.Contents.Tags
             int commentType = base.Attributes.GetInt("type", 0);
             if (base.Attributes.GetBool("rg"))
             {
-                ((NameValueCollection) this.Template.ViewState)["__contentid"] = "";
-                ((NameValueCollection) this.Template.ViewState)["__contenttype"] = "";
+                this.Template.ViewState["__contentid"] = "";
+                this.Template.ViewState["__contenttype"] = "";
                 this.Template.Script.RegisterBodyOnLoad("__setqvalue", "document.getElementById('__contentid').value=___GetQuery('id');\r\n                                document.getElementById('__contenttype').value=___GetQuery('t');");
             }
             if (string.IsNullOrEmpty(callback))
