@@ -42,10 +42,10 @@ namespace Meta.Contents.Tags
         {
             try
             {
-                string str = match.Groups["url"].Value;
-                if (!string.IsNullOrEmpty(str))
+                string emoticonUrl = match.Groups["url"].Value;
+                if (!string.IsNullOrEmpty(emoticonUrl))
                 {
-                    return ("[em:" + System.IO.Path.GetFileNameWithoutExtension(str) + "]");
+                    return ("[em:" + System.IO.Path.GetFileNameWithoutExtension(emoticonUrl) + "]");
                 }
                 return "";
             }
@@ -343,11 +343,11 @@ namespace Meta.Contents.Tags
             {
                 pageIndex = this.Template.PageIndex;
             }
-            string[] strArray = base.Attributes.GetString("cids").Split(new char[] { ',' });
+            string[] cidTexts = base.Attributes.GetString("cids").Split(new char[] { ',' });
             List<int> values = new List<int>();
-            foreach (string str in strArray)
+            foreach (string cidText in cidTexts)
             {
-                int item = TypeParse.ToInt(str);
+                int item = TypeParse.ToInt(cidText);
                 if (item > -1)
                 {
                     values.Add(item);
@@ -497,15 +497,15 @@ namespace Meta.Contents.Tags
         {
             try
             {
-                Guid guidFromQueryString = MContext.GetGuidFromQueryString("g");
-                int intFromQueryString = MContext.GetIntFromQueryString("i");
-                string queryString = MContext.GetQueryString("s");
-                if (guidFromQueryString != Guid.Empty)
+                Guid ruleId = MContext.GetGuidFromQueryString("g");
+                int itemId = MContext.GetIntFromQueryString("i");
+                string comment = MContext.GetQueryString("s");
+                if (ruleId != Guid.Empty)
                 {
-                    ScoreRule rule = ScoreRuleSet.GetConfig().Get(guidFromQueryString);
+                    ScoreRule rule = ScoreRuleSet.GetConfig().Get(ruleId);
                     if (rule != null)
                     {
-                        UserScoreset.SetScore(Users.CurrentUser.UserId, rule, ScoreAction.Get, rule.Get(intFromQueryString).Value, queryString);
+                        UserScoreset.SetScore(Users.CurrentUser.UserId, rule, ScoreAction.Get, rule.Get(itemId).Value, comment);
                     }
                 }
                 return null;
@@ -655,14 +655,14 @@ namespace Meta.Contents.Tags
             return string.Concat(new object[] { base.GetPostPage(), "?cid=", base.Attributes.GetInt("cid"), "&gid=", base.Attributes["oid"], "&t=", base.Attributes["type"] });
         }
 
-        private string GetResult(string s)
+        private string GetResult(string message)
         {
-            return ("<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('" + s + "');</script>");
+            return ("<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('" + message + "');</script>");
         }
 
-        private string GetBack(string s)
+        private string GetBack(string message)
         {
-            return ("<script>window.history.go(-1);alert('" + s + "');</script>");
+            return ("<script>window.history.go(-1);alert('" + message + "');</script>");
         }
     }
 
@@ -698,27 +698,27 @@ namespace Meta.Contents.Tags
                 this.pageIndex = TypeParse.ToInt(query.CurrentRequest["p"], 1);
                 this.pageUrlFormat = "javascript:" + query["fun"];
                 string code = query.Get("t");
-                string s = query.Get("id");
+                string idText = query.Get("id");
                 if (TypeParse.IsNumeric(code))
                 {
                     code = ContentConfig.GetCode(TypeParse.ToInt(code));
                 }
-                Guid empty = Guid.Empty;
+                Guid contentId = Guid.Empty;
                 try
                 {
-                    empty = new Guid(s);
+                    contentId = new Guid(idText);
                 }
                 catch
                 {
-                    empty = Guid.Empty;
+                    contentId = Guid.Empty;
                 }
-                if (empty == Guid.Empty)
+                if (contentId == Guid.Empty)
                 {
                     Meta.Data.ObjectSet comments = Comments.GetComments(Guid.Empty, 1, 1);
                     if (comments.List.Count > 0)
                     {
                         Comment comment = comments.List[0] as Comment;
-                        empty = comment.ContentId;
+                        contentId = comment.ContentId;
                         code = comment.ContentType;
                     }
                     else
@@ -726,7 +726,7 @@ namespace Meta.Contents.Tags
                         return new Prototype();
                     }
                 }
-                Content content = Accessor.GetContent(code, empty);
+                Content content = Accessor.GetContent(code, contentId);
                 if (content == null)
                 {
                     return new Prototype();
@@ -748,20 +748,20 @@ namespace Meta.Contents.Tags
         protected override string Export(DynamicQuery query)
         {
             DPager pager;
-            string str = base.Export(query);
-            string s = query["pager"];
-            if (!string.IsNullOrEmpty(s))
+            string html = base.Export(query);
+            string pagerFormat = query["pager"];
+            if (!string.IsNullOrEmpty(pagerFormat))
             {
-                pager = new DPager("", s)
+                pager = new DPager("", pagerFormat)
                 {
                     PageUrlFormat = this.pageUrlFormat
                 };
                 pager.TotalCount = this.pageCount;
                 pager.PageIndex = this.pageIndex;
                 pager.PageCount = this.pageCount;
-                str = str + pager.RenderContents();
+                html = html + pager.RenderContents();
             }
-            return str;
+            return html;
         }
 
         protected override string GetClientElement()
@@ -795,11 +795,11 @@ namespace Meta.Contents.Tags
 
         protected override void SetAttributes()
         {
-            string str = base.Attributes["Pager"];
+            string pagerFormat = base.Attributes["Pager"];
             this.format = Contexts.Replace(this.format, this.Template);
-            str = Contexts.Replace(str, this.Template);
+            pagerFormat = Contexts.Replace(pagerFormat, this.Template);
             base.PostData.Add("format", this.format);
-            base.PostData.Add("pager", str);
+            base.PostData.Add("pager", pagerFormat);
             base.PostData.Add("fun", this.ID + "_view({0})");
             this.Template.Script.RegisterBodyOnLoad("loadview_" + this.ID, this.ID + "_view(1)");
         }
@@ -927,14 +927,14 @@ namespace Meta.Contents.Tags
             return (base.GetPostPage() + "?cid=" + base.Attributes.GetInt("cid"));
         }
 
-        private string GetResult(string s)
+        private string GetResult(string message)
         {
-            return ("<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('" + s + "');</script>");
+            return ("<script>window.location.href='" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.UrlReferrer.ToString()) + "';alert('" + message + "');</script>");
         }
 
-        private string GetBack(string s)
+        private string GetBack(string message)
         {
-            return ("<script>window.history.go(-1);alert('" + s + "');</script>");
+            return ("<script>window.history.go(-1);alert('" + message + "');</script>");
         }
     }
 
@@ -951,12 +951,12 @@ namespace Meta.Contents.Tags
 
         protected override object GetProvider()
         {
-            string str = base.Attributes["file"];
+            string fileName = base.Attributes["file"];
             string typeName = base.Attributes["type"];
             Type t = Type.GetType(typeName);
             if (t != null)
             {
-                return ConfigManager.GetConfig(str + ".config", t);
+                return ConfigManager.GetConfig(fileName + ".config", t);
             }
             return null;
         }
