@@ -70,14 +70,14 @@ namespace Alipay
         /// <returns></returns>
         public static string GetMD5(string s, string _input_charset)
         {
-            HashAlgorithm th = new MD5CryptoServiceProvider();
-            byte[] th1 = th.ComputeHash(Encoding.GetEncoding(_input_charset).GetBytes(s));
-            var th2 = new StringBuilder(32);
-            for (int i = 0; i < th1.Length; i++)
+            HashAlgorithm md5 = new MD5CryptoServiceProvider();
+            byte[] hash = md5.ComputeHash(Encoding.GetEncoding(_input_charset).GetBytes(s));
+            var hex = new StringBuilder(32);
+            for (int i = 0; i < hash.Length; i++)
             {
-                th2.Append(th1[i].ToString("x").PadLeft(2, '0'));
+                hex.Append(hash[i].ToString("x").PadLeft(2, '0'));
             }
-            return th2.ToString();
+            return hex.ToString();
         }
 
         /// <summary>

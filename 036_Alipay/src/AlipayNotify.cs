@@ -67,11 +67,11 @@ namespace Alipay
                 if (Request.Form["trade_status"] == "TRADE_FINISHED")
                 {
                     // 更新状态数据。
-                    PaymentConfig cc = PaymentConfig.GetConfig();
-                    Payment hh = cc[cfg.ConfigID];
-                    if (hh != null)
+                    PaymentConfig paymentConfig = PaymentConfig.GetConfig();
+                    Payment payment = paymentConfig[cfg.ConfigID];
+                    if (payment != null)
                     {
-                        hh.GetPaycall.NotifyCall(Request["out_trade_no"], 1);
+                        payment.GetPaycall.NotifyCall(Request["out_trade_no"], 1);
                     }
                     Response.Write("success");
                     return;
