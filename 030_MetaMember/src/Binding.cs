@@ -49,13 +49,13 @@ namespace Meta.Member
 
 
 		//验证手机，规则
-		private bool ValiMob(string num,ref string msg)
+		private bool ValiMob(string mobile,ref string msg)
 		{
 			int time = TypeParse.ToInt(this.Session[bindingKey + "_count"] as string, 0);
 			bool v = time < 6;//每次尝试只有6次机会
 			if (v)
 			{
-				v = Regex.IsMatch(num, "^(13|15)\\d{9}$");
+				v = Regex.IsMatch(mobile, "^(13|15)\\d{9}$");
 				if(!v)
 				{
 					msg = "输入的手机号码不正确！";
@@ -67,7 +67,7 @@ namespace Meta.Member
 			}
 			if (v)
 			{
-				if(v == ProfileAccess.MobIsBind(num))
+				if(v == ProfileAccess.MobIsBind(mobile))
 				{
 					msg = "手机号码已使用！";
 					v = false;
@@ -124,11 +124,11 @@ namespace Meta.Member
 		void ok_Click(object sender, EventArgs e)
 		{
 			MobCode c = Session[bindingKey] as MobCode;
-			string num = Session[bindingKey + "_mob"] as string;
-			if (c!=null&&num!=null&&c.Code == code.Text)
+			string mobile = Session[bindingKey + "_mob"] as string;
+			if (c!=null&&mobile!=null&&c.Code == code.Text)
 			{
 				//绑定成功
-				m.Mob = num;
+				m.Mob = mobile;
 				ProfileAccess.Access(m, Data.ActionType.Update);
 				mym.Text = m.Mob;
 

@@ -20,14 +20,14 @@ namespace Meta.Member.Controls
             ObjectSet inc = Accessor.GetContents(ContentType, userid, Guid.Empty,new int[]{},-1,DateTime.MinValue,DateTime.MinValue,
 				"channelid in ("+ChannelIds+")", 1, 20, new SortOrder());
 
-			List<Content> list2 = new List<Content>();
+			List<Content> topContents = new List<Content>();
 			foreach (Content c in inc.List)
 			{
-				list2.Add(c.Top);
+				topContents.Add(c.Top);
 			}
 
 			this.ItemFormatString = ResourceLoader.Replace(this.ItemFormatString, null);
-			this.DataSource = list2;
+			this.DataSource = topContents;
 			this.DataBind();
 		}
 		public string ChannelIds

@@ -35,16 +35,16 @@ namespace Meta.Member.Controls
             int userId = Users.CurrentUser.UserId;
             // ChannelId -1 and ApproveState.All are passed through as the filters for channel and
             // approval state.
-            ObjectSet obj = Accessor.GetContents(this.ContentType, userId,this.ChannelId, ApproveState.All, "", pageIndex, pageSize,new SortOrder());
+            ObjectSet contents = Accessor.GetContents(this.ContentType, userId,this.ChannelId, ApproveState.All, "", pageIndex, pageSize,new SortOrder());
             if (pg != null)
             {
-                pg.TotalData = obj.TotalCount;
+                pg.TotalData = contents.TotalCount;
             } 
 
             // Resource placeholders in the item template are replaced before binding.
             this.ItemFormatString = ResourceLoader.Replace(this.ItemFormatString);
 
-            this.DataSource = obj.List;
+            this.DataSource = contents.List;
 
             this.DataBind();
         }

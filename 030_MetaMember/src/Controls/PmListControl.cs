@@ -34,9 +34,9 @@ namespace Meta.Member.Controls
                 pageSize = topage.PageSize;
             }
 
-            int flag = MContext.GetIntFromQueryString("t", -1);
+            int type = MContext.GetIntFromQueryString("t", -1);
 
-            ObjectSet os = Pm.GetList( flag, pageIndex, pageSize);
+            ObjectSet os = Pm.GetList( type, pageIndex, pageSize);
 
             if (topage != null)
             {

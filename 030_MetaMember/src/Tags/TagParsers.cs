@@ -246,11 +246,11 @@ namespace Meta.Member{
 		}
 		
 		private string GetUrl(){
-			string str= Request["ret"];
-			if(string.IsNullOrEmpty(str) || !IsWebUrl(str)){
-				str = ResolveUrl("~/space-pro-profile.aspx");
+			string url= Request["ret"];
+			if(string.IsNullOrEmpty(url) || !IsWebUrl(url)){
+				url = ResolveUrl("~/space-pro-profile.aspx");
 			}
-			return str;
+			return url;
 		}
 
 		private static bool IsWebUrl(string url){
