@@ -17,7 +17,7 @@ namespace Meta.Member
         public static int Access(Group group,ActionType action)
         {
             MCache.Remove("groups-" + group.GroupType + "-" + group.UserId);
-            return (int)DataHelper.Access(Group.EntityCode, group, action);
+            return DataHelper.Access(Group.EntityCode, group, action);
         }
 
         public static Group GetGroup(int groupID)
