@@ -89,8 +89,7 @@ namespace Meta.Member
                         q.AddParam(k, param[k]);
                     }
                 }
-                ObjectSet os = DataHelper.GetList(q);
-                return os;
+                return DataHelper.GetList(q);
         }
     }
 }

@@ -35,9 +35,7 @@ namespace Meta.Member
         {
             string file = "member.config";
 
-            MCConfig mconfig = ConfigManager.GetConfig(file, typeof(MCConfig)) as MCConfig;
-
-            return mconfig;
+            return ConfigManager.GetConfig(file, typeof(MCConfig)) as MCConfig;
         }
 
         public bool AddType(string name, string code, int userGroup)

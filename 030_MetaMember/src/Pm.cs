@@ -284,9 +284,7 @@ namespace Meta.Member
             }
           
             query.AddSort("id", true);
-            ObjectSet objSet = DataHelper.GetList(query);
-           
-            return objSet;
+            return DataHelper.GetList(query);
         }
         /// <summary>
         /// 删除短信息
@@ -298,7 +296,7 @@ namespace Meta.Member
             query.Style = QueryStyle.Delete;
             query.AddParam("userid", Users.CurrentUser.UserId);
             query.AddParam("id", id);
-            ObjectSet objSet = DataHelper.GetList(query);
+            DataHelper.GetList(query);
         }
         /// <summary>
         /// 删除短信息
@@ -310,7 +308,7 @@ namespace Meta.Member
             query.Style = QueryStyle.Delete;
             query.AddParam("userid", Users.CurrentUser.UserId);
             query.AddParam("id",  "(" + StringHelper.Join(",", ids) + ")", "in");
-            ObjectSet objSet = DataHelper.GetList(query);
+            DataHelper.GetList(query);
         }
 
     }
