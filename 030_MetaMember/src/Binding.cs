@@ -51,8 +51,8 @@ namespace Meta.Member
 		//验证手机，规则
 		private bool ValiMob(string mobile,ref string msg)
 		{
-			int time = TypeParse.ToInt(this.Session[bindingKey + "_count"] as string, 0);
-			bool v = time < 6;//每次尝试只有6次机会
+			int sendCount = TypeParse.ToInt(this.Session[bindingKey + "_count"] as string, 0);
+			bool v = sendCount < 6;//每次尝试只有6次机会
 			if (v)
 			{
 				v = Regex.IsMatch(mobile, "^(13|15)\\d{9}$");
@@ -112,12 +112,12 @@ namespace Meta.Member
 				rng.GetBytes(bytes);
 			}
 			string code = (100000 + (int)(BitConverter.ToUInt32(bytes, 0) % 899999)).ToString();
-			int cout = TypeParse.ToInt(this.Session[bindingKey + "_count"] as string, 0) + 1;
+			int sendCount = TypeParse.ToInt(this.Session[bindingKey + "_count"] as string, 0) + 1;
 			MobCode rtn = new MobCode(code);
 			this.Session[bindingKey] = rtn;
 			this.Session[bindingKey + "_mob"] = mob.Text;
-			this.Session[bindingKey + "_count"] = cout.ToString();
-			CookieHelper.WriteCookie(bindingKey, cout.ToString(), 30);
+			this.Session[bindingKey + "_count"] = sendCount.ToString();
+			CookieHelper.WriteCookie(bindingKey, sendCount.ToString(), 30);
 			return new MobCode(code);
 		}
 

@@ -82,7 +82,7 @@ namespace Meta.Member
                 wrongshow.Text = "<div class='wrongshow'>" + ResourceLoader.GetString("Securitycode", " error") + "</div>";
                 return;
             }
-            bool b = false;
+            bool isValid = false;
             int autotime = autologin.Checked ? 60 * 60 * 24 * 30 : 0;
             
             string userName = username.Text;
@@ -91,7 +91,7 @@ namespace Meta.Member
                 userName = Users.GetUserNameByJoinTable(userName,"userprofile","mob");
                 
             User user = Users.GetUser(userName);
-            if (b = Users.ValidateUser(userName, password.Text))
+            if (isValid = Users.ValidateUser(userName, password.Text))
             {
                 if (user.State == 1)
                 {
@@ -113,7 +113,7 @@ namespace Meta.Member
                 }
             }
 
-            if (b)
+            if (isValid)
             {
                 //获取其它系统登录代码
                 Dictionary<string, string> dic = new Dictionary<string, string>();
