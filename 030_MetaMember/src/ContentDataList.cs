@@ -41,7 +41,7 @@ namespace Meta.Member
 
                     topage.TotalData = os.TotalCount;
 
-                    list.DataSource = os.List as List<object>;
+                    list.DataSource = os.List;
                     list.DataBind();
                 }
             }

@@ -232,7 +232,7 @@ namespace Meta.Member
                 set = Accessor.GetContents(typeCode, Authentication.AdminId, new int[] { cid }, null, -1, DateTime.MinValue, DateTime.MinValue, "state="+(int)state, toPage.PageIndex, toPage.PageSize, new SortOrder());
             }
             this.toPage.TotalData = set.TotalCount;
-            this.gridView.DataSource = (List<object>)set.List;
+            this.gridView.DataSource = set.List;
             this.gridView.DataBind();
             string script = selects.Script();
             if (!this.Page.ClientScript.IsClientScriptBlockRegistered(this.GetType().FullName))

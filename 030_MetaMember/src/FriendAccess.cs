@@ -91,7 +91,7 @@ namespace Meta.Member
                 ObjectSet os = DataHelper.GetList(query);
 
                 List<Friend> nfs = new List<Friend>();
-                foreach (Friend fd in (List<object>)os.List)
+                foreach (Friend fd in os.List)
 	            {
                     nfs.Add(fd);
 	            }

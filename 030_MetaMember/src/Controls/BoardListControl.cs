@@ -37,7 +37,7 @@ namespace Meta.Member.Controls
             }
 
             this.ItemFormatString = ResourceLoader.Replace(this.ItemFormatString);
-            this.DataSource = os.List as List<object>;
+            this.DataSource = os.List;
             this.DataBind();
         }
 

@@ -59,7 +59,7 @@ function doMsg(args,context){
             int end = TypeParse.ToInt(args["e"], -1);
             int t = TypeParse.ToInt(args["t"], -1);
             var set = ProfileAccess.GetMembers(t, s, end);
-             ProfileAccess.BuildPage((List<object>)set.List);
+             ProfileAccess.BuildPage(set.List);
              return "更新会员页面开始执行！";
         }
         private string retmsg = "";

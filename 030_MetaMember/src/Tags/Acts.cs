@@ -87,7 +87,7 @@ namespace Meta.Member.Tags
             ObjectSet os = Interactions.GetDataByOwnerId(type, uid, pageIndex, pageSize);
 
             int index = (pageIndex - 1) * pageSize + 1;
-            foreach (Interaction item in (List<object>)os.List)
+            foreach (Interaction item in os.List)
             {
                 item["listindex"] = index.ToString();
                 index++;
@@ -96,7 +96,7 @@ namespace Meta.Member.Tags
             pageCount = (os.TotalCount - 1) / pageSize + 1;
             totalCount = os.TotalCount;
 
-            return (List<object>)os.List;
+            return os.List;
         }
     }
 }
