@@ -31,7 +31,7 @@ namespace Meta.Member.Controls
 			}
 			if (!string.IsNullOrEmpty(SortOrder))
 			{
-				string[] sods = (this.SortOrder as string).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+				string[] sods = this.SortOrder.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 				foreach (string s in sods)
 				{
 					if (s.Length > 4 && s.EndsWith("desc"))

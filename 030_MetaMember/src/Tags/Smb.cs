@@ -55,7 +55,7 @@ namespace Meta.Member.Tags
                 }
                 else
                 {
-                    string value = cookie.Value == null ? "" : cookie.Value.ToString();
+                    string value = cookie.Value == null ? "" : cookie.Value;
                     string[] hids = value.Split(',');
 
                 if (!StringHelper.InArray(user.UserId.ToString(), hids, true))
