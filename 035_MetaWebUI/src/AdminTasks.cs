@@ -57,17 +57,17 @@ namespace Meta.Web.UI {
             if (e.Row.RowType == DataControlRowType.DataRow) {
                 e.Row.Attributes.Add("onmouseover", "this.className='grid_row_mouseover'");
                 e.Row.Attributes.Add("onmouseout", "this.className='grid_row'");
-                string text = e.Row.Cells[1].Text;
-                e.Row.Cells[1].Text = text == "Single" ? GetLang("taskthreadtype.single") : GetLang("taskthreadtype.multi");
+                string cellText = e.Row.Cells[1].Text;
+                e.Row.Cells[1].Text = cellText == "Single" ? GetLang("taskthreadtype.single") : GetLang("taskthreadtype.multi");
                 Task task = TaskRuntime.Instance().CurrentTasks[e.Row.Cells[3].Text] as Task;
                 TaskNode node = e.Row.DataItem as TaskNode;
 
-                text = e.Row.Cells[2].Text;
-                e.Row.Cells[2].Text = text = node.Timing ? GetLang("timing") + ": " + node.Hour + GetLang("Hour") + node.Minute + GetLang("Minute") : text;
-                text = e.Row.Cells[3].Text;
+                cellText = e.Row.Cells[2].Text;
+                e.Row.Cells[2].Text = cellText = node.Timing ? GetLang("timing") + ": " + node.Hour + GetLang("Hour") + node.Minute + GetLang("Minute") : cellText;
+                cellText = e.Row.Cells[3].Text;
                 e.Row.Cells[3].Text = task != null ? task.LastEnd.ToString() : "";
-                text = e.Row.Cells[4].Text;
-                e.Row.Cells[4].Text = task != null ? (task.IsRunning ? task.LastStarted.ToString("hh:mm:ss") : task.Enabled ? GetLang("start") : GetLang("stop")) : (text.ToLower() == "true") ? GetLang("start") : GetLang("stop");
+                cellText = e.Row.Cells[4].Text;
+                e.Row.Cells[4].Text = task != null ? (task.IsRunning ? task.LastStarted.ToString("hh:mm:ss") : task.Enabled ? GetLang("start") : GetLang("stop")) : (cellText.ToLower() == "true") ? GetLang("start") : GetLang("stop");
                 HyperLink hl = e.Row.Cells[5].Controls[0] as HyperLink;
                 hl.NavigateUrl += "?n=" + Page.Server.UrlEncode(node.Name);
 

@@ -109,13 +109,13 @@ namespace Meta.Web.UI
                     if (match.Success)
                     {
                         s = match.Groups["q"].Value;
-                        string num = "";
+                        string resultCount = "";
                         foreach (char c in s)
                         {
                             if (Char.IsNumber(c) || c == ',')
-                                num += c.ToString();
+                                resultCount += c.ToString();
                         }
-                        return num;
+                        return resultCount;
                     }
                     return "0";
                 }

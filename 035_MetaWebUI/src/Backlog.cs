@@ -94,10 +94,10 @@ namespace Meta.Web.UI
                             if (t == typeof(IApproves))
                             {
                                 IApproves plug = item.CreateInstance() as IApproves;
-                                string text = "";
-                                if (plug.GetApproves(ref text))
+                                string message = "";
+                                if (plug.GetApproves(ref message))
                                 {
-                                    writer.Write(text);
+                                    writer.Write(message);
                                 }
                             }
                         }

@@ -84,12 +84,12 @@ namespace Meta.Web.UI
                 string path = UIUtils.ResolveControlUrl(
                     "plugin/" + pulg.GetEntity().Control + cid.ToString() + ".ascx");
 
-                bool flag = false;
+                bool found = false;
                 Channel cctemp = cn;
 
                 // The loop ends when a file is found, a parent id is -1 or below, or a parent
                 // channel cannot be loaded.
-                while (!(flag = IOHelper.FileExist(path)))
+                while (!(found = IOHelper.FileExist(path)))
                 {
                     if (cctemp.ParentId > -1)
                     {
@@ -107,7 +107,7 @@ namespace Meta.Web.UI
                     }
                 }
 
-                if (flag)
+                if (found)
                 {
                     this.FileUrl = path;
                     return;

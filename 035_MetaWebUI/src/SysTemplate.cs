@@ -87,8 +87,8 @@ namespace Meta.Web.UI
             if (name.Text == "")
                 return;
             TemplateItem item = cfg[name.Text];
-            bool flag = (item == null);
-            if (flag)
+            bool isNew = (item == null);
+            if (isNew)
             {
                 item = new TemplateItem();
                 item.Name = name.Text;
@@ -97,7 +97,7 @@ namespace Meta.Web.UI
             item.Body = body.Text;
             item.Enabled = enabled.Checked;
 
-            if (flag)
+            if (isNew)
                 cfg.Add(item);
 
             ConfigManager.SaveConfig(cfg);

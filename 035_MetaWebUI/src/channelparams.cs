@@ -99,8 +99,8 @@ namespace Meta.Web.UI
                 e.Row.Attributes.Add("onmouseout", "this.className='grid_row'");
 
                 LinkButton lbt = e.Row.Cells[2].Controls[2] as LinkButton;
-                string text = lbt.Text;
-                if (text == this.GetLang("delete"))
+                string buttonText = lbt.Text;
+                if (buttonText == this.GetLang("delete"))
                 {
                     lbt.Attributes.Add("onclick", "return confirm('" + this.GetLang("Are you sure you want to delete"," params") + "');");
                 }
