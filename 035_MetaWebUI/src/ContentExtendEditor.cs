@@ -63,10 +63,10 @@ namespace Meta.Web.UI
             base.RedirectUrl = ret;
             if (string.IsNullOrEmpty(base.RedirectUrl))
             {
-                object obj2 = this.ViewState["returl"];
-                if (obj2 != null)
+                object savedUrl = this.ViewState["returl"];
+                if (savedUrl != null)
                 {
-                    base.RedirectUrl = obj2.ToString();
+                    base.RedirectUrl = savedUrl.ToString();
                 }
             }
             // The permission check here runs only on first load and only shows a dialog; it does not
@@ -94,12 +94,12 @@ namespace Meta.Web.UI
 
         protected override void Update(object data)
         {
-            BaseObject obj2 = data as BaseObject;
+            BaseObject extension = data as BaseObject;
 
-            if (obj2.Valiadate() && obj2.Update())
+            if (extension.Valiadate() && extension.Update())
             {
                 // editMode is true when the extension already existed, so its save is reported as Update.
-                DataHelper.Execute(this.typeCode, obj2, this.editMode ? ActionType.Update : ActionType.Add);
+                DataHelper.Execute(this.typeCode, extension, this.editMode ? ActionType.Update : ActionType.Add);
 
             }
         }

@@ -77,10 +77,10 @@ namespace Meta.Web.UI
             // Falls back to the stored referrer when "ret" is missing or was rejected.
             if (string.IsNullOrEmpty(this.RedirectUrl))
             {
-                object obj = ViewState["returl"];
-                if (obj != null)
+                object savedUrl = ViewState["returl"];
+                if (savedUrl != null)
                 {
-                    this.RedirectUrl = obj.ToString();
+                    this.RedirectUrl = savedUrl.ToString();
                 }
             }
 

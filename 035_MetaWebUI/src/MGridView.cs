@@ -157,8 +157,8 @@ namespace Meta.Web.UI
             String entityCode = MContext.GetQueryString("t");
 
 
-            object obj = DataHelper.Get(entityCode, id);
-            DataHelper.Execute(entityCode, obj, ActionType.Delete);
+            object record = DataHelper.Get(entityCode, id);
+            DataHelper.Execute(entityCode, record, ActionType.Delete);
             DoDataBind();
         }
 

@@ -60,9 +60,9 @@ namespace Meta.Web.UI
 					return;
 				}
 
-				BaseObject obj = entity.CreateInstance() as BaseObject;
+				BaseObject record = entity.CreateInstance() as BaseObject;
 
-				if ( !obj.Valiadate() )
+				if ( !record.Valiadate() )
 				{
 					DivDialog.ShowDialog("没有权限执行操作！");
 				}
