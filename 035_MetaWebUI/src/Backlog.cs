@@ -42,7 +42,7 @@ namespace Meta.Web.UI
             // none qualifies the link renders with no URL.
             foreach (PluginItem item in items)
             {
-                if (Validator.PostInType((int)item.ID))
+                if (Validator.PostInType(item.ID))
                 {
                     link.NavigateUrl = this.ResolveUrl(Urls.FormatUrl("mycontents", item.ID, 1));
                     if (SiteConfig.GetConfig().ShowTab)

@@ -232,7 +232,7 @@ namespace Meta.Web.UI
             string url;
             if (!ctypeAllow)
             {
-                url = Urls.FormatUrl("mycontents", items.Count > 0 ? (object)items[0].ID : -1, 1);
+                url = Urls.FormatUrl("mycontents", items.Count > 0 ? items[0].ID : -1, 1);
             }
             else
             {
