@@ -52,14 +52,12 @@ function [0](){
 
         public string GetCheckedScript(string fun)
         {
-            string script = _script2.Replace("[0]", fun).Replace("[1]", array_script);
-            return script;
+            return _script2.Replace("[0]", fun).Replace("[1]", array_script);
         }
 
         public string Script()
         {
-            string script = _script.Replace("[0]", FunctionName).Replace("[1]", array_script);
-            return script;
+            return _script.Replace("[0]", FunctionName).Replace("[1]", array_script);
         } 
     }
 }

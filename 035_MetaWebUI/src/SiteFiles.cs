@@ -282,8 +282,7 @@ namespace Meta.Web.UI
                 string rootDir = HttpContext.Current.Request.PhysicalApplicationPath;
                 string currentDir = EnsureInSiteRoot(rootDir + CurrentFilesFolder.Value);
 
-                string[] fileArray = Directory.GetFiles(currentDir, "*");
-                return fileArray;
+                return Directory.GetFiles(currentDir, "*");
             }
             catch
             {
@@ -297,8 +296,7 @@ namespace Meta.Web.UI
             {
                 string rootDir = HttpContext.Current.Request.PhysicalApplicationPath;
                 string currentDir = EnsureInSiteRoot(rootDir + CurrentFilesFolder.Value);
-                string[] dirArray = Directory.GetDirectories(currentDir, "*");
-                return dirArray;
+                return Directory.GetDirectories(currentDir, "*");
             }
             catch
             {

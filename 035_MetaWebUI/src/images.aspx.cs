@@ -317,9 +317,7 @@ function app(c)
                 {
                     return null;
                 }
-                string[] fileArray = Directory.GetFiles(currentDir, "*");
-              
-                return fileArray;
+                return Directory.GetFiles(currentDir, "*");
             }
             catch
             {
@@ -340,9 +338,7 @@ function app(c)
                 {
                     return null;
                 }
-                string[] fileArray = Directory.GetDirectories(currentDir, "*");
-
-                return fileArray;
+                return Directory.GetDirectories(currentDir, "*");
             }
             catch
             {
