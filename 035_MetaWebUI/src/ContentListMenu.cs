@@ -171,7 +171,7 @@ namespace Meta.Web.UI
         {
             Guid gid = new Guid(args[0]);
             Meta.Contents.Content c = Accessor.GetContent(args[2], gid);
-            if (Permissions.Validate(c.ChannelId, 6))
+            if (Permissions.Validate(c.ChannelId, (int)Accesstypes.Manage))
                 Meta.Contents.Accessor.PropertiesUpdate(args[2], gid, new string[] { "SortOrder" }, new object[] { c.SortOrder == 0 ? 1 : 0 });
         }
 
@@ -202,7 +202,7 @@ namespace Meta.Web.UI
         {
             Guid gid = new Guid(args[0]);
             Meta.Contents.Content c = Accessor.GetContent(args[2],gid);
-            if (Validator.Validate(c.ChannelId, 4)|| 
+            if (Validator.Validate(c.ChannelId, Operations.Delete)|| 
                 c.UserId == Users.CurrentUser.UserId)
             {
                 Accessor.Access(c, ActionType.Delete);

@@ -58,7 +58,7 @@ namespace Meta.Web.UI
                 bool inAppflow = Approvals.InAppflow(content.ContentId);
                 // Content that is not approved is shown only to its author, to users with level-6
                 // rights on the channel, or while it is in an approval flow.
-                if (content.State != ApproveState.Passed && content.UserId != Meta.Passport.Users.CurrentUser.UserId && !Validator.Validate(channel.ChannelId, 6) && !inAppflow)
+                if (content.State != ApproveState.Passed && content.UserId != Meta.Passport.Users.CurrentUser.UserId && !Validator.Validate(channel.ChannelId, (int)Accesstypes.Manage) && !inAppflow)
                 {
                     PageHelper.RedirectMessagePage("提示", ResourceLoader.GetString("not found"));
                     this.Page.Response.End();

@@ -225,7 +225,7 @@ namespace Meta.Web.UI
             writer.Write("<li>");
             link = new HyperLink();
             link.Text = ResourceLoader.GetString("Manage", " contents");
-            if (items.Count > 0 && Validator.HasAllow(-1, 6))
+            if (items.Count > 0 && Validator.HasAllow(-1, (int)Accesstypes.Manage))
                 ctypeAllow = true;
 
 
@@ -365,7 +365,7 @@ namespace Meta.Web.UI
         { 
             foreach(Channel c in cns)
             {
-                if (!Validator.HasAllow(c.ChannelId, 6))
+                if (!Validator.HasAllow(c.ChannelId, (int)Accesstypes.Manage))
                     continue;
                 TreeNode node = new TreeNode();
                 node.Text = c.ChannelName;
