@@ -195,7 +195,7 @@ namespace Meta.Web.UI
 
                 // Cells[1] is the Name column; in edit mode its first control is the bound
                 // TextBox.
-                string code = ((TextBox)(((GridView)gridView).Rows[e.RowIndex].Cells[1].Controls[0])).Text;
+                string code = ((TextBox)(gridView.Rows[e.RowIndex].Cells[1].Controls[0])).Text;
                 item.Code = code;
                 DataHelper.Execute(item, ActionType.Alter);
                 MCache.Remove("enum-" + item.EnumType);

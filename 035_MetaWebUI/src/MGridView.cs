@@ -104,7 +104,7 @@ namespace Meta.Web.UI
                 if (pti != null) {
                     pti.TotalData = objs.TotalCount;
                 }
-                this.DataSource = (List<Object>)objs.List;
+                this.DataSource = objs.List;
                 this.DataBind();
             }
         }

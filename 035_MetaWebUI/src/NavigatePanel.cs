@@ -368,7 +368,7 @@ namespace Meta.Web.UI
             list.AddRange(PluginConfig.GetConfig().Apps);
             foreach (var item in list)
             {
-                if (item.HasOperate) ps.Add(item as IPluginType);
+                if (item.HasOperate) ps.Add(item);
             }
 
             foreach (var p in ps)
@@ -395,7 +395,7 @@ namespace Meta.Web.UI
             list.AddRange(PluginConfig.GetConfig().Items);
             foreach (var item in list)
             {
-                if (item.HasOperate) ps.Add(item as IPluginType);
+                if (item.HasOperate) ps.Add(item);
             }
 
             foreach (var p in ps)

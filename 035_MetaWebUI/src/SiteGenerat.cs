@@ -115,7 +115,7 @@ function doMsg(args,context){
                 List<IChannel> iclist = new List<IChannel>();
                 foreach (Channel c in clist)
                 {
-                    iclist.Add(c as IChannel);
+                    iclist.Add(c);
                 }
                 TaskGeneratCnIndex tgci = new TaskGeneratCnIndex(iclist, true);
                 AsyncTaskRuntime.Instance().RegistTask(tgci, base.GetLang("Site", " update", " channels"));
@@ -129,7 +129,7 @@ function doMsg(args,context){
                 List<IChannel> iclist = new List<IChannel>();
                 foreach (Special c in speciallist)
                 {
-                    iclist.Add(c as IChannel);
+                    iclist.Add(c);
                 }
                 TaskGeneratCnIndex tgci = new TaskGeneratCnIndex(iclist, true);
                 AsyncTaskRuntime.Instance().RegistTask(tgci, base.GetLang("Site", " update", " special"));

@@ -207,7 +207,7 @@ function doMsg(args,context){
                 {
                     int id = TypeParse.ToInt(gridView.DataKeys[i].Value.ToString());
                     Special special = Specials.GetSpecial(id);
-                    list.Add(special as IChannel);
+                    list.Add(special);
                 }
 
             }
@@ -227,7 +227,7 @@ function doMsg(args,context){
                     {
                         int id = TypeParse.ToInt(gridView.DataKeys[i].Value.ToString());
                         Special special = Specials.GetSpecial(id);
-                        list.Add(special as IChannel);
+                        list.Add(special);
                     }
                 }
             }
