@@ -16,7 +16,7 @@ namespace Meta.Web.UI
     /// </summary>
     public class ContentView : Table
     {
-        static string[] array = new string[] { "Color", "Recommends"
+        static string[] skippedProperties = new string[] { "Color", "Recommends"
             , "SortOrder", "TotalPoll", "State"
             , "TitleStyle", "Poll", "AutoDescription"
             , "PageIndex", "Item" };
@@ -37,11 +37,11 @@ namespace Meta.Web.UI
         private Content ct;
         protected override void RenderContents(System.Web.UI.HtmlTextWriter writer)
         {
-            PropertyInfo[] arr = ct.GetType().GetProperties();
+            PropertyInfo[] properties = ct.GetType().GetProperties();
 
-            foreach (PropertyInfo t in arr)
+            foreach (PropertyInfo t in properties)
             {
-                if (!t.CanRead || !t.CanWrite || StringHelper.InArray(t.Name, array, true))
+                if (!t.CanRead || !t.CanWrite || StringHelper.InArray(t.Name, skippedProperties, true))
                     continue;
                 object temp = t.GetValue(ct, null);
                 TableRow tr = new TableRow();

@@ -71,9 +71,9 @@ namespace Meta.Web.UI
         {
             get
             {
-                string str = this.SelectedValue;
-                if (!string.IsNullOrEmpty(str))
-                    return global::System.Int32.Parse(str);
+                string selectedValue = this.SelectedValue;
+                if (!string.IsNullOrEmpty(selectedValue))
+                    return global::System.Int32.Parse(selectedValue);
                 return -1;
             }
             set { this.SelectedValue = value.ToString(); }

@@ -121,8 +121,8 @@ namespace Meta.Web.UI
       TagRegister[] assemblys = TagTool.GetTagAssemblys();
       foreach (TagRegister tr in assemblys)
       {
-        Type[] array = TagTool.GetTagTypes(tr.GetAssembly(), tr.NameSpace);
-        foreach (Type type in array)
+        Type[] tagTypes = TagTool.GetTagTypes(tr.GetAssembly(), tr.NameSpace);
+        foreach (Type type in tagTypes)
         {
           string title = type.Name;
           TagCreater creater = new TagCreater(type);

@@ -90,11 +90,11 @@ namespace Meta.Web.UI
             // no matching item are ignored.
             set
             {
-                foreach (string str in value)
+                foreach (string selectedValue in value)
                 {
                     foreach (ListItem item in this.Items)
                     {
-                        if (item.Value == str)
+                        if (item.Value == selectedValue)
                         {
                             item.Selected = true;
                         }
