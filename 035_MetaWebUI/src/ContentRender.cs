@@ -206,15 +206,15 @@ namespace Meta.Web.UI
             if (o == null)
                 return;
             Type type = o.GetType();
-            PropertyInfo[] p = type.GetProperties();
-            object po;
-            foreach (PropertyInfo p2 in p)
+            PropertyInfo[] properties = type.GetProperties();
+            object value;
+            foreach (PropertyInfo property in properties)
             {
-                if (p2.CanRead && p2.CanWrite && p2.Name != "Item")
+                if (property.CanRead && property.CanWrite && property.Name != "Item")
                 {
-                    po = p2.GetValue(o, null);
-                    if (po != null)
-                        t.Attributes.Add(p2.Name, po.ToString());
+                    value = property.GetValue(o, null);
+                    if (value != null)
+                        t.Attributes.Add(property.Name, value.ToString());
                 }
             }
         }

@@ -516,8 +516,8 @@ namespace Meta.Web.UI
                 CheckBox chkSelect = gr.Cells[0].FindControl("check") as CheckBox;
                 if (chkSelect != null && chkSelect.Checked)
                 {
-                    Guid cid2 = new Guid(gridView.DataKeys[i].Value.ToString());
-                    Content content = Accessor.GetContent(typeCode, cid2);
+                    Guid contentId = new Guid(gridView.DataKeys[i].Value.ToString());
+                    Content content = Accessor.GetContent(typeCode, contentId);
                     if (content != null)
                     {
                         int isTop = Permissions.Validate(9001, 2) ? 1 : 0;
