@@ -22,22 +22,22 @@ namespace FendeVo.Controls
         {
             if (this.PageCount > 1)
             {
-                int num = 1;
-                int num2 = (this.PageCount > this.PageButtonCount) ? (this.PageButtonCount + 1) : (this.PageCount + 1);
-                int num3 = (this.PageButtonCount / 2) + 1;
-                if (this.PageIndex > num3)
+                int firstPage = 1;
+                int endPage = (this.PageCount > this.PageButtonCount) ? (this.PageButtonCount + 1) : (this.PageCount + 1);
+                int halfButtons = (this.PageButtonCount / 2) + 1;
+                if (this.PageIndex > halfButtons)
                 {
-                    num2 = this.PageIndex + num3;
-                    if (num2 <= this.PageButtonCount)
+                    endPage = this.PageIndex + halfButtons;
+                    if (endPage <= this.PageButtonCount)
                     {
-                        num2 = this.PageButtonCount + 1;
+                        endPage = this.PageButtonCount + 1;
                     }
-                    if (this.PageCount < num2)
+                    if (this.PageCount < endPage)
                     {
-                        num2 = this.PageCount + 1;
+                        endPage = this.PageCount + 1;
                     }
-                    num = num2 - this.PageButtonCount;
-                    num = (num < 1) ? 1 : num;
+                    firstPage = endPage - this.PageButtonCount;
+                    firstPage = (firstPage < 1) ? 1 : firstPage;
                 }
                 if (this.PageIndex > 1)
                 {
@@ -58,7 +58,7 @@ namespace FendeVo.Controls
                         this.Controls.Add(this.GetLabel(this.PreviousPageText, this.PageIndex - 1));
                     }
                 }
-                for (int i = num; i < num2; i++)
+                for (int i = firstPage; i < endPage; i++)
                 {
                     this.Controls.Add(this.GetLabel(i.ToString(), i));
                 }
@@ -126,18 +126,18 @@ namespace FendeVo.Controls
             {
                 return 2;
             }
-            object obj2 = this.ViewState["PageIndex"];
-            int num = (obj2 == null) ? 1 : ((int) obj2);
+            object saved = this.ViewState["PageIndex"];
+            int pageIndex = (saved == null) ? 1 : ((int) saved);
             try
             {
                 string str = this.Context.Request["p"];
-                num = (str == null) || (str == string.Empty) ? num : int.Parse(str);
+                pageIndex = (str == null) || (str == string.Empty) ? pageIndex : int.Parse(str);
             }
             catch
             {
-                num = 1;
+                pageIndex = 1;
             }
-            return num;
+            return pageIndex;
         }
 
         protected override void Render(HtmlTextWriter writer)
@@ -150,10 +150,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["FirstPageText"];
-                if (obj2 != null)
+                object saved = this.ViewState["FirstPageText"];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return "首页";
             }
@@ -167,10 +167,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["LastPageText "];
-                if (obj2 != null)
+                object saved = this.ViewState["LastPageText "];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return "末页";
             }
@@ -184,10 +184,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["NextPageText "];
-                if (obj2 != null)
+                object saved = this.ViewState["NextPageText "];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return "下一页";
             }
@@ -201,10 +201,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["PreviousPageText "];
-                if (obj2 != null)
+                object saved = this.ViewState["PreviousPageText "];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return "上一页";
             }
@@ -218,10 +218,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["FirstPageImageUrl "];
-                if (obj2 != null)
+                object saved = this.ViewState["FirstPageImageUrl "];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return string.Empty;
             }
@@ -235,10 +235,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["LastPageImageUrl  "];
-                if (obj2 != null)
+                object saved = this.ViewState["LastPageImageUrl  "];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return string.Empty;
             }
@@ -252,10 +252,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["NextPageImageUrl  "];
-                if (obj2 != null)
+                object saved = this.ViewState["NextPageImageUrl  "];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return string.Empty;
             }
@@ -269,10 +269,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["PreviousPageImageUrl  "];
-                if (obj2 != null)
+                object saved = this.ViewState["PreviousPageImageUrl  "];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return string.Empty;
             }
@@ -286,10 +286,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["PageButtonCount "];
-                if (obj2 != null)
+                object saved = this.ViewState["PageButtonCount "];
+                if (saved != null)
                 {
-                    return (int) obj2;
+                    return (int) saved;
                 }
                 return 10;
             }
@@ -323,11 +323,11 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["PageSize"];
-                int num = (obj2 == null) ? 10 : ((int) obj2);
-                if (num >= 1)
+                object saved = this.ViewState["PageSize"];
+                int pageSize = (saved == null) ? 10 : ((int) saved);
+                if (pageSize >= 1)
                 {
-                    return num;
+                    return pageSize;
                 }
                 return 10;
             }
@@ -342,10 +342,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["SelectedNumberColor"];
-                if (obj2 != null)
+                object saved = this.ViewState["SelectedNumberColor"];
+                if (saved != null)
                 {
-                    return (System.Drawing.Color) obj2;
+                    return (System.Drawing.Color) saved;
                 }
                 return System.Drawing.Color.Red;
             }
@@ -359,10 +359,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["TotalData"];
-                if (obj2 != null)
+                object saved = this.ViewState["TotalData"];
+                if (saved != null)
                 {
-                    return (int) obj2;
+                    return (int) saved;
                 }
                 return 0;
             }
@@ -385,10 +385,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["UrlScriptFormat"];
-                if (obj2 != null)
+                object saved = this.ViewState["UrlScriptFormat"];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return "";
             }

@@ -14,18 +14,18 @@ namespace FendeVo.Controls
     {
         protected override void OnLoad(EventArgs e)
         {
-            string str = this.Page.Request["key"];
-            if (string.IsNullOrEmpty(str))
+            string keys = this.Page.Request["key"];
+            if (string.IsNullOrEmpty(keys))
             {
                 return;
             }
             try
             {
-                foreach (string str2 in str.Split(new char[] { ',' }))
+                foreach (string key in keys.Split(new char[] { ',' }))
                 {
-                    string str3 = str2.ToLower();
+                    string item = key.ToLower();
                     Content content;
-                    if (str3 == "totalview")
+                    if (item == "totalview")
                     {
                         Guid contentId = new Guid(this.Page.Request["id"]);
                         string contentType = this.Page.Request["type"];
@@ -33,27 +33,27 @@ namespace FendeVo.Controls
                         content = Contents.GetContent(contentType, contentId, false);
                         this.Text = content.TotalView.ToString();
                     }
-                    else if (str3 == "commentcount")
+                    else if (item == "commentcount")
                     {
-                        int num2 = Utils.ToInt(this.Page.Request["id"]);
-                        string str5 = this.Page.Request["t"];
-                        content = Contents.GetContent(str5, num2);
+                        int contentId = Utils.ToInt(this.Page.Request["id"]);
+                        string contentType = this.Page.Request["t"];
+                        content = Contents.GetContent(contentType, contentId);
                         if (content == null)
                         {
-                            this.Text = HttpUtility.HtmlEncode(str5) + " " + num2.ToString();
+                            this.Text = HttpUtility.HtmlEncode(contentType) + " " + contentId.ToString();
                         }
                         else
                         {
                             this.Text = content.TotalReply.ToString();
                         }
                     }
-                    else if (str3 == "viewcount")
+                    else if (item == "viewcount")
                     {
-                        int num3 = Utils.ToInt(this.Page.Request["id"]);
-                        string text = this.Page.Request["t"];
+                        int contentId = Utils.ToInt(this.Page.Request["id"]);
+                        string contentType = this.Page.Request["t"];
                         try
                         {
-                            content = Contents.GetContent(text, num3);
+                            content = Contents.GetContent(contentType, contentId);
                             if (content != null)
                             {
                                 this.Text = content.TotalView.ToString();
@@ -61,10 +61,10 @@ namespace FendeVo.Controls
                         }
                         catch
                         {
-                            this.Text = "contenttype=" + HttpUtility.HtmlEncode(text);
+                            this.Text = "contenttype=" + HttpUtility.HtmlEncode(contentType);
                         }
                     }
-                    else if (str3 == "currentuser")
+                    else if (item == "currentuser")
                     {
                         if (MContext.Current.IsAuthenticated)
                         {
@@ -75,18 +75,18 @@ namespace FendeVo.Controls
                             this.Text = HttpUtility.HtmlEncode(MContext.Current.Context.Request["n"]);
                         }
                     }
-                    else if (str3 == "statistic")
+                    else if (item == "statistic")
                     {
                         Statistic current = Statistic.Current;
-                        string str6 = MContext.Current.Context.Request["f"];
-                        if (string.IsNullOrEmpty(str6))
+                        string format = MContext.Current.Context.Request["f"];
+                        if (string.IsNullOrEmpty(format))
                         {
-                            str6 = "<a href='/utility/onlinelist.aspx' target='_blank'><b>在线会员:</b></a>{0}人在线,{1}会员,{2}游客 &nbsp;  <b>今天:</b>{3}访问,{5}内容 &nbsp; <b>网站:</b>{4}访问,{7}会员,{6}内容";
-                            this.Text = string.Format(str6, new object[] { current.Onlines, current.Registed, current.Anonymity, current.TodayOnlines, current.TotalOnlines, current.TodyContents, current.TotalContents, current.TotalUsers });
+                            format = "<a href='/utility/onlinelist.aspx' target='_blank'><b>在线会员:</b></a>{0}人在线,{1}会员,{2}游客 &nbsp;  <b>今天:</b>{3}访问,{5}内容 &nbsp; <b>网站:</b>{4}访问,{7}会员,{6}内容";
+                            this.Text = string.Format(format, new object[] { current.Onlines, current.Registed, current.Anonymity, current.TodayOnlines, current.TotalOnlines, current.TodyContents, current.TotalContents, current.TotalUsers });
                         }
                         else
                         {
-                            this.Text = Meta.Formatting.TypeFormatting.Format(current, str6);
+                            this.Text = Meta.Formatting.TypeFormatting.Format(current, format);
                         }
                     }
                 }
