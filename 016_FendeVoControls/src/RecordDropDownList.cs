@@ -18,10 +18,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["Count"];
-                if (obj2 != null)
+                object saved = this.ViewState["Count"];
+                if (saved != null)
                 {
-                    return (int) obj2;
+                    return (int) saved;
                 }
                 return 10;
             }
@@ -35,10 +35,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["ElementId"];
-                if (obj2 != null)
+                object saved = this.ViewState["ElementId"];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return "";
             }
@@ -52,10 +52,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["NoneText"];
-                if (obj2 != null)
+                object saved = this.ViewState["NoneText"];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return "";
             }
@@ -121,10 +121,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["ResourceNoneName"];
-                if (obj2 != null)
+                object saved = this.ViewState["ResourceNoneName"];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return "selectnone";
             }
@@ -138,10 +138,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["Type"];
-                if (obj2 != null)
+                object saved = this.ViewState["Type"];
+                if (saved != null)
                 {
-                    return (RecordType) obj2;
+                    return (RecordType) saved;
                 }
                 return RecordType.KeyWord;
             }

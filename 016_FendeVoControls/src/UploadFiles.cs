@@ -56,13 +56,13 @@ namespace FendeVo.Controls
                     Directory.CreateDirectory(path);
                 }
                 string message = this.Upload(this.fileUpload, path);
-                string str2 = MContext.Current.QueryString["t"];
-                string str3 = MContext.Current.QueryString["e"];
-                if (string.IsNullOrEmpty(str2) || !System.Text.RegularExpressions.Regex.IsMatch(str2, "^[A-Za-z0-9_.-]+$"))
+                string type = MContext.Current.QueryString["t"];
+                string elementId = MContext.Current.QueryString["e"];
+                if (string.IsNullOrEmpty(type) || !System.Text.RegularExpressions.Regex.IsMatch(type, "^[A-Za-z0-9_.-]+$"))
                 {
-                    str2 = "0";
+                    type = "0";
                 }
-                base.Page.Response.Write("<script>javascript:window.parent.__modalsetvalue('" + HttpUtility.JavaScriptStringEncode(str3) + "','" + HttpUtility.JavaScriptStringEncode(message) + "'," + str2 + "); parent.hidePopWin(false);</script>");
+                base.Page.Response.Write("<script>javascript:window.parent.__modalsetvalue('" + HttpUtility.JavaScriptStringEncode(elementId) + "','" + HttpUtility.JavaScriptStringEncode(message) + "'," + type + "); parent.hidePopWin(false);</script>");
             }
         }
 
@@ -120,9 +120,9 @@ namespace FendeVo.Controls
             }
             if (!string.IsNullOrEmpty(this.AcceptedFileTypes))
             {
-                foreach (string str2 in this.AcceptedFileTypes.Split(new char[] { ',' }))
+                foreach (string fileType in this.AcceptedFileTypes.Split(new char[] { ',' }))
                 {
-                    if (ext.ToLower() == str2.ToLower())
+                    if (ext.ToLower() == fileType.ToLower())
                     {
                         return true;
                     }
@@ -136,50 +136,50 @@ namespace FendeVo.Controls
         {
             if (upload.HasFile)
             {
-                string fileName = Path.GetExtension(upload.FileName).TrimStart('.');
-                if (this.Validate(fileName))
+                string fileType = Path.GetExtension(upload.FileName).TrimStart('.');
+                if (this.Validate(fileType))
                 {
-                    string str = Path.GetFileName(upload.FileName);
+                    string fileName = Path.GetFileName(upload.FileName);
                     int intFromQueryString = MContext.Current.GetIntFromQueryString("f");
                     if (intFromQueryString != 1)
                     {
-                        string str3 = MContext.Current.QueryString["fn"];
-                        if (string.IsNullOrEmpty(str3))
+                        string requestedName = MContext.Current.QueryString["fn"];
+                        if (string.IsNullOrEmpty(requestedName))
                         {
-                            str = DateTime.Now.ToFileTime().ToString() + Path.GetExtension(upload.FileName);
+                            fileName = DateTime.Now.ToFileTime().ToString() + Path.GetExtension(upload.FileName);
                         }
                         else
                         {
-                            if (!this.Validate(Path.GetExtension(str3.TrimEnd(new char[] { '.', ' ' })).TrimStart('.')))
+                            if (!this.Validate(Path.GetExtension(requestedName.TrimEnd(new char[] { '.', ' ' })).TrimStart('.')))
                             {
                                 Messages.RedirectErrorPage(MContext.GetString("msg_invalidfiletype"));
                                 return "";
                             }
-                            str = str3;
+                            fileName = requestedName;
                         }
                     }
-                    if (HasParentSegment(str) || !IsInsideFolder(path, path + @"\" + str))
+                    if (HasParentSegment(fileName) || !IsInsideFolder(path, path + @"\" + fileName))
                     {
                         Messages.RedirectErrorPage(MContext.GetString("msg_invalidfiletype"));
                         return "";
                     }
-                    string str4 = Path.GetExtension(upload.FileName).ToLower();
-                    if ((MContext.Current.GetIntFromQueryString("w") == 1) && (((((str4 == ".gif") || (str4 == ".jpg")) || (str4 == ".jpeg")) || (str4 == ".bmp")) || (str4 == ".png")))
+                    string extension = Path.GetExtension(upload.FileName).ToLower();
+                    if ((MContext.Current.GetIntFromQueryString("w") == 1) && (((((extension == ".gif") || (extension == ".jpg")) || (extension == ".jpeg")) || (extension == ".bmp")) || (extension == ".png")))
                     {
                         System.Drawing.Image myImage = System.Drawing.Image.FromStream(upload.FileContent);
                         Watermarks.DoWatermark(myImage);
-                        myImage.Save(path + @"\" + str);
+                        myImage.Save(path + @"\" + fileName);
                         myImage.Dispose();
                     }
                     else
                     {
-                        FileStream stream = File.Create(path + @"\" + str);
+                        FileStream stream = File.Create(path + @"\" + fileName);
                         byte[] buffer = new byte[upload.FileContent.Length];
                         upload.FileContent.Read(buffer, 0, buffer.Length);
                         stream.Write(buffer, 0, buffer.Length);
                         stream.Close();
                     }
-                    return str;
+                    return fileName;
                 }
                 Messages.RedirectErrorPage(MContext.GetString("msg_invalidfiletype"));
                 return "";
