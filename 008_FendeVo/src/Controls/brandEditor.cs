@@ -36,39 +36,39 @@ namespace FendeVo.Controls
         {
             Permissions.AccessCheck(Brand.PermissionID, (int)PermissionAccess.Read);
             editMode = false;
-            Brand obj = null;
+            Brand brand = null;
             int brandId = MContext.Current.GetIntFromQueryString("brandId");
             
             // A brandId of 0 or more loads that brand; any other value takes the create path.
             if (brandId > -1)
             {
                 editMode = true;
-                obj = Brands.GetBrand(brandId);
-                if (obj == null) {
+                brand = Brands.GetBrand(brandId);
+                if (brand == null) {
                     Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound).Message);
                 }
             }
             else
             {
-                obj = new Brand();
-                obj.ParentId = MContext.Current.GetIntFromQueryString("parentid");
-                if (obj.ParentId > -1)
+                brand = new Brand();
+                brand.ParentId = MContext.Current.GetIntFromQueryString("parentid");
+                if (brand.ParentId > -1)
                 {
-                    Brand p = Brands.GetBrand(obj.ParentId);
+                    Brand p = Brands.GetBrand(brand.ParentId);
                     if (p == null) {
                         Messages.RedirectErrorPage(new MetaException(ExceptionType.Data_NotFound).Message);
                     }
                     // A child brand takes its parent's sort and group. The sort and group lists
                     // are disabled below so the child cannot be given different ones.
-                    obj.SortId = p.SortId;
-                    obj.GroupId = p.GroupId;
+                    brand.SortId = p.SortId;
+                    brand.GroupId = p.GroupId;
                 }
             }
 
             string lastTitle = MContext.Current.QueryString["code"];
             RedirectUrl = Urls.FormatUrl("managebrands",lastTitle);
             EnumerationLinkageList sortList = FindControl("sortid") as EnumerationLinkageList;
-            if (obj.ParentId > -1)
+            if (brand.ParentId > -1)
             {
                 sortList.Enabled = false;
                 EnumerationDropDownList groupList = FindControl("groupid") as EnumerationDropDownList;
@@ -80,9 +80,9 @@ namespace FendeVo.Controls
             if (modal != null && fu != null) {
                 // The preview dialog is shown only when a logo file is set. Its URL nests the
                 // image preview page inside the modal page.
-                if (!string.IsNullOrEmpty(obj.Logofile))
+                if (!string.IsNullOrEmpty(brand.Logofile))
                 {
-                    modal.FormURL = "~/utility/modalpage.aspx?src=" + ResolveUrl("~/utility/imagepreview.aspx?src=" + ResolveUrl("/upload/" + obj.Logofile));
+                    modal.FormURL = "~/utility/modalpage.aspx?src=" + ResolveUrl("~/utility/imagepreview.aspx?src=" + ResolveUrl("/upload/" + brand.Logofile));
                 }
                 else
                 {
@@ -94,7 +94,7 @@ namespace FendeVo.Controls
             SiteMap.AddNode(ResourceManager.GetString("title_managebrands"), RedirectUrl);
             SiteMap.AddNode(ResourceManager.GetString("title_brandeditor"));
 
-            return obj;
+            return brand;
         }
         protected override void Update(object data)
         {
