@@ -348,8 +348,8 @@ namespace FendeVo.Articles
 			body = body.Replace("[##page##]", "");
 			// Example: PageLength 3000 and a raw length of 10000 give 3 breaks, each after the
 			// first "</p>" at or beyond 3000, 6000 and 9000.
-			int num = body.Length / pageLength;
-			for (int i = 0; i < num; i++)
+			int breakCount = body.Length / pageLength;
+			for (int i = 0; i < breakCount; i++)
 			{
 				int x = body.IndexOf("</p>", pageLength * (i + 1), StringComparison.OrdinalIgnoreCase);
 				// A break within the last 100 characters would leave a near-empty page, so paging
