@@ -149,7 +149,7 @@ namespace FendeVo.Controls
 
                 us -= sc.GetScoreValue(c);
 
-                bool flag = true;
+                bool hasEnough = true;
                 // Count 0: the balance times Rate must cover CurrentPrice × amount, e.g. balance
                 // 50, rate 2, price 30, amount 3 gives 100 ≥ 90, which passes. Otherwise one
                 // voucher is needed per unit, so the balance must be at least amount.
@@ -157,15 +157,15 @@ namespace FendeVo.Controls
                 {
                     if (us * ite.Rate < (product.CurrentPrice * amount))
                     {
-                        flag = false;
+                        hasEnough = false;
                     }
                 }
                 else if (us < amount)
                 {
-                    flag = false;
+                    hasEnough = false;
                 }
 
-                if (!flag)
+                if (!hasEnough)
                 {
                     Messages.ShowDialog("你没有足够的兑换券！");
                     return;
