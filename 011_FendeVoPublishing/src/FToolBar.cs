@@ -35,10 +35,10 @@ namespace FendeVo.Publishing
         {
             get
             {
-                object obj2 = this.ViewState["Target"];
-                if (obj2 != null)
+                object saved = this.ViewState["Target"];
+                if (saved != null)
                 {
-                    return (string)obj2;
+                    return (string)saved;
                 }
                 return "";
             }

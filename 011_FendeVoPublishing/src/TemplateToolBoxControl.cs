@@ -57,10 +57,10 @@ namespace FendeVo.Publishing
         {
             get
             {
-                object obj1 = this.ViewState["TextAreaID"];
-                if (obj1 != null)
+                object saved = this.ViewState["TextAreaID"];
+                if (saved != null)
                 {
-                    return (string)obj1;
+                    return (string)saved;
                 }
                 return "";
             }
@@ -76,10 +76,10 @@ namespace FendeVo.Publishing
         {
             get
             {
-                object obj1 = this.ViewState["TagPageUrl"];
-                if (obj1 != null)
+                object saved = this.ViewState["TagPageUrl"];
+                if (saved != null)
                 {
-                    return (string)obj1;
+                    return (string)saved;
                 }
                 return "";
             }
