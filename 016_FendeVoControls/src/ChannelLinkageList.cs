@@ -25,10 +25,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["ContentType"];
-                if (obj2 != null)
+                object saved = this.ViewState["ContentType"];
+                if (saved != null)
                 {
-                    return (int) obj2;
+                    return (int) saved;
                 }
                 return -1;
             }
@@ -42,8 +42,8 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["Validate"];
-                return ((obj2 != null) && ((bool) obj2));
+                object saved = this.ViewState["Validate"];
+                return ((saved != null) && ((bool) saved));
             }
             set
             {

@@ -60,8 +60,8 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["FromQuery"];
-                return ((obj2 == null) || ((bool) obj2));
+                object saved = this.ViewState["FromQuery"];
+                return ((saved == null) || ((bool) saved));
             }
             set
             {
@@ -73,10 +73,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["NavigateUrlFormatString"];
-                if (obj2 != null)
+                object saved = this.ViewState["NavigateUrlFormatString"];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return (this.Page.Request.Url.AbsolutePath + "?c={0}");
             }
@@ -90,10 +90,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["ParentID"];
-                if (obj2 != null)
+                object saved = this.ViewState["ParentID"];
+                if (saved != null)
                 {
-                    return (int) obj2;
+                    return (int) saved;
                 }
                 return -1;
             }
@@ -107,10 +107,10 @@ namespace FendeVo.Controls
         {
             get
             {
-                object obj2 = this.ViewState["QueryKey"];
-                if (obj2 != null)
+                object saved = this.ViewState["QueryKey"];
+                if (saved != null)
                 {
-                    return (string) obj2;
+                    return (string) saved;
                 }
                 return "c";
             }
