@@ -55,9 +55,9 @@ namespace FendeVo.Template {
 
             // Takes only the first page, sized to count, of picture articles.
             ObjectSet contents = ArticleAccess.GetImageArticles(channelId, recommend, 1, count);
-            string s1 = "";
-            string s2 = "";
-            string s3 = "";
+            string images = "";
+            string urls = "";
+            string indexLinks = "";
             int i = 0;
             // Slides are numbered from 1. The script keeps global img1..imgN and url1..urlN, and
             // change_img reaches them by eval with nn. The url objects are Image instances used
@@ -67,8 +67,8 @@ namespace FendeVo.Template {
                 i++;
                 // Encoding keeps quotes in a URL or subject from closing the single-quoted script
                 // literals.
-                s1 += "img" + i + "=new Image ();img" + i + ".src='" + HttpUtility.JavaScriptStringEncode(item.ImageUrl) + "';img" + i + ".title='" + HttpUtility.JavaScriptStringEncode(item.Subject) + "';\n";
-                s2 += "url" + i + "=new Image ();url" + i + ".src='" + HttpUtility.JavaScriptStringEncode(item.PageUrl) + "';\n";
+                images += "img" + i + "=new Image ();img" + i + ".src='" + HttpUtility.JavaScriptStringEncode(item.ImageUrl) + "';img" + i + ".title='" + HttpUtility.JavaScriptStringEncode(item.Subject) + "';\n";
+                urls += "url" + i + "=new Image ();url" + i + ".src='" + HttpUtility.JavaScriptStringEncode(item.PageUrl) + "';\n";
 
             }
 
@@ -77,14 +77,14 @@ namespace FendeVo.Template {
             for (int j = i; j < count; j++)
             {
                 i++;
-                s1 += "img" + i + "=new Image ();img" + i + ".src='#';img" + i + ".title='';\n";
-                s2 += "url" + i + "=new Image ();url" + i + ".src='#';\n";
+                images += "img" + i + "=new Image ();img" + i + ".src='#';img" + i + ".title='';\n";
+                urls += "url" + i + "=new Image ();url" + i + ".src='#';\n";
 
             }
 
             for (int j = 1; j <= count; j++)
             {
-                s3 += "<a class='axx' id='ImageRotator_index" + j + "' href='javascript:changeimg(" + j + ");' target='_self'>" + j + "</a>\n";
+                indexLinks += "<a class='axx' id='ImageRotator_index" + j + "' href='javascript:changeimg(" + j + ");' target='_self'>" + j + "</a>\n";
             }
 
 
@@ -93,8 +93,8 @@ namespace FendeVo.Template {
             code.Append(" var widths=" + width + ";\n");
             code.Append("var heights=" + height + ";\n");
             code.Append("var counts=" + count + ";\n");
-            code.Append(s1);
-            code.Append(s2);
+            code.Append(images);
+            code.Append(urls);
             code.Append("var nn = 1;\n");
             code.Append("var key = 0;\n");
             code.Append("function change_img()\n");
