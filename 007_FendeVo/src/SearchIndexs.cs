@@ -142,7 +142,7 @@ namespace FendeVo
         public static SearchQuery GetSearchQueryFromQueryString(NameValueCollection queryString)
         {
             // Missing keys become empty strings rather than null.
-            string text = queryString["q"] == null ? string.Empty : queryString["q"];
+            string queryText = queryString["q"] == null ? string.Empty : queryString["q"];
             string rawAuthorIds = queryString["u"] == null ? string.Empty : queryString["u"];
             string rawChannelIds = queryString["c"] == null ? string.Empty : queryString["c"];
             string rawContents = queryString["t"] == null ? string.Empty : queryString["t"];
@@ -154,7 +154,7 @@ namespace FendeVo
             SearchSort sortDirection = string.IsNullOrEmpty(queryString["o"]) ? SearchSort.Relevance : (SearchSort)Enum.Parse(typeof(SearchSort), queryString["o"]);
 
             SearchQuery query = new SearchQuery();
-            query.QueryText = text;
+            query.QueryText = queryText;
             if (!string.IsNullOrEmpty(rawAuthorIds))
             {
                 string[] sAuthorIds = rawAuthorIds.Split(',');
@@ -271,8 +271,8 @@ namespace FendeVo
         {
             // HTML is stripped before segmentation; totalWords counts every segment, including
             // short and ignored ones.
-            string text = StringHelper.ClearHtml(contentToIndex);
-            string[] wordsToIndex = new Seger().SegText(text);
+            string plainText = StringHelper.ClearHtml(contentToIndex);
+            string[] wordsToIndex = new Seger().SegText(plainText);
             totalWords = wordsToIndex.Length;
             return Index(wordsToIndex, words, wordLocation);
         }
@@ -285,19 +285,19 @@ namespace FendeVo
                 return words;
             }
             Hashtable ignoreWords = GetIgnoreWords();
-            foreach (string str in wordsToIndex)
+            foreach (string word in wordsToIndex)
             {
-                if (str != null && str.Length >= 2)
+                if (word != null && word.Length >= 2)
                 {
                     // Entries are keyed by the hash of the lower-cased word, so case variants
                     // merge; the ignore table must use the same int keys.
-                    int key = str.ToLower().GetHashCode();
+                    int key = word.ToLower().GetHashCode();
 
                     if (!ignoreWords.ContainsKey(key))
                     {
                         if (!words.Contains(key))
                         {
-                            words.Add(key, new Word(str, (Meta.Contents.WordLocation)wordLocation));
+                            words.Add(key, new Word(word, (Meta.Contents.WordLocation)wordLocation));
                         }
                         else
                         {
