@@ -9,34 +9,34 @@ namespace FendeVo.Controls {
         }
         public object Value {
             get {
-                string str = this.GetValue();
-                if (string.IsNullOrEmpty(str)) {
+                string path = this.GetValue();
+                if (string.IsNullOrEmpty(path)) {
                     return -1;
                 }
-                string[] strs = str.Split(new char[] { ',' });
-                return strs.Length > 0 ? int.Parse(strs[strs.Length - 1]) : -1;
+                string[] ids = path.Split(new char[] { ',' });
+                return ids.Length > 0 ? int.Parse(ids[ids.Length - 1]) : -1;
             }
             set {
-                string str = "-1";
+                string path = "-1";
                 if (value != null) {
-                    str = value.ToString();
-                    if (str == "") {
-                        str = "-1";
+                    path = value.ToString();
+                    if (path == "") {
+                        path = "-1";
                     }
                 }
-                if (str == "-1") {
-                    this.DefaultValue = str;
+                if (path == "-1") {
+                    this.DefaultValue = path;
                     return;
                 }
-                int temp = int.Parse(str);
-                FendeVo.Products.Brand brand = FendeVo.Products.Brands.GetBrand(temp);
+                int brandId = int.Parse(path);
+                FendeVo.Products.Brand brand = FendeVo.Products.Brands.GetBrand(brandId);
                 while (brand != null && brand.ParentId > -1) {
                     brand = FendeVo.Products.Brands.GetBrand(brand.ParentId);
                     if (brand != null) {
-                        str = brand.BrandId + "," + str;
+                        path = brand.BrandId + "," + path;
                     }
                 }
-                this.DefaultValue = str;
+                this.DefaultValue = path;
             }
         }
     }
