@@ -183,11 +183,11 @@ namespace Meta.Portal.Tags
 					for (int i = 0; i < items.Count; i++)
 					{
 						Object o = items[i];
-						string i1 = ItemFormat;
+						string format = ItemFormat;
 						if (bt)
 						{
 							if (!String.IsNullOrEmpty(AlternatingItemFormat))
-								i1 = AlternatingItemFormat;
+								format = AlternatingItemFormat;
 							bt = false;
 						}
 						else
@@ -196,8 +196,8 @@ namespace Meta.Portal.Tags
 						}
 						// [@...] markers in the format are filled from this tag's attributes
 						// before each item is formatted.
-						i1 = Variables.Replace(i1, this.Attributes);
-						text += Formatting.TypeFormatting.Format(o, i1);
+						format = Variables.Replace(format, this.Attributes);
+						text += Formatting.TypeFormatting.Format(o, format);
 					}
 					text += Formatting.TypeFormatting.Format(group, EndTag);
 					fs = false;
