@@ -194,10 +194,10 @@ namespace Meta.Web.Guestbook
             this.gridView.DataBind();
 
 
-            string text = this.selects.Script();
+            string script = this.selects.Script();
             if (!this.Page.ClientScript.IsClientScriptBlockRegistered(GetType().FullName))
             {
-                this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), this.GetType().FullName, text);
+                this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), this.GetType().FullName, script);
             }
         }
 
