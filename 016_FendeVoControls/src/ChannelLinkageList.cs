@@ -60,45 +60,45 @@ namespace FendeVo.Controls
         {
             get
             {
-                string str = base.GetValue();
-                if (string.IsNullOrEmpty(str))
+                string path = base.GetValue();
+                if (string.IsNullOrEmpty(path))
                 {
                     return -1;
                 }
-                string[] strArray = str.Split(new char[] { ',' });
-                if (strArray.Length > 0)
+                string[] ids = path.Split(new char[] { ',' });
+                if (ids.Length > 0)
                 {
-                    return int.Parse(strArray[strArray.Length - 1]);
+                    return int.Parse(ids[ids.Length - 1]);
                 }
                 return -1;
             }
             set
             {
-                string str = "-1";
+                string path = "-1";
                 if (value != null)
                 {
-                    str = value.ToString();
-                    if (str == "")
+                    path = value.ToString();
+                    if (path == "")
                     {
-                        str = "-1";
+                        path = "-1";
                     }
                 }
-                if (str == "-1")
+                if (path == "-1")
                 {
-                    base.DefaultValue = str;
+                    base.DefaultValue = path;
                 }
                 else
                 {
-                    Channel channel = ChannelManager.GetChannel(int.Parse(str));
+                    Channel channel = ChannelManager.GetChannel(int.Parse(path));
                     while ((channel != null) && (channel.ParentId > -1))
                     {
                         channel = ChannelManager.GetChannel(channel.ParentId);
                         if (channel != null)
                         {
-                            str = channel.ChannelId.ToString() + "," + str;
+                            path = channel.ChannelId.ToString() + "," + path;
                         }
                     }
-                    base.DefaultValue = str;
+                    base.DefaultValue = path;
                 }
             }
         }
