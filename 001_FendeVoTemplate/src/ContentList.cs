@@ -74,11 +74,11 @@ namespace FendeVo.Template
             {
                 cids = channelId.ToString();
             }
-            string[] str = cids.Split(',');
-            int[] channelIds = new int[str.Length];
-            for (int i = 0; i < str.Length; i++)
+            string[] idTexts = cids.Split(',');
+            int[] channelIds = new int[idTexts.Length];
+            for (int i = 0; i < idTexts.Length; i++)
             {
-                channelIds[i] = int.Parse(str[i]);
+                channelIds[i] = int.Parse(idTexts[i]);
             }
 
             int[] recommendIds = new int[0];
@@ -144,10 +144,10 @@ namespace FendeVo.Template
                 // A pagecount of -1 takes the configured page count of the first listed channel.
                 if (pagecount == -1)
                 {
-                    Channel c1 = ChannelManager.GetChannel(channelIds[0]);
-                    if (c1 != null)
+                    Channel firstChannel = ChannelManager.GetChannel(channelIds[0]);
+                    if (firstChannel != null)
                     {
-                        pagecount = c1.PageCount;
+                        pagecount = firstChannel.PageCount;
                     }
                 }
 
