@@ -43,14 +43,14 @@ namespace FendeVo.Controls
             ChannelLinkageList channel = this.FindControl("channelList") as ChannelLinkageList;
             DropDownList min = this.FindControl("min") as DropDownList;
             DropDownList max = this.FindControl("max") as DropDownList;
-            List<string> str = new List<string>();
+            List<string> queryParts = new List<string>();
             // Keys: w keyword, bi brand, ci channel. Brand and channel are left out when -1. m and
             // a (the min and max list values) are always sent, e.g. "?bi=5&m=0&a=500".
-            if (key.Text != "") str.Add("w=" + key.Text);
-            if (brand.SelectedId > -1) str.Add("bi=" + brand.SelectedId);
-            if ((int)channel.Value > -1) str.Add("ci=" + channel.Value.ToString());
-            str.Add("m=" + min.SelectedValue + "&a=" + max.SelectedValue);
-            Page.Response.Redirect(ReturnUrl + "?" + string.Join("&",str.ToArray()));
+            if (key.Text != "") queryParts.Add("w=" + key.Text);
+            if (brand.SelectedId > -1) queryParts.Add("bi=" + brand.SelectedId);
+            if ((int)channel.Value > -1) queryParts.Add("ci=" + channel.Value.ToString());
+            queryParts.Add("m=" + min.SelectedValue + "&a=" + max.SelectedValue);
+            Page.Response.Redirect(ReturnUrl + "?" + string.Join("&",queryParts.ToArray()));
         }
     }
 }

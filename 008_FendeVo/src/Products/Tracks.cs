@@ -53,10 +53,10 @@ namespace FendeVo.Products
         }
         private void Read(int count)
         {
-            string str = Utils.GetCookie(GetType().FullName);
-            if (!string.IsNullOrEmpty(str))
+            string cookie = Utils.GetCookie(GetType().FullName);
+            if (!string.IsNullOrEmpty(cookie))
             {
-                string[] ss = str.Split('#');
+                string[] ss = cookie.Split('#');
                 int i = 0;
                 foreach (string s in ss)
                 {
