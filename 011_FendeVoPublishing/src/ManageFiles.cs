@@ -136,11 +136,11 @@ namespace FendeVo.Publishing
 				try
 				{
 					string smapp=System.Web.HttpContext.Current.Request.PhysicalApplicationPath;
-					string str=MapInsideApplication(smapp,CurrentFilesFolder.Value+"\\"+SelectFile.Value);
+					string fullPath=MapInsideApplication(smapp,CurrentFilesFolder.Value+"\\"+SelectFile.Value);
 					Page.Response.Clear();
 					Page.Response.ContentType="application/x-zip-compressed";		//指定文件头信息
 					Page.Response.AddHeader("Content-Disposition","attachment;filename="+SelectFile.Value);
-					Page.Response.TransmitFile(str);
+					Page.Response.TransmitFile(fullPath);
 					Page.Response.Flush();
 					Page.Response.End();
 					ResultsMessage.Text="下载了: "+SelectFile.Value;
@@ -428,13 +428,13 @@ namespace FendeVo.Publishing
 					if(!IsValidFileType(File1))
 					{
 						img=new Bitmap(imgWidth,imgHeight);
-						string str=Path.GetExtension(File1);
-						if(str.Length>0)
+						string extension=Path.GetExtension(File1);
+						if(extension.Length>0)
 						{
-							str=str.Substring(1);
+							extension=extension.Substring(1);
 						}
 						
-						string imageURL=imagepathname+"images/"+str+".gif";
+						string imageURL=imagepathname+"images/"+extension+".gif";
 						
 						if(File.Exists(Page.Server.MapPath(imageURL)))
 						{
