@@ -29,10 +29,10 @@ namespace FendeVo.Controls
 
         private void btLogin_Click(object sender, ImageClickEventArgs e)
         {
-            string str = "";
+            string message = "";
             if (!Users.ValidateUser(this.txtUser.Text, this.txtPassword.Text))
             {
-                str = "会员名或密码错误!";
+                message = "会员名或密码错误!";
             }
             else
             {
@@ -41,16 +41,16 @@ namespace FendeVo.Controls
                 current.UserName = this.txtUser.Text;
                 if (current.User.State != 1)
                 {
-                    str = "会员未通过审核，请与管理员联系!";
+                    message = "会员未通过审核，请与管理员联系!";
                 }
                 else
                 {
                     FormsAuthentication.SetAuthCookie(this.txtUser.Text, false);
                 }
             }
-            if (str.Length > 0)
+            if (message.Length > 0)
             {
-                Messages.ShowDialog(str);
+                Messages.ShowDialog(message);
             }
             else
             {
