@@ -87,8 +87,8 @@ namespace FendeVo
                         {
                             // Each item is built with the channel it belongs to, which can differ
                             // from dc.
-                            Channel c2 = ChannelManager.GetChannel(c.ChannelId);
-                            BuildHtml.BuildContent(c, c2, true);
+                            Channel channel = ChannelManager.GetChannel(c.ChannelId);
+                            BuildHtml.BuildContent(c, channel, true);
                         }
      
                      

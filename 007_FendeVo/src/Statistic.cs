@@ -199,16 +199,16 @@ namespace FendeVo
                                 Type t = typeItem.GetInterface(typeof(IStatistic).FullName);
                                 if (t == typeof(IStatistic))
                                 {
-                                    IStatistic v2 = typeItem.Assembly.CreateInstance(typeItem.FullName) as IStatistic;
-                                    items.Add(v2);
+                                    IStatistic statistic = typeItem.Assembly.CreateInstance(typeItem.FullName) as IStatistic;
+                                    items.Add(statistic);
                                 }
                             }
                         }
                     }
                 }
 
-                ModuleCollection coll2 = ModuleConfiguration.Current.Items;
-                foreach (FendeVo.Configuration.Module item in coll2)
+                ModuleCollection modules = ModuleConfiguration.Current.Items;
+                foreach (FendeVo.Configuration.Module item in modules)
                 {
                     // Only enabled modules that name an assembly are scanned. Modules without an
                     // assembly add nothing.
@@ -223,8 +223,8 @@ namespace FendeVo
                                 Type t = typeItem.GetInterface(typeof(IStatistic).FullName);
                                 if (t == typeof(IStatistic))
                                 {
-                                    IStatistic v2 = typeItem.Assembly.CreateInstance(typeItem.FullName) as IStatistic;
-                                    items.Add(v2);
+                                    IStatistic statistic = typeItem.Assembly.CreateInstance(typeItem.FullName) as IStatistic;
+                                    items.Add(statistic);
                                 }
                             }
                         }
