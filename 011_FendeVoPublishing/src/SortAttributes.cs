@@ -93,13 +93,13 @@ namespace FendeVo.Publishing
         /// </summary>
         void btUp_Click(object sender, EventArgs e)
         {
-            EnumItem e2 = Enumerations.GetEnumItem(parentId);
-            if (e2.Parent == -1)
+            EnumItem parentItem = Enumerations.GetEnumItem(parentId);
+            if (parentItem.Parent == -1)
             {
                 Context.Response.Redirect(Urls.FormatUrl("sortattributes", typeCode));
                 return;
             }
-            Context.Response.Redirect(Urls.FormatUrl("sortattributes", typeCode) + "&parent=" + e2.Parent);
+            Context.Response.Redirect(Urls.FormatUrl("sortattributes", typeCode) + "&parent=" + parentItem.Parent);
         }
         void btCreate_Click(object sender, EventArgs e)
         {
