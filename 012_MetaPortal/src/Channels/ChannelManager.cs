@@ -275,7 +275,7 @@ namespace Meta.Portal.Channels
 
             List<Channel> data = GetChannels(cn.ParentId);
             int index = 0;
-            Channel cn1 = null;
+            Channel neighbour = null;
             for (int i = 0; i < data.Count; i++)
             {
                 if (channelId == data[i].ChannelId)
@@ -291,7 +291,7 @@ namespace Meta.Portal.Channels
                     return;
                 }
 
-                cn1 = data[index - 1];
+                neighbour = data[index - 1];
             }
             else
             {
@@ -300,14 +300,14 @@ namespace Meta.Portal.Channels
                     return;
                 }
 
-                cn1 = data[index + 1];
+                neighbour = data[index + 1];
             }
 
             int sortOrder = cn.SortOrder;
-            cn.SortOrder = cn1.SortOrder;
-            cn1.SortOrder = sortOrder;
+            cn.SortOrder = neighbour.SortOrder;
+            neighbour.SortOrder = sortOrder;
             ChannelOperate(cn, Operate.Update);
-            ChannelOperate(cn1, Operate.Update);
+            ChannelOperate(neighbour, Operate.Update);
 
         }
         /// <summary>
