@@ -21,15 +21,15 @@ namespace FendeVo.Controls
 
         protected override void AttachChildControls()
         {
-            Panel panel = this.FindControl("login") as Panel;
-            Panel panel2 = this.FindControl("loged") as Panel;
+            Panel loginPanel = this.FindControl("login") as Panel;
+            Panel loggedInPanel = this.FindControl("loged") as Panel;
             if (MContext.Current.IsAuthenticated)
             {
-                panel.Visible = false;
+                loginPanel.Visible = false;
             }
             else
             {
-                panel2.Visible = false;
+                loggedInPanel.Visible = false;
                 ImageButton button = this.FindControl("btlogin") as ImageButton;
                 button.Click += new ImageClickEventHandler(this.btlogin_Click);
             }
@@ -37,13 +37,13 @@ namespace FendeVo.Controls
 
         private void btlogin_Click(object sender, ImageClickEventArgs e)
         {
-            TextBox box = this.FindControl("txtUser") as TextBox;
-            TextBox box2 = this.FindControl("txtPass") as TextBox;
+            TextBox userBox = this.FindControl("txtUser") as TextBox;
+            TextBox passwordBox = this.FindControl("txtPass") as TextBox;
             Meta.Web.CurrentContext current = MContext.Current;
-            if (Users.ValidateUser(box.Text, box2.Text))
+            if (Users.ValidateUser(userBox.Text, passwordBox.Text))
             {
-                current.User = Users.GetUser(box.Text);
-                FormsAuthentication.SetAuthCookie(box.Text, false);
+                current.User = Users.GetUser(userBox.Text);
+                FormsAuthentication.SetAuthCookie(userBox.Text, false);
             }
             else
             {
