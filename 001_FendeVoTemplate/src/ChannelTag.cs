@@ -24,8 +24,7 @@ namespace FendeVo.Template
             {
                 channelId = Template.Attributes.GetInt("channelid");
             }
-            Channel c = ChannelManager.GetChannel(channelId);
-            return c;
+            return ChannelManager.GetChannel(channelId);
         }
     }
 

@@ -23,8 +23,7 @@ namespace FendeVo.Template
             {
                 channelId = Template.Attributes.GetInt("channelId");
             }
-            List<Special> list = SpecialManager.GetSpecials(channelId, DisplayStyle.Visible);
-            return list;
+            return SpecialManager.GetSpecials(channelId, DisplayStyle.Visible);
         }
     }
 

@@ -13,8 +13,7 @@ namespace FendeVo.Template
         protected override object GetProvider()
         {
             int channelId= Attributes.GetInt("channelID");
-            ChannelStatistical a = ChannelStatistical.ToCount(channelId);
-            return a;
+            return ChannelStatistical.ToCount(channelId);
         }
     }
 
