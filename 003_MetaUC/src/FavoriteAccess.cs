@@ -44,8 +44,7 @@ namespace Meta.UC
         public static ObjectSet GetFavorites(int userId, int pageIndex, int pageSize)
         {
             // Not cached, so each call goes to the provider.
-            ObjectSet resultSet = UsersDataProvider.Instance().GetFavorites(userId, pageIndex, pageSize);
-            return resultSet;
+            return UsersDataProvider.Instance().GetFavorites(userId, pageIndex, pageSize);
         }
     }
 }
