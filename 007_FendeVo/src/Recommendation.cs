@@ -12,8 +12,7 @@ namespace FendeVo
         /// </summary>
         public static List<EnumItem> GetRecommendRanks()
         {
-            List<EnumItem> list = Enumerations.GetEnums(TypeCode, true);
-            return list;
+            return Enumerations.GetEnums(TypeCode, true);
         }
     }
 }

@@ -53,8 +53,7 @@ namespace FendeVo
         /// <returns></returns>
         public static List<TemplatePage> GetTemplatePages(int themeId,int sortId)
         {
-            List<TemplatePage> array = CMSDataProvider.Instance().GetTemplatePages(themeId,sortId);
-            return array;
+            return CMSDataProvider.Instance().GetTemplatePages(themeId,sortId);
         }
 
 
