@@ -81,13 +81,11 @@ namespace FendeVo.Products
         }
         static public ObjectSet GetOrders(int userId, int pageIndex, int pageSize)
         {
-            ObjectSet os = ProductManager.Instance().GetOrders(OrderState.None, userId,DateTime.MinValue, DateTime.MinValue, pageIndex, pageSize);
-            return os;
+            return ProductManager.Instance().GetOrders(OrderState.None, userId,DateTime.MinValue, DateTime.MinValue, pageIndex, pageSize);
         }
         static public ObjectSet GetOrders(int pageIndex, int pageSize)
         {
-            ObjectSet os = ProductManager.Instance().GetOrders(OrderState.None, -1, DateTime.MinValue, DateTime.MinValue, pageIndex, pageSize);
-            return os;
+            return ProductManager.Instance().GetOrders(OrderState.None, -1, DateTime.MinValue, DateTime.MinValue, pageIndex, pageSize);
         }
     }
 }
