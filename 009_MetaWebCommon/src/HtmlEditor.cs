@@ -343,8 +343,7 @@ namespace Meta.Web.Common
 
         protected string InsertpageScript()
         {
-            string eScript = "this.ftb.InsertHtml('[##page##]')";
-            return eScript;
+            return "this.ftb.InsertHtml('[##page##]')";
         }
         #endregion
 
