@@ -21,8 +21,7 @@ namespace FendeVo.Publishing
         private ListItem GetBar(Channel c)
         {
             // For example, channel 12 gives the value "[@u:12]".
-            ListItem item = new ListItem(c.ChannelName, "[@u:" + c.ChannelId.ToString() + "]");
-            return item;
+            return new ListItem(c.ChannelName, "[@u:" + c.ChannelId.ToString() + "]");
         }
 
     }
