@@ -60,8 +60,7 @@ namespace Meta.Portal.Channels
 			string path = GetTemplatePath;
 			if (!path.EndsWith("/"))
 				path += "/";
-			string temp = path + CurrentTemplateTheme + "/";
-			return temp;
+			return path + CurrentTemplateTheme + "/";
 		}
 
 		public static string ResolveUrl(string url)

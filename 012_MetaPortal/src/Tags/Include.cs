@@ -36,8 +36,7 @@ namespace Meta.Portal.Tags
                 t.Attributes.Add(key, this.Template.Attributes[key]);
             }
 
-            string htmlText = t.Parse();
-            return htmlText;
+            return t.Parse();
         }
 
        
