@@ -216,9 +216,7 @@ namespace FendeVo.SqlDataProvider
                 dal.Insert(username, nickname, password, email, passwordQuestion, passwordAnswer, DateTime.Now,
                     ip, DateTime.Now, ip, DateTime.Now, groupId, extendAll, exchange, 1, 0, 0);
 
-                User user = GetUser(username);
-
-                return user;
+                return GetUser(username);
             }
         }
 
