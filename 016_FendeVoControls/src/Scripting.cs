@@ -99,8 +99,7 @@ namespace FendeVo.Controls
             {
                 t = FendeVo.Configuration.ContentConfiguration.GetCode(i);
             }
-            Content content = Contents.GetContent(t, id,false);
-            return content;
+            return Contents.GetContent(t, id,false);
         }
     }
 }
