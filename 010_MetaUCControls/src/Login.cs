@@ -50,7 +50,7 @@ namespace Meta.UC.Controls
                 string type = MContext.Current.GetQueryString("t");
                 if (!string.IsNullOrEmpty(type))
                 {
-                    bool flag = false;
+                    bool typeFound = false;
                     string token = "";
                     foreach (Passport p in Items)
                     {
@@ -59,11 +59,11 @@ namespace Meta.UC.Controls
                             IPassport ipr = p.GetAssembly;
                             if (ipr != null)
                             {
-                                if (!flag)
+                                if (!typeFound)
                                 {
                                     if (p.Type == type)
                                     {
-                                        flag = true;
+                                        typeFound = true;
                                     }
 
                                     ipr.Set(PassportKey.None, "", "", 0, ref token);
