@@ -52,21 +52,21 @@ namespace Meta.Web.Common
 
 		public override string ToString()
 		{
-			System.Text.StringBuilder str = new System.Text.StringBuilder();
-			str.Append("SortOrderFlags:");
+			System.Text.StringBuilder builder = new System.Text.StringBuilder();
+			builder.Append("SortOrderFlags:");
 			for(int i=0;i<6;i++)
 			{
 				if((flags&(SortOrderFlags)i)==((SortOrderFlags)i))
 				{
-					str.Append(i.ToString() + ";");
+					builder.Append(i.ToString() + ";");
 				}
 			}
-			str.Append("Properties:");
+			builder.Append("Properties:");
 			foreach(string od in Properties)
 			{
-				str.Append(od + ";");
+				builder.Append(od + ";");
 			}
-			return str.ToString();
+			return builder.ToString();
 		}
 	}
 }
