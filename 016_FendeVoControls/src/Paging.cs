@@ -130,8 +130,8 @@ namespace FendeVo.Controls
             int pageIndex = (saved == null) ? 1 : ((int) saved);
             try
             {
-                string str = this.Context.Request["p"];
-                pageIndex = (str == null) || (str == string.Empty) ? pageIndex : int.Parse(str);
+                string requested = this.Context.Request["p"];
+                pageIndex = (requested == null) || (requested == string.Empty) ? pageIndex : int.Parse(requested);
             }
             catch
             {
