@@ -14,9 +14,9 @@ mkdir -p "$run"
 SQL_PORT=${SQL_PORT:-14330}
 DATA_DIR=${DATA_DIR:-$root/data}
 dotnet build Meta.csproj -v q -nologo
-dotnet build 027_MetaData/Meta.Data.SqlServer.csproj -v q -nologo
-dotnet build 038_MetaContentsServices/Meta.Contents.Services.csproj -v q -nologo
-dotnet build 030_MetaMember/Meta.Member.csproj -v q -nologo
+dotnet build Meta.Data.SqlServer/Meta.Data.SqlServer.csproj -v q -nologo
+dotnet build Meta.Contents.Services/Meta.Contents.Services.csproj -v q -nologo
+dotnet build Meta.Member/Meta.Member.csproj -v q -nologo
 dotnet build stubs/SqlServer/SqlServer.csproj -v q -nologo -o "$run/sqlserver"
 if [ -n "${APPS_DIR:-}" ]; then
   APP_PORT=$(sed -n 's|.*key="appserver" value="http://127.0.0.1:\([0-9]*\)/*".*|\1|p' web/configs/meta.config)
