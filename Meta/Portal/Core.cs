@@ -30,7 +30,7 @@ namespace Meta.Portal
     }
 
 
-#if OLDER_COPY // IObjectProvider is built from 028_MetaGenerating/src/IObjectProvider.cs
+#if OLDER_COPY // IObjectProvider is built from Meta/Generating/IObjectProvider.cs
     /// <summary>
     /// Returns a plain object, so callers must cast it.
     /// </summary>

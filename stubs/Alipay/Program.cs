@@ -1,4 +1,4 @@
-// Stand-in for the Alipay payment gateway that 036_Alipay talks to (alipay.config Gateway). A payment request
+// Stand-in for the Alipay payment gateway that Alipay/ talks to (alipay.config Gateway). A payment request
 // (any service but notify_verify) is checked against the shared key (MD5 of the sorted fields plus the key) and
 // kept as an unpaid trade: the answer is "{out_trade_no} WAIT_BUYER_PAY", or "ILLEGAL_SIGN" / "ILLEGAL_PARTNER".
 // No buyer pays here: only a call of /pay?out_trade_no= (a test's own call) sets a trade paid; it answers the

@@ -1,4 +1,4 @@
-// Stand-in for the vendor's app server that 032_MetaPlatform's AppServer calls (meta.config appsettings/appserver).
+// Stand-in for the vendor's app server that Meta.Platform's AppServer calls (meta.config appsettings/appserver).
 // It serves the packages of a folder: each {code}.zip holds an update.xml (the PatchInstaller's file list, SqlFile,
 // CodeFile) that also describes the package with the elements of a Patch: AppName, AppClass, Version, Author,
 // Access, ImageUrl, Description. A package with an AppClass is an app, one without is a patch (its code the patch

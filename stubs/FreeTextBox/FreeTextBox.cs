@@ -1,6 +1,6 @@
 // Stand-in for the FreeTextBox rich-text editor control (namespace FreeTextBoxControls), which no package
-// registry serves. It holds only the members that 009_MetaWebCommon (HtmlEditor, InsertSmileyDropDownList,
-// FTBImageGallery) and 011_FendeVoPublishing (TagEditor, its drop-downs) call: the editor renders a plain
+// registry serves. It holds only the members that Meta.Web.Common (HtmlEditor, InsertSmileyDropDownList,
+// FTBImageGallery) and FendeVo.Publishing (TagEditor, its drop-downs) call: the editor renders a plain
 // <textarea> that posts its HTML back as Text; toolbars are kept as a list and not drawn; the image gallery
 // lists and uploads images of one folder.
 using System;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Meta.Portal.Tags
 {
-#if OLDER_COPY // IDesgin and TagParam are built from 028_MetaGenerating (Meta.Generating.Tags)
+#if OLDER_COPY // IDesgin and TagParam are built from Meta/Generating/Tags (Meta.Generating.Tags)
     /// <summary>
     /// Metadata a tag exposes for editing: its parameters, a default parameter, a title, a
     /// description and a button image.
