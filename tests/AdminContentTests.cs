@@ -67,7 +67,7 @@ namespace Meta.Tests
             Assert.Equal(0, Id("select count(*) from meta_channels where ChannelId=" + sports));
             Assert.DoesNotContain(">Sports</a>", browser.Page);
 
-            // W4: the children of news exported, then imported back beside the first: the quotes of each field go.
+            // The children of news exported, then imported back beside the first: the quotes of each field go.
             browser.Get("admin/channellist.aspx?pid=1");
             byte[] csv = System.Text.Encoding.UTF8.GetBytes(browser.Post("export", "导出"));
             browser.Upload("upload", "channels.csv", csv, "input", "导入");
@@ -109,7 +109,7 @@ namespace Meta.Tests
             Browser browser = site.AdminBrowser();
             string form = browser.Get("admin/contentedit.aspx?cid=1");
             Assert.Contains("upload_url: \"/a.ashx\"", form);
-            // W14: the upload control's scripts (the SWFUpload stand-in and the page's handlers) are in the site where the form names them.
+            // The upload control's scripts (the SWFUpload stand-in and the page's handlers) are in the site where the form names them.
             Assert.Contains("<script type=\"text/javascript\" src=\"/admin/data/swfupload.js\">", form);
             Assert.Contains("function SWFUpload(settings)", File.ReadAllText(Path.Combine(site.Site.Root, "admin/data/swfupload.js")));
             Assert.Contains("function uploadSuccess(", File.ReadAllText(Path.Combine(site.Site.Root, "admin/data/handlers.js")));
@@ -131,7 +131,7 @@ namespace Meta.Tests
                 Thread.Sleep(100);
             Assert.NotEqual(built, File.GetLastWriteTimeUtc(channel));
 
-            // W12: the author of the channel's articles (the list's filter: none), changed by a background task.
+            // The author of the channel's articles (the list's filter: none), changed by a background task.
             browser.Get("admin/resetf.aspx?c=1");
             Assert.Contains("parent.hidePopWin(false)", browser.Submit("fields", "Author", "cvalue", "Bob", "ok", "确定"));
             for (int i = 0; i < 100 && !"Bob".Equals(site.Scalar("select Author from meta_article where id=" + id)); i++)
@@ -165,14 +165,14 @@ namespace Meta.Tests
             Browser browser = site.AdminBrowser();
             Guid welcome = (Guid)site.Scalar("select ContentId from meta_article where id=1");
 
-            // W11: sticky for five hours.
+            // Sticky for five hours.
             browser.Get("admin/stateset.aspx?id=" + welcome + "&t=art");
             browser.Submit("states$ctl00$check", "on", "states$ctl00$hour", "5", "states$ctl00$btset", "设置");
             Assert.Equal(1, Id("select SortOrder from meta_article where id=1"));
             Assert.Equal(5, Id("select Hours from meta_contentstate where ContentId='" + welcome + "'"));
             Assert.Matches("name=\"states\\$ctl00\\$check\"[^>]*checked", browser.Page);
 
-            // W16: the search lists the vote channel's votes; its welcome vote is related to the article.
+            // The search lists the vote channel's votes; its welcome vote is related to the article.
             Guid vote = (Guid)site.Scalar("select ContentId from meta_vote");
             // The editor opens it from the content's form, which it returns to.
             browser.Referer = "http://localhost/admin/contentedit.aspx?cid=1&gid=" + welcome;
@@ -255,7 +255,7 @@ namespace Meta.Tests
             browser.Submit("SpecialName", "Expo", "SpecialCode", "expo", "ChannelId", "1", "SpecialTemplate", "index.html", "SpecialPage", "index.html", "ok", "确定");
             string home = Path.Combine(site.Site.Root, "index.html"), special = Path.Combine(site.Site.Root, "expo", "index.html");
             File.Delete(home);
-            // W30: the whole-site tab with only its specials and home page boxes ticked.
+            // The whole-site tab with only its specials and home page boxes ticked.
             browser.Get("admin/generator.aspx?g=3");
             browser.Post("__CALLBACKID", "ctl00", "__CALLBACKPARAM", "&gcontent=false&gchannel=false&gsp=true&gside=false&gindex=true");
             for (int i = 0; i < 100 && !(File.Exists(home) && File.Exists(special)); i++)
@@ -321,7 +321,7 @@ namespace Meta.Tests
             Assert.Contains("ondblclick=\"app(&#39;editor_skin_TitleImage&#39;)\"", page);
             // An extension in upper case is an image too.
             Assert.Contains("<img src=\"/upload/Photo.PNG\"", page);
-            // W15: the page defines what its images call: a click selects, a double click fills the form's field.
+            // The page defines what its images call: a click selects, a double click fills the form's field.
             Assert.Contains("function divClick(e,name)", page);
             Assert.Contains("document.getElementById('selectFile').value=name", page);
             Assert.Contains("function app(c)", page);

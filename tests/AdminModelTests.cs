@@ -89,7 +89,7 @@ namespace Meta.Tests
         public void EntityListAndEditorCreateARoleAndAGroup()
         {
             Browser browser = site.AdminBrowser();
-            // W24: a group saved in the editor is in the group lists at once.
+            // A group saved in the editor is in the group lists at once.
             Assert.DoesNotContain(">Editors<", browser.Get("admin/createuser.aspx"));
             browser.Get("admin/editor.aspx?t=ug");
             browser.Submit("GroupName", "Editors", "Description", "edits", "ok", "确定");
@@ -138,7 +138,7 @@ namespace Meta.Tests
             browser.Get("admin/userlist.aspx");
             browser.Submit(Regex.Match(browser.Page, "name=\"([^\"]+\\$check)\" /></td><td[^>]*><a>bob<").Groups[1].Value, "on", "deny", "锁定");
             Assert.Contains(ToLogin, site.AdminBrowser("bob", "bobpass1").Get("admin/default.aspx"));
-            // W25: a locked user is listed under the tab of locked users.
+            // A locked user is listed under the tab of locked users.
             Assert.Contains("<a>bob</a>", browser.Get("admin/userlist.aspx?s=2"));
             Assert.Contains("class='active'><a>Deny users", browser.Page);
         }
@@ -176,7 +176,7 @@ namespace Meta.Tests
             browser.Submit("__EVENTTARGET", "themes$skin$gridView", "__EVENTARGUMENT", "dodef$0");
             Assert.Contains("~/templets/default/", File.ReadAllText(site.Site.Config("generat.config")));
 
-            // W27: the theme's zip names its files from the theme's folder down.
+            // The theme's zip names its files from the theme's folder down.
             string zip = browser.Post("__EVENTTARGET", "themes$skin$gridView", "__EVENTARGUMENT", "down$0");
             Assert.Contains("member/main.htm", zip);
             Assert.DoesNotContain("templets/", zip);
@@ -195,7 +195,7 @@ namespace Meta.Tests
         public void EditedTemplateChangesTheGeneratedPage()
         {
             Browser browser = site.AdminBrowser();
-            // W28: a template added without a theme goes to the default theme.
+            // A template added without a theme goes to the default theme.
             browser.Get("admin/templet.aspx");
             browser.Submit("Name", "about", "FileName", "about.htm", "StaticPage", "about.html", "Content", "<p>about one</p>", "ok", "确定");
             Assert.Equal("/admin/templets.aspx?t=1", browser.Location);

@@ -93,7 +93,7 @@ namespace Meta.Tests
             Assert.Contains("<AllowRegister>false</AllowRegister>", Config("general.config"));
 
             // Watermark and uploads; an unreadable font size falls back to 8.
-            // W31: the box labelled picture sends type 1, the one that is drawn.
+            // The box labelled picture sends type 1, the one that is drawn.
             Assert.Matches("value=\"1\"[^>]*/><label[^>]*>图片<", browser.Get("admin/watermark.aspx"));
             browser.Submit("wstu", "1", "wpos", "5", "wtext", "harbour", "wsize", "big", "wtran", "7", "filepath", "~/upload/", "filelink", "~/upload/", "filetypes", "jpg,png", "btOk", "确定");
             string config = Config("general.config");
@@ -118,7 +118,7 @@ namespace Meta.Tests
             browser.Submit("__EVENTTARGET", "passport$skin$gridView", "__EVENTARGUMENT", "Delete$1");
             Assert.DoesNotContain("partner", Config("passport.config"));
 
-            // W32: the provider's own config object, through the list's setting link.
+            // The provider's own config object, through the list's setting link.
             Assert.Contains("href=\"configeditor.aspx?name=lormetia&amp;t=pass&amp;ret=adminpassport\"", browser.Page);
             browser.Get("admin/configeditor.aspx?name=lormetia&t=pass&ret=adminpassport");
             browser.Submit("ApiKey", "harbour", "AppUrl", "http://127.0.0.1:1/", "Secret", "s3", "ok", "确定");
@@ -154,7 +154,7 @@ namespace Meta.Tests
             browser.Get("admin/scoreeditor.aspx");
             Assert.Contains("已被使用", browser.Submit("name", "银币", "unit", "枚", "rate", "1", "initial", "0", "extend", "Extend1", "ok", "确定"));
             Assert.DoesNotContain("银币", Config("scoreset.config"));
-            // W35: nor is it saved with the next type.
+            // Nor is it saved with the next type.
             browser.Get("admin/scoreeditor.aspx");
             browser.Submit("name", "铜币", "unit", "枚", "rate", "1", "initial", "0", "extend", "Extend3", "ok", "确定");
             Assert.Contains("Name=\"铜币\"", Config("scoreset.config"));
@@ -234,7 +234,7 @@ namespace Meta.Tests
             string page = browser.Get();
             Assert.Contains("divClick(this,&#39;:photos&#39;)", page);
             Assert.Matches("function divClick\\(e,name\\)\\{\\s*document.getElementById\\('[^']*SelectFile'\\)", page);
-            // W39: the upload control's button and progress have their places.
+            // The upload control's button and progress have their places.
             Assert.Contains("<span id=\"spanButtonPlaceholder\"></span><div id=\"divFileProgressContainer\"></div>", page);
 
             // A folder outside the site is refused.

@@ -40,7 +40,7 @@ namespace Meta.Tests
             Browser browser = site.AdminBrowser();
             Assert.Contains("window.location.href='default.aspx'", browser.Page);
 
-            // W2: the frame's top menu and toolbar, the left menu of a section and the channel tree.
+            // The frame's top menu and toolbar, the left menu of a section and the channel tree.
             string frame = browser.Get("admin/default.aspx");
             Assert.DoesNotContain(ToLogin, frame);
             Assert.Contains("href=\"left.aspx?l=2\" target=\"leftFrame\"", frame);
@@ -53,7 +53,7 @@ namespace Meta.Tests
             Assert.Contains("href=\"contentlist-1.aspx\" target=\"mainFrame\"", browser.Get("admin/left.aspx?l=3"));
             Assert.Contains("window.parent.mainFrame.location.href ='/admin/main.aspx'", browser.Get("admin/left.aspx"));
 
-            // W3: the dashboard's figures from the database, the notice and the site size on demand.
+            // The dashboard's figures from the database, the notice and the site size on demand.
             string main = browser.Get("admin/main.aspx");
             Assert.Contains("<a href=\"password.aspx\">", main);
             Assert.Contains("Users:1&nbsp;&nbsp;New User:admin", main);

@@ -52,11 +52,11 @@ namespace Meta.Tests
                 Next(browser);
                 AssertStep(browser, "3", "检测系统环境");
 
-                // I2: the environment checks pass and move the wizard on.
+                // The environment checks pass and move the wizard on.
                 Assert.All(browser.Callbacks("1", "2", "3"), r => Assert.EndsWith("|1", r));
                 AssertStep(browser, "4", "数据库", true);
 
-                // I3: the connection is tested and written into web.config.
+                // The connection is tested and written into web.config.
                 Next(browser, "db_server", dataSource, "db_name", "meta", "db_login", "sa", "db_password", "sa", "txtPrefix", "meta_");
                 string config = Path.Combine(site.Root, "web.config");
                 for (int i = 0; i < 100 && !File.ReadAllText(config).Contains("metasql"); i++)
@@ -64,7 +64,7 @@ namespace Meta.Tests
                 Assert.Contains("connectionString=\"Data Source=" + dataSource + ";Initial Catalog=meta;", File.ReadAllText(config));
                 AssertStep(browser, "5", "数据");
 
-                // I4: the packages chosen (a checked box posts its value).
+                // The packages chosen (a checked box posts its value).
                 Next(browser, "scriptList$0", "base", "scriptList$1", "user");
                 Assert.Equal("base,user", browser.Cookie("install_script"));
                 AssertStep(browser, "6", "管理员");
@@ -76,19 +76,19 @@ namespace Meta.Tests
                 Assert.Contains("href=\"../admin/login.aspx\">管理后台</a>", browser.Page);
                 Assert.Equal("0", browser.Cookie("__install_step"));
 
-                // I5: the module switches and the installed flag.
+                // The module switches and the installed flag.
                 string meta = File.ReadAllText(site.Config("meta.config"));
                 Assert.Contains("<add key=\"install\" value=\"1\" />", meta);
                 Assert.Contains("<add key=\"member\" value=\"1\" />", meta);
                 Assert.Contains("value=\"Meta.Member.Generat,Meta.Member\"", meta);
                 Assert.Contains("<Hostpath>http://", File.ReadAllText(site.Config("generat.config")));
 
-                // I6: the administrator signs in with the password given.
+                // The administrator signs in with the password given.
                 MCache.RemoveByPattern("^(MCACHE_(?!CONFIG)|enum-|cache-|content)");
                 Assert.True(Users.ValidateUser("admin", "secret1!"));
                 Assert.False(Users.ValidateUser("admin", "wrong"));
 
-                // I7: the templates are indexed and the first home page is built from them; the home page renders.
+                // The templates are indexed and the first home page is built from them; the home page renders.
                 using (SqlConnection conn = new SqlConnection(server.ConnectionString))
                 {
                     conn.Open();
