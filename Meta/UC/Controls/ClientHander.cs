@@ -46,7 +46,11 @@ namespace Meta.UC.Controls
             {
                 
                 int mid = context.GetIntFromQueryString("id");
-                MessageAccess.Delete(mid);
+                Message msg = MessageAccess.GetMessage(mid, false);
+                if (msg != null && msg.UserId == context.User.UserId)
+                {
+                    MessageAccess.Delete(mid);
+                }
             }
 
             this.Page.Response.Write("<script>iframe:parent.hidePopWin(false);</script>");
