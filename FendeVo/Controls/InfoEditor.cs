@@ -16,8 +16,8 @@ namespace FendeVo.Controls
         private string typeCode;
 
         /// <summary>
-        /// A contentid in the query string means edit and needs Modify permission; otherwise a new
-        /// object is made and needs Add. Both checks use the query-string channelId.
+        /// A contentid in the query string means edit and needs Modify permission on the content's
+        /// stored channel; otherwise a new object is made and needs Add on the query-string channelId.
         /// </summary>
         protected override object CreateObject()
         {
@@ -31,7 +31,6 @@ namespace FendeVo.Controls
 
             if (contentId != Guid.Empty)
             {
-                Validator.Check(Meta.Web.Security.PermissionAccess.Modify, channelId);
                 ContentType type = FendeVo.Configuration.ContentConfiguration.Current.Items[typeCode];
                 editMode = true;
                 data= Contents.GetContent(typeCode,contentId );
@@ -39,6 +38,7 @@ namespace FendeVo.Controls
                     Meta.Web.Messages.RedirectErrorPage( new MetaException(ExceptionType.Data_NotFound).Message);
                 // In edit mode the stored channel replaces the one from the query string.
                 channelId = data.ChannelId;
+                Validator.Check(Meta.Web.Security.PermissionAccess.Modify, channelId);
             }
             else
             {
