@@ -159,6 +159,8 @@ namespace Meta.Web.UI
         {
             Guid gid = new Guid(args[0]);
             Meta.Contents.Content c = Accessor.GetContent(args[2],gid);
+            if (!Permissions.Validate(c.ChannelId, (int)Accesstypes.Manage))
+                return;
             Accessor.PropertiesUpdate(args[2], gid,new string[]{"State" ,"ApprovedBy"}, new object[]{ 1, Users.CurrentUser.NickName });
             c.ApprovedBy = Users.CurrentUser.NickName;
             if (!SiteConfig.GetConfig().AspxPage)
@@ -178,6 +180,9 @@ namespace Meta.Web.UI
         private void Deny(string[] args)
         {
             Guid gid = new Guid(args[0]);
+            Meta.Contents.Content c = Accessor.GetContent(args[2], gid);
+            if (!Permissions.Validate(c.ChannelId, (int)Accesstypes.Manage))
+                return;
             Accessor.PropertiesUpdate(args[2], gid, new string[] { "State", "ApprovedBy" }, new object[] { 3, Users.CurrentUser.NickName });
             Meta.Contents.Accessor.DeletePage(Accessor.GetContent(args[2],gid));
             AppflowInstance appflow = Approvals.GetAppflowInstance(gid);
@@ -190,6 +195,9 @@ namespace Meta.Web.UI
         private void Allow(string[] args)
         {
             Guid gid = new Guid(args[0]);
+            Meta.Contents.Content c = Accessor.GetContent(args[2], gid);
+            if (!Permissions.Validate(c.ChannelId, (int)Accesstypes.Manage))
+                return;
             Accessor.PropertiesUpdate(args[2], gid, new string[] { "State", "ApprovedBy" }, new object[] { 2, Users.CurrentUser.NickName });
             AppflowInstance appflow = Approvals.GetAppflowInstance(gid);
             if (appflow != null)
