@@ -29,10 +29,10 @@ namespace Meta.Contents
         public static void RemoveRolesFromUserGroup(int groupId, int[] roleIds)
         {
             string ckey = string.Format("MCACHE_ROLESFORUSERGROUP-{0}", groupId);
-            // Cache is cleared before the database change; a read in between can recache the old
-            // roles.
-            MCache.Remove(ckey);
+            // Cache is cleared after the database change, so a read in between cannot recache the
+            // old roles.
             ContentDataProvider.Instance().RemoveRolesFromUserGroup(groupId, roleIds);
+            MCache.Remove(ckey);
         }
 
         /// <summary>
@@ -43,8 +43,8 @@ namespace Meta.Contents
         public static void AddRolesToUserGroup(int groupId, int[] roleIds)
         {
             string ckey = string.Format("MCACHE_ROLESFORUSERGROUP-{0}", groupId);
-            MCache.Remove(ckey);
             ContentDataProvider.Instance().AddRolesToUserGroup(groupId, roleIds);
+            MCache.Remove(ckey);
         }
     }
 }
