@@ -75,6 +75,8 @@ namespace Meta.Tests
             visitor.Referer = "http://localhost/" + visitor.Url;
             string login = Regex.Match(visitor.Page, "action='/(tag.ashx[^']*)'").Groups[1].Value;
             Assert.Contains("登录失败", visitor.Send(login, "username=ann&password=wrong"));
+            Assert.Contains("href='/member/ '", visitor.Send(login, "username=ann&password=wrong&login=/member/"));
+            Assert.DoesNotContain("example.com", visitor.Send(login, "username=ann&password=wrong&login=http://example.com/"));
             Assert.Null(visitor.Cookie(".MONOAUTH"));
             visitor.Send(login, "username=ann&password=pass1234");
             Assert.NotNull(visitor.Cookie(".MONOAUTH"));

@@ -93,7 +93,8 @@ namespace Meta.Member.Tags
                 return "";
             Uri uri;
             if (!Uri.TryCreate(HttpContext.Current.Request.Url, url, out uri)
-                || (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps))
+                || (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)
+                || !string.Equals(uri.Host, HttpContext.Current.Request.Url.Host, StringComparison.OrdinalIgnoreCase))
                 return "";
             return HttpUtility.JavaScriptStringEncode(url);
         }
