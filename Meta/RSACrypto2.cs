@@ -30,8 +30,8 @@ namespace Meta
 		static public byte[] CreateSignature(string privateKey,byte[] buffer){
 			byte[] shahash;
 
-			//Create MD5 hash
-			MD5CryptoServiceProvider shaProvider = new MD5CryptoServiceProvider();
+			//Create SHA256 hash
+			SHA256Managed shaProvider = new SHA256Managed();
 			shahash = shaProvider.ComputeHash(buffer);
 
 			//Create signature based on hash.
@@ -43,7 +43,7 @@ namespace Meta
 
 			//Provide hash and signature properties.
 			RSAPKCS1SignatureFormatter rsaFormatter = new RSAPKCS1SignatureFormatter(rsa);
-			rsaFormatter.SetHashAlgorithm("MD5");
+			rsaFormatter.SetHashAlgorithm("SHA256");
 
 			return rsaFormatter.CreateSignature(shahash);
 		}
@@ -58,8 +58,8 @@ namespace Meta
 		static public bool VerifySignature(string publicKey, byte[] buffer, byte[] signedHashValue){
 			byte[] shahash;
 
-			//Create MD5 hash
-			MD5CryptoServiceProvider shaProvider = new MD5CryptoServiceProvider();
+			//Create SHA256 hash
+			SHA256Managed shaProvider = new SHA256Managed();
 			shahash = shaProvider.ComputeHash(buffer);
 
 			RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
@@ -69,7 +69,7 @@ namespace Meta
 
 			//Specify signature formatters.  For verification, only public key needed.
 			RSAPKCS1SignatureDeformatter rsaDeformatter = new RSAPKCS1SignatureDeformatter(rsa);
-			rsaDeformatter.SetHashAlgorithm("MD5");
+			rsaDeformatter.SetHashAlgorithm("SHA256");
 
 			return rsaDeformatter.VerifySignature(shahash, signedHashValue);
 		}

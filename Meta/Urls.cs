@@ -160,7 +160,7 @@ namespace Meta
         }
 
         /// <summary>
-        /// 进行签名,这里采用了RSA+MD5的摘要加密方法
+        /// 进行签名,这里采用了RSA+SHA256的摘要加密方法
         /// </summary>
         /// <param name="privateKey">私钥</param>
         /// <param name="buffer">文件内容</param>
@@ -168,15 +168,15 @@ namespace Meta
         public static byte[] CreateSignature(string privateKey, byte[] buffer)
         {
             byte[] hashValue;
-            System.Security.Cryptography.MD5CryptoServiceProvider MD5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
-            hashValue = MD5.ComputeHash(buffer);
+            System.Security.Cryptography.SHA256Managed SHA256 = new System.Security.Cryptography.SHA256Managed();
+            hashValue = SHA256.ComputeHash(buffer);
 
             System.Security.Cryptography.RSACryptoServiceProvider rsa = new System.Security.Cryptography.RSACryptoServiceProvider();
             rsa.FromXmlString(privateKey);
             //初始化用私钥格式化RSAPKCS1SignatureFormatter类
             System.Security.Cryptography.RSAPKCS1SignatureFormatter rsaFormatter = new System.Security.Cryptography.RSAPKCS1SignatureFormatter(rsa);
-            //指定摘要加密算法为MD5(如果使用的是SHA1，这里参数用"SHA1"，并且在计算摘要是使用SHA1CryptoServiceProvider()  )
-            rsaFormatter.SetHashAlgorithm("MD5");
+            //指定摘要加密算法为SHA256
+            rsaFormatter.SetHashAlgorithm("SHA256");
             //返回签名
             return rsaFormatter.CreateSignature(hashValue);
         }
@@ -191,15 +191,15 @@ namespace Meta
         public static bool VerifySignature(string publicKey, byte[] buffer, byte[] signedHashValue)
         {
             byte[] hashValue;
-            System.Security.Cryptography.MD5CryptoServiceProvider MD5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
-            hashValue = MD5.ComputeHash(buffer);
+            System.Security.Cryptography.SHA256Managed SHA256 = new System.Security.Cryptography.SHA256Managed();
+            hashValue = SHA256.ComputeHash(buffer);
 
             System.Security.Cryptography.RSACryptoServiceProvider rsa = new System.Security.Cryptography.RSACryptoServiceProvider();
             rsa.FromXmlString(publicKey);
             //初始化用公钥格式化RSAPKCS1SignatureDeformatter类
             System.Security.Cryptography.RSAPKCS1SignatureDeformatter rsaDeFormatter = new System.Security.Cryptography.RSAPKCS1SignatureDeformatter(rsa);
-            //指定摘要加密算法为MD5(如果使用的是SHA1，这里参数用"SHA1"，并且在计算摘要是使用SHA1CryptoServiceProvider()  )
-            rsaDeFormatter.SetHashAlgorithm("MD5");
+            //指定摘要加密算法为SHA256
+            rsaDeFormatter.SetHashAlgorithm("SHA256");
             //验证签名
             return rsaDeFormatter.VerifySignature(hashValue, signedHashValue);
         }

@@ -170,5 +170,19 @@ namespace Meta.Tests
             string[] words = new Seger().SegText("我们是中国人abc123");
             Assert.Equal(new[] { "我们", "是", "中国人", "abc", "123", "" }, words);
         }
+
+        [Fact]
+        public void FileSignaturesAreMadeAndCheckedOverSha256()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "page");
+            System.Security.Cryptography.RSACryptoServiceProvider rsa = new System.Security.Cryptography.RSACryptoServiceProvider(1024);
+            string signature = Meta.RSACrypto.CreateSignature(rsa.ToXmlString(true), file);
+            Assert.True(rsa.VerifyData(File.ReadAllBytes(file), "SHA256", TypeParse.HexToBytes(signature)));
+            Assert.True(Meta.RSACrypto.VerifySignature(rsa.ToXmlString(false), file, signature));
+            signature = RSACrypto2.CreateSignature(TypeParse.BytesToString(rsa.ExportCspBlob(true)), file);
+            Assert.True(rsa.VerifyData(File.ReadAllBytes(file), "SHA256", TypeParse.HexToBytes(signature)));
+            Assert.True(RSACrypto2.VerifySignature(TypeParse.BytesToString(rsa.ExportCspBlob(false)), file, signature));
+        }
     }
 }
