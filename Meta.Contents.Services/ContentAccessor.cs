@@ -197,12 +197,15 @@ namespace Meta.Contents.Services
 		/// </summary>
 		public void SetContent(int type,Hashtable data)
 		{
+			User user = CurrentUser;
 			string code = ContentConfig.GetCode(type);
 			Content c = null;
 			int id = TypeParse.ToInt(data["id"]);
 			if (id > 0)
 			{
 				c = Accessor.GetContent(code,id);
+				if (!Permissions.Validate(c.ChannelId, ContentPermissionType.Admin, user))
+					throw new System.ApplicationException("没权限执行");
 			}
 			else
 			{
@@ -246,6 +249,8 @@ namespace Meta.Contents.Services
 					}
 				}
 			}			
+			if (!Permissions.Validate(c.ChannelId, id > 0 ? ContentPermissionType.Admin : ContentPermissionType.Add, user))
+				throw new System.ApplicationException("没权限执行");
 			Accessor.Access(c, id > 0 ? ActionType.Update : ActionType.Add);
 
 		}

@@ -304,7 +304,12 @@ namespace Meta.Tests
             /// </summary>
             public object Call(string password, string typeKey, string method, params object[] args)
             {
-                CallContext.SetData("UserToken", new UserToken("admin", password, StringHelper.MD5("svc-key")));
+                return CallAs("admin", password, typeKey, method, args);
+            }
+
+            public object CallAs(string user, string password, string typeKey, string method, params object[] args)
+            {
+                CallContext.SetData("UserToken", new UserToken(user, password, StringHelper.MD5("svc-key")));
                 try
                 {
                     return Processor.Invoke(typeKey, method, args);
@@ -379,6 +384,29 @@ namespace Meta.Tests
 
                 relay.Call("adminpw", "ContentAccessor", "DelContents", new object[] { data }, 1000);
                 Assert.Equal(0, ((ObjectSet)relay.Call("adminpw", "ContentAccessor", "GetContents", new object[] { 1000, -1, channel }.Concat(list).ToArray())).TotalCount);
+            }
+        }
+
+        [Fact]
+        public void ContentIsSetRemotelyOnlyInAChannelWhereTheUserMayAdd()
+        {
+            Assert.Equal("1", Register(host, StringHelper.MD5("svc-key")));
+            int[] channels = (int[])host.Run(null, a =>
+            {
+                int own = Channels.ChannelAltering(new Channel { ChannelName = "ed's", ContentType = 1000 }, ActionType.Add).ChannelId;
+                Permissions.Update(new Permission { Id = own, RoleId = 2, AllowString = "3" });
+                return new[] { own, Channels.ChannelAltering(new Channel { ChannelName = "not ed's", ContentType = 1000 }, ActionType.Add).ChannelId };
+            });
+            using (Relay relay = new Relay(host))
+            {
+                object[] list = { ApproveState.All, "", DateTime.MinValue, DateTime.MaxValue, 1, 10 };
+                foreach (int channel in channels)
+                {
+                    relay.CallAs("ed", "edpw", "ContentAccessor", "SetContent", 1000, new Hashtable { { "contentid", Guid.NewGuid() }, { "subject", "from ed" }, { "channelid", channel } });
+                    Assert.Equal(channel == channels[0], relay.LastError() == null);
+                    ObjectSet set = (ObjectSet)relay.Call("adminpw", "ContentAccessor", "GetContents", new object[] { 1000, -1, channel }.Concat(list).ToArray());
+                    Assert.Equal(channel == channels[0] ? 1 : 0, set.TotalCount);
+                }
             }
         }
 
