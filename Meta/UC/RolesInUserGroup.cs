@@ -28,17 +28,17 @@ namespace Meta.UC
         public static void RemoveRolesFromUserGroup(int groupId, int[] roleIds)
         {
             string key = string.Format("rolesforusergroup-{0}", groupId);
-            // The cache entry is dropped before the provider call, so the next RolesForUserGroup
-            // reads from the provider.
-            MCache.Remove(key);
+            // The cache entry is dropped after the provider call, so no read in between can
+            // recache the old roles.
             UsersDataProvider.Instance().RemoveRolesFromUserGroup(groupId, roleIds);
+            MCache.Remove(key);
         }
 
         public static void AddRolesToUserGroup(int groupId, int[] roleIds)
         {
             string key = string.Format("rolesforusergroup-{0}", groupId);
-            MCache.Remove(key);
             UsersDataProvider.Instance().AddRolesToUserGroup(groupId, roleIds);
+            MCache.Remove(key);
         }
     }
 }
