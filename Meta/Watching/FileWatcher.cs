@@ -94,7 +94,7 @@ namespace Meta.Watching
         {
             //1.计算散列值
 
-            byte[] hashBuffer=new System.Security.Cryptography.MD5CryptoServiceProvider().ComputeHash(buffer);
+            byte[] hashBuffer=new System.Security.Cryptography.SHA256Managed().ComputeHash(buffer);
             //2.分别创建签名和验签对
             System.Security.Cryptography.CspParameters csp=new System.Security.Cryptography.CspParameters();
             // A named container makes the CSP reuse the same persisted key pair on every call
@@ -103,7 +103,7 @@ namespace Meta.Watching
             System.Security.Cryptography.RSACryptoServiceProvider rsaSign=new System.Security.Cryptography.RSACryptoServiceProvider( csp);
             System.Security.Cryptography.RSAPKCS1SignatureFormatter signer=new System.Security.Cryptography.RSAPKCS1SignatureFormatter(rsaSign);
             
-            signer.SetHashAlgorithm( "MD5" );
+            signer.SetHashAlgorithm( "SHA256" );
             // The public key is captured only on the first signing, and VerifySignature uses it,
             // so nothing can be verified before one signature has been made.
             if(!instance)
@@ -117,7 +117,7 @@ namespace Meta.Watching
 
         public static bool VerifySignature(byte[] buffer, byte[] signedHashValue)
         {
-            byte[] hashBuffer=new System.Security.Cryptography.MD5CryptoServiceProvider().ComputeHash(buffer);
+            byte[] hashBuffer=new System.Security.Cryptography.SHA256Managed().ComputeHash(buffer);
             //2.创建签名验证对
             System.Security.Cryptography.RSACryptoServiceProvider rsaVerify=new System.Security.Cryptography.RSACryptoServiceProvider();
             System.Security.Cryptography.RSAParameters parameter=new System.Security.Cryptography.RSAParameters();
@@ -127,7 +127,7 @@ namespace Meta.Watching
             parameter.Exponent = publicKey.Exponent;
             rsaVerify.ImportParameters(parameter);
             System.Security.Cryptography.RSAPKCS1SignatureDeformatter verifier=new System.Security.Cryptography.RSAPKCS1SignatureDeformatter(rsaVerify);
-            verifier.SetHashAlgorithm( "MD5");
+            verifier.SetHashAlgorithm( "SHA256");
             return verifier.VerifySignature(hashBuffer,signedHashValue);
 
         }
