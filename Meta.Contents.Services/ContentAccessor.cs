@@ -298,7 +298,7 @@ namespace Meta.Contents.Services
 				 att=Attachments.GetAttachment(id);
 			}
 			string path = SiteConfig.GetConfig().UploadfilesPath;
-			string exp=Path.GetExtension(file);
+			string exp=Path.GetExtension(file).TrimStart('.');
 			if (string.IsNullOrEmpty(dir))
 			{
 				string sdir = DateTime.Now.ToString("yyyyMM");				
@@ -343,7 +343,7 @@ namespace Meta.Contents.Services
 		public string UploadImage(string filename,byte[] bates)
 		{
 			string path = SiteConfig.GetConfig().UploadfilesPath;
-			string exp = Path.GetExtension(filename);
+			string exp = Path.GetExtension(filename).TrimStart('.');
 			if (!StringHelper.InArray(exp.TrimStart('.'), new string[] { "jpg", "jpeg", "jpe", "gif", "png" }, true))
 				throw new System.ApplicationException("不允许的文件类型");
 			string sdir = DateTime.Now.ToString("yyyyMM");

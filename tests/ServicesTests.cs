@@ -428,6 +428,7 @@ namespace Meta.Tests
 
                 string image = (string)relay.Call("adminpw", "ContentAccessor", "UploadImage", "x.png", new byte[] { 1, 2, 3 });
                 Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(site.Root, image.Substring(2))));
+                Assert.DoesNotContain("..", image);
             }
         }
 
