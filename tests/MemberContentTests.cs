@@ -100,6 +100,19 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void PostFormTagsKeepTheStateTheChannelGivesWhenTheFormHasAStateFieldOfItsOwn()
+        {
+            string cid = Channel("forms", "1000", "0"), asks = Channel("askforms", "1004", "0");
+            Browser hal = site.Register("hal");
+            // The forms carry a field of their own, an address's state, named like the content's approval state.
+            Func<Type, string, string> post = (tag, form) => hal.Send("tag.ashx?key=" + Meta.Generating.Tags.DynamicCreater.DESEncode(tag.AssemblyQualifiedName), form);
+            Assert.Contains("提交成功", post(typeof(Meta.Contents.Tags.Post), "cid=" + cid + "&Subject=Form post&State=Ohio"));
+            Assert.Equal(2, Convert.ToInt32(site.Scalar("select State from meta_article where Subject='Form post' and UserName='hal'")));
+            Assert.Contains("提交成功", post(typeof(Meta.Contents.Tags.AttPost), "cid=" + asks + "&oid=" + Guid.NewGuid() + "&Subject=Form ask&State=Ohio"));
+            Assert.Equal(2, Convert.ToInt32(site.Scalar("select State from meta_ask where Subject='Form ask' and UserName='hal'")));
+        }
+
+        [Fact]
         public void MemberPublishesACouponAndAnEventThroughTheSameEditor()
         {
             string coupons = Channel("coupons", "1009", "-1"), events = Channel("events", "1008", "-1");

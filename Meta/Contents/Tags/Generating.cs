@@ -589,7 +589,7 @@ namespace Meta.Contents.Tags
             {
                 foreach (PropertyInfo property in content.GetType().GetProperties())
                 {
-                    if (property.CanWrite && (property.Name.ToLower() != "channelid"))
+                    if (property.CanWrite && !StringHelper.InArray(property.Name, new string[] { "channelid", "contentid", "ownerid", "state", "adminid" }, true))
                     {
                         string s = request[property.Name];
                         if (s != null)
@@ -861,7 +861,7 @@ namespace Meta.Contents.Tags
             {
                 foreach (PropertyInfo property in content.GetType().GetProperties())
                 {
-                    if (property.CanWrite && (property.Name.ToLower() != "channelid"))
+                    if (property.CanWrite && !StringHelper.InArray(property.Name, new string[] { "channelid", "contentid", "state", "adminid" }, true))
                     {
                         string s = request[property.Name];
                         if (s != null)
