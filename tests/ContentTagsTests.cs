@@ -141,6 +141,13 @@ namespace Meta.Tests
             Assert.Equal("<script>window.location.href='http://localhost/list.html';</script>", Callback(query + "secret"));
             Assert.Contains("alert('登录失败：用户名或密码错误!')", Callback(query + "wrong"));
         }
+
+        [Fact]
+        public void AttachmentPostFormTagPostsTheOwnerItsHandlerReads()
+        {
+            Guid owner = Guid.NewGuid();
+            Assert.Contains("&oid=" + owner + "&", Render("<cms:AttPost cid=\"" + local.ChannelId + "\" oid=\"" + owner + "\">x</cms:AttPost>"));
+        }
     }
 
     /// <summary>

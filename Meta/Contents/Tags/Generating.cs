@@ -652,7 +652,7 @@ namespace Meta.Contents.Tags
 
         protected override string GetPostPage()
         {
-            return string.Concat(new object[] { base.GetPostPage(), "?cid=", base.Attributes.GetInt("cid"), "&gid=", base.Attributes["oid"], "&t=", base.Attributes["type"] });
+            return string.Concat(new object[] { base.GetPostPage(), "?cid=", base.Attributes.GetInt("cid"), "&oid=", base.Attributes["oid"], "&t=", base.Attributes["type"] });
         }
 
         private string GetResult(string message)
