@@ -255,6 +255,19 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void SiteFileIsUploadedIntoTheFolderShown()
+        {
+            Browser browser = site.AdminBrowser();
+            string page = browser.Get("admin/sitefiles.aspx?cif=upload");
+            // What the page's upload control posts: the file, with the page's session id and folder.
+            browser.Url = "a.ashx?ASPSESSID=" + Regex.Match(page, "\"ASPSESSID\":\"([^\"]+)\"").Groups[1].Value + "&path=" + Regex.Match(page, "\"path\":\"([^\"]+)\"").Groups[1].Value;
+            browser.Page = "name=\"Filedata\"";
+            browser.Referer = "http://127.0.0.1/admin/sitefiles.aspx?cif=upload";
+            Assert.Equal("chart.txt", browser.Upload("Filedata", "chart.txt", System.Text.Encoding.ASCII.GetBytes("chart\n")));
+            Assert.Equal("chart\n", File.ReadAllText(SitePath("upload/chart.txt")));
+        }
+
+        [Fact]
         public void VoucherCodesAreIssuedForAnActivityAndSent()
         {
             Guid activity = Guid.NewGuid();

@@ -121,7 +121,7 @@ namespace Meta.Contents
 							{
 								fsoName = fsoName + ".config";
 							}
-							string fsoPath = Path.GetFullPath(MContext.MapPath("~/"+HttpUtility.UrlDecode(path)+"/"+fsoName ));
+							string fsoPath = Path.GetFullPath(MContext.MapPath("~/"+HttpUtility.UrlDecode(path).TrimStart('/')+"/"+fsoName ));
 							if(!fsoPath.StartsWith(fsoRoot , StringComparison.OrdinalIgnoreCase))
 							{
 								Error(context , 403);
