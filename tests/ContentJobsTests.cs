@@ -314,6 +314,10 @@ namespace Meta.Tests
                 string file = Path.Combine(site.Root, "upload", Attachments.GetAttachment(int.Parse(Upload(host, session, "marked.png", png, "&wm=1")[2])).FilePath);
                 Assert.NotEqual(png, File.ReadAllBytes(file));
                 Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(file), "v_" + Path.GetFileName(file))));
+
+                // A file into a folder of the site (the site files screen's upload) needs that screen's permission.
+                Assert.Equal("403", Upload(host, session, "note.txt", Encoding.ASCII.GetBytes("note"), "&path=/upload")[0]);
+                Assert.False(File.Exists(Path.Combine(site.Root, "upload", "note.txt")));
             }
         }
 

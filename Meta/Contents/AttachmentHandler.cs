@@ -114,6 +114,11 @@ namespace Meta.Contents
 						string path = context.Request["path"];
 						if(!string.IsNullOrEmpty( path ))
 						{
+							if(!Permissions.HasPermission(Meta.Web.UI.PermissionItem.FileUpload))
+							{
+								Error(context , 403);
+								return;
+							}
 							string fsoRoot = Path.GetFullPath(MContext.MapPath("~/")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 							string fsoName = Path.GetFileName( fileData.FileName );
 							// 存为配置文件，url地址无法访问
