@@ -321,6 +321,25 @@ namespace Meta.Tests
             }
         }
 
+        [Fact]
+        public void FilesOfTheRiskyTypesTakenByTheUploadControlAreStoredAsConfig()
+        {
+            using (Site site = InstalledSite())
+            {
+                Directory.CreateDirectory(Path.Combine(site.Root, "upload"));
+                File.WriteAllText(Path.Combine(site.Root, "files.aspx"), "<%@ Page Language=\"C#\" %><%@ Register TagPrefix=\"m\" Namespace=\"Meta.Controls\" Assembly=\"Meta\" %>"
+                    + "<form runat=\"server\"><m:ExtendFileUpload ID=\"up\" runat=\"server\"/></form>[<%= string.Join(\",\", up.FilesName) %>]");
+                UploadHost host = (UploadHost)ApplicationHost.CreateApplicationHost(typeof(UploadHost), "/", site.Root);
+                StringBuilder form = new StringBuilder();
+                foreach (Match field in Regex.Matches(host.Send("files.aspx", "")[2], "<input type=\"(?:hidden|submit)\" name=\"([^\"]+)\"[^>]*? value=\"([^\"]*)\""))
+                    form.Append("--XYZ\r\nContent-Disposition: form-data; name=\"" + field.Groups[1].Value + "\"\r\n\r\n" + HttpUtility.HtmlDecode(field.Groups[2].Value) + "\r\n");
+                form.Append("--XYZ\r\nContent-Disposition: form-data; name=\"File\"; filename=\"run.aspx\"\r\nContent-Type: text/plain\r\n\r\n<%@ Page %>\r\n--XYZ--\r\n");
+                string saved = Regex.Match(host.Send("files.aspx", "", null, null, "multipart/form-data; boundary=XYZ", Encoding.UTF8.GetBytes(form.ToString()))[2], "\\[(\\d+[^\\]]*)\\]").Groups[1].Value;
+                Assert.EndsWith(".aspx.config", saved);
+                Assert.True(File.Exists(Path.Combine(site.Root, "upload", saved)));
+            }
+        }
+
         private static Meta.Plugin.Article Indexed(Channel cn, string subject, string description)
         {
             Meta.Plugin.Article article = new Meta.Plugin.Article { ContentId = Guid.NewGuid(), Subject = subject, Description = description, Author = "ann", Body = "", ChannelId = cn.ChannelId, State = ApproveState.Approved, Dateline = DateTime.Now };

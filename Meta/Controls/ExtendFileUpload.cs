@@ -75,6 +75,8 @@ namespace Meta.Controls {
 					
 					if (!String.IsNullOrEmpty(fileName)) {//如果不为空
 						if(Rechristen) fileName = DateTime.Now.ToFileTime().ToString() + System.IO.Path.GetExtension(postedFile.FileName);
+						// 存为配置文件，url地址无法访问
+						if(StringHelper.InArray(System.IO.Path.GetExtension(fileName), Meta.Contents.SiteConfig.GetConfig().Filetypes.Split(','), true)) fileName = fileName + ".config";
 						fileArray.Add(SaveFile(postedFile, fileName));
 					}
 				}
