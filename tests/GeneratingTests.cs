@@ -162,6 +162,9 @@ namespace Meta.Tests
                 Assert.Contains("<p class=\\\"x\\\">part</p>", host.Get("tag.ashx", query, "http://localhost/index.html"));
                 // A request that comes from no page gets nothing.
                 Assert.Equal("", host.Get("tag.ashx", query, null));
+                // Nor does a file of the site outside the template folder.
+                File.WriteAllText(Path.Combine(site.Root, "note.htm"), "note");
+                Assert.Equal("", host.Get("tag.ashx", query.Replace("part.htm", "~/note.htm"), "http://localhost/index.html"));
                 // Called by name, the content goes in a script string: its apostrophe is escaped.
                 File.WriteAllText(Path.Combine(site.Root, "templets", "default", "it.htm"), "it's");
                 string called = host.Get("tag.ashx", query.Replace("tag=js", "tag=fun&fun=show&args=a").Replace("part.htm", "it.htm"), "http://localhost/index.html");

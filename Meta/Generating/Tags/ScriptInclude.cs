@@ -26,6 +26,8 @@ namespace Meta.Generating.Tags
             string src = request["src"];
             if (string.IsNullOrEmpty(src)) return "";
             src = TemplateHelper.ResolveUrl(src);
+            string root = System.IO.Path.GetFullPath(MContext.MapPath(TemplateHelper.GetTemplatePath)).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
+            if (!System.IO.Path.GetFullPath(MContext.MapPath(src)).StartsWith(root, StringComparison.OrdinalIgnoreCase)) return "";
             Template t = new Template(src);
             string d = t.Render();
             string managedJS = d.Replace("\"", "\\\"");
