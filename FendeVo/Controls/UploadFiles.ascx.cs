@@ -54,6 +54,8 @@ namespace FendeVo.Controls
 		private void btOK_Click(object sender, System.EventArgs e)
 		{
 			if(!fileUpload.HasFile)return ;
+			// 指定目录上传(文件管理)需文件管理的权限
+			if(MContext.Current.GetIntFromQueryString("f")==1) Validator.Check(PermissionAccess.Admin,FendeVo.Publishing.ConsolePermissions.SystemConsole);
 
 			string path = Page.Server.MapPath(this.path);
 			if(MContext.Current.GetIntFromQueryString("f")!=1 && !string.IsNullOrEmpty(GeneralConfig.FileUrl))

@@ -45,6 +45,11 @@ namespace FendeVo.Controls
         {
             if (this.fileUpload.HasFile)
             {
+                // 指定目录上传(文件管理)需文件管理的权限
+                if (MContext.Current.GetIntFromQueryString("f") == 1)
+                {
+                    Validator.Check(Meta.Web.Security.PermissionAccess.Admin, FendeVo.Publishing.ConsolePermissions.SystemConsole);
+                }
                 if (HasParentSegment(this.path))
                 {
                     Messages.RedirectErrorPage(MContext.GetString("msg_invalidfiletype"));
