@@ -141,7 +141,7 @@ namespace Meta.Tests
             object att = site.Scalar("select max(Id) from meta_attachments");
             site.Scalar("update meta_article set Body = '<img src=\"/upload/a.jpg\" />', HasImage = 1, Attachfiles = '" + att + "' where Id = 1");
             site.Scalar("insert into meta_picture (ContentId, Subject, ChannelId, State, TotalView, Images) values (newid(), 'Album', 1, 2, 0, '" + att + "')");
-            site.Scalar("insert into meta_classified (ContentId, Subject, ChannelId, State, Body) values (newid(), 'Bike', 1, 2, '<img src=\"/upload/b.jpg\" />')");
+            site.Scalar("insert into meta_classified (ContentId, Subject, ChannelId, State, Body, PageUrl) values (newid(), 'Bike', 1, 2, '<img src=\"/upload/b.jpg\" />', 'http://example.com/bike''s.html')");
             Browser browser = site.Browser();
             string page = Template(browser, "art_show.htm", "[<plugin:Pic>{Subject}{TotalView,tag='js'}:<ImagePage>{Title}={ImageUrl};</ImagePage></plugin:Pic>][<plugin:AttArt cids=\"1\" pagesize=\"5\">{Subject};</plugin:AttArt>]"
                 + "<plugin:AttImgs id=\"a\" cid=\"1\" /><plugin:ClsRotator id=\"c\" cids=\"1\" /><plugin:Carousel id=\"k\" cids=\"1\" /><plugin:DRotator id=\"d\" cids=\"1\" />"
@@ -152,6 +152,8 @@ namespace Meta.Tests
             Assert.Equal(1, Convert.ToInt32(site.Scalar("select TotalView from meta_picture")));
             Assert.Contains("ro.add('Cover','/t.ashx?src=/upload/a.jpg&s=2&w=240&h=160','');", page);
             Assert.Contains("imgc1.src='/t.ashx?src=%2fupload%2fb.jpg&s=2&w=240&h=160';imgc1.title='Bike';", page);
+            // The classified's page address keeps its quote inside the script string.
+            Assert.Contains("urlc1.src='http://example.com/bike\\u0027s.html';", page);
             string rotated = "ro.add('欢迎使用UECMS','/t.ashx?src=%2fupload%2fa.jpg&s=2&w=240&h=160','/news/";
             Assert.Contains(rotated, page);
             Assert.Contains(rotated, browser.Send(Regex.Match(page, "<script  src='/(tag.ashx\\?tag=js[^']*)'").Groups[1].Value, null));

@@ -115,7 +115,7 @@ namespace Meta.Tests
         public void ImageTagsShowTheChannelsArticlesThatHaveImages()
         {
             Channel cn = Channels.ChannelAltering(new Channel { ChannelName = "photos", ContentType = 1000 }, ActionType.Add);
-            Accessor.Access(new Article { ContentId = Guid.NewGuid(), Subject = "With image", Body = "<img src=\"/upload/a.jpg\" />", ChannelId = cn.ChannelId, State = ApproveState.Approved }, ActionType.Add);
+            Accessor.Access(new Article { ContentId = Guid.NewGuid(), Subject = "With image", Body = "<img src=\"/upload/a.jpg\" />", PageUrl = "http://example.com/it's.html", ChannelId = cn.ChannelId, State = ApproveState.Approved }, ActionType.Add);
             Accessor.Access(new Article { ContentId = Guid.NewGuid(), Subject = "Text only", Body = "<p>x</p>", ChannelId = cn.ChannelId, State = ApproveState.Approved }, ActionType.Add);
             string folder = "~/templets/p" + Guid.NewGuid().ToString("N") + "/";
             Directory.CreateDirectory(MContext.MapPath(folder));
@@ -125,7 +125,8 @@ namespace Meta.Tests
             string html = template.Render();
             Directory.Delete(MContext.MapPath(folder), true);
             Assert.Contains("[With image=%2fupload%2fa.jpg;]", html);
-            Assert.Contains("ro.add('With image','/t.ashx?src=%2fupload%2fa.jpg&s=2&w=80&h=60'", html);
+            // The page address keeps its quote inside the script string.
+            Assert.Contains("ro.add('With image','/t.ashx?src=%2fupload%2fa.jpg&s=2&w=80&h=60','http://example.com/it\\u0027s.html');", html);
         }
 
         [Fact]

@@ -100,8 +100,8 @@ namespace Meta.Plugin
             {
                 i = i + 1;
                 //调用图片
-                image += "img" + id + i + "=new Image ();img" + id + i + ".src='" + relativeUrl + "t.ashx?src=" + c.ImageUrl + "&s=2&w=" + w + "&h=" + h + "';img" + id + i + ".title='" + System.Web.HttpUtility.JavaScriptStringEncode(StringHelper.UnicodeSubString(c.Subject, len, rep)) + "';\n";
-                url += "url" + id + i + "=new Image ();url" + id + i + ".src='" + c.PageUrlB + "';\n";
+                image += "img" + id + i + "=new Image ();img" + id + i + ".src='" + relativeUrl + "t.ashx?src=" + System.Web.HttpUtility.JavaScriptStringEncode(c.ImageUrl) + "&s=2&w=" + w + "&h=" + h + "';img" + id + i + ".title='" + System.Web.HttpUtility.JavaScriptStringEncode(StringHelper.UnicodeSubString(c.Subject, len, rep)) + "';\n";
+                url += "url" + id + i + "=new Image ();url" + id + i + ".src='" + System.Web.HttpUtility.JavaScriptStringEncode(c.PageUrlB) + "';\n";
             }
             //补充空栏目
             count = _set.List.Count;

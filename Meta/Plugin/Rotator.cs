@@ -84,7 +84,7 @@ namespace Meta.Plugin
                 string imageSrc = siteUrl+"t.ashx?src=" + a.ImageUrl + "&s=2&w=" + w + "&h=" + h;
                 string subject = StringHelper.UnicodeSubString(a.Subject, leng, end);
                 string url = a.PageUrlB;
-                sb.Append("ro.add('" + System.Web.HttpUtility.JavaScriptStringEncode(subject) + "','" + imageSrc + "','" + url + "');\n");
+                sb.Append("ro.add('" + System.Web.HttpUtility.JavaScriptStringEncode(subject) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(imageSrc) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(url) + "');\n");
             }
             sb.Append("ro.play();\n");
             sb.Append("</script>\n");
