@@ -140,7 +140,7 @@ namespace Meta.Tests
             site.Scalar("insert into meta_attachments (FileName, FilePath, Description) values ('a.jpg', '/upload/a.jpg', 'Cover')");
             object att = site.Scalar("select max(Id) from meta_attachments");
             site.Scalar("update meta_article set Body = '<img src=\"/upload/a.jpg\" />', HasImage = 1, Attachfiles = '" + att + "' where Id = 1");
-            site.Scalar("insert into meta_picture (ContentId, Subject, ChannelId, State, TotalView, Images) values (newid(), 'Album', 1, 2, 0, '" + att + "')");
+            site.Scalar("insert into meta_picture (ContentId, Subject, ChannelId, State, TotalView, Images, UserName) values (newid(), 'Album', 1, 2, 0, '" + att + "', 'Kim \"K\" Lee')");
             site.Scalar("insert into meta_classified (ContentId, Subject, ChannelId, State, Body, PageUrl) values (newid(), 'Bike', 1, 2, '<img src=\"/upload/b.jpg\" />', 'http://example.com/bike''s.html')");
             Browser browser = site.Browser();
             string page = Template(browser, "art_show.htm", "[<plugin:Pic>{Subject}{TotalView,tag='js'}:<ImagePage>{Title}={ImageUrl};</ImagePage></plugin:Pic>][<plugin:AttArt cids=\"1\" pagesize=\"5\">{Subject};</plugin:AttArt>]"
@@ -150,6 +150,8 @@ namespace Meta.Tests
             Assert.Contains(":Cover=/upload/a.jpg;][欢迎使用UECMS;]", page);
             Assert.Equal("document.write(\"0\")", browser.Send(Regex.Match(page, "\\[Album<script  src='/(tag.ashx[^']*)'").Groups[1].Value, null));
             Assert.Equal(1, Convert.ToInt32(site.Scalar("select TotalView from meta_picture")));
+            // A value with quotes stays inside the script's string.
+            Assert.Equal("document.write(\"Kim \\\"K\\\" Lee\")", site.AdminBrowser().Send(Regex.Match(page, "\\[Album<script  src='/(tag.ashx[^']*)'").Groups[1].Value.Replace("get=TotalView", "get=UserName"), null));
             Assert.Contains("ro.add('Cover','/t.ashx?src=/upload/a.jpg&s=2&w=240&h=160','');", page);
             Assert.Contains("imgc1.src='/t.ashx?src=%2fupload%2fb.jpg&s=2&w=240&h=160';imgc1.title='Bike';", page);
             // The classified's page address keeps its quote inside the script string.

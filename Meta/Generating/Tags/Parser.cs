@@ -911,7 +911,7 @@ namespace Meta.Generating.Tags
             if (request["tag"] == "fun") {
                 return TypeFormatting.Format(o, att);
             } else {
-                return "document.write(\"" + TypeFormatting.Format(o, att) + "\")";
+                return "document.write(\"" + System.Web.HttpUtility.JavaScriptStringEncode(TypeFormatting.Format(o, att)) + "\")";
             }
         }
 
