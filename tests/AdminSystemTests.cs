@@ -233,6 +233,9 @@ namespace Meta.Tests
             Assert.True(Directory.Exists(SitePath("upload/photos")));
             string page = browser.Get();
             Assert.Contains("divClick(this,&#39;:photos&#39;)", page);
+            // A file name with a quote stays inside the click handler's string.
+            File.WriteAllText(SitePath("upload/o'neil.txt"), "x");
+            Assert.Contains("divClick(this,&#39;o\\u0027neil.txt&#39;)", browser.Get());
             Assert.Matches("function divClick\\(e,name\\)\\{\\s*document.getElementById\\('[^']*SelectFile'\\)", page);
             // The upload control's button and progress have their places.
             Assert.Contains("<span id=\"spanButtonPlaceholder\"></span><div id=\"divFileProgressContainer\"></div>", page);

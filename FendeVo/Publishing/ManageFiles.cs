@@ -385,8 +385,8 @@ namespace FendeVo.Publishing
 					Panel FileDiv=new Panel();
 					FileDiv.CssClass="fileholder";
 					FileDiv.Attributes["unselectable"]="on";
-					FileDiv.Attributes["onclick"]="divClick(this,':"+FullPath.Substring(FullPath.LastIndexOf("\\")+1)+"');";
-					FileDiv.Attributes["ondblclick"]="window.navigate('"+Page.Request.Url.AbsolutePath+"?cif="+FullPath.Replace(smapp,"").Replace("\\","\\\\")+"');";
+					FileDiv.Attributes["onclick"]="divClick(this,':"+HttpUtility.JavaScriptStringEncode(FullPath.Substring(FullPath.LastIndexOf("\\")+1))+"');";
+					FileDiv.Attributes["ondblclick"]="window.navigate('"+Page.Request.Url.AbsolutePath+"?cif="+HttpUtility.JavaScriptStringEncode(FullPath.Replace(smapp,""))+"');";
 					
 					FileDiv.Controls.Add(image);
 					
@@ -485,7 +485,7 @@ namespace FendeVo.Publishing
 					
 					Panel FileDiv=new Panel();
 					FileDiv.CssClass="fileholder";
-					FileDiv.Attributes["onclick"]="divClick(this,'"+File1+"');";
+					FileDiv.Attributes["onclick"]="divClick(this,'"+HttpUtility.JavaScriptStringEncode(File1)+"');";
 					FileDiv.Controls.Add(image);
 					
 					Panel FileHolderTable=new Panel();

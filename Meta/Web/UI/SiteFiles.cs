@@ -357,8 +357,8 @@ namespace Meta.Web.UI
 
                         fileHolder.CssClass = "fileholder";
                         fileHolder.Attributes["unselectable"] = "on";
-                        fileHolder.Attributes["onclick"] = "divClick(this,':" + Path.GetFileName(path) + "');";
-                        fileHolder.Attributes["ondblclick"] = "window.location.href='" + Page.Request.Url.AbsolutePath + "?cif=" + path.Replace(rootDir, "").Replace("\\", "\\\\") + "';";
+                        fileHolder.Attributes["onclick"] = "divClick(this,':" + HttpUtility.JavaScriptStringEncode(Path.GetFileName(path)) + "');";
+                        fileHolder.Attributes["ondblclick"] = "window.location.href='" + Page.Request.Url.AbsolutePath + "?cif=" + HttpUtility.JavaScriptStringEncode(path.Replace(rootDir, "")) + "';";
                         //添加子对象
                         fileHolder.Controls.Add(iconImage);
                     
@@ -466,7 +466,7 @@ namespace Meta.Web.UI
                     {
                         Panel fileHolder = new Panel();
                         fileHolder.CssClass = "fileholder";
-                        fileHolder.Attributes["onclick"] = "divClick(this,'" + theFile + "');";
+                        fileHolder.Attributes["onclick"] = "divClick(this,'" + HttpUtility.JavaScriptStringEncode(theFile) + "');";
                         fileHolder.Controls.Add(filething);
 
                         Panel filespacer = new Panel();

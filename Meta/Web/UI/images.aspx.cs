@@ -392,8 +392,8 @@ function app(c)
                         Panel p = new Panel();
                         p.CssClass = "fileholder";
                         p.Attributes["unselectable"] = "on";
-                        p.Attributes["onclick"] = "divClick(this,'" + path.Substring(path.LastIndexOf(Path.DirectorySeparatorChar) + 1) + "');";
-                        p.Attributes["ondblclick"] = "window.location.href='" + Page.Request.Url.AbsolutePath + "?c=" + HttpUtility.JavaScriptStringEncode(Page.Request["c"]) + "&cif=" + path.Replace(rootPath, "").Replace("\\", "\\\\") + "';";
+                        p.Attributes["onclick"] = "divClick(this,'" + HttpUtility.JavaScriptStringEncode(path.Substring(path.LastIndexOf(Path.DirectorySeparatorChar) + 1)) + "');";
+                        p.Attributes["ondblclick"] = "window.location.href='" + Page.Request.Url.AbsolutePath + "?c=" + HttpUtility.JavaScriptStringEncode(Page.Request["c"]) + "&cif=" + HttpUtility.JavaScriptStringEncode(path.Replace(rootPath, "")) + "';";
                         p.Controls.Add(Folder);
                         Panel cont = new Panel();
                         cont.CssClass = "filespacer";
@@ -478,7 +478,7 @@ function app(c)
 
                             Panel p = new Panel();
                             p.CssClass = "fileholder";
-                            p.Attributes["onclick"] = "divClick(this,'" + fileName + "');";
+                            p.Attributes["onclick"] = "divClick(this,'" + HttpUtility.JavaScriptStringEncode(fileName) + "');";
                             p.Attributes["ondblclick"] = "app('" + HttpUtility.JavaScriptStringEncode(Page.Request["c"]) + "')";
                             p.Controls.Add(Thumbnail);
                             Panel cont = new Panel();
