@@ -21,6 +21,7 @@ namespace Meta.Web.Guestbook
 				if(id > -1)
 				{
 					Guestbook data = GuestbookAccess.GetGuestbook(id,true);
+					if(data != null && !data.Display) data = null;
 					this.DataSource = data;					
 					DataBind();
 				}
