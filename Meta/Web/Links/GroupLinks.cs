@@ -53,11 +53,11 @@ namespace Meta.Web.Links
             for (int i = 0; i < enums.Count; i++)
             {
                 // Each entry is a pair: [0] is the group's enum item and [1] is that group's page
-                // of links, with every state included.
+                // of approved links, as the Link tag lists them.
                 object[] o = new object[2];
                 o[0] = enums[i];
 
-                ObjectSet links = HotlinkAccess.GetHotlinks(enums[i].Id, pageIndex, pageSize);
+                ObjectSet links = HotlinkAccess.GetHotlinks(enums[i].Id, ApproveState.Allow, pageIndex, pageSize);
                 o[1] = (List<object>)links.List;
                 result[i] = o;
             }
