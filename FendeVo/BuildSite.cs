@@ -84,8 +84,8 @@ namespace FendeVo
                         {
                             Log.WriteError(DateTime.Now + "   执行计划任务整站生成 " + channel.ChannelName + "时发生错误\r\n" + ex.ToString());
                         }
+                        Log.WriteInfo(DateTime.Now + "已生成栏目:" + channel.ChannelName);
                     }
-                    Log.WriteInfo(DateTime.Now + "已生成栏目:" + channel.ChannelName);
                 }
                 // The theme comes from the "templatetheme" setting; sortId -1 requests templates
                 // of every category.
