@@ -21,7 +21,7 @@ namespace FendeVo.Publishing
 
         protected override void AttachChildControls()
         {
-            Validator.Check(Web.Security.PermissionAccess.Admin, Meta.UC.Validator.MemberAdmin);
+            Validator.Check(Meta.Web.Security.PermissionAccess.Admin, Meta.UC.Validator.MemberAdmin);
             btSet = this.FindControl("btSet") as Button;
             txtRole = this.FindControl("txtRole") as TextBox;
             btSet.Click+=new EventHandler(btSet_Click);
