@@ -344,7 +344,7 @@ namespace Meta.Contents.Services
 		{
 			string path = SiteConfig.GetConfig().UploadfilesPath;
 			string exp = Path.GetExtension(filename).TrimStart('.');
-			if (!StringHelper.InArray(exp.TrimStart('.'), new string[] { "jpg", "jpeg", "jpe", "gif", "png" }, true))
+			if (!StringHelper.InArray(exp, new string[] { "jpg", "jpeg", "jpe", "gif", "png" }, true))
 				throw new System.ApplicationException("不允许的文件类型");
 			string sdir = DateTime.Now.ToString("yyyyMM");
 			string dir = sdir + "/" + System.DateTime.Now.ToFileTime() + "." + exp;

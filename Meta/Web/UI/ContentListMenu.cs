@@ -184,7 +184,7 @@ namespace Meta.Web.UI
             if (!Permissions.Validate(c.ChannelId, (int)Accesstypes.Manage))
                 return;
             Accessor.PropertiesUpdate(args[2], gid, new string[] { "State", "ApprovedBy" }, new object[] { 3, Users.CurrentUser.NickName });
-            Meta.Contents.Accessor.DeletePage(Accessor.GetContent(args[2],gid));
+            Meta.Contents.Accessor.DeletePage(c);
             AppflowInstance appflow = Approvals.GetAppflowInstance(gid);
             if (appflow != null)
             {
