@@ -385,6 +385,8 @@ namespace Meta.Install
             try
             {
                 Users.CreateUser(username, username, password, email, "??", "!!", 1, 1, out status);
+                if (status != UserCreateStatus.Success)
+                    throw new Exception(status.ToString());
 
                 Meta.Generating.GeneratConfig cfg = GeneratConfig.GetConfig();
                 cfg.Hostpath = Request.Url.Scheme + "://" + txtSiteurl.Text.Substring(0, txtSiteurl.Text.Length - MContext.ApplicationPath.Length);
