@@ -231,5 +231,18 @@ namespace Meta.Tests
             joe.Send("track.ashx?url=http%3A%2F%2Flocalhost%2Fmember%2F&tit=centre&ref=", null);
             Assert.NotNull(joe.Cookie("META_ANONYMOUSUSER"));
         }
+
+        [Fact]
+        public void AContentWrapBoxShowsItsContentToTheGroupsListed()
+        {
+            Browser hal = site.Register("hal");
+            site.Scalar("insert into meta_article (ContentId, UserId, Subject, Dateline, SortOrder, State, ChannelId) values (newid(), 1, 'Boxed news', getdate(), 0, 2, 1)");
+            object id = site.Scalar("select max(Id) from meta_article"), group = site.Scalar("select GroupId from meta_users where UserName='hal'");
+            foreach (string groups in new[] { group + ",99", "99" })
+                File.WriteAllText(Path.Combine(site.Site.Root, "wrap" + groups.Length + ".aspx"), "<%@ Page Language=\"C#\" %><%@ Register TagPrefix=\"mm\" Namespace=\"Meta.Member.Controls\" Assembly=\"Meta.Member\" %>"
+                    + "<mm:ContentWrapBox runat=\"server\" ContentType=\"art\" ContentId=\"" + id + "\" GroupIds=\"" + groups + "\"></mm:ContentWrapBox>");
+            Assert.Contains("Boxed news", hal.Get("wrap" + (group + ",99").Length + ".aspx"));
+            Assert.DoesNotContain("Boxed news", hal.Get("wrap2.aspx"));
+        }
     }
 }

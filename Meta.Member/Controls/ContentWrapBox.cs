@@ -23,8 +23,8 @@ namespace Meta.Member.Controls
 				if(!StringHelper.InArray(Users.CurrentUser.GroupId.ToString(),GroupIds.Split(','),true))
 				{
 					Visible = false;
+					return;
 				}
-				return;
 			}
 			int cid = this.ContentId;
 			if(cid < 0)
