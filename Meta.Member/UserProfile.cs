@@ -100,7 +100,7 @@ namespace Meta.Member
 
 			public Total(int userid, int channelid,string type)
 			{
-				ObjectSet c = Accessor.GetContents(type,userid, 1, 1, new SortOrder(SortOrderFlags.Desc));
+				ObjectSet c = Accessor.GetContents(type,userid, new int[]{channelid}, new int[]{}, DateTime.MinValue, DateTime.MinValue, 1, 1, new SortOrder(SortOrderFlags.Desc));
 				count = c.TotalCount;
 				if (c.HasData)
 				{

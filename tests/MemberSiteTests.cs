@@ -244,5 +244,19 @@ namespace Meta.Tests
             Assert.Contains("Boxed news", hal.Get("wrap" + (group + ",99").Length + ".aspx"));
             Assert.DoesNotContain("Boxed news", hal.Get("wrap2.aspx"));
         }
+
+        [Fact]
+        public void AMembersArticleStatisticsKeepToTheChannelAsked()
+        {
+            object other = site.Scalar("select max(ChannelId) from meta_channels");
+            foreach (object cid in new[] { 1, other, other })
+                site.Scalar("insert into meta_article (ContentId, UserId, Subject, Dateline, SortOrder, State, ChannelId) values (newid(), 9000, 'in " + cid + "', getdate(), 0, 2, " + cid + ")");
+            // Sta: the member's articles in the channel given; with no channel, in all.
+            File.WriteAllText(Path.Combine(site.Site.Root, "sta.aspx"), "<%@ Page Language=\"C#\" %><% var t = new Meta.Member.UserProfile { UserId = 9000 }.Sta(Request[\"c\"], \"art\"); %><%= t.Count %>:<%= t.Last.Subject %>");
+            Browser b = site.Browser();
+            Assert.Equal("2:in " + other, b.Get("sta.aspx?c=" + other));
+            Assert.Equal("1:in 1", b.Get("sta.aspx?c=1"));
+            Assert.StartsWith("3:", b.Get("sta.aspx"));
+        }
     }
 }
