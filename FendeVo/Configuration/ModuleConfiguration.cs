@@ -112,7 +112,7 @@ namespace FendeVo.Configuration
 
         public static string GetControlPath()
         {
-            string r = AppSettings.GetValue("modulepagepath");
+            string r = AppSettings.GetValue("modulecontrolpath");
             if (string.IsNullOrEmpty(r)) r = "/skins/modules/";
             // A value not starting with '~' is taken as relative to the theme, e.g.
             // "/skins/modules/" becomes the theme path + "/skins/modules/".
@@ -125,7 +125,7 @@ namespace FendeVo.Configuration
 
         public static string GetPagePath()
         {
-            string r = AppSettings.GetValue("modulecontrolpath");
+            string r = AppSettings.GetValue("modulepagepath");
             // Returned as is, with no theme prefix.
             if (string.IsNullOrEmpty(r)) r = "~/admin/modules/";
             return r;
