@@ -99,7 +99,7 @@ namespace FendeVo.Controls
 
                 try
                 {
-                    e.Row.Cells[4].Text = Meta.Passport.Users.GetUser(int.Parse(e.Row.Cells[4].Text)).UserName;
+                    e.Row.Cells[8].Text = Meta.Passport.Users.GetUser(int.Parse(e.Row.Cells[8].Text)).UserName;
                 }
                 catch { }
             }
@@ -172,6 +172,12 @@ namespace FendeVo.Controls
             c = new BoundField();
             c.HeaderText = MContext.GetString("cpt_state");
             c.DataField = "state";
+            c.ItemStyle.Width = 100;
+            gridView.Columns.Add(c);
+
+            c = new BoundField();
+            c.HeaderText = MContext.GetString("cpt_user");
+            c.DataField = "userId";
             c.ItemStyle.Width = 100;
             gridView.Columns.Add(c);
 
