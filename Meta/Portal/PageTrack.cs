@@ -55,8 +55,8 @@ namespace Meta.Portal
                 postValues += this[key];
             }
 
-            code.Append("var data = '" + postValues + "';\n");
-            code.Append("var url = '" + PostUrl + "?key=" + postKeys + "';\n");
+            code.Append("var data = '" + System.Web.HttpUtility.JavaScriptStringEncode(postValues) + "';\n");
+            code.Append("var url = '" + PostUrl + "?key=" + System.Web.HttpUtility.JavaScriptStringEncode(postKeys) + "';\n");
             // Without a receiving element id, null is passed as the target.
             if (string.IsNullOrEmpty(ReceiveElement))
             {
