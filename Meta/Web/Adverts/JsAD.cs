@@ -127,7 +127,7 @@ window.setInterval('[function]()',1)
                     fmt.Add("function", clientid + "_float");
                     Template.Script.RegisterScript("Floater_Script_" + clientid, fmt.Format(script));
 
-                    string html = "<div id=\"" + clientid + "\" style=\"z-index:99;position:absolute;";
+                    string html = "<div id=\\\"" + clientid + "\\\" style=\\\"z-index:99;position:absolute;";
                     // Offsets of -1 are left out. A left offset takes precedence over right, and
                     // right defaults to 0, so without left the div sits at right:0px.
                     if (top > -1) html += "top:" + top.ToString() + "px;";
@@ -135,7 +135,7 @@ window.setInterval('[function]()',1)
                     else if (right > -1) html += "right:" + right.ToString() + "px;";
                     html += "width:" + ad.Width + ";height:" + ad.Height + ";";
                     if (alpha > 0) html += "alpha(opacity=" + alpha.ToString() + ")";
-                    html += "\">";
+                    html += "\\\">";
                     html += adContent;
                     html += "</div>";
 
