@@ -360,6 +360,10 @@ namespace Meta.Tests
             Assert.True(check.Checked);
             ((IValue)check).Value = "yes";
             Assert.False(check.Checked);
+            // The change handler is on the box from its first render.
+            StringWriter box = new StringWriter();
+            new MetaCheckBox { ID = "box", OnChange = "toggle" }.RenderControl(new HtmlTextWriter(box));
+            Assert.Contains("onclick=\"toggle(this.checked)", box.ToString());
 
             MetaImage image = new MetaImage { Path = "/img" };
             image.Value = "a.png";

@@ -31,19 +31,19 @@ namespace Meta.Controls
         }
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
-            // The base attributes are written first, so an onclick added here only shows up in
-            // later renders.
             base.AddAttributesToRender(writer);
-            if (!string.IsNullOrEmpty(OnChange))
-            {
-                // The handler is called with the new state, e.g. onclick="toggle(this.checked)".
-                Attributes.Add("onclick", OnChange + "(this.checked)");
-            }
         }
         protected override void Render(System.Web.UI.HtmlTextWriter writer)
         {
             // The text is rewritten in place each time it renders.
             Text = ResourceLoader.Replace(Text);
+            // The onclick is added before the base render reads the attributes, so it is there
+            // from the first render on.
+            if (!string.IsNullOrEmpty(OnChange))
+            {
+                // The handler is called with the new state, e.g. onclick="toggle(this.checked)".
+                Attributes.Add("onclick", OnChange + "(this.checked)");
+            }
             base.Render(writer);
         }
 
