@@ -29,7 +29,7 @@ namespace Meta.Tests
                 conn.Open();
                 new SqlCommand(@"create table meta_EnumItem (id int identity(1,1) primary key, code nvarchar(50), parentid int, enumtype nvarchar(50))
                     create table meta_EnumType (id int identity(1,1), code nvarchar(50) primary key, name nvarchar(50), haschild bit, access bit, description nvarchar(200))
-                    create table meta_note (id int identity(1,1) primary key, title nvarchar(100), dateline datetime, state int)", conn).ExecuteNonQuery();
+                    create table meta_note (id int identity(1,1) primary key, title nvarchar(100), dateline datetime, state int, edited datetime null)", conn).ExecuteNonQuery();
             }
             EntityConfig.GetConfig().Items.Add(new Entity { Code = "note", Assembly = typeof(Note).AssemblyQualifiedName });
         }
@@ -74,6 +74,15 @@ namespace Meta.Tests
 
             DataHelper.Access("note", note, ActionType.Remove);
             Assert.Null(DataHelper.Get("note", id));
+        }
+
+        [Fact]
+        public void NoteIsAddedWhileTheTableHasADateColumnTheNoteDoesNotSet()
+        {
+            // Note has no Edited property: the nullable column stays empty.
+            int id = DataHelper.Access("note", new Note { Title = "unedited", Dateline = new DateTime(2024, 5, 6), State = ApproveState.None }, ActionType.Add);
+            Assert.Equal("unedited", ((Note)DataHelper.Get("note", id)).Title);
+            Assert.Equal(DBNull.Value, DataHelper.ExecuteSql("select edited from meta_note where id=" + id));
         }
 
         [Fact]

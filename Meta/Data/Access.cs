@@ -641,6 +641,10 @@ namespace Meta.Data
                                 {
                                     value = 0;
                                 }
+                                else if (valpar.DbType == SqlDbType.DateTime || valpar.DbType == SqlDbType.SmallDateTime || valpar.DbType == SqlDbType.UniqueIdentifier)
+                                {
+                                    value = DBNull.Value;
+                                }
                                 else
                                 {
                                     value = string.Empty;
