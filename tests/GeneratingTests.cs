@@ -184,6 +184,14 @@ namespace Meta.Tests
         }
 
         [Fact]
+        public void DataAskedOfAViewThatMakesNoObjectIsNone()
+        {
+            string key = DynamicCreater.DESEncode(typeof(DataView).AssemblyQualifiedName);
+            HttpContext context = new HttpContext(new RefererHost.Request("/", MContext.MapPath("~/"), "tag.ashx", "tag=dat&key=" + key + "&get=image_1", new StringWriter(), "http://localhost/"));
+            Assert.Null(DynamicCreater.GetPageStream(context.Request));
+        }
+
+        [Fact]
         public void SwitchRendersTheMatchingCaseOrItsDefault()
         {
             string text = "<meta:Switch value=\"{0}\"><meta:Case value=\"a\">A</meta:Case><meta:Case value=\"b\">B</meta:Case><default>D</default></meta:Switch>";

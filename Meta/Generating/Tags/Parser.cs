@@ -926,7 +926,7 @@ namespace Meta.Generating.Tags
             if (string.IsNullOrEmpty(get)) return null;
             string res;
             object o = CreateInstance(request, out res);
-            if (o != null && !ReturnsStream(o.GetType(), get)) return null;
+            if (o == null || !ReturnsStream(o.GetType(), get)) return null;
             return this.Invok(o, get) as System.IO.Stream;
         }
 
