@@ -56,7 +56,7 @@ namespace Meta
                 IPlugCallback plug = Assemblies.GetAssemblie(data.AssemKey) as IPlugCallback;
                 if (plug != null)
                 {
-                    if (!data.Async)
+                    if (data.Async)
                     {
                         PlugCallback pc = new PlugCallback(plug.Callback);
                         pc.BeginInvoke(data, null, null);
@@ -72,7 +72,7 @@ namespace Meta
                 ArrayList cb = GetCallback(data.Key);
                 foreach (PlugCallback pluginCallback in cb)
                 {
-                    if (!data.Async)
+                    if (data.Async)
                     {
                         new PlugCallback(pluginCallback.Invoke).BeginInvoke(data, null, null);
                     }

@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Threading;
 using Meta.Contents;
 using Meta.Data;
 using Meta.Plugin;
@@ -28,10 +30,15 @@ namespace Meta.Tests
         public void ArticleIsAddedPagedUpdatedAndDeletedThroughTheSqlServerProvider()
         {
             Channel cn = Channels.ChannelAltering(new Channel { ChannelName = "articles", ContentType = 1000 }, ActionType.Add);
+            List<string> hooked = new List<string>();
+            int thread = Thread.CurrentThread.ManagedThreadId;
+            PlugProc.Instance().RegistCallback(typeof(Accessor), "Access", delegate(PlugContext data) { if (Thread.CurrentThread.ManagedThreadId == thread) hooked.Add(((Content)data.OwnerData).Subject); });
             for (int i = 1; i <= 3; i++)
             {
                 Accessor.Access(new Article { ContentId = Guid.NewGuid(), Subject = "story " + i, Author = "bob", Body = "<p>text " + i + "</p>", ChannelId = cn.ChannelId, State = ApproveState.Approved, Dateline = new DateTime(2024, 1, i) }, ActionType.Add);
             }
+            // A plug-in registered for saving is called by the save itself, unless the call asks to be async.
+            Assert.Equal(new[] { "story 1", "story 2", "story 3" }, hooked);
 
             // Newest first: the second page of two holds the oldest.
             ObjectSet page = Accessor.GetContents("art", cn.ChannelId, ApproveState.Approved, 2, 2);
