@@ -142,7 +142,7 @@ namespace FendeVo.Configuration
 
         public static string GetControlPath()
         {
-            string r = AppSettings.GetValue("contentpagepath");
+            string r = AppSettings.GetValue("contentcontrolpath");
             if (string.IsNullOrEmpty(r)) r = "/skins";
             // A value not starting with '~' is taken as relative to the current theme, e.g.
             // "/skins" becomes the theme path + "/skins". The default keeps r non-empty, so
@@ -156,7 +156,7 @@ namespace FendeVo.Configuration
 
         public static string GetPagePath()
         {
-            string r = AppSettings.GetValue("contentcontrolpath");
+            string r = AppSettings.GetValue("contentpagepath");
             // Returned as is, with no theme prefix.
             if (string.IsNullOrEmpty(r)) r = "~/admin";
             return r;
