@@ -174,8 +174,10 @@ namespace Meta.Tests
         {
             Channel many = AddChannel("many", "print.htm");
             List<Content> contents = Enumerable.Range(1, 12).Select(i => AddArticle(many, "n" + i, "b", new DateTime(2024, 1, i))).ToList();
+            // A channel of a single page that has no side page yet is passed over.
+            Channel single = Channels.ChannelAltering(new Channel { ChannelName = "single", ChannelCode = prefix + "single", ContentType = 1000, ChannelTemplate = "list.htm", OnlyIndex = true, PageId = -1 }, ActionType.Add);
 
-            RunInBackground(new TaskGeneratContents(new List<Channel> { Channels.GetChannel(many.ChannelId) }, 11, DateTime.MinValue, DateTime.MinValue));
+            RunInBackground(new TaskGeneratContents(new List<Channel> { Channels.GetChannel(single.ChannelId), Channels.GetChannel(many.ChannelId) }, 11, DateTime.MinValue, DateTime.MinValue));
             // Eleven: one page of ten and one more item; the oldest stays unwritten.
             Assert.Equal(contents.Skip(1).Select(c => c.Subject), contents.Where(c => PageUrl(c) != "").Select(c => c.Subject));
         }

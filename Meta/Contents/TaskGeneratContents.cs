@@ -48,7 +48,10 @@ namespace Meta.Contents
                     else if (cn.OnlyIndex)
                     {
                         // Index-only channels get only their channel page, not per-content pages.
-                        GeneratHtml.GeneratContent(cn.GetPage().GetContent(), cn);
+                        Sidepage page = cn.GetPage();
+                        Content content = page == null ? null : page.GetContent();
+                        if (content != null)
+                            GeneratHtml.GeneratContent(content, cn);
                     }
                     else
                     {
