@@ -252,6 +252,7 @@ namespace Meta.Tests
             Template("_" + prefix + "news.htm", "");
             Template(prefix + ".faq.htm", "");
             Template("notes.txt", "");
+            Template("README", "");
             Directory.CreateDirectory(MContext.MapPath("~/templets/" + prefix + "/blue"));
             Templates.Access(new TemplatePage { Name = "new", FileName = "new.htm", ThemeId = theme, Content = "<b>new</b>" }, ActionType.Add);
             Assert.Equal("<b>new</b>", File.ReadAllText(MContext.MapPath("~/templets/" + prefix + "/new.htm")));

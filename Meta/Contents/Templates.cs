@@ -148,8 +148,8 @@ namespace Meta.Contents
                 foreach (string vfile in fs)
                 {
                     string vex = Path.GetExtension(vfile);
-                    // Substring(1) strips the dot, so a file with no extension would throw here.
-                    if (StringHelper.InArray(vex.Substring(1), exs, true))
+                    // TrimStart strips the dot; a file with no extension gives "" and is skipped.
+                    if (StringHelper.InArray(vex.TrimStart('.'), exs, true))
                     {
                         if (!InTemplates(vfile, pages))
                         {
