@@ -30,6 +30,8 @@ namespace Meta.Tests
             ChannelManager.ChannelOperate(news, Operate.Delete);
             Assert.Null(ChannelManager.GetChannel(news.ChannelId));
             Assert.Equal(-1, ChannelManager.GetChannel(local.ChannelId).ParentId);
+            // A copy read before the delete still names the gone parent: its id path is its own id.
+            Assert.Equal(local.ChannelId.ToString(), ChannelManager.GetPathIdString(new Channel { ChannelId = local.ChannelId, ParentId = news.ChannelId }, true, ","));
         }
 
         [Fact]

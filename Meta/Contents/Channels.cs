@@ -365,7 +365,8 @@ namespace Meta.Contents {
 			try {
 				while(ctemp.ParentId!=-1) {
 					ctemp=GetChannel(ctemp.ParentId);
-					list.Add(ctemp);
+					if(ctemp!=null)
+						list.Add(ctemp);
 				}
 			} catch { }
 			Channel[] ret=new Channel[list.Count];

@@ -368,8 +368,8 @@ namespace Meta.Portal.Channels
 
         /// <summary>
         /// Ancestors from the root down, excluding cn itself; null gives an empty array. A missing
-        /// parent ends the walk through the swallowed exception and leaves a null as the first
-        /// element.
+        /// parent ends the walk through the swallowed exception, keeping the ancestors found so
+        /// far.
         /// </summary>
         public static Channel[] GetParentList(Channel cn)
         {
@@ -385,7 +385,8 @@ namespace Meta.Portal.Channels
                 while (tmpCn.ParentId != -1)
                 {
                     tmpCn = GetChannel(tmpCn.ParentId);
-                    cls.Add(tmpCn);
+                    if (tmpCn != null)
+                        cls.Add(tmpCn);
                 }
             }
             catch { }
