@@ -1016,7 +1016,7 @@ namespace Meta.Contents
                 return;
             }
             Content c = GetContent(contentType, contentId);
-            string recs = c.Recommends;
+            string recs = c.Recommends ?? "";
             foreach (string r in values)
             {
                 // Each value is removed by its "|value|" form, so removing "a" from "|a|b|" gives
