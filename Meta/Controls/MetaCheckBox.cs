@@ -29,10 +29,6 @@ namespace Meta.Controls
                 ViewState["OnChange"] = value;
             }
         }
-        protected override void AddAttributesToRender(HtmlTextWriter writer)
-        {
-            base.AddAttributesToRender(writer);
-        }
         protected override void Render(System.Web.UI.HtmlTextWriter writer)
         {
             // The text is rewritten in place each time it renders.
