@@ -365,8 +365,13 @@ namespace Meta.Tests
             Assert.Equal(new[] { "北京今天天气很好", "上海新闻" }, Search("北京"));
             Assert.Equal("北京今天天气很好", Search("天气北京")[0]);
             Assert.Empty(Search("广州"));
-            Indexed(cn, "周末的足球比赛", "");
+            Guid match = Indexed(cn, "周末的足球比赛", "").ContentId;
             Assert.Equal(new[] { "周末的足球比赛" }, Search("比赛"));
+            // A subject changed on the cached copy is indexed again when it is saved.
+            Content cached = Accessor.GetContent("art", match);
+            cached.Subject = "广州的足球比赛";
+            Accessor.Access(cached, ActionType.Update);
+            Assert.Equal(new[] { "广州的足球比赛" }, Search("广州"));
         }
 
         [Fact]

@@ -123,8 +123,9 @@ namespace Meta.Contents
             else
             {
                 // Any action other than Delete or Add is handled as an update and compares against
-                // the stored copy, which must exist.
-                Content old = GetContent(content.ContentType, content.ContentId);
+                // the stored copy, which must exist; it is read past the cache, whose object may be
+                // the one being saved.
+                Content old = ContentDataProvider.Instance().GetContent(content.ContentType, content.ContentId, false);
                 if (old.State == ApproveState.Approved)
                 {
                     //如果已审核 且 修改的属性为 名称或标签则重建索引
