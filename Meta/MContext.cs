@@ -214,7 +214,7 @@ namespace Meta
 		public static string GetPlatform(out bool spider)
 		{
 			var request = httpContext.Request;
-			string userAgent = request.UserAgent;
+			string userAgent = request.UserAgent ?? "";
 			spider = false;
 			if (userAgent.Contains("NT 6.1"))
 			{

@@ -230,6 +230,10 @@ namespace Meta.Tests
             string script = Regex.Matches(joe.Page, "src=\"/(WebResource\\.axd[^\"]*)\"").Cast<Match>().Select(m => joe.Send(m.Groups[1].Value.Replace("&amp;", "&"), null)).Single(s => s.Contains("track.ashx?url="));
             joe.Send("track.ashx?url=http%3A%2F%2Flocalhost%2Fmember%2F&tit=centre&ref=", null);
             Assert.NotNull(joe.Cookie("META_ANONYMOUSUSER"));
+            // The browser here sends no User-Agent; the visit is listed all the same.
+            joe.Get("admin/login.aspx");
+            joe.Submit("username", InstalledSite.Admin, "password", InstalledSite.AdminPassword, "authcode", site.Authcode(joe), "blogin", "登录");
+            Assert.Contains("<p>joe ", joe.Get("admin/onlines.aspx"));
         }
 
         [Fact]
