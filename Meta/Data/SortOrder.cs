@@ -81,7 +81,7 @@ namespace Meta.Data
             {
                 type = SortOrderType.Rand;
             }
-            else if (name.EndsWith("rand"))
+            else if (name.EndsWith("rand") && char.IsDigit(name[name.Length - 5]))
             {
                 type = SortOrderType.RandBy;
                 name = name.Substring(0, name.Length - 4);
