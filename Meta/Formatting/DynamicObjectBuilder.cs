@@ -18,10 +18,10 @@ namespace Meta.Formatting
 
         public static object Build(IPropertyContainer container, PropertyChanged changed)
         { 
-                // Every call defines a new dynamic assembly, module and type, and these are never
-                // unloaded, so memory grows with each call.
+                // Every call defines a new dynamic assembly, module and type; the assembly is
+                // collectible, so it is unloaded once nothing holds the object built.
                 AssemblyBuilder assemblyBuilder = AppDomain.CurrentDomain.DefineDynamicAssembly
-                    (new AssemblyName("DynamicAssembly"), AssemblyBuilderAccess.Run);
+                    (new AssemblyName("DynamicAssembly"), AssemblyBuilderAccess.RunAndCollect);
                 ModuleBuilder moduleBuilder = assemblyBuilder.DefineDynamicModule("DynamicModule");
 
 
