@@ -71,7 +71,7 @@ namespace FendeVo.Controls
                 Messages.ShowDialog("请填写内容!");
                 return;
             }
-            Guid guidFromQueryString = this.context.GetGuidFromQueryString("contextid");
+            Guid guidFromQueryString = this.context.GetGuidFromQueryString("id");
             Comment model = new Comment();
             model.ContentId = guidFromQueryString;
             model.Dateline = DateTime.Now;
