@@ -123,6 +123,11 @@ namespace Meta.Tests
             browser.Get("admin/configeditor.aspx?name=lormetia&t=pass&ret=adminpassport");
             browser.Submit("ApiKey", "harbour", "AppUrl", "http://127.0.0.1:1/", "Secret", "s3", "ok", "确定");
             Assert.Contains("<ApiKey>harbour</ApiKey>", Config("lormetia.config"));
+            // A config of another type, named by t: a number that does not read is refused and nothing is saved.
+            browser.Get("admin/configeditor.aspx?name=general.config&t=Meta.Contents.SiteConfig,Meta");
+            browser.Submit("WorkerThreads", "ten", "Copyright", "harbour", "ok", "确定");
+            Assert.Contains("设置失败! WorkerThreads 的值无效: ten", browser.Page);
+            Assert.DoesNotContain("<Copyright>harbour</Copyright>", Config("general.config"));
             Assert.Contains("did not find configuration types", browser.Get("admin/configeditor.aspx?name=none&t=pass"));
         }
 

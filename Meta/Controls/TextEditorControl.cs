@@ -307,7 +307,7 @@ namespace Meta.Controls
 							{
 								Type pt = p.PropertyType;
 								// A property type with no base type, such as an interface, gives a
-								// null BaseType and makes this throw, which the catch below
+								// null BaseType and makes this throw, which the last catch below
 								// swallows.
 								if (pt.BaseType.Equals(typeof(Enum)))
 								{
@@ -322,6 +322,13 @@ namespace Meta.Controls
 									p.SetValue(o, Convert.ChangeType(box.Text, pt), null);
 								}
 							}
+							catch (Exception ex) when (ex is FormatException || ex is OverflowException || ex is ArgumentException)
+							{
+								// Text that does not read as the property's type: the error page tells the
+								// user and ends the request, so nothing is saved.
+								PageHelper.RedirectErrorPage("设置失败! " + p.Name + " 的值无效: " + box.Text);
+								return;
+							}
 							catch
 							{
 							}
@@ -329,8 +336,8 @@ namespace Meta.Controls
 					}
 				}
 			}
-			// Update is handed the object after all properties were tried, including any that
-			// failed to convert.
+			// Update is handed the object only when every value read; a type that takes no text,
+			// such as a list or an interface, is passed over.
 			Update(o);
 		}
 	}
