@@ -184,6 +184,11 @@ function progress(args,context){
                 UserCreateStatus status;
                 // 创建管理员
                 Meta.Passport.Users.CreateUser(username, username, password, email, "??", "!!", 1, 1, out status);
+                if (status != UserCreateStatus.Success)
+                {
+                    progress = "创建管理员账户失败：" + ResourceLoader.GetString(status.ToString());
+                    return false;
+                }
                 try
                 {
                     Channel channel = new Channel();
