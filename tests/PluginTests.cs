@@ -169,6 +169,22 @@ namespace Meta.Tests
                 // A link up from a page at the site's root stays on the site.
                 Assert.Equal(server.Url + "a1.html", CollectHelper.AbsoluteUrl(server.Url + "list.html", "../a1.html"));
             }
+            // A page whose next-page link leads to itself or back to an earlier page ends the article: each page is read once.
+            using (PageServer server = new PageServer("<a href=\"/a1.html\">1</a><a href=\"/a2.html\">2</a>", "Paged"))
+            {
+                server.Body = "Text<a href=\"/a1.html\">next</a>";
+                string xml = "<Collect><Name>paged</Name><Listing>" + server.Url + "list.html</Listing><Pattern>&lt;a href=\"{href}\"&gt;</Pattern><ContentPatterns>&lt;h1&gt;{subject}&lt;/h1&gt;&lt;div&gt;{body}&lt;/div&gt;</ContentPatterns>"
+                    + "<Fields>{[nextpage][body]}{[nexturl][&lt;a href=\"{href}\"&gt;next]}{[pagebreak][|]}</Fields><ContentType>1000</ContentType></Collect>";
+                CollectItem rule = CollectAccess.GetCollect(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
+                rule.ChannelIds = cn.ChannelId.ToString();
+                CollectAccess.Access(rule, ActionType.Create);
+                CollectTask task = new CollectTask();
+                task.Deserialize(CollectAccess.GetCollects().Cast<CollectItem>().Single(c => c.Name == "paged").Id.ToString());
+                task.Execute(null);
+                string page = "Text<a href=\"" + server.Url + "a1.html\">next</a>";
+                Assert.Equal(page, ((Article)Assert.Single(Accessor.GetContents("art", "Paged 1"))).Body);
+                Assert.Equal(page + "|" + page, ((Article)Assert.Single(Accessor.GetContents("art", "Paged 2"))).Body);
+            }
         }
     }
 

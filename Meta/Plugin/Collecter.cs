@@ -601,10 +601,11 @@ namespace Meta.Plugin
 		{
 			string pval = provalue.ToString();
 			Match m2 = Regex.Match(source, nextUrl, RegexOptions.IgnoreCase | RegexOptions.Multiline);
+			HashSet<string> read = new HashSet<string> { this.currentSrc };
 
 			while (m2.Success)
 			{
-				if (string.IsNullOrEmpty(m2.Groups["href"].Value))
+				if (string.IsNullOrEmpty(m2.Groups["href"].Value) || !read.Add(m2.Groups["href"].Value))
 					break;
 
 				string data = DataSource.ReadData(m2.Groups["href"].Value);
